@@ -7,7 +7,7 @@ using System.Xml.XPath;//For XML
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using NetNetSL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json.Linq;
@@ -74,7 +74,7 @@ namespace LORVETRO.IPOBL
             {
                 updateDpStatusResponse.status = "failed";
                 updateDpStatusResponse.reason = "DP Status not Updated";
-                FT.GenericBL.ErrorLog.WriteLog("IPODataFetcher.cs", "UpdateDpStatus", ex.ToString());
+                LORVETRO.GenericBL.ErrorLog.WriteLog("IPODataFetcher.cs", "UpdateDpStatus", ex.ToString());
             }
             return updateDpStatusResponse;
         }

@@ -7,7 +7,7 @@ using System.IO;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using FT.UserBL;
 
 namespace LORVETRO.IPOBL

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using GenericDBMan;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL
 {

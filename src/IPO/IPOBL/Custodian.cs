@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using LORVETRO.GenericDBManipulation;
 
 namespace LORVETRO.IPOBL
 {

@@ -6,7 +6,7 @@ using global::System.Data.Common;
 
 using global::Microsoft.Practices.EnterpriseLibrary.Data;
 
-using global::FT.GenericBL;
+using global::LORVETRO.GenericBL;
 namespace LORVETRO.IPOBL
 {
     public class IPOTransaction

@@ -1,5 +1,5 @@
 using FT;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using FT.UserBL;
 using Newtonsoft.Json.Linq;
 using RMSComp;

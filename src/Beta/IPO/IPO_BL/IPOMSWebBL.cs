@@ -1,5 +1,5 @@
 using LORVETRO.IPOBL.Entities;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 //DataSet...
 using System.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 //SQL Server
 using System.Data.SqlClient;

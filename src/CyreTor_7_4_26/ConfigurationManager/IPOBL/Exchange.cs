@@ -3,7 +3,7 @@ using System.Data;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using FT.UserBL;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL
 {

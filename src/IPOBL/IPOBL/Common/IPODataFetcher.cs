@@ -41,7 +41,7 @@ namespace LORVETRO.IPOBL
                 transNo = queryParameters.Request.TransactionNo;
                 object requestBids = queryParameters.Request.Bids;
 
-                FT.GenericBL.GenericResponse objIPOApplyTransaction = Transaction.WriteDeleteTransactionLogs(transNo, userId, groupId, FT.GenericBL.GenericConfigManager.IPO_CONN_STRING);
+                LORVETRO.GenericBL.GenericResponse objIPOApplyTransaction = Transaction.WriteDeleteTransactionLogs(transNo, userId, groupId, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING);
 
                 if (objIPOApplyTransaction.ResponseDataset != null)
                 {
@@ -51,7 +51,7 @@ namespace LORVETRO.IPOBL
                 }
                 if (success == "1" && (string.IsNullOrEmpty(Convert.ToString(objIPOApplyTransaction.ResponseDataset.Tables[1].Rows[0]["sBidId"])) || Convert.ToInt64(objIPOApplyTransaction.ResponseDataset.Tables[1].Rows[0]["sBidId"]) == 0))
                 {
-                    Transaction.UpdateCancelTransactionStatus(transNo, Convert.ToInt32(objIPOApplyTransaction.ResponseDataset.Tables[1].Rows[0]["nRevisionNo"]),FT.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
+                    Transaction.UpdateCancelTransactionStatus(transNo, Convert.ToInt32(objIPOApplyTransaction.ResponseDataset.Tables[1].Rows[0]["nRevisionNo"]),LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
                     restGenericResponse.ResponseStatus = true;
                 }
                 else if (success == "1" && Convert.ToInt64(objIPOApplyTransaction.ResponseDataset.Tables[1].Rows[0]["sBidId"]) > 0)
@@ -60,12 +60,12 @@ namespace LORVETRO.IPOBL
                     DataTable objIPODetails = objIPOApplyTransaction.ResponseDataset.Tables[1];
                     if (objIPODetails.Rows.Count > 0)
                         bidId = Convert.ToString(objIPODetails.Rows[0]["sBidId"]);
-                    Transaction bidFactory = new Transaction(FT.GenericBL.GenericConfigManager.IPO_CONN_STRING);
-                    bidFactory.User.GetRegisteredClientDetails(userId, groupId, FT.GenericBL.GenericConfigManager.ODIN_CONN_STRING, FT.GenericBL.GenericConfigManager.IPO_CONN_STRING, Convert.ToString(objIPODetails.Rows[0]["sClientTypeCode"]));
+                    Transaction bidFactory = new Transaction(LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING);
+                    bidFactory.User.GetRegisteredClientDetails(userId, groupId, LORVETRO.GenericBL.GenericConfigManager.ODIN_CONN_STRING, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, Convert.ToString(objIPODetails.Rows[0]["sClientTypeCode"]));
                     if (string.IsNullOrEmpty(bidId))
                     {
                         revisionNo = Convert.ToInt32(objIPODetails.Rows[0]["nRevisionNo"]);
-                        Transaction.UpdateCancelTransactionStatus(transNo, revisionNo, FT.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
+                        Transaction.UpdateCancelTransactionStatus(transNo, revisionNo, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
                         restGenericResponse.ResponseObject = null;
                         restGenericResponse.ResponseStatus = true;
                         restGenericResponse.Messages.Add(strMessage);
@@ -129,7 +129,7 @@ namespace LORVETRO.IPOBL
                             status = IPOCommonMethods.SendRequestToNodeRestAPI("bidEntry", strPlaceBidRequest, -1, out iPOResponse, out exchangeStatus, strToken);
                             if (iPOResponse.Status)
                             {
-                                Transaction.UpdateCancelTransactionStatus(transNo, revisionNo, FT.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
+                                Transaction.UpdateCancelTransactionStatus(transNo, revisionNo, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, reqProduct);
                             }
                             iPOCancelResponse.Status = iPOResponse.Status;
                             iPOCancelResponse.RejectionReason = iPOResponse.RejectionReason;
@@ -179,7 +179,7 @@ namespace LORVETRO.IPOBL
             }
             catch (Exception ex)
             {
-                FT.GenericBL.ErrorLog.WriteLog("IPODataFetcher", "CancelPOOrder", FT.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                LORVETRO.GenericBL.ErrorLog.WriteLog("IPODataFetcher", "CancelPOOrder", LORVETRO.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return restGenericResponse;
         }

@@ -11,7 +11,7 @@ using System.Web;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using FT.GenericDBManipulation;
 using FT.UserBL;
 using System.Text;

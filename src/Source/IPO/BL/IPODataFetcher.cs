@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using GenericTableAdapter;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using FT.GenericTableAdapters;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 
@@ -25,7 +25,7 @@ namespace LORVETRO.IPOBL
 
 
 
-        public FT.GenericBL.GenericResponse BindPastIPO()
+        public LORVETRO.GenericBL.GenericResponse BindPastIPO()
         {
 
             GenericResponse objResponse = new GenericResponse();
@@ -42,12 +42,12 @@ namespace LORVETRO.IPOBL
             else
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
             }
 
             return objResponse;
         }
-        public FT.GenericBL.GenericResponse BindPastIPO(int iOfferType)
+        public LORVETRO.GenericBL.GenericResponse BindPastIPO(int iOfferType)
         {
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();
@@ -63,7 +63,7 @@ namespace LORVETRO.IPOBL
             else
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
             }
 
             return objResponse;
@@ -81,7 +81,7 @@ namespace LORVETRO.IPOBL
         /// <param name="strUCClientId"></param>
         /// <param name="strUCGroupId"></param>
         /// <returns></returns>
-        public FT.GenericBL.GenericResponse GetTransactionForAllocation(string strIPOCode, string strAdminId, string strAdminGroupId,
+        public LORVETRO.GenericBL.GenericResponse GetTransactionForAllocation(string strIPOCode, string strAdminId, string strAdminGroupId,
             string strGroupId, int iOfferType, string strUCClientId, string strUCGroupId)
         {
             GenericResponse objResponse = new GenericResponse();
@@ -98,7 +98,7 @@ namespace LORVETRO.IPOBL
             else
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
+                objResponse.Messages.Add(LORVETRO.GenericBL.MsgManager.GetMsgCodeValue("IPO5"));
             }
 
             return objResponse;
@@ -112,7 +112,7 @@ namespace LORVETRO.IPOBL
         /// </summary>
         /// <param name="strAllocateXML"></param>
         /// <returns></returns>
-        public FT.GenericBL.GenericResponse UpdateAllocationDetails(string strAllocateXML)
+        public LORVETRO.GenericBL.GenericResponse UpdateAllocationDetails(string strAllocateXML)
         {
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using GenericDBManipulation;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using FT.UserBL;
 
 namespace IPOBL

@@ -10,7 +10,7 @@ using System.Security.Cryptography;
 using System.Web.UI;
 using System.Net.Mail;
 using System.ComponentModel;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Configuration;

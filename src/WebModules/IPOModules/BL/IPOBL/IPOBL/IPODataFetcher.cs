@@ -6,7 +6,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using RestDataContracts;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL
 {

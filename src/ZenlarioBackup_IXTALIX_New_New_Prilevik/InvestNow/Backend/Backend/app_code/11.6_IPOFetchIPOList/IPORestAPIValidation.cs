@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Data.Common;
 using FT.RMSComp;
 using Newtonsoft.Json.Linq;

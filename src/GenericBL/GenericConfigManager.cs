@@ -1,0 +1,35 @@
+using System;
+using System.Configuration;
+
+namespace LORVETRO.GenericBL
+{
+    /// <summary>
+    /// Settings of the host: connection strings and appSettings
+    /// </summary>
+    public static class GenericConfigManager
+    {
+        #region "Helpers"
+        internal static string GetConnectionString(string strName)
+        {
+            ConnectionStringSettings objSetting = ConfigurationManager.ConnectionStrings[strName];
+            return objSetting == null ? string.Empty : objSetting.ConnectionString;
+        }
+
+        internal static string GetSetting(string strKey, string strDefault)
+        {
+            string strValue = ConfigurationManager.AppSettings[strKey];
+            return string.IsNullOrEmpty(strValue) ? strDefault : strValue;
+        }
+        #endregion
+
+        #region "Connection strings"
+        public static string IPO_CONN_STRING { get { return GetConnectionString("IPO"); } }
+        public static string WEBADMIN_CONN_STRING { get { return GetConnectionString("WebAdmin"); } }
+        #endregion
+
+        #region "Settings"
+        public static bool EXCEPTION_STACKTRACE_STATUS { get { return Convert.ToBoolean(GetSetting("EXCEPTION_STACKTRACE_STATUS", "false")); } }
+        public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
+        #endregion
+    }
+}

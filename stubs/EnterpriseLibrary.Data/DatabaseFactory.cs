@@ -1,0 +1,21 @@
+// Stand-in for Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory (Enterprise Library is not served by NuGet).
+// CreateDatabase(name) looks the name up in connectionStrings and otherwise takes it as a connection string;
+// CreateDatabase(connection, true) takes the argument as a connection string.
+using System.Configuration;
+
+namespace Microsoft.Practices.EnterpriseLibrary.Data
+{
+    public static class DatabaseFactory
+    {
+        public static Database CreateDatabase(string strName)
+        {
+            ConnectionStringSettings objSetting = ConfigurationManager.ConnectionStrings[strName];
+            return new Database(objSetting != null ? objSetting.ConnectionString : strName);
+        }
+
+        public static Database CreateDatabase(string strConnection, bool bIsConnectionString)
+        {
+            return bIsConnectionString ? new Database(strConnection) : CreateDatabase(strConnection);
+        }
+    }
+}
