@@ -25,10 +25,12 @@ namespace LORVETRO.GenericBL
         #region "Connection strings"
         public static string IPO_CONN_STRING { get { return GetConnectionString("IPO"); } }
         public static string WEBADMIN_CONN_STRING { get { return GetConnectionString("WebAdmin"); } }
+        public static string PG_CONN_STRING { get { return GetConnectionString("PowerGate"); } }
         #endregion
 
         #region "Settings"
         public static bool EXCEPTION_STACKTRACE_STATUS { get { return Convert.ToBoolean(GetSetting("EXCEPTION_STACKTRACE_STATUS", "false")); } }
+        public static int OCRESTCALL_TIMEOUTVALUE { get { return Convert.ToInt32(GetSetting("OCRESTCALL_TIMEOUTVALUE", "30000")); } }
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
     }

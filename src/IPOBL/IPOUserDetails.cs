@@ -5,7 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
-using RMSComp;
+using LORVETRO.RMSComp;
 
 namespace LORVETRO.IPOBL
 {

@@ -8,7 +8,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using LORVETRO.GenericBL;
-using FT.UserBL;
+using LORVETRO.UserBL;
 
 namespace LORVETRO.IPOBL
 {

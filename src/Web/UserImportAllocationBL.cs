@@ -1,5 +1,5 @@
 using LORVETRO.GenericBL;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Data;

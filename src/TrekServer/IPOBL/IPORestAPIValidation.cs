@@ -5,7 +5,7 @@ using System.Linq;
 using LORVETRO.GenericBL;
 using LORVETRO.GenericDBManipulationLayer;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using UserBL;
+using LORVETRO.UserBL;
 using Newtonsoft.Json;
 
 namespace LORVETRO.IPOBL

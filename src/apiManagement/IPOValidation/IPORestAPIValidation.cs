@@ -1,8 +1,8 @@
 using FT;
 using LORVETRO.GenericBL;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using Newtonsoft.Json.Linq;
-using RMSComp;
+using LORVETRO.RMSComp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

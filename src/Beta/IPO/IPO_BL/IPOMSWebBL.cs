@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using UserBL;
+using LORVETRO.UserBL;
 using NetNetSL;
 using System.Data.SqlClient;
 using RestDataContracts;

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL

@@ -13,7 +13,7 @@ using iTextSharp.text.pdf;
 
 using LORVETRO.GenericBL;
 using FT.GenericDBManipulation;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Text;
 using System.Collections.Generic;
 

@@ -7,9 +7,9 @@ using FT.GenericTableAdapters;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Web.UI;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Xml.Serialization;
-using RMSComp;
+using LORVETRO.RMSComp;
 using Constants;
 using NetNetSL;
 

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using GenericDBManipulation;
 using LORVETRO.GenericBL;
-using FT.UserBL;
+using LORVETRO.UserBL;
 
 namespace IPOBL
 {

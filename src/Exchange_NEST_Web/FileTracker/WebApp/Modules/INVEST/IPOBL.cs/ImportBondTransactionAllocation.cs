@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LORVETRO.GenericBL;
-using FT.UserBL;
+using LORVETRO.UserBL;
 using System.Text;
 
 namespace LORVETRO.IPOBL

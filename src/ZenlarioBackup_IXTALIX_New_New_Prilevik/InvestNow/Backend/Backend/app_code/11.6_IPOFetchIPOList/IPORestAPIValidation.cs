@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web;
 using LORVETRO.GenericBL;
 using System.Data.Common;
-using FT.RMSComp;
+using LORVETRO.RMSComp;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.IO.IsolatedStorage;
