@@ -1,10 +1,11 @@
 #!/usr/bin/env bash
 # Starts MariaDB (the stand-in for SQL Server) on 127.0.0.1:3306 with a data folder of its own,
-# creates the database ipobl and its user, and loads db/*.sql afresh in file-name order.
+# creates the database (ipobl, or $IPOBL_DB_NAME) and its user, and loads db/*.sql afresh in file-name order.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 DATA=${IPOBL_DB_DIR:-/tmp/ipobl-mariadb}
 SOCK=$DATA/mysqld.sock
+DB=${IPOBL_DB_NAME:-ipobl}
 if ! command -v mariadbd >/dev/null; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
@@ -22,15 +23,15 @@ fi
 mariadb --socket="$SOCK" <<SQL
 DELETE FROM mysql.global_priv WHERE User = '';
 FLUSH PRIVILEGES;
-DROP DATABASE IF EXISTS ipobl;
-CREATE DATABASE ipobl CHARACTER SET utf8mb4;
+DROP DATABASE IF EXISTS $DB;
+CREATE DATABASE $DB CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'ipobl'@'127.0.0.1' IDENTIFIED BY 'ipobl';
 CREATE USER IF NOT EXISTS 'ipobl'@'localhost' IDENTIFIED BY 'ipobl';
-GRANT ALL ON ipobl.* TO 'ipobl'@'127.0.0.1';
-GRANT ALL ON ipobl.* TO 'ipobl'@'localhost';
+GRANT ALL ON \`ipobl%\`.* TO 'ipobl'@'127.0.0.1';
+GRANT ALL ON \`ipobl%\`.* TO 'ipobl'@'localhost';
 GRANT SELECT ON mysql.proc TO 'ipobl'@'127.0.0.1';
 SQL
 for f in db/*.sql; do
-    mariadb --socket="$SOCK" --init-command="SET SESSION sql_mode=''" ipobl < "$f"
+    mariadb --socket="$SOCK" --init-command="SET SESSION sql_mode=''" "$DB" < "$f"
 done
-echo "MariaDB ready on 127.0.0.1:3306, database ipobl"
+echo "MariaDB ready on 127.0.0.1:3306, database $DB"
