@@ -26,6 +26,7 @@ namespace LORVETRO.GenericBL
         public static string IPO_CONN_STRING { get { return GetConnectionString("IPO"); } }
         public static string WEBADMIN_CONN_STRING { get { return GetConnectionString("WebAdmin"); } }
         public static string PG_CONN_STRING { get { return GetConnectionString("PowerGate"); } }
+        public static string OM_CONN_STRING { get { return GetConnectionString("OM"); } }
         #endregion
 
         #region "Settings"

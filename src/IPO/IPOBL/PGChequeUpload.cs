@@ -1,13 +1,11 @@
 using System;
 using System.Text;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LORVETRO.GenericBL;
-using LORVETRO.GenericDBManipulation;
 using LORVETRO.UserBL;
 using LORVETRO.RMSComp;
-using LORVETRO.Constants;
 
 namespace LORVETRO.IPOBL
 {
@@ -120,37 +118,35 @@ namespace LORVETRO.IPOBL
             }
             if (dt.Rows.Count > 0)
             {
-                SqlBulkCopy sbc = new SqlBulkCopy(strConnection);
-                sbc.DestinationTableName = "dbo.tbl_IPOBulkPGChequeDetails";
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportId, DBColImportId));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMemberId, DBColMemberId));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColIPOCode, DBColIPOCode));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBankName, DBColBankName));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeBranch, DBColChequeBranch));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeDate, DBColChequeDate));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeNo, DBColChequeNo));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMICRCode, DBColMICRCode));
-                sbc.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy sbc = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                sbc.DestinationTableName = "tbl_IPOBulkPGChequeDetails";
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColImportId), DBColImportId));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColMemberId), DBColMemberId));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColClientId), DBColClientId));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColIPOCode), DBColIPOCode));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColBankName), DBColBankName));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColChequeBranch), DBColChequeBranch));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColChequeDate), DBColChequeDate));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColChequeNo), DBColChequeNo));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColMICRCode), DBColMICRCode));
+                sbc.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 sbc.BulkCopyTimeout = 0;
-                sbc.BatchSize = 5000;
                 sbc.WriteToServer(dt);
-                sbc.Close();
                 sbc = null;
-                SqlConnection objConn = null;
-                SqlCommand cmdInsertTemp = null;
-                SqlDataAdapter adp = null;
+                MySqlConnection objConn = null;
+                MySqlCommand cmdInsertTemp = null;
+                MySqlDataAdapter adp = null;
                 try
                 {
-                    string strProc = "Exec stp_IPOUploadPGChequeDetails @ImportTransId, @EnteredBy";
-                    objConn = new SqlConnection(strConnection);
+                    string strProc = "CALL stp_IPOUploadPGChequeDetails(@ImportTransId, @EnteredBy)";
+                    objConn = new MySqlConnection(strConnection);
                     objConn.Open();
-                    cmdInsertTemp = new SqlCommand(strProc, objConn);
+                    cmdInsertTemp = new MySqlCommand(strProc, objConn);
                     cmdInsertTemp.Parameters.AddWithValue("@ImportTransId", (object)strRandomNumber ?? DBNull.Value);
                     cmdInsertTemp.Parameters.AddWithValue("@EnteredBy", (object)objUser.UserUniqueId ?? DBNull.Value);
                     cmdInsertTemp.CommandTimeout = 0;
-                    adp = new SqlDataAdapter(cmdInsertTemp);
+                    adp = new MySqlDataAdapter(cmdInsertTemp);
                     adp.Fill(ds);
                 }
                 catch (Exception objE)

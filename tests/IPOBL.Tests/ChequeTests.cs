@@ -1,0 +1,111 @@
+using System;
+using System.Data;
+using System.Linq;
+using LORVETRO.GenericBL;
+using LORVETRO.UserBL;
+using Xunit;
+
+namespace LORVETRO.IPOBL.Tests
+{
+    public class ChequeTests
+    {
+        private static void AddBids(string strIPOCode, string strValues)
+        {
+            Db.Execute("INSERT INTO tblIPOTransaction (sIPOCode, nApplicationNo, sLoginUserId, sLoginGroupId, nPaymentMode, sStatus, nBidAmount)"
+                + " SELECT '" + strIPOCode + "', v.* FROM (" + strValues + ") v");
+        }
+
+        private static string Applications(params object[] arrRows)
+        {
+            DataTable dt = new DataTable();
+            dt.Columns.Add("sIPOCode");
+            dt.Columns.Add("nApplicationNo");
+            dt.Columns.Add("sChequeNo");
+            for (int i = 0; i < arrRows.Length; i += 3)
+                dt.Rows.Add(arrRows[i], arrRows[i + 1], arrRows[i + 2]);
+            return PGChequeUpdation.CreateElementXML("PGCheque", dt);
+        }
+
+        private static DataTable ChequeList(string strIPOCode)
+        {
+            return new PGChequeUpdation(Db.Connection) { IPOCode = strIPOCode }.GetPGChequeList().ResponseDataset.Tables[0];
+        }
+
+        [Fact]
+        public void PGBidsAreListedAndGetChequesFromTheSeries()
+        {
+            AddBids("PGC7", "SELECT 7001, 'C7', 'G7', 1, 'P', 1500000 UNION SELECT 7002, 'C7', 'G7', 1, 'M', 900000"
+                + " UNION SELECT 7003, 'C7', 'G7', 2, 'P', 100 UNION SELECT 7004, 'C8', 'G7', 1, 'C', 100 UNION SELECT 7005, 'C8', 'G7', 1, 'P', 100");
+            Assert.Equal(new long[] { 7001, 7002, 7005 }, ChequeList("PGC7").Rows.Cast<DataRow>().Select(dr => (long)dr["nApplicationNo"]));
+            Assert.Equal(2, new PGChequeUpdation(Db.Connection) { IPOCode = "PGC7", IsClient = true, ClientId = "C7", GroupId = "G7" }.GetPGChequeList().ResponseDataset.Tables[0].Rows.Count);
+
+            GenericResponse objResponse = new PGChequeUpdation(Db.Connection).UpdatePGChequeDetails(Applications("PGC7", 7001, "", "PGC7", 7002, ""),
+                "HDFC BANK", "100201", "100210", "400240002", new DateTime(2025, 3, 15), "5010001", "Fort");
+            Assert.True(objResponse.ResponseStatus);
+            DataRow drBid = ChequeList("PGC7").Rows[1];
+            Assert.Equal("100202", drBid["sChequeNo"]);
+            Assert.Equal("HDFC BANK", drBid["sChequeBankBranch"]);
+            Assert.Equal(new DateTime(2025, 3, 15), drBid["dtChequeDate"]);
+        }
+
+        [Fact]
+        public void ChequeNumberInUseOrOutsideTheSeriesIsRefused()
+        {
+            AddBids("PGC7R", "SELECT 7101, 'C7', 'G7', 1, 'P', 100 UNION SELECT 7102, 'C7', 'G7', 1, 'P', 100 UNION SELECT 7103, 'C7', 'G7', 2, 'P', 100");
+            PGChequeUpdation objUpdation = new PGChequeUpdation(Db.Connection);
+            Assert.True(objUpdation.UpdatePGChequeDetails(Applications("PGC7R", 7101, "300001"), "SBI", "", "", "", DateTime.Today, "", "").ResponseStatus);
+
+            Assert.Single(objUpdation.IsChequeNoValid("PGC7R", "SBI", "300001").ResponseDataset.Tables[0].Rows);
+            Assert.Empty(objUpdation.IsChequeNoValid("PGC7R", "SBI", "300002").ResponseDataset.Tables[0].Rows);
+            Assert.Empty(objUpdation.IsChequeNoValid("PGC7R", "AXIS", "300001").ResponseDataset.Tables[0].Rows);
+
+            Assert.False(objUpdation.UpdatePGChequeDetails(Applications("PGC7R", 7102, "300001"), "SBI", "", "", "", DateTime.Today, "", "").ResponseStatus);
+            Assert.False(objUpdation.UpdatePGChequeDetails(Applications("PGC7R", 7102, "300050"), "SBI", "300001", "300010", "", DateTime.Today, "", "").ResponseStatus);
+            DataTable dtResult = objUpdation.UpdatePGChequeDetails(Applications("PGC7R", 7102, "", "PGC7R", 7103, ""), "SBI", "300002", "300010", "", DateTime.Today, "", "")
+                .ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "", "No PG bid of this application number" }, dtResult.Rows.Cast<DataRow>().Select(dr => dr["sMessage"].ToString()));
+        }
+
+        private static DataTable UploadFile(params string[] arrRows)
+        {
+            DataTable dt = new DataTable();
+            for (int i = 0; i < PGChequeUpload.TotalColumn; i++)
+                dt.Columns.Add("C" + i);
+            foreach (string strRow in arrRows)
+                dt.Rows.Add(strRow.Split(','));
+            return dt;
+        }
+
+        [Fact]
+        public void UploadTakesTheChequesAndReturnsTheRefusedRows()
+        {
+            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
+            AddBids("PGC8", "SELECT 8001, 'C8', 'G8', 1, 'P', 100 UNION SELECT 8002, 'C8', 'G8', 1, 'P', 100 UNION SELECT 8003, 'X8', 'G8', 1, 'P', 100");
+            DataTable dtFile = UploadFile("G8,C8,PGC8,8001,Icici Bank,Andheri,15/03/2025,400101,400229001", "G8,C8,PGC8,8002,Icici Bank,Andheri,16/03/2025,400102,",
+                "G8,C8,PGC8,8003,Icici Bank,Andheri,15/03/2025,400103,", "G8,C8,PGC8,8999,Icici Bank,Andheri,15/03/2025,400104,",
+                "G8,C8,PGC8,8002,Icici Bank,Andheri,31/02/2025,40A105,");
+
+            DataTable dtLog = new PGChequeUpload(Db.Connection).UploadDetails(dtFile, new AdminUser("ADM8")).ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "8002|Cheque Date is not Valid | Cheque No contains invalid character |", "8003|Application does not belong to the client",
+                "8999|Application number not found for the IPO" }, dtLog.Rows.Cast<DataRow>().Select(dr => dr["ApplicationNo"] + "|" + dr["ErrorMessage"]));
+            DataTable dtBids = ChequeList("PGC8");
+            Assert.Equal(new object[] { "400101", "ICICI BANK", "Andheri", new DateTime(2025, 3, 15), "400229001" },
+                new[] { "sChequeNo", "sChequeBankBranch", "sChequeBankBranch1", "dtChequeDate", "sChequeMICRNo" }.Select(c => dtBids.Rows[0][c]));
+            Assert.Equal("400102", dtBids.Rows[1]["sChequeNo"]);
+        }
+
+        [Fact]
+        public void UploadRefusesAChequeNumberUsedTwice()
+        {
+            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM9')");
+            AddBids("PGC9", "SELECT 9001, 'C9', 'G9', 1, 'P', 100 UNION SELECT 9002, 'C9', 'G9', 1, 'P', 100 UNION SELECT 9003, 'C9', 'G9', 1, 'P', 100");
+            AdminUser objAdmin = new AdminUser("ADM9");
+            new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500001,"), objAdmin);
+
+            DataTable dtLog = new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9002,UCO,Fort,15/03/2025,500001,",
+                "G9,C9,PGC9,9003,UCO,Fort,15/03/2025,500007,", "G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500007,"), objAdmin).ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "9001|Cheque number repeated in the file", "9002|Cheque number already used", "9003|Cheque number repeated in the file" },
+                dtLog.Rows.Cast<DataRow>().Select(dr => dr["ApplicationNo"] + "|" + dr["ErrorMessage"]).OrderBy(s => s));
+        }
+    }
+}

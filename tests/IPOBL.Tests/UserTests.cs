@@ -1,0 +1,118 @@
+using System.Data;
+using LORVETRO.GenericBL;
+using LORVETRO.RMSComp;
+using LORVETRO.UserBL;
+using Xunit;
+
+namespace LORVETRO.IPOBL.Tests
+{
+    public class UserTests
+    {
+        private static void AddClient(string strUserId, string strPAN, string strNSECode, int nProductAllowed = 4, int bActive = 1)
+        {
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sClientTypeCode, nProductAllowed, bActive)"
+                + $" VALUES ('{strUserId}', 'GRP1', 'Asha', 'Rao', '{strPAN}', '{strNSECode}', 'IND', {nProductAllowed}, {bActive})");
+        }
+
+        private static void Deposit(string strUserId, int nProduct, long nPaise)
+        {
+            Db.Execute($"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strUserId}', 'GRP1', {nProduct}, {nPaise}, 'DEP')");
+        }
+
+        [Fact]
+        public void RegisteredClientIsLoadedWithDPAccountsAndFundBalance()
+        {
+            AddClient("REG4", "ABCDE1234F", "N4");
+            Db.Execute("INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300001', '10000001', 0 FROM tblWAClientMaster WHERE sLoginUserId = 'REG4';"
+                + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300002', '10000002', 1 FROM tblWAClientMaster WHERE sLoginUserId = 'REG4'");
+            Deposit("REG4", 7, 1250050);
+            UserDetails objUser = new UserDetails(Db.Connection);
+
+            GenericResponse objResponse = objUser.GetRegisteredClientDetails("REG4", "GRP1", Db.Connection, Db.Connection);
+            Assert.True(objResponse.ResponseStatus);
+            Assert.Equal("Asha", objUser.FirstName);
+            Assert.Equal("N4", objUser.NSECode);
+            Assert.Equal("IND", objUser.ClientType);
+            Assert.Equal("10000002", objUser.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"]);
+            Assert.Equal(2, objUser.BeneficiaryDetails.Rows.Count);
+            Assert.Equal(12500.50, objUser.IPOBalance);
+        }
+
+        [Fact]
+        public void RegisteredClientLookupReportsUnknownClientMissingPANAndNoDPAccount()
+        {
+            Assert.Equal("Client not registered.", new UserDetails(Db.Connection).GetRegisteredClientDetails("NOSUCH", "GRP1", Db.Connection, Db.Connection).Messages[0]);
+            AddClient("NOPAN4", "", "");
+            GenericResponse objResponse = new UserDetails(Db.Connection).GetRegisteredClientDetails("NOPAN4", "GRP1", Db.Connection, Db.Connection);
+            Assert.False(objResponse.ResponseStatus);
+            Assert.Equal(new[] { "PAN is not available for the client.", "No depository account found for the client." }, objResponse.Messages);
+        }
+
+        [Fact]
+        public void WalkInClientIsSavedUpdatedAndFoundByPANOrBeneficiary()
+        {
+            UserDetails objUser = new UserDetails(Db.Connection);
+            string strWAUserId = objUser.UpdateManualClientDetails("", "WALKN1234K", "20000001", "IN300009", "IND", "1", "Ravi Kumar", "BRK1", "SB1", "MG Road", "")
+                .ResponseDataset.Tables[0].Rows[0]["nWAUserId"].ToString();
+            Assert.True(objUser.UpdateManualClientDetails(strWAUserId, "WALKN1234K", "20000001", "IN300009", "IND", "1", "Ravi K", "BRK1", "SB1", "Park St", "").ResponseStatus);
+
+            Assert.True(objUser.GetManualClientDetails("WALKN1234K", "", false).ResponseStatus);
+            Assert.Equal(strWAUserId, objUser.WAUserId);
+            Assert.Equal("Ravi K", objUser.FirstName);
+            Assert.Equal("Park St", objUser.Address1);
+            UserDetails objByDP = new UserDetails(Db.Connection);
+            Assert.True(objByDP.GetManualClientDetails("", "20000001", true).ResponseStatus);
+            Assert.Equal("WALKN1234K", objByDP.PAN);
+            Assert.Equal("IN300009", objByDP.BeneficiaryDetails.Rows[0]["sDPId"]);
+            Assert.Equal("Client not registered.", objByDP.GetManualClientDetails("NOONE1234X", "", false).Messages[0]);
+        }
+
+        [Fact]
+        public void UCCCheckNeedsAnExchangeClientCode()
+        {
+            AddClient("UCC6", "ABCDE6666F", "N6");
+            AddClient("NOUCC6", "ABCDE7777F", "");
+            Assert.True(new UserDetails(Db.Connection).GetClientUCCDetails("UCC6", "GRP1", Db.Connection).ResponseStatus);
+            GenericResponse objResponse = new UserDetails(Db.Connection).GetClientUCCDetails("NOUCC6", "GRP1", Db.Connection);
+            Assert.False(objResponse.ResponseStatus);
+            Assert.Equal("UCC details not found for the client.", objResponse.Messages[0]);
+        }
+
+        [Fact]
+        public void ClientStatusForAProduct()
+        {
+            AddClient("OK1", "ABCDE1111F", "", 4 | 8);
+            AddClient("NOIPO1", "ABCDE2222F", "", 8);
+            AddClient("OFF1", "ABCDE3333F", "", 4, 0);
+            Assert.True(int.Parse(User.ValidateClientIdAndProductAllowed("OK1", "GRP1", 4, null)) > 0);
+            Assert.Equal("-1", User.ValidateClientIdAndProductAllowed("OK1", "GRP9", 4, null));
+            Assert.Equal("-2", User.ValidateClientIdAndProductAllowed("NOIPO1", "GRP1", 4, null));
+            Assert.Equal("-3", User.ValidateClientIdAndProductAllowed("OFF1", "GRP1", 4, null));
+            Assert.Single(AdminUser.GetAllMappedRetailUsers("OK1", "GRP1").Rows);
+            Assert.Empty(AdminUser.GetAllMappedRetailUsers("OFF1", "GRP1").Rows);
+        }
+
+        [Fact]
+        public void AllocationsBlockOrMoveFundsAndAShortBalanceIsRefused()
+        {
+            Deposit("FUND1", 7, 500000);
+            Deposit("FUND1", 1, 300000);
+            Db.Execute("INSERT INTO tblPGPrioritySettings VALUES ('FUND1', 'GRP1', 1, 2, 'Y'), ('FUND1', 'GRP1', 3, 1, 'Y'), ('FUND1', 'GRP1', 8, 3, 'N')");
+            clsFundAllocation objFund = new clsFundAllocation();
+            string strRef = objFund.UniqueRefrenceNo(Db.Connection);
+            Assert.NotEqual(strRef, objFund.UniqueRefrenceNo(Db.Connection));
+
+            Assert.Equal("Y", objFund.FundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "7", "7", -2000, "IPO", false, ""));
+            Assert.Equal(3000, objFund.ProductBalance(Db.Connection, "FUND1", 7, "GRP1", Db.Connection, ""));
+            Assert.Equal("N", objFund.FundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "7", "7", 3000.01, "IPO", false, ""));
+            Assert.Equal("Y", objFund.AutoFundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "1", "7", 1500, "AA", false, ""));
+            Assert.Equal(450000, objFund.ProductBalance(Db.Connection, "FUND1", 7, "GRP1"));
+            Assert.Equal(150000, objFund.ProductBalance(Db.Connection, "FUND1", 1, "GRP1"));
+
+            Assert.Equal("Y", objFund.CheckResponse(strRef, Db.Connection, Db.Connection));
+            Assert.Equal("N", objFund.CheckResponse(objFund.UniqueRefrenceNo(Db.Connection), Db.Connection, Db.Connection));
+            DataTable dtProducts = objFund.PGPrioritySettings(Db.Connection, "FUND1", "Y", "GRP1");
+            Assert.Equal(new object[] { 3, 1 }, new[] { dtProducts.Rows[0]["nProductCode"], dtProducts.Rows[1]["nProductCode"] });
+        }
+    }
+}
