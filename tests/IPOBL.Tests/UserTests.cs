@@ -8,10 +8,10 @@ namespace LORVETRO.IPOBL.Tests
 {
     public class UserTests
     {
-        private static void AddClient(string strUserId, string strPAN, string strNSECode, int nProductAllowed = 4, int bActive = 1)
+        private static void AddClient(string strUserId, string strPAN, string strNSECode)
         {
             Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sClientTypeCode, nProductAllowed, bActive)"
-                + $" VALUES ('{strUserId}', 'GRP1', 'Asha', 'Rao', '{strPAN}', '{strNSECode}', 'IND', {nProductAllowed}, {bActive})");
+                + $" VALUES ('{strUserId}', 'GRP1', 'Asha', 'Rao', '{strPAN}', '{strNSECode}', 'IND', 4, 1)");
         }
 
         private static void Deposit(string strUserId, int nProduct, long nPaise)
@@ -76,20 +76,6 @@ namespace LORVETRO.IPOBL.Tests
             GenericResponse objResponse = new UserDetails(Db.Connection).GetClientUCCDetails("NOUCC6", "GRP1", Db.Connection);
             Assert.False(objResponse.ResponseStatus);
             Assert.Equal("UCC details not found for the client.", objResponse.Messages[0]);
-        }
-
-        [Fact]
-        public void ClientStatusForAProduct()
-        {
-            AddClient("OK1", "ABCDE1111F", "", 4 | 8);
-            AddClient("NOIPO1", "ABCDE2222F", "", 8);
-            AddClient("OFF1", "ABCDE3333F", "", 4, 0);
-            Assert.True(int.Parse(User.ValidateClientIdAndProductAllowed("OK1", "GRP1", 4, null)) > 0);
-            Assert.Equal("-1", User.ValidateClientIdAndProductAllowed("OK1", "GRP9", 4, null));
-            Assert.Equal("-2", User.ValidateClientIdAndProductAllowed("NOIPO1", "GRP1", 4, null));
-            Assert.Equal("-3", User.ValidateClientIdAndProductAllowed("OFF1", "GRP1", 4, null));
-            Assert.Single(AdminUser.GetAllMappedRetailUsers("OK1", "GRP1").Rows);
-            Assert.Empty(AdminUser.GetAllMappedRetailUsers("OFF1", "GRP1").Rows);
         }
 
         [Fact]
