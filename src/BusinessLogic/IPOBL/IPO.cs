@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using GenericDBMan;
 using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL

@@ -7,7 +7,7 @@ using System.Data;
 using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 //SQL Server
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Xml;
 #endregion
 
@@ -132,7 +132,7 @@ namespace LORVETRO.IPOBL
 
             var dsClientType = dbNetNetAdmin.ExecuteDataSet("stp_GetClientTypeList", "C", "", "");
 
-            DataTable dtClientType = dsClientType.Tables[0];
+            DataTable dtClientType = dsClientType.Tables[0].Copy();
             dtClientType.Columns.Remove("sBSECode");
             dtClientType.Columns.Remove("sNSECode");
             if (bActiveOnly)
@@ -171,7 +171,7 @@ namespace LORVETRO.IPOBL
                 dbNetNetAdmin = DatabaseFactory.CreateDatabase(strConnection, true);
 
             var dsClientType = dbNetNetAdmin.ExecuteDataSet("stp_GetMappedClientTypeList", iAppCategory ,strIPOCode);
-            DataTable dtClientType = dsClientType.Tables[0];
+            DataTable dtClientType = dsClientType.Tables[0].Copy();
 
             if (bActiveOnly)
             {
