@@ -37,6 +37,7 @@ CREATE TABLE tblWAClientDPDetails (
     sDPId                VARCHAR(20) NOT NULL,
     sClientBeneficiaryId VARCHAR(20) NOT NULL,
     bDefaultDP           TINYINT(1)  NOT NULL DEFAULT 0,
+    sDPName              VARCHAR(100) NOT NULL DEFAULT '',
     PRIMARY KEY (nWAUserId, sDPId, sClientBeneficiaryId)
 );
 
@@ -93,20 +94,27 @@ CREATE TABLE tblPGPrioritySettings (
     PRIMARY KEY (sClientId, sGroupId, nProductCode)
 );
 
--- The bids of an IPO, one row an application
+-- The bids of an offer, one row an application. nBidStatus 1 pending, 2 confirmed, 3 cancelled, 4 rejected (tblIPOOrderStatusMaster);
+-- nPaymentMode 1 online (PowerGate), 2 cheque, 3 ASBA, 4 UPI (tblIPOPaymentModeMaster); amounts and prices in paise
 CREATE TABLE tblIPOTransaction (
     nTransactionNo     INT AUTO_INCREMENT PRIMARY KEY,
     sIPOCode           VARCHAR(15)  NOT NULL,
     nApplicationNo     BIGINT       NOT NULL,
-    sLoginUserId       VARCHAR(20)  NOT NULL DEFAULT '',
-    sLoginGroupId      VARCHAR(20)  NOT NULL DEFAULT '',
+    nWAUserId          BIGINT       NULL,
+    sClientId          VARCHAR(20)  NOT NULL DEFAULT '',
+    sGroupId           VARCHAR(20)  NOT NULL DEFAULT '',
+    sClientTypeCode    VARCHAR(10)  NOT NULL DEFAULT '',
+    nCategoryCode      INT          NOT NULL DEFAULT 1,
+    nBidStatus         INT          NOT NULL DEFAULT 1,
     nPaymentMode       INT          NOT NULL DEFAULT 1,
+    nQuantity          BIGINT       NOT NULL DEFAULT 0,
+    nPrice             BIGINT       NOT NULL DEFAULT 0,
+    bCutOffFlag        TINYINT(1)   NOT NULL DEFAULT 0,
     nBidAmount         BIGINT       NOT NULL DEFAULT 0,
     sPGRefNo           VARCHAR(30)  NOT NULL DEFAULT '',
-    sStatus            VARCHAR(5)   NOT NULL DEFAULT 'P',
     sExportStatus      CHAR(1)      NOT NULL DEFAULT 'N',
     dtBidDate          DATETIME     NOT NULL DEFAULT CURRENT_TIMESTAMP,
-    sChequeNo          VARCHAR(10)  NULL,
+    sChequeNo          VARCHAR(16)  NULL,
     sChequeBankId      VARCHAR(20)  NULL,
     sChequeBankBranch  VARCHAR(100) NULL,
     sChequeBankBranch1 VARCHAR(40)  NULL,
@@ -314,13 +322,13 @@ END //
 CREATE OR REPLACE PROCEDURE stp_IPOGetPGChequeList(IN p_sIPOCode VARCHAR(15), IN p_nApplicationNo BIGINT, IN p_bIsClient TINYINT(1),
     IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_sFromDate VARCHAR(10), IN p_sToDate VARCHAR(10), IN p_sExportStatus CHAR(1))
 BEGIN
-    SELECT nTransactionNo, sIPOCode, nApplicationNo, sLoginUserId, sLoginGroupId, nBidAmount, sPGRefNo, sStatus, sExportStatus, dtBidDate,
+    SELECT nTransactionNo, sIPOCode, nApplicationNo, sClientId, sGroupId, nBidAmount, sPGRefNo, nBidStatus, sExportStatus, dtBidDate,
            sChequeNo, sChequeBankId, sChequeBankBranch, sChequeBankBranch1, dtChequeDate, sChequeMICRNo, sChequeAccountNo
     FROM tblIPOTransaction
-    WHERE nPaymentMode = 1 AND sStatus NOT IN ('C', 'REJ')
+    WHERE nPaymentMode = 1 AND nBidStatus NOT IN (3, 4)
       AND (IFNULL(p_sIPOCode, '') = '' OR sIPOCode = p_sIPOCode)
       AND (IFNULL(p_nApplicationNo, 0) = 0 OR nApplicationNo = p_nApplicationNo)
-      AND (IFNULL(p_bIsClient, 0) = 0 OR (sLoginUserId = p_sClientId AND sLoginGroupId = p_sGroupId))
+      AND (IFNULL(p_bIsClient, 0) = 0 OR (sClientId = p_sClientId AND sGroupId = p_sGroupId))
       AND (IFNULL(p_sFromDate, '') = '' OR DATE(dtBidDate) >= STR_TO_DATE(p_sFromDate, '%d/%m/%Y'))
       AND (IFNULL(p_sToDate, '') = '' OR DATE(dtBidDate) <= STR_TO_DATE(p_sToDate, '%d/%m/%Y'))
       AND (IFNULL(p_sExportStatus, '') = '' OR sExportStatus = p_sExportStatus)
@@ -331,7 +339,7 @@ END //
 CREATE OR REPLACE PROCEDURE stp_IPOCheckNewCheqNo(IN p_sIPOCode VARCHAR(15), IN p_sBankName VARCHAR(100), IN p_sChequeNo VARCHAR(10))
 BEGIN
     SELECT nApplicationNo, sChequeNo, sChequeBankBranch FROM tblIPOTransaction
-    WHERE sIPOCode = p_sIPOCode AND sChequeBankBranch = p_sBankName AND sChequeNo = p_sChequeNo AND sStatus NOT IN ('C', 'REJ');
+    WHERE sIPOCode = p_sIPOCode AND sChequeBankBranch = p_sBankName AND sChequeNo = p_sChequeNo AND nBidStatus NOT IN (3, 4);
 END //
 
 -- Writes one cheque into each PG bid of the XML rows (<any><sIPOCode/><nApplicationNo/><sChequeNo/></any>...): the row's cheque
@@ -360,11 +368,11 @@ BEGIN
         END IF;
         SET v_sMessage = CASE
             WHEN NOT EXISTS (SELECT 1 FROM tblIPOTransaction WHERE sIPOCode = v_sIPOCode AND nApplicationNo = v_nApplicationNo
-                             AND nPaymentMode = 1 AND sStatus NOT IN ('C', 'REJ')) THEN 'No PG bid of this application number'
+                             AND nPaymentMode = 1 AND nBidStatus NOT IN (3, 4)) THEN 'No PG bid of this application number'
             WHEN IFNULL(p_sFromSeries, '') <> '' AND CAST(v_sChequeNo AS UNSIGNED) < CAST(p_sFromSeries AS UNSIGNED) THEN 'Cheque number outside the series'
             WHEN IFNULL(p_sToSeries, '') <> '' AND CAST(v_sChequeNo AS UNSIGNED) > CAST(p_sToSeries AS UNSIGNED) THEN 'Cheque number outside the series'
             WHEN EXISTS (SELECT 1 FROM tblIPOTransaction WHERE sIPOCode = v_sIPOCode AND nApplicationNo <> v_nApplicationNo
-                         AND sChequeBankBranch = v_sBank AND sChequeNo = v_sChequeNo AND sStatus NOT IN ('C', 'REJ')) THEN 'Cheque number already used'
+                         AND sChequeBankBranch = v_sBank AND sChequeNo = v_sChequeNo AND nBidStatus NOT IN (3, 4)) THEN 'Cheque number already used'
             ELSE NULL END;
         IF v_sMessage IS NULL THEN
             UPDATE tblIPOTransaction SET sChequeNo = v_sChequeNo, sChequeBankId = p_sBankId, sChequeBankBranch = v_sBank,
@@ -386,10 +394,10 @@ BEGIN
         SELECT b.*, CAST(NULL AS CHAR(100)) AS sError FROM tbl_IPOBulkPGChequeDetails b WHERE b.sImportTransId = p_sImportTransId;
     UPDATE ttPGChequeUpload u LEFT JOIN tblIPOTransaction t ON t.sIPOCode = u.sIPOCode AND t.nApplicationNo = u.nApplicationNo
     SET u.sError = CASE WHEN t.nTransactionNo IS NULL THEN 'Application number not found for the IPO'
-                        WHEN t.sLoginUserId <> u.sLoginUserId OR t.sLoginGroupId <> u.sLoginGroupId THEN 'Application does not belong to the client'
-                        WHEN t.nPaymentMode <> 1 OR t.sStatus IN ('C', 'REJ') THEN 'Application is not a PG bid'
+                        WHEN t.sClientId <> u.sLoginUserId OR t.sGroupId <> u.sLoginGroupId THEN 'Application does not belong to the client'
+                        WHEN t.nPaymentMode <> 1 OR t.nBidStatus IN (3, 4) THEN 'Application is not a PG bid'
                         WHEN EXISTS (SELECT 1 FROM tblIPOTransaction o WHERE o.sIPOCode = u.sIPOCode AND o.nApplicationNo <> t.nApplicationNo
-                                     AND o.sChequeBankBranch = u.sChequeBankBranch AND o.sChequeNo = u.sChequeNo AND o.sStatus NOT IN ('C', 'REJ'))
+                                     AND o.sChequeBankBranch = u.sChequeBankBranch AND o.sChequeNo = u.sChequeNo AND o.nBidStatus NOT IN (3, 4))
                              THEN 'Cheque number already used'
                         WHEN (SELECT COUNT(*) FROM tbl_IPOBulkPGChequeDetails d WHERE d.sImportTransId = p_sImportTransId AND d.sIPOCode = u.sIPOCode
                               AND d.sChequeBankBranch = u.sChequeBankBranch AND d.sChequeNo = u.sChequeNo) > 1 THEN 'Cheque number repeated in the file'

@@ -24,7 +24,7 @@ CREATE TABLE tblIPOPaymentModeMaster (
     nPaymentMode     INT         NOT NULL PRIMARY KEY,
     sPaymentModeName VARCHAR(20) NOT NULL
 );
-INSERT INTO tblIPOPaymentModeMaster VALUES (1, 'CHEQUE'), (2, 'ONLINE'), (3, 'ASBA'), (4, 'UPI');
+INSERT INTO tblIPOPaymentModeMaster VALUES (1, 'ONLINE'), (2, 'CHEQUE'), (3, 'ASBA'), (4, 'UPI');
 
 -- Application (investor) categories; sAppRangeCode is the letter of the category in the application-range details
 CREATE TABLE tblIPOAppCategoryMaster (
@@ -175,26 +175,6 @@ CREATE TABLE tblIPOCategoryDetails (
     PRIMARY KEY (sIPOCode, nAppCategoryCode)
 );
 
--- Bids, as far as the master's checks read them (the bid issue owns this table).
--- nBidStatus 1 pending (placed or modified, not yet confirmed), 2 confirmed, 3 cancelled, 4 rejected; nPrice in paise
-CREATE TABLE IF NOT EXISTS tblIPOTransaction (
-    nTransactionNo    INT AUTO_INCREMENT PRIMARY KEY,
-    sIPOCode          VARCHAR(15)  NOT NULL,
-    nApplicationNo    BIGINT       NOT NULL,
-    nWAUserId         BIGINT       NULL,
-    sClientId         VARCHAR(20)  NOT NULL DEFAULT '',
-    sGroupId          VARCHAR(20)  NOT NULL DEFAULT '',
-    nCategoryCode     INT          NOT NULL DEFAULT 1,
-    nBidStatus        INT          NOT NULL DEFAULT 1,
-    dtBidDate         DATETIME     NOT NULL DEFAULT CURRENT_TIMESTAMP,
-    nPaymentMode      INT          NOT NULL DEFAULT 2,
-    nQuantity         BIGINT       NOT NULL DEFAULT 0,
-    nPrice            BIGINT       NOT NULL DEFAULT 0,
-    bCutOffFlag       TINYINT(1)   NOT NULL DEFAULT 0,
-    sChequeNo         VARCHAR(16)  NULL,
-    sChequeBankBranch VARCHAR(100) NULL,
-    KEY (sIPOCode, nApplicationNo)
-);
 
 DELIMITER //
 
@@ -571,10 +551,9 @@ BEGIN
     END IF;
 END //
 
--- The login (sLoginUserId, sLoginGroupId) under which a web user's bids stand
+-- The login (sLoginUserId, sLoginGroupId) of a web user
 CREATE OR REPLACE PROCEDURE stp_IPOGetClientDetails(IN p_sUserId VARCHAR(20))
-    SELECT sClientId AS sLoginUserId, sGroupId AS sLoginGroupId FROM tblIPOTransaction
-    WHERE CAST(nWAUserId AS CHAR) = p_sUserId ORDER BY dtBidDate DESC LIMIT 1 //
+    SELECT sLoginUserId, sLoginGroupId FROM tblWAClientMaster WHERE CAST(nWAUserId AS CHAR) = p_sUserId //
 
 -- The bids of an offer category
 CREATE OR REPLACE PROCEDURE stp_IPOGetTransactionBidDetails(IN p_sIPOCode VARCHAR(15), IN p_nAppCategory INT)

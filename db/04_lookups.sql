@@ -61,37 +61,6 @@ CREATE TABLE tblBondCategoryClientTypeMap (
     PRIMARY KEY (sBondCode, nAppCategoryCode, sClientTypeCode)
 );
 
--- Bids, as far as the look-ups read them (the bid issue owns this table); nBidStatus 3 cancelled, 4 rejected
-CREATE TABLE IF NOT EXISTS tblIPOTransaction (
-    nTransactionNo  INT AUTO_INCREMENT PRIMARY KEY,
-    sIPOCode        VARCHAR(15) NOT NULL,
-    nApplicationNo  BIGINT      NOT NULL,
-    sClientId       VARCHAR(20) NOT NULL DEFAULT '',
-    sGroupId        VARCHAR(20) NOT NULL DEFAULT '',
-    nCategoryCode   INT         NOT NULL DEFAULT 1,
-    nBidStatus      INT         NOT NULL DEFAULT 1,
-    KEY (sIPOCode, nApplicationNo)
-);
-ALTER TABLE tblIPOTransaction ADD COLUMN IF NOT EXISTS sClientTypeCode VARCHAR(10) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS sPGRefNo VARCHAR(30) NULL;
-
--- Clients with their client type and DP accounts, as far as the look-ups read them (the user issue owns these tables)
-CREATE TABLE IF NOT EXISTS tblIPOClientMaster (
-    sGroupId        VARCHAR(20) NOT NULL,
-    sClientId       VARCHAR(20) NOT NULL,
-    sClientTypeCode VARCHAR(10) NOT NULL DEFAULT '',
-    PRIMARY KEY (sGroupId, sClientId)
-);
-CREATE TABLE IF NOT EXISTS tblIPOClientDPDetails (
-    sGroupId             VARCHAR(20)  NOT NULL,
-    sClientId            VARCHAR(20)  NOT NULL,
-    sDPId                VARCHAR(20)  NOT NULL,
-    sDPName              VARCHAR(100) NOT NULL DEFAULT '',
-    sClientBeneficiaryId VARCHAR(20)  NOT NULL,
-    bDefaultDP           TINYINT(1)   NOT NULL DEFAULT 0,
-    PRIMARY KEY (sGroupId, sClientId, sDPId, sClientBeneficiaryId)
-);
-
 -- ASBA cities and the banks that serve them by mapping type (the location-bank upload owns these tables)
 CREATE TABLE IF NOT EXISTS tblWACityMaster (
     sCityCode VARCHAR(10)  NOT NULL PRIMARY KEY,
@@ -248,8 +217,9 @@ END //
 -- The client type of a client, then its default DP account
 CREATE OR REPLACE PROCEDURE stp_IPOGetClientTypeforUser(IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20))
 BEGIN
-    SELECT sClientTypeCode FROM tblIPOClientMaster WHERE sClientId = p_sClientId AND sGroupId = p_sGroupId;
-    SELECT sDPId, sClientBeneficiaryId FROM tblIPOClientDPDetails WHERE sClientId = p_sClientId AND sGroupId = p_sGroupId AND bDefaultDP = 1;
+    SELECT sClientTypeCode FROM tblWAClientMaster WHERE sLoginUserId = p_sClientId AND sLoginGroupId = p_sGroupId;
+    SELECT d.sDPId, d.sClientBeneficiaryId FROM tblWAClientDPDetails d JOIN tblWAClientMaster c ON c.nWAUserId = d.nWAUserId
+    WHERE c.sLoginUserId = p_sClientId AND c.sLoginGroupId = p_sGroupId AND d.bDefaultDP = 1;
 END //
 
 -- ===== Client types mapped to an instrument (J21, J22) =====
@@ -500,8 +470,8 @@ END //
 -- The DP accounts of a client, the default first
 CREATE OR REPLACE PROCEDURE stp_IPOGetDPID(IN p_sLoginId VARCHAR(20), IN p_sGroupId VARCHAR(20))
 BEGIN
-    SELECT sDPId, sDPName, sClientBeneficiaryId, bDefaultDP FROM tblIPOClientDPDetails
-    WHERE sClientId = p_sLoginId AND sGroupId = p_sGroupId ORDER BY bDefaultDP DESC, sDPId;
+    SELECT d.sDPId, d.sDPName, d.sClientBeneficiaryId, d.bDefaultDP FROM tblWAClientDPDetails d JOIN tblWAClientMaster c ON c.nWAUserId = d.nWAUserId
+    WHERE c.sLoginUserId = p_sLoginId AND c.sLoginGroupId = p_sGroupId ORDER BY d.bDefaultDP DESC, d.sDPId;
 END //
 
 -- The ASBA banks of a mapping type, then the cities where the given bank serves it

@@ -20,8 +20,8 @@ namespace LORVETRO.GenericBL
         /// </summary>
         public enum IPOPaymentMode
         {
-            Cheque = 1,
-            Online = 2,
+            Online = 1,
+            Cheque = 2,
             ASBA = 3
         }
 

@@ -9,10 +9,9 @@ namespace LORVETRO.IPOBL.Tests
 {
     public class ChequeTests
     {
-        private static void AddBids(string strIPOCode, string strValues)
+        private static void AddBids(string strValues)
         {
-            Db.Execute("INSERT INTO tblIPOTransaction (sIPOCode, nApplicationNo, sLoginUserId, sLoginGroupId, nPaymentMode, sStatus, nBidAmount)"
-                + " SELECT '" + strIPOCode + "', v.* FROM (" + strValues + ") v");
+            Db.Execute("INSERT INTO tblIPOTransaction (sIPOCode, nApplicationNo, sClientId, sGroupId, nPaymentMode, nBidStatus, nBidAmount) VALUES " + strValues);
         }
 
         private static string Applications(params object[] arrRows)
@@ -34,8 +33,8 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void PGBidsAreListedAndGetChequesFromTheSeries()
         {
-            AddBids("PGC7", "SELECT 7001, 'C7', 'G7', 1, 'P', 1500000 UNION SELECT 7002, 'C7', 'G7', 1, 'M', 900000"
-                + " UNION SELECT 7003, 'C7', 'G7', 2, 'P', 100 UNION SELECT 7004, 'C8', 'G7', 1, 'C', 100 UNION SELECT 7005, 'C8', 'G7', 1, 'P', 100");
+            AddBids("('PGC7', 7001, 'C7', 'G7', 1, 1, 1500000), ('PGC7', 7002, 'C7', 'G7', 1, 1, 900000),"
+                + " ('PGC7', 7003, 'C7', 'G7', 2, 1, 100), ('PGC7', 7004, 'C8', 'G7', 1, 3, 100), ('PGC7', 7005, 'C8', 'G7', 1, 1, 100)");
             Assert.Equal(new long[] { 7001, 7002, 7005 }, ChequeList("PGC7").Rows.Cast<DataRow>().Select(dr => (long)dr["nApplicationNo"]));
             Assert.Equal(2, new PGChequeUpdation(Db.Connection) { IPOCode = "PGC7", IsClient = true, ClientId = "C7", GroupId = "G7" }.GetPGChequeList().ResponseDataset.Tables[0].Rows.Count);
 
@@ -51,7 +50,7 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void ChequeNumberInUseOrOutsideTheSeriesIsRefused()
         {
-            AddBids("PGC7R", "SELECT 7101, 'C7', 'G7', 1, 'P', 100 UNION SELECT 7102, 'C7', 'G7', 1, 'P', 100 UNION SELECT 7103, 'C7', 'G7', 2, 'P', 100");
+            AddBids("('PGC7R', 7101, 'C7', 'G7', 1, 1, 100), ('PGC7R', 7102, 'C7', 'G7', 1, 1, 100), ('PGC7R', 7103, 'C7', 'G7', 2, 1, 100)");
             PGChequeUpdation objUpdation = new PGChequeUpdation(Db.Connection);
             Assert.True(objUpdation.UpdatePGChequeDetails(Applications("PGC7R", 7101, "300001"), "SBI", "", "", "", DateTime.Today, "", "").ResponseStatus);
 
@@ -80,7 +79,7 @@ namespace LORVETRO.IPOBL.Tests
         public void UploadTakesTheChequesAndReturnsTheRefusedRows()
         {
             Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
-            AddBids("PGC8", "SELECT 8001, 'C8', 'G8', 1, 'P', 100 UNION SELECT 8002, 'C8', 'G8', 1, 'P', 100 UNION SELECT 8003, 'X8', 'G8', 1, 'P', 100");
+            AddBids("('PGC8', 8001, 'C8', 'G8', 1, 1, 100), ('PGC8', 8002, 'C8', 'G8', 1, 1, 100), ('PGC8', 8003, 'X8', 'G8', 1, 1, 100)");
             DataTable dtFile = UploadFile("G8,C8,PGC8,8001,Icici Bank,Andheri,15/03/2025,400101,400229001", "G8,C8,PGC8,8002,Icici Bank,Andheri,16/03/2025,400102,",
                 "G8,C8,PGC8,8003,Icici Bank,Andheri,15/03/2025,400103,", "G8,C8,PGC8,8999,Icici Bank,Andheri,15/03/2025,400104,",
                 "G8,C8,PGC8,8002,Icici Bank,Andheri,31/02/2025,40A105,");
@@ -98,7 +97,7 @@ namespace LORVETRO.IPOBL.Tests
         public void UploadRefusesAChequeNumberUsedTwice()
         {
             Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM9')");
-            AddBids("PGC9", "SELECT 9001, 'C9', 'G9', 1, 'P', 100 UNION SELECT 9002, 'C9', 'G9', 1, 'P', 100 UNION SELECT 9003, 'C9', 'G9', 1, 'P', 100");
+            AddBids("('PGC9', 9001, 'C9', 'G9', 1, 1, 100), ('PGC9', 9002, 'C9', 'G9', 1, 1, 100), ('PGC9', 9003, 'C9', 'G9', 1, 1, 100)");
             AdminUser objAdmin = new AdminUser("ADM9");
             new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500001,"), objAdmin);
 

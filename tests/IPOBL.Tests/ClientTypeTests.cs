@@ -139,7 +139,8 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("J21A,J21I,IND", objClientType.GetClientTypeMapping().ResponseDataset.Tables[0].Select("sIPOCode = 'J21IPO'").Single()["sClientTypeCode"]);
             Assert.Equal("Category I", objClientType.GetBondClientTypeMapping().ResponseDataset.Tables[0].Select("sBondCode = 'J21BND'").Single()["sAppCategoryName"]);
 
-            Db.Execute("INSERT INTO tblIPOClientMaster VALUES ('G21', 'C21', 'J21A'); INSERT INTO tblIPOClientDPDetails VALUES ('G21', 'C21', 'IN300', 'NSDL', '1111', 0), ('G21', 'C21', 'IN301', 'NSDL', '2222', 1)");
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sClientTypeCode) VALUES ('C21', 'G21', 'J21A');"
+                + " INSERT INTO tblWAClientDPDetails SELECT nWAUserId, d.*, 'NSDL' FROM tblWAClientMaster, (SELECT 'IN300', '1111', 0 UNION SELECT 'IN301', '2222', 1) d WHERE sLoginUserId = 'C21'");
             DataSet dsUser = objClientType.GetClientTypeForUser("C21", "G21").ResponseDataset;
             Assert.Equal("J21A", dsUser.Tables[0].Rows[0][0]);
             Assert.Equal(new[] { "2222" }, LookupData.Column(dsUser.Tables[1], "sClientBeneficiaryId"));

@@ -136,7 +136,8 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void ClientSessionAndBidLookupsAreRead()
         {
-            Db.Execute("INSERT INTO tblIPOClientDPDetails VALUES ('G25', 'C25', 'IN301', 'NSDL', '5001', 0), ('G25', 'C25', '12040', 'CDSL', '5002', 1)");
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId) VALUES ('C25', 'G25');"
+                + " INSERT INTO tblWAClientDPDetails SELECT nWAUserId, d.* FROM tblWAClientMaster, (SELECT 'IN301', '5001', 0, 'NSDL' UNION SELECT '12040', '5002', 1, 'CDSL') d WHERE sLoginUserId = 'C25'");
             Db.Execute("INSERT INTO tblWALocationBankMapping VALUES ('SBIN', 'MUM', 1, 1), ('SBIN', 'CHE', 1, 1), ('SBIN', 'DEL', 2, 1), ('UTIB', 'KOL', 1, 0)");
             Db.Execute("INSERT INTO tblIPOBidEntryConfigTime VALUES ('G25', '', '10:00', '17:00'), ('G25', 'C25', '09:30', '16:00')");
             Db.Execute("INSERT INTO tblWAUserSession VALUES ('U25', 'G25', 'S-OLD', NOW() - INTERVAL 1 DAY), ('U25', 'G25', 'S-NEW', NOW())");

@@ -82,6 +82,7 @@ namespace LORVETRO.IPOBL.Tests
             IPOData.AddBid("LOOK4", 1004, 1);
             IPOData.AddBid("LOOK4", 1005, 1);
             IPOData.AddBid("LOOK4", 2004, 2);
+            Db.Execute("INSERT INTO tblWAClientMaster (nWAUserId, sLoginUserId, sLoginGroupId) VALUES (1005, 'C1005', 'G1')");
             FPOCategory objCategory = new FPOCategory(Db.Connection) { OfferCode = "LOOK4", OfferCategory = 1 };
 
             DataRow drClient = objCategory.GetClientDetails("1005").ResponseDataset.Tables[0].Rows[0];

@@ -23,8 +23,8 @@ namespace LORVETRO.IPOBL.Tests
         public void RegisteredClientIsLoadedWithDPAccountsAndFundBalance()
         {
             AddClient("REG4", "ABCDE1234F", "N4");
-            Db.Execute("INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300001', '10000001', 0 FROM tblWAClientMaster WHERE sLoginUserId = 'REG4';"
-                + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300002', '10000002', 1 FROM tblWAClientMaster WHERE sLoginUserId = 'REG4'");
+            Db.Execute("INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300001', '10000001', 0, '' FROM tblWAClientMaster WHERE sLoginUserId = 'REG4';"
+                + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300002', '10000002', 1, '' FROM tblWAClientMaster WHERE sLoginUserId = 'REG4'");
             Deposit("REG4", 7, 1250050);
             UserDetails objUser = new UserDetails(Db.Connection);
 
