@@ -629,4 +629,16 @@ CREATE OR REPLACE PROCEDURE stp_GetIPOBidQtyPriceModification(IN p_sIPOCode VARC
 CREATE OR REPLACE PROCEDURE stp_GetIPOMinLot(IN p_sIPOCode VARCHAR(15))
     SELECT nMinimumLotBidQty FROM tblIPOMaster WHERE sIPOCode = p_sIPOCode //
 
+-- The application categories of an offer with their names and bid windows
+CREATE OR REPLACE PROCEDURE stp_GetIPOTypeAppCategoryDetails(IN p_sIPOCode VARCHAR(15))
+    SELECT d.sIPOCode, d.nAppCategoryCode, c.sAppShortDesc, c.sAppCategoryDesc, d.dtStartDate, d.dtEndDate
+    FROM tblIPOCategoryDetails d JOIN tblIPOAppCategoryMaster c ON c.nAppCategoryCode = d.nAppCategoryCode
+    WHERE d.sIPOCode = p_sIPOCode ORDER BY d.nAppCategoryCode //
+
+-- One category of an offer with all its parameters; flag 'A' = only while its bid window is open
+CREATE OR REPLACE PROCEDURE stp_GetFPOCategoryDetails(IN p_sIPOCode VARCHAR(15), IN p_nAppCategoryCode INT, IN p_sFlag VARCHAR(5))
+    SELECT c.sAppShortDesc, c.sAppCategoryDesc, d.* FROM tblIPOCategoryDetails d JOIN tblIPOAppCategoryMaster c ON c.nAppCategoryCode = d.nAppCategoryCode
+    WHERE d.sIPOCode = p_sIPOCode AND d.nAppCategoryCode = p_nAppCategoryCode
+      AND (IFNULL(p_sFlag, '') <> 'A' OR NOW() BETWEEN d.dtStartDate AND d.dtEndDate) //
+
 DELIMITER ;

@@ -42,6 +42,21 @@ namespace LORVETRO.IPOBL.Example
             Show(new Registrar(strConnection) { RegistrarName = "Link Intime" }.SubmitRegistrar("A"));
             foreach (DataRow dr in new Registrar(strConnection).GetRegistrar("", "V").ResponseDataset.Tables[0].Rows)
                 Console.WriteLine("  {0} {1} {2}", dr["nRegistrarID"], dr["sRegistrarName"], dr["sRegistrarURL"]);
+
+            Console.WriteLine("J9/J11 IPO master:");
+            string strIPOConnection = GenericConfigManager.IPO_CONN_STRING;
+            IPO objIPO = new IPO(strIPOConnection)
+            {
+                IPOCode = "ACME", IPOName = "Acme Industries", IPOType = 1, Status = "A", Series = "EQ", OfferType = 1, FaceValue = 10, TickSize = 1,
+                MarketLotQty = 50, MinLotQty = 1, TotIssueQty = 1000000, MinPrice = 90, MaxPrice = 95, FirstDate = DateTime.Today,
+                LastDate = DateTime.Today.AddDays(3).AddHours(17), DailyStartTime = "10:00", DailyEndTime = "17:00", Mode = "A", Modifiedby = "admin",
+                PrefBidExchange = 1, Listing = 4, ExchangeDetails = "NSE,ACME#BSE,ACME", BankDetails = "HDFC#ICIC", ApplnNoDetails = "R,1000,1999",
+                CheqNoDetails = "HDFC BANK,500100,500199"
+            };
+            Show(objIPO.AddUpdateIPO(""));
+            Show(objIPO.AddUpdateIPO(""));
+            foreach (DataRow dr in IPO.ListIPOs(strIPOConnection, "", "", "-1", "", "", 0).ResponseDataset.Tables[0].Rows)
+                Console.WriteLine("  {0} {1} on {2}", dr["sIPOCode"], dr["sIPOName"], dr["sExchange"]);
         }
 
         private static void Show(GenericResponse objResponse)

@@ -132,5 +132,22 @@ namespace LORVETRO.IPOBL.Tests
             Assert.False(FPOCategory.EnableModifyLink("CHK6", "1", Db.Connection));
             Assert.Equal("1", FPOCategory.GetMinLot("CHK6", Db.Connection));
         }
+
+        [Fact]
+        public void ApplicationCategoriesOfAnOfferAndTheWalkinFlagAreRead()
+        {
+            IPOData.NewIPO("APC19").AddUpdateIPO("");
+            NewCategory("APC19", 1).AddUpdateFPO("APC19");
+            FPOCategory objLater = NewCategory("APC19", 4);
+            objLater.StartDate = DateTime.Today.AddDays(2);
+            objLater.AddUpdateFPO("APC19");
+
+            DataTable dtCategories = FPOAppCategory.GetFPOApplicationCategory(Db.Connection, "APC19").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "RETAIL", "EMP" }, dtCategories.Rows.Cast<DataRow>().Select(dr => dr["sAppShortDesc"].ToString()));
+            Assert.Equal(200000m, FPOAppCategory.GetOfferCategoryDetails(Db.Connection, "APC19", 1, "").ResponseDataset.Tables[0].Rows[0]["nMaxAmt"]);
+            Assert.Single(FPOAppCategory.GetOfferCategoryDetails(Db.Connection, "APC19", 1, "A").ResponseDataset.Tables[0].Rows);
+            Assert.Empty(FPOAppCategory.GetOfferCategoryDetails(Db.Connection, "APC19", 4, "A").ResponseDataset.Tables[0].Rows);
+            Assert.Equal(0, Convert.ToInt32(FPOAppCategory.GetWalkinBidAllowedFlag(Db.Connection, "APC19 Industries").ResponseDataset.Tables[0].Rows[0]["nWalkinBidAllowedFlag"]));
+        }
     }
 }
