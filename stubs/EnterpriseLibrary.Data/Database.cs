@@ -20,8 +20,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             strConnection = strConnectionString;
         }
 
-        public string ConnectionString { get { return strConnection; } }
-
         public DbCommand GetStoredProcCommand(string strProcedure, params object[] objValues)
         {
             MySqlCommand cmd = new MySqlCommand(strProcedure) { CommandType = CommandType.StoredProcedure };
