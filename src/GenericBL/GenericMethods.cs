@@ -31,5 +31,14 @@ namespace LORVETRO.GenericBL
                     return false;
             return true;
         }
+
+        /// <summary>
+        /// True when the value has no more decimals than the number given
+        /// </summary>
+        public static bool IsDecimalDigits(double dblValue, int nMaxDecimals)
+        {
+            decimal decValue = (decimal)dblValue;
+            return decimal.Round(decValue, nMaxDecimals) == decValue;
+        }
     }
 }

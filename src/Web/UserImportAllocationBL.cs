@@ -3,7 +3,7 @@ using LORVETRO.UserBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Text;
 
 namespace LORVETRO.IPOBL
@@ -155,49 +155,47 @@ namespace LORVETRO.IPOBL
 
             if (dtTemp.Rows.Count > 0)
             {
-                SqlBulkCopy objSBC = new SqlBulkCopy(strNetNetAdminConn);
-                objSBC.DestinationTableName = "dbo.tbl_IPOBulkImportTranstionAllocation";
-                objSBC.ColumnMappings.Add(0, 1);
-                objSBC.ColumnMappings.Add(1, 2);
-                objSBC.ColumnMappings.Add(2, 3);
-                objSBC.ColumnMappings.Add(3, 4);
-                objSBC.ColumnMappings.Add(4, 5);
-                objSBC.ColumnMappings.Add(5, 6);
-                objSBC.ColumnMappings.Add(6, 7);
-                objSBC.ColumnMappings.Add(7, 8);
-                objSBC.ColumnMappings.Add(8, 9);
-                objSBC.ColumnMappings.Add(9, 10);
-                objSBC.ColumnMappings.Add(10, 11);
+                MySqlBulkCopy objSBC = new MySqlBulkCopy(new MySqlConnection(strNetNetAdminConn));
+                objSBC.DestinationTableName = "tbl_IPOBulkImportTranstionAllocation";
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(0, "sTransactionId"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(1, "sExchIPOCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(2, "sIPOCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(3, "nApplicationNo"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(4, "nAppliedQty"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(5, "sClientCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(6, "nAppliedPrice"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(7, "nAllotedQty"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(8, "nAllotedPrice"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(9, "nRefundAmount"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(10, "sEnteredBy"));
                 objSBC.BulkCopyTimeout = 0;
-                objSBC.BatchSize = 5000;
                 objSBC.WriteToServer(dtTemp);
-                objSBC.Close();
                 objSBC = null;
 
-                SqlConnection objSqlConn = null;
-                SqlCommand objSqlCmd = null;
-                SqlDataAdapter objSqlAdapter = null;
+                MySqlConnection objSqlConn = null;
+                MySqlCommand objSqlCmd = null;
+                MySqlDataAdapter objSqlAdapter = null;
 
                 try
                 {
                     string strStoredProc = string.Empty;
-                    strStoredProc = "Exec stp_IPOBulkUploadTransAllocation @TransactionID, @EnteredBy";
+                    strStoredProc = "CALL stp_IPOBulkUploadTransAllocation(@TransactionID, @EnteredBy)";
 
-                    objSqlConn = new SqlConnection(strNetNetAdminConn);
+                    objSqlConn = new MySqlConnection(strNetNetAdminConn);
                     objSqlConn.Open();
 
-                    objSqlCmd = new SqlCommand(strStoredProc, objSqlConn);
+                    objSqlCmd = new MySqlCommand(strStoredProc, objSqlConn);
                     objSqlCmd.Parameters.AddWithValue("@TransactionID", strTransactionID ?? string.Empty);
                     objSqlCmd.Parameters.AddWithValue("@EnteredBy", strEnteredBy ?? string.Empty);
                     objSqlCmd.CommandTimeout = 0;
                     objSqlCmd.ExecuteNonQuery();
 
-                    strStoredProc = "Exec stp_IPOGetAllocationErrorLogs @TransactionID, @EnteredBy";
+                    strStoredProc = "CALL stp_IPOGetAllocationErrorLogs(@TransactionID, @EnteredBy)";
 
                     objSqlCmd.CommandType = CommandType.Text;
                     objSqlCmd.CommandText = strStoredProc;
 
-                    objSqlAdapter = new SqlDataAdapter(objSqlCmd);
+                    objSqlAdapter = new MySqlDataAdapter(objSqlCmd);
                     objSqlAdapter.Fill(dsResult);
                 }
                 catch (Exception Ex)
@@ -262,48 +260,46 @@ namespace LORVETRO.IPOBL
 
             if (dtTemp.Rows.Count > 0)
             {
-                SqlBulkCopy objSBC = new SqlBulkCopy(strNetNetAdminConn);
-                objSBC.DestinationTableName = "dbo.tbl_OFSBulkImportTranstionAllocation";
-                objSBC.ColumnMappings.Add(0, 1);
-                objSBC.ColumnMappings.Add(1, 2);
-                objSBC.ColumnMappings.Add(2, 3);
-                objSBC.ColumnMappings.Add(3, 4);
-                objSBC.ColumnMappings.Add(4, 5);
-                objSBC.ColumnMappings.Add(5, 6);
-                objSBC.ColumnMappings.Add(6, 7);
-                objSBC.ColumnMappings.Add(7, 8);
-                objSBC.ColumnMappings.Add(8, 9);
+                MySqlBulkCopy objSBC = new MySqlBulkCopy(new MySqlConnection(strNetNetAdminConn));
+                objSBC.DestinationTableName = "tbl_OFSBulkImportTranstionAllocation";
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(0, "sTransactionId"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(1, "sExchIPOCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(2, "sIPOCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(3, "sUCCCode"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(4, "sBidId"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(5, "sOrderNo"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(6, "nAllotedQty"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(7, "nAllotedPrice"));
+                objSBC.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(8, "sEnteredBy"));
                 objSBC.BulkCopyTimeout = 0;
-                objSBC.BatchSize = 5000;
 
                 objSBC.WriteToServer(dtTemp);
-                objSBC.Close();
                 objSBC = null;
 
-                SqlConnection objSqlConn = null;
-                SqlCommand objSqlCmd = null;
-                SqlDataAdapter objSqlAdapter = null;
+                MySqlConnection objSqlConn = null;
+                MySqlCommand objSqlCmd = null;
+                MySqlDataAdapter objSqlAdapter = null;
 
                 try
                 {
                     string strStoredProc = string.Empty;
-                    strStoredProc = "Exec stp_OFSBulkUploadTransAllocation @TransactionID, @EnteredBy";
+                    strStoredProc = "CALL stp_OFSBulkUploadTransAllocation(@TransactionID, @EnteredBy)";
 
-                    objSqlConn = new SqlConnection(strNetNetAdminConn);
+                    objSqlConn = new MySqlConnection(strNetNetAdminConn);
                     objSqlConn.Open();
 
-                    objSqlCmd = new SqlCommand(strStoredProc, objSqlConn);
+                    objSqlCmd = new MySqlCommand(strStoredProc, objSqlConn);
                     objSqlCmd.Parameters.AddWithValue("@TransactionID", strTransactionID ?? string.Empty);
                     objSqlCmd.Parameters.AddWithValue("@EnteredBy", strEnteredBy ?? string.Empty);
                     objSqlCmd.CommandTimeout = 0;
                     objSqlCmd.ExecuteNonQuery();
 
-                    strStoredProc = "Exec stp_OFSGetAllocationErrorLogs @TransactionID, @EnteredBy";
+                    strStoredProc = "CALL stp_OFSGetAllocationErrorLogs(@TransactionID, @EnteredBy)";
 
                     objSqlCmd.CommandType = CommandType.Text;
                     objSqlCmd.CommandText = strStoredProc;
 
-                    objSqlAdapter = new SqlDataAdapter(objSqlCmd);
+                    objSqlAdapter = new MySqlDataAdapter(objSqlCmd);
                     objSqlAdapter.Fill(dsResult);
                 }
                 catch (Exception Ex)
