@@ -10,5 +10,14 @@ namespace LORVETRO.GenericBL
         public static string IPO_EXCHANGE_TENANTAUTHKEY { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTAUTHKEY", string.Empty); } }
         public static string IPO_EXCHANGE_TENANTID { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTID", string.Empty); } }
         #endregion
+
+        #region "Fund allocation"
+        /// <summary>The XPlaza status handed to the RMS fund allocation (clsFundAllocation)</summary>
+        public static string XPLAZA_STATUS { get { return GenericConfigManager.GetSetting("XPLAZA_STATUS", "N"); } }
+        /// <summary>Percentage of an auto-allocated product balance kept back as a reserve; empty = none</summary>
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE", string.Empty); } }
+        /// <summary>Absolute amount (rupees) of an auto-allocated product balance kept back as a reserve; empty = none</summary>
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", string.Empty); } }
+        #endregion
     }
 }

@@ -7,7 +7,7 @@ namespace LORVETRO.GenericBL
     {
         #region "Bids"
         /// <summary>How many bids a client may place in one offer and category</summary>
-        public static string IPO_NO_OF_TRANSACTIONS_ALLOWED { get { return GenericConfigManager.GetSetting("IPO_NO_OF_TRANSACTIONS_ALLOWED", "1"); } }
+        public static int IPO_NO_OF_TRANSACTIONS_ALLOWED { get { return System.Convert.ToInt32(GenericConfigManager.GetSetting("IPO_NO_OF_TRANSACTIONS_ALLOWED", "1")); } }
         /// <summary>How many bids a client may place in one OFS</summary>
         public static string OFS_NO_OF_TRANSACTIONS_ALLOWED { get { return GenericConfigManager.GetSetting("OFS_NO_OF_TRANSACTIONS_ALLOWED", "1"); } }
         /// <summary>The digits of an application number</summary>
