@@ -335,13 +335,13 @@ namespace LORVETRO.IPOBL
                     if (strPaymentMode == "1" && strChequeNo == string.Empty)
                     {
                         failedFileNSEDirect.WriteLine(nTransactionNo.ToString() + strSeperator + dtDirectExport.Rows[iCnt]["sIPOCode"].ToString().Trim() + strSeperator + strAppNoQSN + strSeperator + dtDirectExport.Rows[iCnt]["sUserId"].ToString().Trim() + strSeperator + "Cheque No is blank");
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else if (strPaymentMode == "3" && (strBankName == string.Empty || strLocation == string.Empty))
                     {
                         failedFileNSEDirect.WriteLine(nTransactionNo.ToString() + strSeperator + dtDirectExport.Rows[iCnt]["sIPOCode"].ToString().Trim() + strSeperator + strAppNoQSN + strSeperator + dtDirectExport.Rows[iCnt]["sUserId"].ToString().Trim() + strSeperator + "ASBA Bank Code or Location Code is blank" + strSeperator + strBankName + strSeperator + strAccountNo + strSeperator + strLocation);
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else
@@ -438,7 +438,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse();
+				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
 				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
@@ -585,7 +585,7 @@ namespace LORVETRO.IPOBL
                             strBSEQRBankCode + strSeperator +
                             strBSEAccountNo + strSeperator +
                             strBSEBranchCode);
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else if (strPaymentMode == "3" && (strBSEQRBankCode == string.Empty || strBSEBranchCode == string.Empty))
@@ -598,7 +598,7 @@ namespace LORVETRO.IPOBL
                             strBSEQRBankCode + strSeperator +
                             strBSEAccountNo + strSeperator +
                             strBSEBranchCode);
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else
@@ -634,7 +634,7 @@ namespace LORVETRO.IPOBL
                     }
 				}
 
-				if ((response.ResponseStatus == true) || (responseExportInfo.ResponseStatus == false))
+				if ((response.ResponseStatus == false) || (responseExportInfo.ResponseStatus == false))
 				{
                     response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
 				}
@@ -675,7 +675,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse();
+				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
 				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
@@ -751,7 +751,7 @@ namespace LORVETRO.IPOBL
 					response.ResponseStatus = true;
 				}
 
-				if ((response.ResponseStatus == true) || (responseExportInfo.ResponseStatus == false))
+				if ((response.ResponseStatus == false) || (responseExportInfo.ResponseStatus == false))
 				{
 					response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
 				}
@@ -791,7 +791,7 @@ namespace LORVETRO.IPOBL
 
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse();
+				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
 				StreamWriter highSecurityFileNSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
@@ -871,7 +871,7 @@ namespace LORVETRO.IPOBL
                     response.ResponseStatus = true;
 				}
 
-                if ((response.ResponseStatus == true) || (responseExportInfo.ResponseStatus == false))
+                if ((response.ResponseStatus == false) || (responseExportInfo.ResponseStatus == false))
                 {
                     response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 }
