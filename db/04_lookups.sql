@@ -262,7 +262,8 @@ BEGIN
         INSERT INTO tblInstrClientType VALUES (p_sCode, v_sType, v_nCategory, REPLACE(IFNULL(p_sClientType, ''), ' ', ''), IFNULL(p_sDefault, ''))
         ON DUPLICATE KEY UPDATE sClientTypeCode = VALUES(sClientTypeCode), sDefaultClientType = IF(IFNULL(p_sDefault, '') = '', sDefaultClientType, p_sDefault);
         IF v_sType = 'BOND' AND IFNULL(p_sAppCategoryName, '') <> '' THEN
-            INSERT INTO tblBondCategory VALUES (p_sCode, v_nCategory, p_sAppCategoryName, IFNULL(p_sAppCategoryShortName, ''))
+            INSERT INTO tblBondCategory (sBondCode, nAppCategoryCode, sAppCategoryName, sAppCategoryShortName)
+                VALUES (p_sCode, v_nCategory, p_sAppCategoryName, IFNULL(p_sAppCategoryShortName, ''))
             ON DUPLICATE KEY UPDATE sAppCategoryName = p_sAppCategoryName, sAppCategoryShortName = IFNULL(p_sAppCategoryShortName, '');
         END IF;
         IF v_sType = 'BOND' AND IFNULL(p_sXml, '') <> '' THEN
@@ -282,7 +283,8 @@ BEGIN
         AND sInstrCode IN (SELECT p_sName UNION SELECT sIPOCode FROM tblIPOMaster WHERE sIPOName = p_sName UNION SELECT sBondCode FROM tblBondMaster WHERE sBondName = p_sName);
     IF v_sCode IS NULL THEN
         SELECT -2;
-    ELSEIF EXISTS (SELECT 1 FROM tblIPOTransaction WHERE sIPOCode = v_sCode AND nCategoryCode = p_nAppCategoryCode AND nBidStatus NOT IN (3, 4)) THEN
+    ELSEIF EXISTS (SELECT 1 FROM tblIPOTransaction WHERE sIPOCode = v_sCode AND nCategoryCode = p_nAppCategoryCode AND nBidStatus NOT IN (3, 4))
+        OR EXISTS (SELECT 1 FROM tblBondTransaction WHERE sBondCode = v_sCode AND nClientCategory = p_nAppCategoryCode AND nBidStatus NOT IN (3, 4)) THEN
         SELECT -1;
     ELSE
         DELETE FROM tblInstrClientType WHERE sInstrCode = v_sCode AND nAppCategoryCode = p_nAppCategoryCode;
@@ -294,7 +296,8 @@ END //
 -- The live bids of an instrument (type IPO, or BOND/B) per client type, of the given client types (all when none)
 CREATE OR REPLACE PROCEDURE stp_isBidSumbittedIPOBond(IN p_sCode VARCHAR(15), IN p_sType VARCHAR(5), IN p_sClientType VARCHAR(500))
 BEGIN
-    SELECT t.sClientTypeCode, COUNT(*) AS nBidCount FROM tblIPOTransaction t
+    SELECT t.sClientTypeCode, COUNT(*) AS nBidCount FROM (SELECT sIPOCode, sClientTypeCode, nBidStatus FROM tblIPOTransaction
+        UNION ALL SELECT sBondCode, sClientTypeCode, nBidStatus FROM tblBondTransaction) t
     WHERE t.sIPOCode = p_sCode AND t.nBidStatus NOT IN (3, 4)
       AND (IFNULL(p_sClientType, '') = '' OR FIND_IN_SET(t.sClientTypeCode, REPLACE(p_sClientType, ' ', '')))
       AND EXISTS (SELECT 1 FROM tblIPOMaster WHERE p_sType NOT IN ('B', 'BOND') AND sIPOCode = p_sCode

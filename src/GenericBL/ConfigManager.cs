@@ -10,5 +10,14 @@ namespace LORVETRO.GenericBL
         public static string IPO_EXCHANGE_TENANTAUTHKEY { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTAUTHKEY", string.Empty); } }
         public static string IPO_EXCHANGE_TENANTID { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTID", string.Empty); } }
         #endregion
+
+        #region "Fund allocation"
+        /// <summary>The XPlaza status that the fund allocation of a bid passes on to RMS</summary>
+        public static string XPLAZA_STATUS { get { return GenericConfigManager.GetSetting("XPLAZA_STATUS", "N"); } }
+        /// <summary>The share (per cent) of a trading product's balance kept back from automatic allocation; empty = none</summary>
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE", string.Empty); } }
+        /// <summary>The amount (rupees) of a trading product's balance kept back from automatic allocation; empty = none</summary>
+        public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", string.Empty); } }
+        #endregion
     }
 }

@@ -31,5 +31,18 @@ namespace LORVETRO.GenericBL
                     return false;
             return true;
         }
+
+        /// <summary>
+        /// The text of a value kept GZip-compressed (UTF-8) in the database; empty when there is none
+        /// </summary>
+        public static string UnCompress(byte[] arrCompressed)
+        {
+            if (arrCompressed == null || arrCompressed.Length == 0)
+                return string.Empty;
+            using (System.IO.MemoryStream msInput = new System.IO.MemoryStream(arrCompressed))
+            using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(msInput, System.IO.Compression.CompressionMode.Decompress))
+            using (System.IO.StreamReader srText = new System.IO.StreamReader(gzStream, System.Text.Encoding.UTF8))
+                return srText.ReadToEnd();
+        }
     }
 }

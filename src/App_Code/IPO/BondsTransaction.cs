@@ -556,7 +556,7 @@ namespace LORVETRO.IPOBL
                     if (dtResult.Rows.Count > 0)
                     {
                         lApplicationNo = Convert.ToInt64(dtResult.Rows[0]["nApplicationNo"].ToString());
-                        strBondCode = dtResult.Rows[0]["sBondCode"].ToString();
+                        this.strBondCode = dtResult.Rows[0]["sBondCode"].ToString();
 
                         intPaymentMode = Convert.ToInt32(dtResult.Rows[0]["nPaymentMode"].ToString());
                         strPGReferenceNo = dtResult.Rows[0]["nPGRefNo"].ToString();

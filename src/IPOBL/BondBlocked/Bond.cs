@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using LORVETRO.GenericBL;
 using System.Data.Common;
-using Constants;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -286,7 +285,7 @@ namespace LORVETRO.IPOBL
             {
                 if (gResponse.ResponseDataset.Tables[6].Rows.Count > 0)
                 {
-                    strBondCode = gResponse.ResponseDataset.Tables[6].Rows[0]["sBondCode"].ToString();
+                    this.strBondCode = gResponse.ResponseDataset.Tables[6].Rows[0]["sBondCode"].ToString();
                     strBondName = gResponse.ResponseDataset.Tables[6].Rows[0]["sBondName"].ToString();
                     strStatus = gResponse.ResponseDataset.Tables[6].Rows[0]["sStatus"].ToString();
                     iRegistrarId = Convert.ToInt32(gResponse.ResponseDataset.Tables[6].Rows[0]["nRegistrarID"].ToString());

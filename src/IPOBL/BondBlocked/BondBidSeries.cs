@@ -1,7 +1,6 @@
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LORVETRO.GenericBL;
 using System.Data.Common;
-using Constants;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
