@@ -442,7 +442,8 @@ BEGIN
                     INSERT INTO tblBondSeriesCategory VALUES (p_sBondCode, p_nAppCategory, v_nSeriesID,
                         IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nCouponRate'), ''), 0),
                         IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nEffectiveYield'), ''), 0),
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0));
+                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0))
+                    ON DUPLICATE KEY UPDATE nCouponRate = VALUES(nCouponRate), nEffectiveYield = VALUES(nEffectiveYield), nRedemptionAmount = VALUES(nRedemptionAmount);
                 END IF;
                 SET v_i = v_i + 1;
             END WHILE;
