@@ -12,11 +12,11 @@ namespace LORVETRO.GenericBL
         #endregion
 
         #region "Fund allocation"
-        /// <summary>The XPlaza status that the fund allocation of a bid passes on to RMS</summary>
+        /// <summary>The XPlaza status handed to the RMS fund allocation (clsFundAllocation)</summary>
         public static string XPLAZA_STATUS { get { return GenericConfigManager.GetSetting("XPLAZA_STATUS", "N"); } }
-        /// <summary>The share (per cent) of a trading product's balance kept back from automatic allocation; empty = none</summary>
+        /// <summary>Percentage of an auto-allocated product balance kept back as a reserve; empty = none</summary>
         public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE", string.Empty); } }
-        /// <summary>The amount (rupees) of a trading product's balance kept back from automatic allocation; empty = none</summary>
+        /// <summary>Absolute amount (rupees) of an auto-allocated product balance kept back as a reserve; empty = none</summary>
         public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", string.Empty); } }
         #endregion
     }
