@@ -244,8 +244,8 @@ namespace LORVETRO.IPOBL.Tests
 
             Assert.Equal("BD11K Tax Free Bonds", BondsTransaction.GetBondName("BD11K", Db.Connection));
             Assert.Equal(-1, BondsTransaction.GetAutoAllocationDefault(Db.Connection, 7));
-            Db.Execute("INSERT INTO tblPGPrioritySettings VALUES ('BD11CK', 'BDG', 1, 1, 'Y'), ('BD11CK', 'BDG', 8, 2, 'Y')");
-            Assert.Equal(new[] { "EQUITY", "MUTUAL FUND" }, LookupData.Column(BondsTransaction.GetProducts(Db.Connection, "BD11CK"), "sProductName"));
+            Db.Execute("INSERT INTO tblFundAllocConfig VALUES ('BD11CK', 1, 7), ('BD11CK', 8, 7)");
+            Assert.Equal(new[] { "1", "8" }, LookupData.Column(BondsTransaction.GetProducts(Db.Connection, "BD11CK"), "nFromProductId"));
         }
 
         [Fact]
