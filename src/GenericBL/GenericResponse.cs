@@ -20,6 +20,7 @@ namespace LORVETRO.GenericBL
         public GenericResponse()
         {
             Messages = new List<string>();
+            ResponseStatus = true;
         }
 
         /// <summary>

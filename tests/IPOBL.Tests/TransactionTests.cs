@@ -1,0 +1,414 @@
+using System;
+using System.Data;
+using System.Linq;
+using LORVETRO.GenericBL;
+using LORVETRO.RMSComp;
+using LORVETRO.UserBL;
+using MySqlConnector;
+using Xunit;
+
+namespace LORVETRO.IPOBL.Tests
+{
+    /// <summary>
+    /// Bids (J26-J32): offers made through IPO and FPOCategory, bids placed through Transaction.SaveTransaction,
+    /// funds on the PowerGate ledger. Codes TX..., clients TXC..., group TXG.
+    /// </summary>
+    public class TransactionTests
+    {
+        #region "Data"
+        private const string GROUP = "TXG";
+
+        /// <summary>A category of the offer (Rs 90-95; retail at most 4 lots and Rs 2 lakh), as the category screen fills it</summary>
+        private static FPOCategory NewCategory(string strCode, int nCategory, int nPriceModify = 1)
+        {
+            return new FPOCategory(Db.Connection)
+            {
+                OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
+                FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 0, MaxBidQtyLots = nCategory == 1 ? 4 : 0,
+                BidModification = 1, BidPriceModification = nPriceModify, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true,
+                BidCancellation = 1, WalkinRevisionAllowed = 1, Mode = "A", Modifiedby = "admin"
+            };
+        }
+
+        /// <summary>An offer (lot 50) with a retail and a NIB category, made through the IPO master jobs</summary>
+        private static void NewOffer(string strCode, int nPriceModify = 1)
+        {
+            IPO objIPO = IPOData.NewIPO(strCode);
+            objIPO.ApplnNoDetails = "R,1000,1999#N,2000,2999";
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+            foreach (int nCategory in new[] { 1, 2 })
+                Assert.True(NewCategory(strCode, nCategory, nPriceModify).AddUpdateFPO(strCode).ResponseStatus);
+        }
+
+        /// <summary>A registered client with a demat account and an IPO (product 7) balance in paise; no job of this layer registers clients</summary>
+        private static void NewClient(string strClientId, long nPaise, bool bOdin = false)
+        {
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode, nProductAllowed, bODINUser)"
+                + $" VALUES ('{strClientId}', '{GROUP}', 'First', '{strClientId}', 'PAN{strClientId}', 'N{strClientId}', 'B{strClientId}', 'IND', 4, {(bOdin ? 1 : 0)});"
+                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300100', '1{strClientId}', 1, 'NSDL DP One' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}'");
+            Deposit(strClientId, 7, nPaise);
+        }
+
+        private static void Deposit(string strClientId, int nProduct, long nPaise)
+        {
+            if (nPaise != 0)
+                Db.Execute($"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{GROUP}', {nProduct}, {nPaise}, 'DEP')");
+        }
+
+        private static double Balance(string strClientId, int nProduct = 7)
+        {
+            return new clsFundAllocation().ProductBalance(Db.Connection, strClientId, nProduct, GROUP);
+        }
+
+        private static object Scalar(string strSql)
+        {
+            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
+            {
+                conn.Open();
+                return new MySqlCommand(strSql, conn).ExecuteScalar();
+            }
+        }
+
+        /// <summary>A new online bid of one line (price in paise), as the bid screen fills it</summary>
+        private static Transaction NewBid(string strCode, string strClientId, long nQuantity, double dblPrice, int nCategory = 1)
+        {
+            Transaction objBid = new Transaction(Db.Connection);
+            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, GROUP, Db.Connection, Db.Connection).ResponseStatus);
+            objBid.User.IPOCategoryCode = nCategory;
+            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
+            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
+            objBid.IPOCode = strCode;
+            objBid.BidMode = (int)IPOEnums.BidAction.Add;
+            objBid.BidType = 1;
+            objBid.PaymentMode = (int)IPOEnums.IPOPaymentMode.Online;
+            objBid.Exchange = 1;
+            objBid.BidEnteredByClientId = strClientId;
+            objBid.BidEnteredByGroupId = GROUP;
+            SetLine(objBid, nQuantity, dblPrice);
+            return objBid;
+        }
+
+        private static void SetLine(Transaction objBid, long nQuantity, double dblPrice)
+        {
+            objBid.Quantity1 = nQuantity;
+            objBid.Price1 = dblPrice;
+            objBid.BidIdCutOffFlag1 = "N";
+            objBid.TotalBids = 1;
+            objBid.BestBid = 1;
+            double dblAmount = nQuantity * dblPrice;
+            objBid.BestBidAmount = dblAmount;
+            objBid.MarginAmount = dblAmount;
+            objBid.PayableAmount = dblAmount;
+            objBid.BidAmount = dblAmount;
+        }
+
+        /// <summary>Places the bid and gives its application and transaction numbers</summary>
+        private static string[] Place(Transaction objBid)
+        {
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
+            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
+            objBid.TransactionNo = arrNos[1];
+            return arrNos;
+        }
+
+        private static DataRow Bid(string strCode, long lApplicationNo)
+        {
+            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
+            {
+                DataTable dt = new DataTable();
+                new MySqlDataAdapter($"SELECT * FROM tblIPOTransaction WHERE sIPOCode = '{strCode}' AND nApplicationNo = {lApplicationNo}", conn).Fill(dt);
+                return dt.Rows[0];
+            }
+        }
+
+        /// <summary>Turns a placed bid into its modification, as the modification screen does after loading it</summary>
+        private static void ToModification(Transaction objBid, long nQuantity, double dblPrice)
+        {
+            objBid.PreviousPaymentMode = objBid.PaymentMode;
+            objBid.PreviousPGRefNo = Bid(objBid.IPOCode, objBid.ApplicationNo)["sPGRefNo"].ToString();
+            objBid.PreviousMarginAmt = objBid.MarginAmount;
+            objBid.BidStatus = "P";
+            objBid.Revision = "N";
+            objBid.BidMode = (int)IPOEnums.BidAction.Update;
+            SetLine(objBid, nQuantity, dblPrice);
+        }
+        #endregion
+
+        #region "Jobs"
+        [Fact]
+        public void BidsArePlacedAndModifiedBlockingTheirFunds()
+        {
+            NewOffer("TXPLACE");
+            NewClient("TXC1", 5000000);
+            NewClient("TXC2", 5000000);
+
+            Transaction objFirst = NewBid("TXPLACE", "TXC1", 100, 9500);
+            string[] arrFirst = Place(objFirst);
+            Assert.Equal("1000", arrFirst[0]);
+            Assert.Equal(4050000, Balance("TXC1"));
+            Transaction objSecond = NewBid("TXPLACE", "TXC2", 150, 9200);
+            objSecond.Quantity2 = 100;
+            objSecond.Price2 = 9000;
+            objSecond.BidIdCutOffFlag2 = "N";
+            objSecond.TotalBids = 2;
+            GenericResponse objPlaced = objSecond.SaveTransaction(false, false, false, "1");
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            Assert.Equal(5000000 - 1380000, Balance("TXC2"));
+            DataRow drSecond = Bid("TXPLACE", 1001);
+            Assert.Equal(2, Convert.ToInt32(drSecond["nTotalBids"]));
+            Assert.Equal("NTXC2", drSecond["sUCCCode"]);
+            Assert.Equal(1380000L, Convert.ToInt64(drSecond["nBidAmount"]));
+
+            ToModification(objFirst, 200, 9400);
+            GenericResponse objModified = objFirst.SaveTransaction(false, false, "1");
+            Assert.True(objModified.ResponseStatus, string.Join(";", objModified.Messages));
+            Assert.Equal(arrFirst[1] + "|1000|1", objModified.ResponseString);
+            Assert.Equal(5000000 - 1880000, Balance("TXC1"));
+            DataRow drFirst = Bid("TXPLACE", 1000);
+            Assert.Equal(200L, Convert.ToInt64(drFirst["nQuantity"]));
+            Assert.NotEqual(objFirst.PreviousPGRefNo, drFirst["sPGRefNo"]);
+        }
+
+        [Fact]
+        public void PendingBidIsRepricedBlockingTheDifference()
+        {
+            NewOffer("TXPRICE");
+            NewClient("TXC3", 2000000);
+            Transaction objBid = NewBid("TXPRICE", "TXC3", 100, 9500);
+            Place(objBid);
+            Assert.Equal(1050000, Balance("TXC3"));
+            string strWAUserId = objBid.User.WAUserId;
+
+            FPOCategory objCategory = NewCategory("TXPRICE", 1);
+            objCategory.Mode = "E";
+            objCategory.CapPrice = 98;
+            Assert.True(objCategory.AddUpdateFPO("TXPRICE").ResponseStatus);
+            SetLine(objBid, 100, 9800);
+            GenericResponse objRepriced = objBid.SavePendingOrders(strWAUserId, Bid("TXPRICE", 1000)["sPGRefNo"].ToString(), "TXPRICE");
+            Assert.True(objRepriced.ResponseStatus, string.Join(";", objRepriced.Messages));
+            Assert.Equal(1020000, Balance("TXC3"));
+            DataRow drBid = Bid("TXPRICE", 1000);
+            Assert.Equal(9800L, Convert.ToInt64(drBid["nPrice"]));
+            Assert.Equal(980000L, Convert.ToInt64(drBid["nBidAmount"]));
+        }
+
+        [Fact]
+        public void BidIsLoadedAndManualApplicationNumbersAndTheRevisionFlagAreChecked()
+        {
+            NewOffer("TXLOAD");
+            NewClient("TXC4", 2000000);
+            Place(NewBid("TXLOAD", "TXC4", 100, 9300));
+
+            Transaction objLoaded = new Transaction(Db.Connection);
+            GenericResponse objDetails = objLoaded.GetTransactionDetails("1000", "TXLOAD", Db.Connection, Db.Connection);
+            Assert.True(objDetails.ResponseStatus, string.Join(";", objDetails.Messages));
+            Assert.Equal(100, objLoaded.Quantity1);
+            Assert.Equal(93, objLoaded.Price1);
+            Assert.Equal("TXC4", objLoaded.User.ClientId);
+            Assert.Equal("IN300100", objLoaded.User.DPId);
+            Assert.Equal(1070000, objLoaded.User.IPOBalance * 100);
+
+            objLoaded.IPOCode = "TXLOAD";
+            objLoaded.ApplicationNo = 5000;
+            Assert.True(objLoaded.CheckManualClientApplicationNo().ResponseStatus);
+            objLoaded.ApplicationNo = 1500;
+            Assert.Equal("External Application Number cannot be in the range of internally assigned application number.", objLoaded.CheckManualClientApplicationNo().Messages[0]);
+            Assert.True(objLoaded.CheckWalkinModifyRevisionFlag("TXLOAD", "1").ResponseStatus);
+            Assert.False(objLoaded.CheckWalkinModifyRevisionFlag("TXLOAD", "3").ResponseStatus);
+        }
+
+        [Fact]
+        public void BidsAreCancelledFromTheFrontOfficeAndTheAPI()
+        {
+            NewOffer("TXCANCEL");
+            NewClient("TXC5", 3000000);
+            NewClient("TXC6", 3000000);
+            string[] arrFirst = Place(NewBid("TXCANCEL", "TXC5", 100, 9500));
+            string[] arrSecond = Place(NewBid("TXCANCEL", "TXC5", 100, 9000, 2));
+            Assert.Equal(1150000, Balance("TXC5"));
+
+            GenericResponse objCancelled = Transaction.CancelTransaction(false, arrFirst[1] + "," + arrSecond[1], Db.Connection, "TXC6", GROUP);
+            Assert.True(objCancelled.ResponseDataset.Tables[0].Rows.Cast<DataRow>().All(dr => dr["nSuccess"].ToString() == "0"));
+            objCancelled = Transaction.CancelTransaction(false, arrFirst[1], Db.Connection, "TXC5", GROUP);
+            Assert.Equal("1", objCancelled.ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
+            Assert.Equal(2100000, Balance("TXC5"));
+            Assert.Equal(3, Convert.ToInt32(Bid("TXCANCEL", 1000)["nBidStatus"]));
+
+            int nTransactionNo = Convert.ToInt32(arrSecond[1]);
+            GenericResponse objLogged = Transaction.WriteDeleteTransactionLogs(nTransactionNo, "TXC5", GROUP, Db.Connection);
+            Assert.Equal("1", objLogged.ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
+            Assert.Equal("", objLogged.ResponseDataset.Tables[1].Rows[0]["sBidId"]);
+            Assert.Equal("TXCANCEL", objLogged.ResponseDataset.Tables[2].Rows[0]["sExchangeCode"]);
+            Transaction.UpdateCancelTransactionStatus(nTransactionNo, Convert.ToInt32(objLogged.ResponseDataset.Tables[1].Rows[0]["nRevisionNo"]), Db.Connection, "API");
+            Assert.Equal(3, Convert.ToInt32(Bid("TXCANCEL", 2000)["nBidStatus"]));
+            Assert.Equal("0", Transaction.WriteDeleteTransactionLogs(nTransactionNo, "TXC5", GROUP, Db.Connection).ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
+
+            string[] arrThird = Place(NewBid("TXCANCEL", "TXC6", 50, 9500));
+            Assert.Equal("0", Transaction.CancelTransactionFromAPI(Convert.ToInt32(arrThird[1]), "TXC5", GROUP, Db.Connection).ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
+            Assert.Equal("1", Transaction.CancelTransactionFromAPI(Convert.ToInt32(arrThird[1]), "TXC6", GROUP, Db.Connection).ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
+            Assert.Equal(3, Convert.ToInt32(Bid("TXCANCEL", 1001)["nBidStatus"]));
+        }
+
+        [Fact]
+        public void FundsAreValidatedBlockedReleasedAndReversed()
+        {
+            NewOffer("TXFUND");
+            NewClient("TXC7", 2000000);
+            Transaction objBid = NewBid("TXFUND", "TXC7", 100, 9500);
+            User objUser = new User("TXC7", GROUP);
+            Assert.True(objBid.ValidateFund(objUser).ResponseStatus);
+            RMSComp.clsFundAllocation objFund = new RMSComp.clsFundAllocation();
+            string strRef = objFund.UniqueRefrenceNo(Db.Connection);
+            Assert.True(objBid.PGFundTransfer(strRef, objUser, "TXFUND").ResponseStatus);
+            Assert.Equal(1050000, Balance("TXC7"));
+            Assert.Equal("IPO - TXFUND Industries - Order Placed", Scalar($"SELECT sDescription FROM tblPGTransaction WHERE sTxnRefNo = '{strRef}'"));
+            Transaction.PGDeleteTransactions(strRef, objUser, "admin", "TXFUND", "Cancelled");
+            Transaction.PGDeleteTransactions(strRef, objUser, "admin", "TXFUND", "Cancelled");
+            Assert.Equal(2000000, Balance("TXC7"));
+
+            string[] arrNos = Place(objBid);
+            Assert.Equal(1050000, Balance("TXC7"));
+            GenericResponse objReversed = Transaction.FundReverse("TXFUND|" + arrNos[0] + "|REJ", "admin", "1", Db.Connection);
+            Assert.Equal("REJ", objReversed.ResponseDataset.Tables[0].Rows[0]["sStatus"]);
+            Assert.Equal(2000000, Balance("TXC7"));
+            Assert.Equal(4, Convert.ToInt32(Bid("TXFUND", 1000)["nBidStatus"]));
+
+            NewClient("TXC8", 300000, true);
+            Deposit("TXC8", 1, 2000000);
+            Db.Execute($"INSERT INTO tblPGPrioritySettings VALUES ('TXC8', '{GROUP}', 7, 1, 'Y'), ('TXC8', '{GROUP}', 1, 2, 'Y')");
+            Transaction objOdin = NewBid("TXFUND", "TXC8", 100, 9000);
+            User objOdinUser = new User("TXC8", GROUP);
+            Assert.Equal(-1, Transaction.GetAutoAllocationDefault(Db.Connection, 9));
+            Db.Execute("INSERT IGNORE INTO tblPGAutoAllocationDefault VALUES (8, 1)");
+            Assert.Equal(1, Transaction.GetAutoAllocationDefault(Db.Connection, 8));
+            Assert.Equal("Insufficient funds.", objOdin.ValidateFund(objOdinUser).Messages[0]);
+            Assert.True(objOdin.PGRMSFundTransfer(objFund.UniqueRefrenceNo(Db.Connection), objOdinUser, "TXFUND").ResponseStatus);
+            Assert.Equal(0, Balance("TXC8"));
+            Assert.Equal(1400000, Balance("TXC8", 1));
+            Assert.Contains(Transaction.GetProducts(Db.Connection, "odinuser").Rows.Cast<DataRow>(), dr => dr["nToProductId"].ToString() == "3");
+        }
+
+        [Fact]
+        public void OFSBidFundsAreReversedAtBSEByClientCodeQuantityAndPrice()
+        {
+            NewOffer("TXOFS");
+            NewClient("TXC9", 2000000);
+            Transaction objBid = NewBid("TXOFS", "TXC9", 100, 9500);
+            objBid.Exchange = 3;
+            Place(objBid);
+            Assert.Equal(1050000, Balance("TXC9"));
+            GenericResponse objReversed = Transaction.FundReverseOFS("TXOFS|BTXC9|100|9500|C", "admin", ((int)enExchangeID.BSE).ToString(), Db.Connection);
+            Assert.Equal("BTXC9", objReversed.ResponseDataset.Tables[0].Rows[0]["sUCCCode"]);
+            Assert.Equal(2000000, Balance("TXC9"));
+            Assert.Equal(3, Convert.ToInt32(Bid("TXOFS", 1000)["nBidStatus"]));
+        }
+
+        [Fact]
+        public void LookUpsListClientTypesCategoriesDPsAndTheOfferName()
+        {
+            NewOffer("TXLOOK");
+            NewClient("TXC10", 0);
+            Db.Execute("INSERT INTO tblInstrClientType VALUES ('TXLOOK', 'IPO', 1, 'IND,HUF', 'IND')");
+            Assert.Contains(Transaction.GetIPOClientType(Db.Connection).ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sClientTypeCode"].ToString() == "HUF");
+            Assert.Contains(Transaction.GetIPOApplicationCategory(Db.Connection).ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sAppShortDesc"].ToString() == "QIB");
+            Db.Execute("INSERT INTO tblBondMaster VALUES ('TXBOND', 'TX Bond') ON DUPLICATE KEY UPDATE sBondName = sBondName;"
+                + "INSERT IGNORE INTO tblBondCategory (sBondCode, nAppCategoryCode, sAppCategoryName) VALUES ('TXBOND', 1, 'Retail')");
+            Assert.Equal("Retail", Transaction.GetBondApplicationCategory(Db.Connection, "TXBOND").ResponseDataset.Tables[0].Rows[0]["sAppCategoryName"]);
+            Assert.Contains(Transaction.GetClientDPId(Db.Connection, "NSDL").ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sDPId"].ToString() == "IN300100");
+            Assert.DoesNotContain(Transaction.GetClientDPId(Db.Connection, "CDSL").ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sDPId"].ToString() == "IN300100");
+            Assert.Equal(new[] { "HUF", "IND" }, Transaction.GetClientTypeforIPO(Db.Connection, "TXLOOK").ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sClientTypeCode"].ToString()).OrderBy(s => s));
+            Assert.Equal("TXLOOK Industries", Transaction.GetIPOName("TXLOOK", Db.Connection));
+        }
+
+        [Fact]
+        public void DPOfABidIsModifiedAndAPostIssueRejectedBidIsFundedAgain()
+        {
+            NewOffer("TXDP");
+            NewClient("TXC11", 2000000);
+            Transaction objBid = NewBid("TXDP", "TXC11", 100, 9500);
+            Place(objBid);
+            objBid.User.DPId = "12030000";
+            objBid.User.BeneficiaryId = "1203000000000011";
+            GenericResponse objSaved = objBid.SaveDPModification("TXDP", "1000", 950000, "P", "TXC11", GROUP, Db.Connection, 1);
+            Assert.Equal("DP Details successfully modified in the system", objSaved.Messages[0]);
+            DataRow drBid = Bid("TXDP", 1000);
+            Assert.Equal("CDSL", drBid["sDPType"]);
+            Assert.Equal(1050000, Balance("TXC11"));
+
+            Transaction.FundReverse("TXDP|1000|PIR", "admin", "1", Db.Connection);
+            Assert.Equal(2000000, Balance("TXC11"));
+            objSaved = objBid.SaveDPModification("TXDP", "1000", 950000, "PIR", "TXC11", GROUP, Db.Connection, 1);
+            Assert.True(objSaved.ResponseStatus);
+            Assert.Equal(1050000, Balance("TXC11"));
+            Assert.NotEqual(drBid["sPGRefNo"], Bid("TXDP", 1000)["sPGRefNo"]);
+        }
+        #endregion
+
+        #region "Rules"
+        [Fact]
+        public void BidOutsideTheOfferLimitsIsRefusedAndItsFundsReleased()
+        {
+            NewOffer("TXLIMIT");
+            NewClient("TXC12", 5000000);
+            foreach (Transaction objBid in new[] { NewBid("TXLIMIT", "TXC12", 120, 9500), NewBid("TXLIMIT", "TXC12", 100, 9600),
+                                                   NewBid("TXLIMIT", "TXC12", 100, 8900), NewBid("TXLIMIT", "TXC12", 250, 9000) })
+            {
+                GenericResponse objRefused = objBid.SaveTransaction(false, false, "1");
+                Assert.False(objRefused.ResponseStatus);
+                Assert.Equal("Error occured while placing new bid. Please try after sometime", objRefused.Messages[0]);
+                Assert.Equal(5000000, Balance("TXC12"));
+            }
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXLIMIT'")));
+        }
+
+        [Fact]
+        public void SecondBidPastTheNumberAllowedIsRefused()
+        {
+            NewOffer("TXSECOND");
+            NewClient("TXC13", 5000000);
+            Place(NewBid("TXSECOND", "TXC13", 100, 9500));
+            GenericResponse objRefused = NewBid("TXSECOND", "TXC13", 50, 9500).SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Only 1 Transaction allowed for an IPO", objRefused.Messages[0]);
+            Assert.Equal(4050000, Balance("TXC13"));
+        }
+
+        [Fact]
+        public void ShortBalanceIsRefusedAndTheFundsLeftAsTheyWere()
+        {
+            NewOffer("TXSHORT");
+            NewClient("TXC14", 900000);
+            GenericResponse objRefused = NewBid("TXSHORT", "TXC14", 100, 9500).SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Insufficient funds.", objRefused.Messages[0]);
+            Assert.Equal(900000, Balance("TXC14"));
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXSHORT'")));
+        }
+
+        [Fact]
+        public void ModificationOfABidNoLongerPendingOrAgainstTheCategoryIsRefused()
+        {
+            NewOffer("TXMOD", 3);
+            NewClient("TXC15", 5000000);
+            Transaction objBid = NewBid("TXMOD", "TXC15", 100, 9500);
+            Place(objBid);
+            ToModification(objBid, 100, 9400);
+            GenericResponse objRefused = objBid.SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Price modification is not allowed for the category", objRefused.Messages[0]);
+            Assert.Equal(1, Convert.ToInt32(Bid("TXMOD", 1000)["nBidStatus"]));
+
+            Transaction.CancelTransaction(true, objBid.TransactionNo, Db.Connection, "admin", "");
+            Assert.Equal(5000000, Balance("TXC15"));
+            ToModification(objBid, 150, 9500);
+            objBid.PreviousMarginAmt = 0;
+            objRefused = objBid.SaveTransaction(false, false, "1");
+            Assert.Equal("Bid Modification not allowed for the transaction", objRefused.Messages[0]);
+            Assert.Equal(5000000, Balance("TXC15"));
+            Assert.Equal(3, Convert.ToInt32(Bid("TXMOD", 1000)["nBidStatus"]));
+        }
+        #endregion
+    }
+}
