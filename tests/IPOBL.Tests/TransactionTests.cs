@@ -284,9 +284,12 @@ namespace LORVETRO.IPOBL.Tests
             Db.Execute("INSERT IGNORE INTO tblPGAutoAllocationDefault VALUES (8, 1)");
             Assert.Equal(1, Transaction.GetAutoAllocationDefault(Db.Connection, 8));
             Assert.Equal("Insufficient funds.", objOdin.ValidateFund(objOdinUser).Messages[0]);
-            Assert.True(objOdin.PGRMSFundTransfer(objFund.UniqueRefrenceNo(Db.Connection), objOdinUser, "TXFUND").ResponseStatus);
+            string strOdinRef = objFund.UniqueRefrenceNo(Db.Connection);
+            Assert.True(objOdin.PGRMSFundTransfer(strOdinRef, objOdinUser, "TXFUND").ResponseStatus);
             Assert.Equal(0, Balance("TXC8"));
             Assert.Equal(1400000, Balance("TXC8", 1));
+            Transaction.PGDeleteTransactions(strOdinRef, objOdinUser, "admin", "TXFUND", "Cancelled");
+            Assert.Equal(900000, Balance("TXC8"));
             Assert.Contains(Transaction.GetProducts(Db.Connection, "odinuser").Rows.Cast<DataRow>(), dr => dr["nToProductId"].ToString() == "3");
         }
 
