@@ -1810,7 +1810,7 @@ namespace LORVETRO.IPOBL
                     }
                     else if (nRetVal == -1)
                     {
-                        objResponse.ResponseStatus = true;
+                        objResponse.ResponseStatus = false;
                         objResponse.Messages.Add("Bid Modification allowed only for active bid");
                     }
                     else if (nRetVal == -2)
@@ -1981,7 +1981,7 @@ namespace LORVETRO.IPOBL
                     if (dtIPODetails.Rows.Count > 0)
                     {
                         lApplicationNo = Convert.ToInt64(dtIPODetails.Rows[0]["nApplicationNo"].ToString());
-                        strIPOCode = dtIPODetails.Rows[0]["sIPOCode"].ToString();
+                        this.strIPOCode = dtIPODetails.Rows[0]["sIPOCode"].ToString();
                         intBidType = Convert.ToInt32(dtIPODetails.Rows[0]["nBidType"].ToString());
                         dblBestBidAmount = Convert.ToDouble(dtIPODetails.Rows[0]["nBestBidAmount"].ToString()) / 100.00;
                         dblMarginAmount = Convert.ToDouble(dtIPODetails.Rows[0]["nMarginAmount"].ToString()) / 100.00;

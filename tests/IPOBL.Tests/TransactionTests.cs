@@ -210,7 +210,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("IN300100", objLoaded.User.DPId);
             Assert.Equal(1070000, objLoaded.User.IPOBalance * 100);
 
-            objLoaded.IPOCode = "TXLOAD";
+            Assert.Equal("TXLOAD", objLoaded.IPOCode);
             objLoaded.ApplicationNo = 5000;
             Assert.True(objLoaded.CheckManualClientApplicationNo().ResponseStatus);
             objLoaded.ApplicationNo = 1500;
@@ -402,6 +402,16 @@ namespace LORVETRO.IPOBL.Tests
             Assert.False(objRefused.ResponseStatus);
             Assert.Equal("Price modification is not allowed for the category", objRefused.Messages[0]);
             Assert.Equal(1, Convert.ToInt32(Bid("TXMOD", 1000)["nBidStatus"]));
+
+            IPO objClosed = IPOData.NewIPO("TXMOD");
+            objClosed.ApplnNoDetails = "R,1000,1999#N,2000,2999";
+            objClosed.Mode = "E";
+            objClosed.Status = "C";
+            Assert.True(objClosed.AddUpdateIPO("").ResponseStatus);
+            ToModification(objBid, 150, 9500);
+            objRefused = objBid.SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Bid Modification allowed only for active bid", objRefused.Messages[0]);
 
             Transaction.CancelTransaction(true, objBid.TransactionNo, Db.Connection, "admin", "");
             Assert.Equal(5000000, Balance("TXC15"));
