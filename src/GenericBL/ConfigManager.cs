@@ -19,5 +19,16 @@ namespace LORVETRO.GenericBL
         /// <summary>Absolute amount (rupees) of an auto-allocated product balance kept back as a reserve; empty = none</summary>
         public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", string.Empty); } }
         #endregion
+
+        #region "Reports"
+        /// <summary>The PDF page margins of the TRS: four numbers separated by '|', passed in order as left, right, top, bottom</summary>
+        public static string PDF_MARGINS_RLTB { get { return GenericConfigManager.GetSetting("PDF_MARGINS_RLTB", "36|36|36|36"); } }
+        /// <summary>The font of the TRS PDF: a font name of the tag map's fontfamily list</summary>
+        public static string PDF_DOCUMENT_FONT { get { return GenericConfigManager.GetSetting("PDF_DOCUMENT_FONT", string.Empty); } }
+        /// <summary>The folder of the font files, under the parent of the system directory</summary>
+        public static string PDF_FONTS_DIRECTORY { get { return GenericConfigManager.GetSetting("PDF_FONTS_DIRECTORY", "Fonts"); } }
+        /// <summary>ON when each group has its own member (XPlaza): the TRS shows the member of the client's group</summary>
+        public static string XPLAZA_ACTIVE_STATUS { get { return GenericConfigManager.GetSetting("XPLAZA_ACTIVE_STATUS", "OFF"); } }
+        #endregion
     }
 }

@@ -34,5 +34,10 @@ namespace LORVETRO.GenericBL
         public static int OCRESTCALL_TIMEOUTVALUE { get { return Convert.ToInt32(GetSetting("OCRESTCALL_TIMEOUTVALUE", "30000")); } }
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
+
+        #region "Mail"
+        /// <summary>The sender of the mails to clients (TRS, password reset)</summary>
+        public static string SMTP_RESETPASSMAIL_FROM { get { return GetSetting("SMTP_RESETPASSMAIL_FROM", "ipo@localhost"); } }
+        #endregion
     }
 }

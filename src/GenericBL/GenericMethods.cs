@@ -53,5 +53,30 @@ namespace LORVETRO.GenericBL
             using (System.IO.StreamReader srText = new System.IO.StreamReader(gzStream, System.Text.Encoding.UTF8))
                 return srText.ReadToEnd();
         }
+
+        /// <summary>
+        /// Sends an HTML mail through the host's SMTP settings (system.net/mailSettings), with the file given attached
+        /// (none when the path is empty); "" when it went, else the error text
+        /// </summary>
+        public static string SendMailToUser(string strFrom, string strTo, string strSubject, System.Text.StringBuilder sbBody, string strAttachmentPath)
+        {
+            try
+            {
+                using (System.Net.Mail.MailMessage objMail = new System.Net.Mail.MailMessage(strFrom, strTo, strSubject, sbBody.ToString()))
+                using (System.Net.Mail.SmtpClient objSmtp = new System.Net.Mail.SmtpClient())
+                {
+                    objMail.IsBodyHtml = true;
+                    if (!string.IsNullOrEmpty(strAttachmentPath))
+                        objMail.Attachments.Add(new System.Net.Mail.Attachment(strAttachmentPath));
+                    objSmtp.Send(objMail);
+                }
+                return string.Empty;
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("GenericMethods.cs", "SendMailToUser", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                return ex.Message;
+            }
+        }
     }
 }

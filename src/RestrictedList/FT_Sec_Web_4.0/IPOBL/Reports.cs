@@ -12,7 +12,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 using LORVETRO.GenericBL;
-using FT.GenericDBManipulation;
+using LORVETRO.GenericDBManipulation;
 using LORVETRO.UserBL;
 using System.Text;
 using System.Collections.Generic;
@@ -197,7 +197,7 @@ namespace LORVETRO.IPOBL
 
                     if (attNames[0].Value.Equals(strFontName))
                     {
-                        strFontPath = Directory.GetParent(Environment.SystemDirectory).FullName + "\\" + strFontDirectory + "\\";
+                        strFontPath = Path.Combine(Environment.SystemDirectory == string.Empty ? string.Empty : Directory.GetParent(Environment.SystemDirectory).FullName, strFontDirectory) + Path.DirectorySeparatorChar;
                         FontFactory.Register(strFontPath + attNames[1].Value, strFontName);
                         blnFontExists = true;
                         break;
