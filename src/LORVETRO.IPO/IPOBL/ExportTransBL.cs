@@ -438,7 +438,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
+				GenericResponse responseExportInfo = new GenericResponse();
 				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
@@ -675,7 +675,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
+				GenericResponse responseExportInfo = new GenericResponse();
 				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
@@ -791,7 +791,7 @@ namespace LORVETRO.IPOBL
 
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
-				GenericResponse responseExportInfo = new GenericResponse() { ResponseStatus = true };
+				GenericResponse responseExportInfo = new GenericResponse();
 				StreamWriter highSecurityFileNSEDirect = File.CreateText(strFilePath);
 				StreamWriter failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
