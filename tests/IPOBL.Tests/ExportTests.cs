@@ -19,10 +19,11 @@ namespace LORVETRO.IPOBL.Tests
         private static readonly string strFolder = Path.Combine(Path.GetTempPath(), "ipobl_exports", Guid.NewGuid().ToString("N"));
 
         /// <summary>An open offer (lot 50, Rs 90-95, symbol = its code on NSE and BSE) with a retail category</summary>
-        private static void NewOffer(string strCode)
+        private static void NewOffer(string strCode, int nOfferType = 1)
         {
             IPO objIPO = IPOData.NewIPO(strCode);
             objIPO.ApplnNoDetails = "R,1000,1999";
+            objIPO.OfferType = nOfferType;
             Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             FPOCategory objRetail = new FPOCategory(Db.Connection)
             {
@@ -43,7 +44,7 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>Places an online retail bid of one line (price in paise) on the exchange; gives its application and transaction numbers</summary>
-        private static string[] Place(string strCode, string strClientId, int nPANNo, int nExchange, long nQuantity, double dblPrice)
+        private static string[] Place(string strCode, string strClientId, int nPANNo, int nExchange, long nQuantity, double dblPrice, string strOfferType = "1")
         {
             NewClient(strClientId, nPANNo);
             Transaction objBid = new Transaction(Db.Connection);
@@ -64,7 +65,7 @@ namespace LORVETRO.IPOBL.Tests
             objBid.TotalBids = 1;
             objBid.BestBid = 1;
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, strOfferType);
             Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
             return System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
         }
@@ -240,6 +241,23 @@ namespace LORVETRO.IPOBL.Tests
                 "Alloted Qty is more than the Qty applied" }, dtErrors.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
             Assert.Equal(5000000 - 475000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42RC1", 7, GROUP));
             Assert.Equal(0L, Rows($"SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'EX42R' AND nAllotedQty IS NOT NULL AND nApplicationNo = {arrOther[0]}").Rows[0][0]);
+        }
+
+        [Fact]
+        public void OFSAllotmentFileFindsTheBidByUCCAndBSEBidIdOrNSEOrderNo()
+        {
+            NewOffer("EXOFS", 3);
+            string[] arrBSE = Place("EXOFS", "EXOC1", 4221, 3, 100, 9500, "3");
+            string[] arrNSE = Place("EXOFS", "EXOC2", 4222, 1, 50, 9500, "3");
+            // the ids that the exchanges gave the bids (their response files are imported by the exchange-imports issue)
+            Db.Execute($"UPDATE tblIPOBidDetails SET sBidId = '2024000000000001' WHERE nTransactionNo = {arrBSE[1]};"
+                + $"UPDATE tblIPOBidDetails SET sBidId = '11000000000000002' WHERE nTransactionNo = {arrNSE[1]}");
+
+            DataTable dtErrors = ImportExportAllocation.SaveOFSUploadedData(AllotmentFile("BSE,EXOFS,UEXOC1,2024000000000001,,30,95",
+                "NSE,EXOFS,UEXOC2,,11000000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("admin"), "EXOFS").ResponseDataset.Tables[0];
+            Assert.Equal("UEXOC1|2024000000000009||Bid not found for the UCC, Bid Id / Order No and exchange", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
+            Assert.Equal(new object[] { 30L, 50L }, Rows("SELECT nAllotedQty FROM tblIPOTransaction WHERE sIPOCode = 'EXOFS' ORDER BY nApplicationNo").Rows.Cast<DataRow>().Select(dr => dr[0]));
+            Assert.Equal(5000000 - 285000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EXOC1", 7, GROUP));
         }
 
         [Fact]
