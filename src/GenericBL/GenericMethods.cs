@@ -33,12 +33,24 @@ namespace LORVETRO.GenericBL
         }
 
         /// <summary>
-        /// True when the value has no more decimals than the number given
+        /// The text of a value kept GZip-compressed (UTF-8) in the database; empty when there is none
         /// </summary>
-        public static bool IsDecimalDigits(double dblValue, int nMaxDecimals)
+        public static string UnCompress(byte[] arrCompressed)
         {
-            decimal decValue = (decimal)dblValue;
-            return decimal.Round(decValue, nMaxDecimals) == decValue;
+            if (arrCompressed == null || arrCompressed.Length == 0)
+                return string.Empty;
+            using (System.IO.MemoryStream msInput = new System.IO.MemoryStream(arrCompressed))
+            using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(msInput, System.IO.Compression.CompressionMode.Decompress))
+            using (System.IO.StreamReader srText = new System.IO.StreamReader(gzStream, System.Text.Encoding.UTF8))
+                return srText.ReadToEnd();
+        }
+
+        /// <summary>
+        /// True when the amount has no more decimals than allowed (the same check as IPOCommonMethods.IsDecimalDigits)
+        /// </summary>
+        public static bool IsDecimalDigits(double dblAmount, int intNoOfDecimals)
+        {
+            return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
         }
     }
 }

@@ -210,7 +210,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("IN300100", objLoaded.User.DPId);
             Assert.Equal(1070000, objLoaded.User.IPOBalance * 100);
 
-            objLoaded.IPOCode = "TXLOAD";
+            Assert.Equal("TXLOAD", objLoaded.IPOCode);
             objLoaded.ApplicationNo = 5000;
             Assert.True(objLoaded.CheckManualClientApplicationNo().ResponseStatus);
             objLoaded.ApplicationNo = 1500;
@@ -284,9 +284,12 @@ namespace LORVETRO.IPOBL.Tests
             Db.Execute("INSERT IGNORE INTO tblPGAutoAllocationDefault VALUES (8, 1)");
             Assert.Equal(1, Transaction.GetAutoAllocationDefault(Db.Connection, 8));
             Assert.Equal("Insufficient funds.", objOdin.ValidateFund(objOdinUser).Messages[0]);
-            Assert.True(objOdin.PGRMSFundTransfer(objFund.UniqueRefrenceNo(Db.Connection), objOdinUser, "TXFUND").ResponseStatus);
+            string strOdinRef = objFund.UniqueRefrenceNo(Db.Connection);
+            Assert.True(objOdin.PGRMSFundTransfer(strOdinRef, objOdinUser, "TXFUND").ResponseStatus);
             Assert.Equal(0, Balance("TXC8"));
             Assert.Equal(1400000, Balance("TXC8", 1));
+            Transaction.PGDeleteTransactions(strOdinRef, objOdinUser, "admin", "TXFUND", "Cancelled");
+            Assert.Equal(900000, Balance("TXC8"));
             Assert.Contains(Transaction.GetProducts(Db.Connection, "odinuser").Rows.Cast<DataRow>(), dr => dr["nToProductId"].ToString() == "3");
         }
 
@@ -399,6 +402,16 @@ namespace LORVETRO.IPOBL.Tests
             Assert.False(objRefused.ResponseStatus);
             Assert.Equal("Price modification is not allowed for the category", objRefused.Messages[0]);
             Assert.Equal(1, Convert.ToInt32(Bid("TXMOD", 1000)["nBidStatus"]));
+
+            IPO objClosed = IPOData.NewIPO("TXMOD");
+            objClosed.ApplnNoDetails = "R,1000,1999#N,2000,2999";
+            objClosed.Mode = "E";
+            objClosed.Status = "C";
+            Assert.True(objClosed.AddUpdateIPO("").ResponseStatus);
+            ToModification(objBid, 150, 9500);
+            objRefused = objBid.SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Bid Modification allowed only for active bid", objRefused.Messages[0]);
 
             Transaction.CancelTransaction(true, objBid.TransactionNo, Db.Connection, "admin", "");
             Assert.Equal(5000000, Balance("TXC15"));
