@@ -79,7 +79,7 @@ BEGIN
                DATE_FORMAT(IFNULL(t.dtModifiedDate, t.dtBidDate), '%d-%b-%Y %H:%i:%s') AS sDate, t.sIPOCode, m.sIPOName,
                m.nFaceValueRs, IFNULL(e.sExchangeName, '') AS sExchangeName, t.sBeneficiaryId, t.sDPId,
                IFNULL(a.sAppCategoryDesc, '') AS sAppCategoryDesc, IF(t.bCutOffFlag = 1, 'Cut-off', 'Price') AS sBidType,
-               FORMAT(t.nMarginAmount / 100, 2) AS nMarginAmount, IFNULL(c.bEmailId, X'') AS sEmail,
+               CAST(t.nMarginAmount / 100 AS DECIMAL(20,2)) AS nMarginAmount, IFNULL(c.bEmailId, X'') AS sEmail,
                IFNULL(b.sBankName, t.sASBABankCode) AS sBankName, IFNULL(ct.sCityDesc, t.sASBALocationCode) AS sCityDesc,
                t.sASBABranchName, t.sASBAAccountNumber
         FROM tblIPOTransaction t
@@ -92,8 +92,8 @@ BEGIN
         LEFT JOIN tblWACityMaster ct ON ct.sCityCode = t.sASBALocationCode
         WHERE t.nTransactionNo = v_nTransactionNo;
         SELECT IF(d.sBidId IN ('', '0'), '-', d.sBidId) AS sBidId, d.nQuantity,
-               IF(d.sBidCutOffFlag = 'Y', 'Cut-off', FORMAT(d.nPrice / 100, 2)) AS nPrice,
-               FORMAT(d.nQuantity * d.nPrice / 100, 2) AS nValue, d.sErrorText AS sErrorCode
+               IF(d.sBidCutOffFlag = 'Y', 'Cut-off', CAST(d.nPrice / 100 AS DECIMAL(20,2))) AS nPrice,
+               CAST(d.nQuantity * d.nPrice / 100 AS DECIMAL(20,2)) AS nValue, d.sErrorText AS sErrorCode
         FROM tblIPOBidDetails d WHERE d.nTransactionNo = v_nTransactionNo ORDER BY d.nBidLineNo;
     END IF;
 END //

@@ -64,6 +64,13 @@ namespace LORVETRO.GenericBL
                 using (System.Net.Mail.MailMessage objMail = new System.Net.Mail.MailMessage(strFrom, strTo, strSubject, sbBody.ToString()))
                 using (System.Net.Mail.SmtpClient objSmtp = new System.Net.Mail.SmtpClient())
                 {
+                    // the host's delivery to a pickup folder, which Mono's SmtpClient does not read from the settings itself
+                    System.Net.Configuration.SmtpSection objSettings = (System.Net.Configuration.SmtpSection)System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                    if (objSettings != null && objSettings.DeliveryMethod == System.Net.Mail.SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        objSmtp.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                        objSmtp.PickupDirectoryLocation = System.IO.Directory.CreateDirectory(objSettings.SpecifiedPickupDirectory.PickupDirectoryLocation).FullName;
+                    }
                     objMail.IsBodyHtml = true;
                     if (!string.IsNullOrEmpty(strAttachmentPath))
                         objMail.Attachments.Add(new System.Net.Mail.Attachment(strAttachmentPath));

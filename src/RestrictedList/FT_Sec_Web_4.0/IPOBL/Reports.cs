@@ -159,6 +159,7 @@ namespace LORVETRO.IPOBL
 
             Document document = new Document(PageSize.A4, float.Parse(strPDFPageMargin[0]), float.Parse(strPDFPageMargin[1]),
                                                             float.Parse(strPDFPageMargin[2]), float.Parse(strPDFPageMargin[3]));
+            FileStream fsPDF = null; // iTextSharp.LGPLv2.Core leaves the streams to the caller to close
             try
             {
                 string strPath = strDestPath;
@@ -389,7 +390,7 @@ namespace LORVETRO.IPOBL
                     sbXmltext.Replace("&", "&amp;");
 
                     xmlDoc.LoadXml(sbXmltext.ToString());
-                    PdfWriter.GetInstance(document, new FileStream(strSavePDFFile, FileMode.Create));
+                    PdfWriter.GetInstance(document, fsPDF = new FileStream(strSavePDFFile, FileMode.Create));
                     document.Open();
 
                     #endregion Variable Declerations
@@ -599,15 +600,18 @@ namespace LORVETRO.IPOBL
             finally
             {
                 document.Close();
+                if (fsPDF != null) fsPDF.Close();
                 document = null;
                 if (objGenericResponse.ResponseStatus)
                 {
                     Stream S = new FileStream(strSavePDFFile, FileMode.Open);
                     PdfReader reader = new PdfReader(S);
+                    S.SetLength(0);
                     PdfStamper stamper = new PdfStamper(reader, S);
                     stamper.FreeTextFlattening = true;
                     stamper.Close();
                     reader.Close();
+                    S.Close();
                 }
             }
             objGenericResponse.Messages.Add(strSavePDFFile);
