@@ -345,7 +345,7 @@ BEGIN
 END //
 
 -- Applies the rows of an IPO allotment upload to the bids of the offer found by application number; the rows that cannot be
--- applied go to the error log of the upload
+-- applied go to the error log of the upload (an earlier upload under the same id, the same user in the same second, is replaced)
 CREATE OR REPLACE PROCEDURE stp_IPOBulkUploadTransAllocation(IN p_sTransactionId VARCHAR(50), IN p_sEnteredBy VARCHAR(50))
 BEGIN
     DECLARE v_bDone INT DEFAULT 0;
@@ -360,6 +360,7 @@ BEGIN
     DECLARE curRows CURSOR FOR SELECT nApplicationNo, sIPOCode, sClientCode, nAllotedQty, nAllotedPrice, nRefundAmount
         FROM tbl_IPOBulkImportTranstionAllocation WHERE sTransactionId = p_sTransactionId ORDER BY nId;
     DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_bDone = 1;
+    DELETE FROM tblIPOAllocationErrorLog WHERE sTransactionId = p_sTransactionId AND sOfferKind = 'IPO';
     OPEN curRows;
     read_loop: LOOP
         FETCH curRows INTO v_nApplicationNo, v_sIPOCode, v_sClientCode, v_nAllotedQty, v_dblAllotedPrice, v_dblRefund;
@@ -404,6 +405,7 @@ BEGIN
     DECLARE curRows CURSOR FOR SELECT sExchIPOCode, sIPOCode, sUCCCode, sBidId, sOrderNo, nAllotedQty, nAllotedPrice
         FROM tbl_OFSBulkImportTranstionAllocation WHERE sTransactionId = p_sTransactionId ORDER BY nId;
     DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_bDone = 1;
+    DELETE FROM tblIPOAllocationErrorLog WHERE sTransactionId = p_sTransactionId AND sOfferKind = 'OFS';
     OPEN curRows;
     read_loop: LOOP
         FETCH curRows INTO v_sExch, v_sIPOCode, v_sUCCCode, v_sBidId, v_sOrderNo, v_nAllotedQty, v_dblAllotedPrice;

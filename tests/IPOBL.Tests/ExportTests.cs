@@ -214,7 +214,7 @@ namespace LORVETRO.IPOBL.Tests
             string[] arrSecond = Place("EX42", "EX42C2", 4202, 1, 100, 9500);
             DataTable dtFile = AllotmentFile($"EX42,EX42,{arrFirst[0]},50,UEX42C1,95,20,95,", $"EX42,EX42,{arrSecond[0]},100,UEX42C2,95,0,95,9500", "EX42,EX42,7777,50,UX,95,50,95,");
 
-            DataTable dtErrors = ImportExportAllocation.SaveUploadedData(dtFile, new AdminUser("admin"), "EX42").ResponseDataset.Tables[0];
+            DataTable dtErrors = ImportExportAllocation.SaveUploadedData(dtFile, new AdminUser("EX42ADM"), "EX42").ResponseDataset.Tables[0];
             Assert.Equal("7777|UX|Application No not found for the offer", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
             DataTable dtBids = Rows("SELECT nAllotedQty, nAllotedPrice, nRefundAmount FROM tblIPOTransaction WHERE sIPOCode = 'EX42' ORDER BY nApplicationNo");
             Assert.Equal(new object[] { 20L, 9500L, 285000L }, dtBids.Rows[0].ItemArray);
@@ -229,11 +229,11 @@ namespace LORVETRO.IPOBL.Tests
             NewOffer("EX42R");
             string[] arrBid = Place("EX42R", "EX42RC1", 4211, 1, 50, 9500);
             string[] arrOther = Place("EX42R", "EX42RC2", 4212, 1, 50, 9500);
-            ImportExportAllocation.SaveUploadedData(AllotmentFile($"EX42R,EX42R,{arrBid[0]},50,C1,95,50,95,"), new AdminUser("admin"), "EX42R");
+            ImportExportAllocation.SaveUploadedData(AllotmentFile($"EX42R,EX42R,{arrBid[0]},50,C1,95,50,95,"), new AdminUser("EX42RADM"), "EX42R");
 
             DataTable dtErrors = ImportExportAllocation.SaveUploadedData(AllotmentFile($"EX42R,EX42R,{arrBid[0]},50,C1,95,50,95,",
                 $"EX42R,OTHER,{arrOther[0]},50,C2,95,50,95,", $"EX42R,EX42R,{arrOther[0]},50,C2,95,50,95.125,", $"EX42R,EX42R,{arrOther[0]},50,C2,95,60,95,"),
-                new AdminUser("admin"), "EX42R").ResponseDataset.Tables[0];
+                new AdminUser("EX42RADM"), "EX42R").ResponseDataset.Tables[0];
             Assert.Equal(new[] {
                 "System Offer Code is not equal to the selected Offer Code | ",
                 "Allotment Price should have max 2 decimals | ",
@@ -254,7 +254,7 @@ namespace LORVETRO.IPOBL.Tests
                 + $"UPDATE tblIPOBidDetails SET sBidId = '11000000000000002' WHERE nTransactionNo = {arrNSE[1]}");
 
             DataTable dtErrors = ImportExportAllocation.SaveOFSUploadedData(AllotmentFile("BSE,EXOFS,UEXOC1,2024000000000001,,30,95",
-                "NSE,EXOFS,UEXOC2,,11000000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("admin"), "EXOFS").ResponseDataset.Tables[0];
+                "NSE,EXOFS,UEXOC2,,11000000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("EXOFSADM"), "EXOFS").ResponseDataset.Tables[0];
             Assert.Equal("UEXOC1|2024000000000009||Bid not found for the UCC, Bid Id / Order No and exchange", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
             Assert.Equal(new object[] { 30L, 50L }, Rows("SELECT nAllotedQty FROM tblIPOTransaction WHERE sIPOCode = 'EXOFS' ORDER BY nApplicationNo").Rows.Cast<DataRow>().Select(dr => dr[0]));
             Assert.Equal(5000000 - 285000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EXOC1", 7, GROUP));
