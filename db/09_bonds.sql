@@ -161,19 +161,6 @@ CREATE TABLE IF NOT EXISTS tblPGProductMaster (
 );
 INSERT IGNORE INTO tblPGProductMaster VALUES (1, 'EQUITY'), (2, 'DERIVATIVES'), (3, 'CURRENCY'), (7, 'IPO'), (8, 'MUTUAL FUND');
 
--- The PowerGate tables that the IPO bids (05_bids.sql) make as well, as they make them: the bond bids use the same funds
-ALTER TABLE tblPGTransaction ADD COLUMN IF NOT EXISTS bReleased TINYINT(1) NOT NULL DEFAULT 0 COMMENT '1 = this debit was handed out for release (stp_GetOrderTxnDetails)';
-CREATE TABLE IF NOT EXISTS tblPGAutoAllocationDefault (
-    nProductId     INT NOT NULL PRIMARY KEY,
-    nFromProductId INT NOT NULL
-);
-CREATE TABLE IF NOT EXISTS tblFundAllocConfig (
-    sUser          VARCHAR(20) NOT NULL,
-    nFromProductId INT         NOT NULL,
-    nToProductId   INT         NOT NULL,
-    PRIMARY KEY (sUser, nFromProductId, nToProductId)
-);
-
 DELIMITER //
 
 -- ===== Helpers =====
@@ -504,10 +491,6 @@ CREATE OR REPLACE PROCEDURE stp_GetInstTypeAppCategory(IN p_sBondCode VARCHAR(15
     FROM tblBondCategory c LEFT JOIN tblIPOAppCategoryMaster a ON a.nAppCategoryCode = c.nAppCategoryCode
     WHERE c.sBondCode = p_sBondCode AND c.dtStartDate IS NOT NULL ORDER BY c.nAppCategoryCode //
 
--- The application categories of a bond, for Transaction.GetBondApplicationCategory (the IPO bids make it first)
-CREATE PROCEDURE IF NOT EXISTS stp_BondGetAppCategory(IN p_sBondCode VARCHAR(15))
-    SELECT nAppCategoryCode, sAppCategoryName, sAppCategoryShortName FROM tblBondCategory WHERE sBondCode = p_sBondCode ORDER BY nAppCategoryCode //
-
 -- The series of a bond offered in a category with their rates; flag: only the series of that buy-back facility (Y/N);
 -- mode 'A' (a new bid): only while the category's window is open (each NULL or '' = not given)
 CREATE OR REPLACE PROCEDURE stp_GetSeriesIntDetails(IN p_sBondCode VARCHAR(15), IN p_nAppCategory INT, IN p_sFlag VARCHAR(5), IN p_sMode VARCHAR(5))
@@ -546,51 +529,12 @@ CREATE OR REPLACE PROCEDURE stp_GetClientTypeValidAmount(IN p_sClientTypeCode VA
       AND (IFNULL(p_sClientTypeName, '') = '' OR ct.sClientTypeName = p_sClientTypeName)
     ORDER BY m.nAppCategoryCode //
 
--- The name of an offer (type 2: of a bond; else of an IPO; the IPO bids make it first)
-CREATE PROCEDURE IF NOT EXISTS stp_GetIPOName(IN p_sCode VARCHAR(15), IN p_nType INT)
-    SELECT IF(IFNULL(p_nType, 1) = 2, (SELECT sBondName FROM tblBondMaster WHERE sBondCode = p_sCode),
-              (SELECT sIPOName FROM tblIPOMaster WHERE sIPOCode = p_sCode)) AS sIPOName //
-
 -- ===== PowerGate: the fund block of a bid, its release and description =====
--- The IPO bids (05_bids.sql) make the same procedures first; these (IF NOT EXISTS) stand only where that file is not loaded.
+-- The fund procedures (stp_GetOrderTxnDetails, stp_PGInsertFundAllocationRequest, ...) are 05_bids.sql's.
 
 -- The name of a product
 CREATE OR REPLACE PROCEDURE stp_GetPGProductName(IN p_sProductCode VARCHAR(10))
     SELECT sProductName FROM tblPGProductMaster WHERE CAST(nProductCode AS CHAR) = p_sProductCode //
-
--- The product that auto-allocation feeds the product from; -1 = none
-CREATE PROCEDURE IF NOT EXISTS stp_GetAutoAllocationDefault(IN p_nProductId INT)
-    SELECT IFNULL((SELECT nFromProductId FROM tblPGAutoAllocationDefault WHERE nProductId = p_nProductId), -1) AS nAutoAllocation //
-
--- The product allocations allowed to an admin user: nFromProductId to nToProductId
-CREATE PROCEDURE IF NOT EXISTS stp_FundAllocConfigGetAllowedProductsAllocation(IN p_sUser VARCHAR(20))
-    SELECT nFromProductId, nToProductId FROM tblFundAllocConfig WHERE sUser = p_sUser ORDER BY nFromProductId, nToProductId //
-
--- The client's ledger rows under a PowerGate reference that are still open (nAmount in paise, a debit negative); the IPO
--- product's debits handed out here are taken for release, so that a block is released only once
-CREATE PROCEDURE IF NOT EXISTS stp_GetOrderTxnDetails(IN p_sClientId VARCHAR(20), IN p_sTxnRefNo VARCHAR(30), IN p_sGroupId VARCHAR(20))
-BEGIN
-    SELECT nTxnId, sClientId, sGroupId, sTxnRefNo, nAmount, nProductCode FROM tblPGTransaction
-    WHERE sClientId = p_sClientId AND sGroupId = IFNULL(p_sGroupId, '') AND sTxnRefNo = p_sTxnRefNo AND bReleased = 0 ORDER BY nTxnId;
-    UPDATE tblPGTransaction SET bReleased = 1
-    WHERE sClientId = p_sClientId AND sGroupId = IFNULL(p_sGroupId, '') AND sTxnRefNo = p_sTxnRefNo AND nProductCode = 7 AND nAmount < 0;
-END //
-
--- A release of a block: credits the amount (paise) to the client's product under the new reference, once per reference and product
-CREATE PROCEDURE IF NOT EXISTS stp_PGInsertFundAllocationRequest(IN p_sProductCode VARCHAR(5), IN p_sClientId VARCHAR(20), IN p_nAmount DECIMAL(20,2),
-    IN p_sTxnRefNo VARCHAR(30), IN p_sTxnType VARCHAR(10), IN p_sAdminId VARCHAR(20), IN p_sGroupId VARCHAR(20))
-BEGIN
-    IF IFNULL(p_nAmount, 0) > 0 AND NOT EXISTS (SELECT 1 FROM tblPGTransaction WHERE sTxnRefNo = p_sTxnRefNo AND sClientId = p_sClientId
-                                                AND nProductCode = CAST(p_sProductCode AS SIGNED)) THEN
-        INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType, sDescription)
-        VALUES (p_sTxnRefNo, p_sClientId, IFNULL(p_sGroupId, ''), CAST(p_sProductCode AS SIGNED), ROUND(p_nAmount), IFNULL(p_sTxnType, ''),
-                CONCAT('Released by ', IFNULL(p_sAdminId, '')));
-    END IF;
-END //
-
--- Sets the description of the ledger rows of a reference number
-CREATE PROCEDURE IF NOT EXISTS stp_PGUpdateTransactionDesc(IN p_sTxnRefNo VARCHAR(30), IN p_sDescription VARCHAR(500))
-    UPDATE tblPGTransaction SET sDescription = IFNULL(p_sDescription, '') WHERE sTxnRefNo = p_sTxnRefNo //
 
 -- ===== Bond bids (J51, J52) =====
 
