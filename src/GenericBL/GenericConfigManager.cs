@@ -34,5 +34,26 @@ namespace LORVETRO.GenericBL
         public static int OCRESTCALL_TIMEOUTVALUE { get { return Convert.ToInt32(GetSetting("OCRESTCALL_TIMEOUTVALUE", "30000")); } }
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
+
+        #region "Exchange gateway"
+        /// <summary>
+        /// The exchanges by their ids (tblIPOExchangeMaster)
+        /// </summary>
+        public enum etxExchange
+        {
+            NSE = 1,
+            BSE = 3
+        }
+
+        /// <summary>
+        /// The NSE issue types (upper case) whose offers the offer-master download keeps: appSetting IssueType_NSE, comma-separated
+        /// </summary>
+        public static string[] allowedIssueTypesForNSE { get { return Array.ConvertAll(GetSetting("IssueType_NSE", string.Empty).ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), s => s.Trim()); } }
+
+        /// <summary>
+        /// The BSE issue types (upper case) whose offers the offer-master download keeps: appSetting IssueType, comma-separated
+        /// </summary>
+        public static string[] configIssueType { get { return Array.ConvertAll(GetSetting("IssueType", string.Empty).ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), s => s.Trim()); } }
+        #endregion
     }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Web;
 using System.Web.Security;
 using System.Security.Cryptography;
@@ -160,8 +160,8 @@ namespace LORVETRO.IPOBL
                         ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Step 1 : parse str Response  " + jsonRespResult);
                         ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Step 2 : Get the jsonRespResult  " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 
-                        SqlConnection sqlCon = null;
-                        SqlCommand sqlcmd = null;
+                        MySqlConnection sqlCon = null;
+                        MySqlCommand sqlcmd = null;
 
                         try
                         {
@@ -170,7 +170,7 @@ namespace LORVETRO.IPOBL
                                 isNSETrue = OfferMasterSchedularNSE(jsonRespResult);
                                 if (isNSETrue)
                                 {
-                                    cmdinsert = "Exec stp_IPOMasterNSE";
+                                    cmdinsert = "CALL stp_IPOMasterNSE()";
                                 }
                             }
                             else if (exchName == "BSE")
@@ -178,13 +178,13 @@ namespace LORVETRO.IPOBL
                                 isBSETrue = OfferMasterSchedularBSE(jsonRespResult);
                                 if (isBSETrue)
                                 {
-                                    cmdinsert = "Exec stp_IPOMasterBSE";
+                                    cmdinsert = "CALL stp_IPOMasterBSE()";
                                 }
                             }
 
-                            sqlCon = new SqlConnection(GenericConfigManager.IPO_CONN_STRING);
+                            sqlCon = new MySqlConnection(GenericConfigManager.IPO_CONN_STRING);
                             sqlCon.Open();
-                            sqlcmd = new SqlCommand(cmdinsert, sqlCon);
+                            sqlcmd = new MySqlCommand(cmdinsert, sqlCon);
                             sqlcmd.CommandTimeout = 0;
                             sqlcmd.ExecuteNonQuery();
                             ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Successfully excute Command of sql  " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
@@ -446,42 +446,40 @@ namespace LORVETRO.IPOBL
                 ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "ouside for loop row adding done" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ",count :" + dt.Rows.Count);
                 if (dt.Rows.Count > 0)
                 {
-                    SqlBulkCopy dtbulk = new SqlBulkCopy(GenericConfigManager.IPO_CONN_STRING);
-                    dtbulk.DestinationTableName = "dbo.tbl_TempIPOMasterNSE";
+                    MySqlBulkCopy dtbulk = new MySqlBulkCopy(new MySqlConnection(GenericConfigManager.IPO_CONN_STRING));
+                    dtbulk.DestinationTableName = "tbl_TempIPOMasterNSE";
 
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sSymbol", "sSymbol"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sName", "sName"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nLotSize", "nLotSize"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMinBidQuantity", "nMinBidQuantity"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nFaceValueRs", "nFaceValueRs"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMinPrice", "nMinPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMaxPrice", "nMaxPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nTickSize", "nTickSize"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nCuttOffPrice", "nCuttOffPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtBiddingStartDate", "dtBiddingStartDate"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtBiddingEndDate", "dtBiddingEndDate"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtDailyStartTime", "dtDailyStartTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtDailyEndTime", "dtDailyEndTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sIsin", "sIsin"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nIssueSize", "nIssueSize"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sRegistrar", "sRegistrar"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtT1ModStartDate", "dtT1ModStartDate"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtT1ModEndDate", "dtT1ModEndDate"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtT1ModStartTime", "dtT1ModStartTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtT1ModEndTime", "dtT1ModEndTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sIssueType", "sIssueType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nIPOType", "nIPOType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nType", "nType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nOfferType", "nOfferType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sSymbol"), "sSymbol"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sName"), "sName"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nLotSize"), "nLotSize"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMinBidQuantity"), "nMinBidQuantity"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nFaceValueRs"), "nFaceValueRs"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMinPrice"), "nMinPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMaxPrice"), "nMaxPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nTickSize"), "nTickSize"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nCuttOffPrice"), "nCuttOffPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtBiddingStartDate"), "dtBiddingStartDate"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtBiddingEndDate"), "dtBiddingEndDate"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtDailyStartTime"), "dtDailyStartTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtDailyEndTime"), "dtDailyEndTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sIsin"), "sIsin"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nIssueSize"), "nIssueSize"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sRegistrar"), "sRegistrar"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtT1ModStartDate"), "dtT1ModStartDate"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtT1ModEndDate"), "dtT1ModEndDate"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtT1ModStartTime"), "dtT1ModStartTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtT1ModEndTime"), "dtT1ModEndTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sIssueType"), "sIssueType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nIPOType"), "nIPOType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nType"), "nType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nOfferType"), "nOfferType"));
 
                     dtbulk.BulkCopyTimeout = 0;
                     //Set Timeout to Max.
-                    dtbulk.BatchSize = 5000;
                     //Set Batch Size. Adjust as per you machine configuration. 
 
                     dtbulk.WriteToServer(dt);
                     //Push down the dataTable.
-                    dtbulk.Close();
 
                     isNSETrue = true;
                     dtbulk = null;
@@ -491,22 +489,20 @@ namespace LORVETRO.IPOBL
                 }
                 if (dtCategoryUploadData.Rows.Count > 0)
                 {
-                    SqlBulkCopy dtCategorybulk = new SqlBulkCopy(GenericConfigManager.IPO_CONN_STRING);
-                    dtCategorybulk.DestinationTableName = "dbo.tbl_TempIPOMasterNSECategoryDetails";
+                    MySqlBulkCopy dtCategorybulk = new MySqlBulkCopy(new MySqlConnection(GenericConfigManager.IPO_CONN_STRING));
+                    dtCategorybulk.DestinationTableName = "tbl_TempIPOMasterNSECategoryDetails";
 
-                    dtCategorybulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sSymbol", "sSymbol"));
-                    dtCategorybulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sCode", "sCode"));
-                    dtCategorybulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtStartTime", "dtStartTime"));
-                    dtCategorybulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtEndTime", "dtEndTime"));
+                    dtCategorybulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtCategoryUploadData.Columns.IndexOf("sSymbol"), "sSymbol"));
+                    dtCategorybulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtCategoryUploadData.Columns.IndexOf("sCode"), "sCode"));
+                    dtCategorybulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtCategoryUploadData.Columns.IndexOf("dtStartTime"), "dtStartTime"));
+                    dtCategorybulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtCategoryUploadData.Columns.IndexOf("dtEndTime"), "dtEndTime"));
 
                     dtCategorybulk.BulkCopyTimeout = 0;
                     //Set Timeout to Max.
-                    dtCategorybulk.BatchSize = 5000;
                     //Set Batch Size. Adjust as per you machine configuration. 
 
                     dtCategorybulk.WriteToServer(dtCategoryUploadData);
                     //Push down the dataTable.
-                    dtCategorybulk.Close();
 
 
                     dtCategorybulk = null;
@@ -739,46 +735,44 @@ namespace LORVETRO.IPOBL
                 ErrorLog.WriteLog("IPOManager", "OfferMasterSchedularBSE", "Step 4 bse : parse str dtUploadData.Rows.Count  " + dt.Rows.Count);
                 if (dt.Rows.Count > 0)
                 {
-                    SqlBulkCopy dtbulk = new SqlBulkCopy(GenericConfigManager.IPO_CONN_STRING);
-                    dtbulk.DestinationTableName = "dbo.tbl_TempIPOMasterBSE";
+                    MySqlBulkCopy dtbulk = new MySqlBulkCopy(new MySqlConnection(GenericConfigManager.IPO_CONN_STRING));
+                    dtbulk.DestinationTableName = "tbl_TempIPOMasterBSE";
 
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sSymbol", "sSymbol"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sName", "sName"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sIsin", "sIsin"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sCategory", "sCategory"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sIssueType", "sIssueType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtOpenDateTime", "dtOpenDateTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("dtCloseDateTime", "dtCloseDateTime"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nFloorPrice", "nFloorPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nCeilingPrice", "nCeilingPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nCuttOff", "nCuttOff"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nTickPrice", "nTickPrice"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMinBidQty", "nMinBidQty"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMaxBidQty", "nMaxBidQty"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nTradingLot", "nTradingLot"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMinValue", "nMinValue"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMaxValue", "nMaxValue"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nDiscountType", "nDiscountType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nDiscountValue", "nDiscountValue"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nAsbaNonAsba", "nAsbaNonAsba"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("tPlusModificationFrom", "tPlusModificationFrom"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("tPlusModificationTo", "tPlusModificationTo"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nErrorCode", "nErrorCode"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sMessage", "sMessage"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nIssueSize", "nIssueSize"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nFaceValueRs", "nFaceValueRs"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nIPOType", "nIPOType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nType", "nType"));
-                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nOfferType", "nOfferType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sSymbol"), "sSymbol"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sName"), "sName"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sIsin"), "sIsin"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sCategory"), "sCategory"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sIssueType"), "sIssueType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtOpenDateTime"), "dtOpenDateTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("dtCloseDateTime"), "dtCloseDateTime"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nFloorPrice"), "nFloorPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nCeilingPrice"), "nCeilingPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nCuttOff"), "nCuttOff"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nTickPrice"), "nTickPrice"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMinBidQty"), "nMinBidQty"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMaxBidQty"), "nMaxBidQty"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nTradingLot"), "nTradingLot"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMinValue"), "nMinValue"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nMaxValue"), "nMaxValue"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nDiscountType"), "nDiscountType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nDiscountValue"), "nDiscountValue"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nAsbaNonAsba"), "nAsbaNonAsba"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("tPlusModificationFrom"), "tPlusModificationFrom"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("tPlusModificationTo"), "tPlusModificationTo"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nErrorCode"), "nErrorCode"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sMessage"), "sMessage"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nIssueSize"), "nIssueSize"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nFaceValueRs"), "nFaceValueRs"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nIPOType"), "nIPOType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nType"), "nType"));
+                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nOfferType"), "nOfferType"));
 
                     dtbulk.BulkCopyTimeout = 0;
                     //Set Timeout to Max.
-                    dtbulk.BatchSize = 5000;
                     //Set Batch Size. Adjust as per you machine configuration. 
 
                     dtbulk.WriteToServer(dt);
                     //Push down the dataTable.
-                    dtbulk.Close();
                     ErrorLog.WriteLog("IPOManager", "OfferMasterSchedularBSE", " bulk copy completed");
                     dtbulk = null;
 
@@ -1000,33 +994,31 @@ namespace LORVETRO.IPOBL
                                 }
                                 if (dt.Rows.Count > 0)
                                 {
-                                    SqlBulkCopy dtbulk = new SqlBulkCopy(GenericConfigManager.IPO_CONN_STRING);
-                                    dtbulk.DestinationTableName = "dbo.tbl_TempDPUPIStatusBSE";
+                                    MySqlBulkCopy dtbulk = new MySqlBulkCopy(new MySqlConnection(GenericConfigManager.IPO_CONN_STRING));
+                                    dtbulk.DestinationTableName = "tbl_TempDPUPIStatusBSE";
 
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sScripid", "sScripid"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nApplicationNo", "nApplicationNo"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sPanNo", "sPanNo"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("SDepository", "SDepository"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sDpid", "sDpid"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sClientbenfid", "sClientbenfid"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sAccountnumber_upiid", "sAccountnumber_upiid"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sDpstatus", "sDpstatus"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sDpremarks", "sDpremarks"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nSponsorbankpaystatus", "nSponsorbankpaystatus"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sSonsorbankactiontime", "sSonsorbankactiontime"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nSponsorbankamtblocked", "nSponsorbankamtblocked"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sRejectreason", "sRejectreason"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sErrorcode", "sErrorcode"));
-                                    dtbulk.ColumnMappings.Add(new SqlBulkCopyColumnMapping("sMessage", "sMessage"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sScripid"), "sScripid"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nApplicationNo"), "nApplicationNo"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sPanNo"), "sPanNo"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("SDepository"), "SDepository"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sDpid"), "sDpid"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sClientbenfid"), "sClientbenfid"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sAccountnumber_upiid"), "sAccountnumber_upiid"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sDpstatus"), "sDpstatus"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sDpremarks"), "sDpremarks"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nSponsorbankpaystatus"), "nSponsorbankpaystatus"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sSonsorbankactiontime"), "sSonsorbankactiontime"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("nSponsorbankamtblocked"), "nSponsorbankamtblocked"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sRejectreason"), "sRejectreason"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sErrorcode"), "sErrorcode"));
+                                    dtbulk.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dt.Columns.IndexOf("sMessage"), "sMessage"));
 
                                     dtbulk.BulkCopyTimeout = 0;
                                     //Set Timeout to Max.
-                                    dtbulk.BatchSize = 5000;
                                     //Set Batch Size. Adjust as per you machine configuration. 
 
                                     dtbulk.WriteToServer(dt);
                                     //Push down the dataTable.
-                                    dtbulk.Close();
 
                                     bcastTransactionRespStatus = true;
                                     dtbulk = null;
