@@ -1,0 +1,173 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using LORVETRO.GenericBL;
+using MySqlConnector;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LORVETRO.IPOBL.Tests
+{
+    /// <summary>
+    /// The exchange gateway stand-in started on the configured URL, the offers it lists, and reads of what the jobs stored
+    /// </summary>
+    internal static class GatewayData
+    {
+        public static readonly string OffersFile = Path.Combine(Path.GetTempPath(), "ipobl_gw13_offers_" + System.Diagnostics.Process.GetCurrentProcess().Id + ".json");
+
+        public static void Start()
+        {
+            ExchangeGateway.Gateway.Start(ConfigManager.IPO_EXCHANGE_GATEWAY_URL, OffersFile);
+        }
+
+        public static object Scalar(string strSql)
+        {
+            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
+            {
+                conn.Open();
+                return new MySqlCommand(strSql, conn).ExecuteScalar();
+            }
+        }
+
+        private static string Day(int nDays) { return DateTime.Today.AddDays(nDays).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture); }
+
+        /// <summary>
+        /// Two NSE offers (a main-board book building GW13A and an SME fixed price GW13B), an NSE debt issue that the download leaves
+        /// out, and GW13A listed on BSE under another symbol (same ISIN)
+        /// </summary>
+        public static void WriteOffers(int nMinPrice, int nMaxPrice)
+        {
+            JArray arrNSE = new JArray(
+                NSEOffer("GW13A", "GW13 Alpha Ltd", "EQUITY", "", nMinPrice, nMaxPrice, "INE13A000001"),
+                NSEOffer("GW13B", "GW13 Beta Ltd", "EQUITY", "SME", 50, 50, "INE13B000001"),
+                NSEOffer("GW13D", "GW13 Debt Ltd", "DEBT", "", 100, 100, "INE13D000001"));
+            JArray arrBSE = new JArray(JObject.FromObject(new
+            {
+                symbol = "GWALPHA", name = "GW13 Alpha Ltd", isin = "INE13A000001", category = "IND", issuetype = "BB",
+                opendatetime = Day(-1) + " 10:00", closedatetime = Day(3) + " 17:00", floorprice = nMinPrice.ToString(), ceilingprice = nMaxPrice.ToString(),
+                cuttoff = nMaxPrice.ToString(), tickprice = "1", minbidqty = "50", maxbidqty = "2000", tradinglot = "50", minvalue = "", maxvalue = "",
+                discounttype = "0", discountvalue = "0", asbanonasba = "1", tplusmodificationfrom = Day(4) + " 10:00", tplusmodificationto = Day(4) + " 17:00",
+                errorcode = "0", message = "", issuesize = "1000000", facevalue = "10"
+            }));
+            File.WriteAllText(OffersFile, new JObject(new JProperty("NSE", arrNSE), new JProperty("BSE", arrBSE)).ToString());
+        }
+
+        private static JObject NSEOffer(string strSymbol, string strName, string strIssueType, string strSubType, int nMin, int nMax, string strIsin)
+        {
+            return JObject.FromObject(new
+            {
+                symbol = strSymbol, name = strName, issueType = strIssueType, subType = strSubType, biddingStartDate = Day(-1), biddingEndDate = Day(3),
+                t1ModStartDate = Day(4), t1ModEndDate = Day(4), t1ModStartTime = "10:00:00", t1ModEndTime = "17:00:00", dailyStartTime = "10:00:00",
+                dailyEndTime = "17:00:00", minBidQuantity = "50", lotSize = "50", registrar = "KFin Technologies", tickSize = "1", faceValue = "10",
+                minPrice = nMin.ToString(), maxPrice = nMax.ToString(), cutOffPrice = nMax.ToString(), isin = strIsin, issueSize = "1000000",
+                CategoryDetails = new[] { new { code = "IND", startTime = "10:00", endTime = "17:00" }, new { code = "NOH", startTime = "10:00", endTime = "16:00" } },
+                subCategorySettings = new[] { new { caCode = "IND", subCatCode = "IND", allowUpi = "true", allowCutOff = "true" },
+                                              new { caCode = "NOH", subCatCode = "NOH", allowUpi = "false", allowCutOff = "false" } }
+            });
+        }
+
+        /// <summary>
+        /// Authenticates through SendRequestToNodeRestAPI in a host whose configuration carries another tenant auth key
+        /// </summary>
+        public static string AuthenticateWithKey(string strAuthKey)
+        {
+            string strConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            string strOtherConfig = Path.Combine(Path.GetTempPath(), "ipobl_gw13_" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(strOtherConfig, File.ReadAllText(strConfig).Replace("value=\"" + ConfigManager.IPO_EXCHANGE_TENANTAUTHKEY + "\"", "value=\"" + strAuthKey + "\""));
+            AppDomain objDomain = AppDomain.CreateDomain("GW13OtherKey", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = strOtherConfig });
+            try
+            {
+                objDomain.DoCallBack(Authenticate);
+                return (string)objDomain.GetData("token");
+            }
+            finally
+            {
+                AppDomain.Unload(objDomain);
+                File.Delete(strOtherConfig);
+            }
+        }
+
+        private static void Authenticate()
+        {
+            IPOResponse objResponse;
+            string strToken;
+            IPOCommonMethods.SendRequestToNodeRestAPI("authenticate", "", 0, out objResponse, out strToken);
+            AppDomain.CurrentDomain.SetData("token", strToken);
+        }
+    }
+
+    public class GatewayTests
+    {
+        [Fact]
+        public void GatewayGivesATokenToTheConfiguredTenantOnlyAndAnswersItsCallsWithIt()
+        {
+            GatewayData.Start();
+            IPOResponse objResponse;
+            string strToken, strStatus;
+            Assert.True(IPOCommonMethods.SendRequestToNodeRestAPI("authenticate", "", 0, out objResponse, out strToken));
+            Assert.NotEmpty(strToken);
+            Assert.True(IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out objResponse, out strStatus, strToken));
+            Assert.Equal("4", strStatus);
+
+            IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out objResponse, out strStatus, "not-a-token");
+            Assert.Equal("", strStatus);
+            Assert.Equal("", GatewayData.AuthenticateWithKey("wrong-key"));
+        }
+
+        [Fact]
+        public void ScheduledJobsAreAddedEditedAndDeletedAndClashesRefused()
+        {
+            string strConnection = Db.Connection;
+            GenericResponse objAdded = IPOManager.InsertUpdateIPOScheduleJobs(0, "DAILY", "TIME", 1, "09:00", "A", strConnection);
+            Assert.True(objAdded.ResponseStatus);
+            Assert.Equal("Record added successfully.", objAdded.Messages[0]);
+            Assert.Equal("Schedule already exists.", IPOManager.InsertUpdateIPOScheduleJobs(0, "DAILY", "TIME", 1, "09:00", "A", strConnection).Messages[0]);
+            Assert.Equal("Active schedule already exist", IPOManager.InsertUpdateIPOScheduleJobs(0, "DAILY", "TIME", 1, "11:00", "A", strConnection).Messages[0]);
+            GenericResponse objOverlap = IPOManager.InsertUpdateIPOScheduleJobs(0, "DAILY", "INTERVAL", 1, "", "A", strConnection, false, 15, "08:30:00", "09:30:00");
+            Assert.False(objOverlap.ResponseStatus);
+            Assert.Equal("Schedule time overlaps an existing schedule.", objOverlap.Messages[0]);
+            Assert.True(IPOManager.InsertUpdateIPOScheduleJobs(0, "DAILY", "INTERVAL", 2, "", "A", strConnection, true, 10, "09:15:00", "15:30:00").ResponseStatus);
+
+            DataTable dtJobs = IPOManager.GetScheduledJobs(0, strConnection).ResponseDataset.Tables[0];
+            int nMasterJob = Convert.ToInt32(dtJobs.Rows.Cast<DataRow>().Single(dr => Convert.ToInt32(dr["nOperationType"]) == 1)["nSchedularId"]);
+            Assert.Equal("Record updated successfully.", IPOManager.InsertUpdateIPOScheduleJobs(nMasterJob, "DAILY", "TIME", 1, "18:30", "E", strConnection).Messages[0]);
+            Assert.Equal("18:30:00", IPOManager.GetScheduledJobs(nMasterJob, strConnection).ResponseDataset.Tables[0].Rows[0]["dtScheduleTime"]);
+            Assert.Equal("Record deleted successfully.", IPOManager.InsertUpdateIPOScheduleJobs(nMasterJob, "", "", 1, "", "D", strConnection).Messages[0]);
+            Assert.Equal("Record could not be deleted.", IPOManager.InsertUpdateIPOScheduleJobs(nMasterJob, "", "", 1, "", "D", strConnection).Messages[0]);
+        }
+
+        [Fact]
+        public void OffersAreDownloadedAndMergedIntoTheIPOMasterAndASecondRunUpdatesThem()
+        {
+            GatewayData.Start();
+            GatewayData.WriteOffers(95, 100);
+            IPOManager.GetIPOMaster("NSE");
+            IPOManager.GetIPOMaster("BSE");
+
+            IPO objAlpha = new IPO(Db.Connection);
+            objAlpha.GetIPOCommonDetails("GW13A");
+            Assert.Equal("GW13 Alpha Ltd", objAlpha.IPOName);
+            Assert.Equal(100, objAlpha.MaxPrice);
+            Assert.Equal(4, objAlpha.Listing);
+            Assert.Equal(new[] { "GW13A", "GWALPHA" }, objAlpha.Exchange.Rows.Cast<DataRow>().Select(dr => dr["sExchangeCode"].ToString()).OrderBy(s => s));
+            IPO objBeta = new IPO(Db.Connection);
+            objBeta.GetIPOCommonDetails("GW13B");
+            Assert.Equal(1, objBeta.Listing);
+            Assert.Equal("2 2", GatewayData.Scalar("SELECT CONCAT(nIPOType, ' ', nType) FROM tblIPOMaster WHERE sIPOCode = 'GW13B'"));
+            Assert.Equal(0L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sIPOCode = 'GW13D'"));
+
+            GatewayData.WriteOffers(98, 104);
+            IPOManager.GetIPOMaster("NSE");
+            IPOManager.GetIPOMaster("BSE");
+            Assert.Equal(2L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sIPOCode LIKE 'GW13%' OR sISINName = 'INE13A000001'"));
+            objAlpha.GetIPOCommonDetails("GW13A");
+            Assert.Equal(104, objAlpha.MaxPrice);
+
+            DataSet dsCache = IPOManager.CreateIPOMasterCache(1);
+            Assert.Contains(dsCache.Tables[0].Rows.Cast<DataRow>(), dr => dr["sIPOCode"].ToString() == "GW13A" && Convert.ToDecimal(dr["nMinPrice"]) == 98);
+            Assert.Equal(new[] { "IND" }, dsCache.Tables[2].Rows.Cast<DataRow>().Where(dr => dr["sIPOCode"].ToString() == "GW13A").Select(dr => dr["sCategoryCode"].ToString()));
+        }
+    }
+}
