@@ -1102,7 +1102,7 @@ namespace LORVETRO.IPOBL
                         {
                             for (int i = 0; i < IPORequest.bids.Count; i++)
                             {
-                                Dictionary<string, object> bidObj = (Dictionary<string, object>)IPORequest.bids[i];
+                                Dictionary<string, object> bidObj = new Dictionary<string, object>((Dictionary<string, object>)IPORequest.bids[i], StringComparer.OrdinalIgnoreCase);
                                 IPOResponse.bids.Add(new
                                 {
                                     Status = false,

@@ -69,6 +69,76 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>
+        /// An offer GW13.. (lot 50, Rs 90-95, its symbol at NSE its code) with a retail category, made through the IPO master jobs
+        /// </summary>
+        public static void NewOffer(string strCode)
+        {
+            IPO objIPO = IPOData.NewIPO(strCode);
+            objIPO.ApplnNoDetails = "R,1000,1999";
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+            Assert.True(new FPOCategory(Db.Connection)
+            {
+                OfferCode = strCode, OfferCategory = 1, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
+                FloorPrice = 90, CapPrice = 95, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true,
+                BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
+            }.AddUpdateFPO(strCode).ResponseStatus);
+        }
+
+        /// <summary>
+        /// A registered client of group GW13G with a valid PAN and a demat account; no job of this layer registers clients
+        /// </summary>
+        public static void NewClient(string strClientId, string strPAN, string strBeneficiaryId)
+        {
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, nProductAllowed)"
+                + " VALUES ('" + strClientId + "', 'GW13G', 'Gateway', '" + strClientId + "', '" + strPAN + "', 'IND', 4);"
+                + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300100', '" + strBeneficiaryId + "', 1, 'NSDL DP One' FROM tblWAClientMaster WHERE sLoginUserId = '" + strClientId + "'");
+        }
+
+        /// <summary>
+        /// Parks a UPI bid of 50 shares at Rs 95 through Transaction.SaveTransaction; gives its transaction number
+        /// </summary>
+        public static int ParkUPIBid(string strCode, string strClientId, string strUPIId)
+        {
+            Transaction objBid = new Transaction(Db.Connection);
+            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, "GW13G", Db.Connection, Db.Connection).ResponseStatus);
+            objBid.User.IPOCategoryCode = 1;
+            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
+            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
+            objBid.IPOCode = strCode;
+            objBid.BidMode = (int)IPOEnums.BidAction.Add;
+            objBid.BidType = 1;
+            objBid.PaymentMode = 4;
+            objBid.UPIId = strUPIId;
+            objBid.Exchange = 1;
+            objBid.ParkedOrder = true;
+            objBid.BidEnteredByClientId = strClientId;
+            objBid.BidEnteredByGroupId = "GW13G";
+            objBid.Quantity1 = 50;
+            objBid.Price1 = 9500;
+            objBid.BidIdCutOffFlag1 = "N";
+            objBid.TotalBids = 1;
+            objBid.BestBid = 1;
+            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = 50 * 9500;
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            return Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|(\d+)").Groups[1].Value);
+        }
+
+        /// <summary>
+        /// The bid row with its first bid line
+        /// </summary>
+        public static DataRow Bid(int nTransactionNo)
+        {
+            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
+            {
+                DataTable dt = new DataTable();
+                new MySqlDataAdapter("SELECT t.*, d.sBidId, d.sErrorText FROM tblIPOTransaction t JOIN tblIPOBidDetails d ON d.nTransactionNo = t.nTransactionNo AND d.nBidLineNo = 1"
+                    + " WHERE t.nTransactionNo = " + nTransactionNo, conn).Fill(dt);
+                return dt.Rows[0];
+            }
+        }
+
+        /// <summary>
         /// Authenticates through SendRequestToNodeRestAPI in a host whose configuration carries another tenant auth key
         /// </summary>
         public static string AuthenticateWithKey(string strAuthKey)
@@ -161,13 +231,66 @@ namespace LORVETRO.IPOBL.Tests
             GatewayData.WriteOffers(98, 104);
             IPOManager.GetIPOMaster("NSE");
             IPOManager.GetIPOMaster("BSE");
-            Assert.Equal(2L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sIPOCode LIKE 'GW13%' OR sISINName = 'INE13A000001'"));
+            Assert.Equal(2L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sISINName IN ('INE13A000001', 'INE13B000001')"));
             objAlpha.GetIPOCommonDetails("GW13A");
             Assert.Equal(104, objAlpha.MaxPrice);
 
             DataSet dsCache = IPOManager.CreateIPOMasterCache(1);
             Assert.Contains(dsCache.Tables[0].Rows.Cast<DataRow>(), dr => dr["sIPOCode"].ToString() == "GW13A" && Convert.ToDecimal(dr["nMinPrice"]) == 98);
             Assert.Equal(new[] { "IND" }, dsCache.Tables[2].Rows.Cast<DataRow>().Where(dr => dr["sIPOCode"].ToString() == "GW13A").Select(dr => dr["sCategoryCode"].ToString()));
+        }
+
+        [Fact]
+        public void ParkedBidsAreSentToTheExchangeWithTheirApplicationNumbersAndBidReferencesStored()
+        {
+            GatewayData.Start();
+            GatewayData.NewOffer("GW13P");
+            GatewayData.NewClient("GW13C1", "GWCPA1301A", "10013001");
+            GatewayData.NewClient("GW13C2", "GWCPA1302B", "10013002");
+            GatewayData.NewClient("GW13C3", "GWCPA1303C", "10013003");
+            int nFirst = GatewayData.ParkUPIBid("GW13P", "GW13C1", "gw13c1@okbank");
+            int nSecond = GatewayData.ParkUPIBid("GW13P", "GW13C2", "gw13c2@okbank");
+            int nBadUPI = GatewayData.ParkUPIBid("GW13P", "GW13C3", "gw13c3-no-handle");
+            long lRangeNo = Convert.ToInt64(GatewayData.Bid(nFirst)["nApplicationNo"]);
+
+            IPOManager.SendParkedBidToExchange();
+
+            foreach (int nTransactionNo in new[] { nFirst, nSecond })
+            {
+                DataRow drBid = GatewayData.Bid(nTransactionNo);
+                Assert.Equal(0, Convert.ToInt32(drBid["bParkedOrder"]));
+                Assert.Equal(2, Convert.ToInt32(drBid["nBidStatus"]));
+                Assert.True(Convert.ToInt64(drBid["sBidId"]) > 0);
+                Assert.Equal("P", drBid["sDPVerStatus"]);
+            }
+            Assert.NotEqual(lRangeNo, Convert.ToInt64(GatewayData.Bid(nFirst)["nApplicationNo"]));
+            Assert.NotEqual(GatewayData.Bid(nFirst)["sBidId"], GatewayData.Bid(nSecond)["sBidId"]);
+            DataRow drRejected = GatewayData.Bid(nBadUPI);
+            Assert.Equal(4, Convert.ToInt32(drRejected["nBidStatus"]));
+            Assert.Equal("Invalid UPI id", drRejected["sErrorText"]);
+            Assert.Equal(0L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'GW13P' AND bParkedOrder = 1"));
+        }
+
+        [Fact]
+        public void DPAndUPIStatusesArePulledForTheBidsAtTheExchangeAndStored()
+        {
+            GatewayData.Start();
+            GatewayData.NewOffer("GW13Q");
+            GatewayData.NewClient("GW13C4", "GWCPA1304D", "10013004");
+            GatewayData.NewClient("GW13C5", "GWCPA1305E", "13005");
+            int nVerified = GatewayData.ParkUPIBid("GW13Q", "GW13C4", "gw13c4@okbank");
+            int nUnknownAccount = GatewayData.ParkUPIBid("GW13Q", "GW13C5", "gw13c5@okbank");
+            IPOManager.SendParkedBidToExchange();
+
+            IPOManager.GetDPAndUPIStatus((int)GenericConfigManager.etxExchange.NSE);
+
+            DataRow drVerified = GatewayData.Bid(nVerified);
+            Assert.Equal("S", drVerified["sDPVerStatus"]);
+            Assert.Equal("1", drVerified["sUPIPaymentStatus"]);
+            Assert.Equal(50 * 9500L, Convert.ToInt64(drVerified["nUPIAmtBlocked"]));
+            DataRow drUnknown = GatewayData.Bid(nUnknownAccount);
+            Assert.Equal("F", drUnknown["sDPVerStatus"]);
+            Assert.Equal("Demat account not found", drUnknown["sDPVerReason"]);
         }
     }
 }
