@@ -283,9 +283,9 @@ BEGIN
 END //
 
 -- ---------------------------------------------------------------- the exchange's answers on the bids
--- The answer of the exchange to a bid sent (bidEntry): P new bid accepted, M modification accepted, REJ rejected; the
--- accepted bid is confirmed and no longer parked, a rejected new bid is rejected (a rejected modification leaves the bid as it
--- stood at the exchange); each bid line (bidNo) keeps its bid id or error
+-- The answer of the exchange to a bid sent (bidEntry): P new bid accepted, M modification accepted, REJ rejected. The bid is
+-- no longer parked; an accepted bid stays pending (live at the exchange: its lines carry the bid ids), a rejected new bid is
+-- rejected (a rejected modification leaves the bid as it stood at the exchange); each line (bidNo) keeps its bid id or error
 CREATE OR REPLACE PROCEDURE stp_IPOUpdateTransactionDetails(IN p_nTransactionNo INT, IN p_sStatus VARCHAR(5), IN p_sExchangeOk CHAR(1),
     IN p_sDPVerStatus VARCHAR(10), IN p_sDPVerReason VARCHAR(500), IN p_sUPIPaymentStatus VARCHAR(10), IN p_sUPIStatusReason VARCHAR(500),
     IN p_nUPIAmtBlocked INT, IN p_sBidXml TEXT, IN p_nRevisionNo INT)
@@ -302,7 +302,7 @@ BEGIN
         SET i = i + 1;
     END WHILE;
     UPDATE tblIPOTransaction
-    SET nBidStatus = IF(p_sStatus <> 'REJ', 2, IF(p_nRevisionNo > 0, 2, 4)), bParkedOrder = 0,
+    SET nBidStatus = IF(p_sStatus = 'REJ' AND COALESCE(p_nRevisionNo, 0) = 0, 4, nBidStatus), bParkedOrder = 0,
         sDPVerStatus = COALESCE(p_sDPVerStatus, ''), sDPVerReason = COALESCE(p_sDPVerReason, ''),
         sUPIPaymentStatus = IF(nPaymentMode = 4, COALESCE(p_sUPIPaymentStatus, ''), ''), sUPIStatusReason = COALESCE(p_sUPIStatusReason, ''),
         nUPIAmtBlocked = COALESCE(p_nUPIAmtBlocked, 0) * 100, dtModifiedDate = NOW()

@@ -259,7 +259,7 @@ namespace LORVETRO.IPOBL.Tests
             {
                 DataRow drBid = GatewayData.Bid(nTransactionNo);
                 Assert.Equal(0, Convert.ToInt32(drBid["bParkedOrder"]));
-                Assert.Equal(2, Convert.ToInt32(drBid["nBidStatus"]));
+                Assert.Equal(1, Convert.ToInt32(drBid["nBidStatus"]));
                 Assert.True(Convert.ToInt64(drBid["sBidId"]) > 0);
                 Assert.Equal("P", drBid["sDPVerStatus"]);
             }
