@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Text;
 using System.Web;
 using System.Web.Security;
@@ -233,51 +233,49 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                SqlBulkCopy objSqlBulkCopy = new SqlBulkCopy(strConnection);
-                objSqlBulkCopy.DestinationTableName = "dbo.tbl_IPOBulkPIBSEImportTranstions";
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientType, DBColClientType));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientName, DBColClientName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryName, DBColDepositoryName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDPID, DBColDPID));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBeneficiaryId, DBColBeneficiaryId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColQty, DBColQty));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColCutOffFlag, DBColCutOffFlag));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPrice, DBColPrice));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColCheqRecFlag, DBColCheqRecFlag));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarginAmount, DBColMarginAmount));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeNum, DBColChequeNum));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPANNO, DBColPANNO));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBankName, DBColBankName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColLocation, DBColLocation));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAccountNo, DBColAccountNo));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBidId, DBColBidId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColActionCode, DBColActionCode));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorText, DBColErrorText));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSqlBulkCopy.DestinationTableName = "tbl_IPOBulkPIBSEImportTranstions";
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientType), DBColClientType));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientName), DBColClientName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColDepositoryName), DBColDepositoryName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColDPID), DBColDPID));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBeneficiaryId), DBColBeneficiaryId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColQty), DBColQty));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColCutOffFlag), DBColCutOffFlag));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColPrice), DBColPrice));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColCheqRecFlag), DBColCheqRecFlag));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColMarginAmount), DBColMarginAmount));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColChequeNum), DBColChequeNum));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColPANNO), DBColPANNO));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBankName), DBColBankName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColLocation), DBColLocation));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColAccountNo), DBColAccountNo));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBidId), DBColBidId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColActionCode), DBColActionCode));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.BatchSize = 5000;
                 objSqlBulkCopy.WriteToServer(dtDetInsert);
-                objSqlBulkCopy.Close();
                 objSqlBulkCopy = null;
 
-                SqlConnection cnTran = null;
-                SqlCommand cmdImport = null;
+                MySqlConnection cnTran = null;
+                MySqlCommand cmdImport = null;
 
-                SqlDataAdapter dApPIImport = null;
+                MySqlDataAdapter dApPIImport = null;
                 
-                string strQuery0 = "Exec stp_IPOImportPIBSETranstions @sImportTransId, @nUserId";
+                string strQuery0 = "CALL stp_IPOImportPIBSETranstions(@sImportTransId, @nUserId)";
 
-                string strQuery = "Exec stp_IPOGetPIImportTransErrorLogs @sImportTransId, @nUserId";
+                string strQuery = "CALL stp_IPOGetPIImportTransErrorLogs(@sImportTransId, @nUserId)";
 
                 try
                 {
-                    cnTran = new SqlConnection(strConnection);
+                    cnTran = new MySqlConnection(strConnection);
                     cnTran.Open();
 
-                    cmdImport = new SqlCommand(strQuery0, cnTran);
+                    cmdImport = new MySqlCommand(strQuery0, cnTran);
                     cmdImport.Parameters.AddWithValue("@sImportTransId", strImportTransId);
                     cmdImport.Parameters.AddWithValue("@nUserId", objUser.UserUniqueId);
                     cmdImport.CommandTimeout = 0;
@@ -285,7 +283,7 @@ namespace LORVETRO.IPOBL
 
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strQuery;
-                    dApPIImport = new SqlDataAdapter(cmdImport);
+                    dApPIImport = new MySqlDataAdapter(cmdImport);
                     dApPIImport.Fill(dsResult);
 
                 }
@@ -425,51 +423,49 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                SqlBulkCopy objSqlBulkCopy = new SqlBulkCopy(strConnection);
-                objSqlBulkCopy.DestinationTableName = "dbo.tbl_IPOBulkBSEImportTranstions";
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientType, DBColClientType));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientName, DBColClientName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryName, DBColDepositoryName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDPID, DBColDPID));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBeneficiaryId, DBColBeneficiaryId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColQty, DBColQty));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColCutOffFlag, DBColCutOffFlag));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPrice, DBColPrice));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColCheqRecFlag, DBColCheqRecFlag));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarginAmount, DBColMarginAmount));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeNum, DBColChequeNum));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPANNO, DBColPANNO));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBankName, DBColBankName));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColLocation, DBColLocation));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAccountNo, DBColAccountNo));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBidId, DBColBidId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColActionCode, DBColActionCode));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorText, DBColErrorText));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSqlBulkCopy.DestinationTableName = "tbl_IPOBulkBSEImportTranstions";
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientType), DBColClientType));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientName), DBColClientName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColDepositoryName), DBColDepositoryName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColDPID), DBColDPID));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBeneficiaryId), DBColBeneficiaryId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColQty), DBColQty));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColCutOffFlag), DBColCutOffFlag));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColPrice), DBColPrice));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColCheqRecFlag), DBColCheqRecFlag));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColMarginAmount), DBColMarginAmount));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColChequeNum), DBColChequeNum));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColPANNO), DBColPANNO));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBankName), DBColBankName));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColLocation), DBColLocation));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColAccountNo), DBColAccountNo));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBidId), DBColBidId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColActionCode), DBColActionCode));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.BatchSize = 5000;
                 objSqlBulkCopy.WriteToServer(dtDetInsert);
-                objSqlBulkCopy.Close();
                 objSqlBulkCopy = null;
 
-                SqlConnection cnTran = null;
-                SqlCommand cmdImport = null;
+                MySqlConnection cnTran = null;
+                MySqlCommand cmdImport = null;
 
-                SqlDataAdapter dApPIImport = null;
+                MySqlDataAdapter dApPIImport = null;
                 
-                string strQuery0 = "Exec stp_IPOImportBSETranstions @sImportTransId, @nUserId";
+                string strQuery0 = "CALL stp_IPOImportBSETranstions(@sImportTransId, @nUserId)";
 
-                string strQuery = "Exec stp_IPOGetImportTransErrorLogs @sImportTransId, @nUserId";
+                string strQuery = "CALL stp_IPOGetImportTransErrorLogs(@sImportTransId, @nUserId)";
 
                 try
                 {
-                    cnTran = new SqlConnection(strConnection);
+                    cnTran = new MySqlConnection(strConnection);
                     cnTran.Open();
 
-                    cmdImport = new SqlCommand(strQuery0, cnTran);
+                    cmdImport = new MySqlCommand(strQuery0, cnTran);
                     cmdImport.Parameters.AddWithValue("@sImportTransId", strImportTransId);
                     cmdImport.Parameters.AddWithValue("@nUserId", objUser.UserUniqueId);
                     cmdImport.CommandTimeout = 0;
@@ -477,7 +473,7 @@ namespace LORVETRO.IPOBL
 
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strQuery;
-                    dApPIImport = new SqlDataAdapter(cmdImport);
+                    dApPIImport = new MySqlDataAdapter(cmdImport);
                     dApPIImport.Fill(dsResult);
 
                 }
@@ -597,40 +593,38 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                SqlBulkCopy objSqlBulkCopy = new SqlBulkCopy(strConnection);
-                objSqlBulkCopy.DestinationTableName = "dbo.tbl_OFSBulkBSEImportTranstions";
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientType, DBColClientType));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientCPCode, DBColClientCPCode));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColUCC, DBColUCC));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColCustodianClearingCode, DBColCustodianClearingCode));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOFSQty, DBColOFSQty));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOFSPrice, DBColOFSPrice));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMargin, DBColMargin));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBidId, DBColBidId));
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColActionCode, DBColActionCode));                
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorText, DBColErrorText));                
-                objSqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSqlBulkCopy.DestinationTableName = "tbl_OFSBulkBSEImportTranstions";
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientType), DBColClientType));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColClientCPCode), DBColClientCPCode));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColUCC), DBColUCC));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColCustodianClearingCode), DBColCustodianClearingCode));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColOFSQty), DBColOFSQty));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColOFSPrice), DBColOFSPrice));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColMargin), DBColMargin));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColBidId), DBColBidId));
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColActionCode), DBColActionCode));                
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));                
+                objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.BatchSize = 5000;
                 objSqlBulkCopy.WriteToServer(dtDetInsert);
-                objSqlBulkCopy.Close();
                 objSqlBulkCopy = null;
 
-                SqlConnection cnTran = null;
-                SqlCommand cmdImport = null;
-                SqlDataAdapter dApNSEOFSImport = null;
-                string strQuery0 = "Exec stp_IPOImportOFSBSETranstions @sImportTransId, @nUserId";
+                MySqlConnection cnTran = null;
+                MySqlCommand cmdImport = null;
+                MySqlDataAdapter dApNSEOFSImport = null;
+                string strQuery0 = "CALL stp_IPOImportOFSBSETranstions(@sImportTransId, @nUserId)";
 
-                string strQuery = "Exec stp_OFSGetBSEImportTransErrorLogs @sImportTransId, @nUserId";
+                string strQuery = "CALL stp_OFSGetBSEImportTransErrorLogs(@sImportTransId, @nUserId)";
 
                 try
                 {
-                    cnTran = new SqlConnection(strConnection);
+                    cnTran = new MySqlConnection(strConnection);
                     cnTran.Open();
 
-                    cmdImport = new SqlCommand(strQuery0, cnTran);
+                    cmdImport = new MySqlCommand(strQuery0, cnTran);
                     cmdImport.Parameters.AddWithValue("@sImportTransId", strImportTransId);
                     cmdImport.Parameters.AddWithValue("@nUserId", objUser.UserUniqueId);
                     cmdImport.CommandTimeout = 0;
@@ -638,7 +632,7 @@ namespace LORVETRO.IPOBL
 
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strQuery;
-                    dApNSEOFSImport = new SqlDataAdapter(cmdImport);
+                    dApNSEOFSImport = new MySqlDataAdapter(cmdImport);
                     dApNSEOFSImport.Fill(dsResult);
                 }
                 catch (Exception ex)

@@ -31,5 +31,13 @@ namespace LORVETRO.GenericBL
                     return false;
             return true;
         }
+
+        /// <summary>
+        /// True when the amount has no more decimals than allowed (the same check as IPOCommonMethods.IsDecimalDigits)
+        /// </summary>
+        public static bool IsDecimalDigits(double dblAmount, int intNoOfDecimals)
+        {
+            return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
+        }
     }
 }

@@ -4,11 +4,9 @@ using System.Web.SessionState;
 using System.Security.Cryptography;
 
 using LORVETRO.GenericBL;
-using LORVETRO.GenericDBManipulation;
 using LORVETRO.UserBL;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Text;
-using RestDataContracts;
 
 namespace LORVETRO.IPOBL
 {
@@ -298,59 +296,57 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                SqlBulkCopy objSQLBulkCopy = new SqlBulkCopy(strConnection);
-                objSQLBulkCopy.DestinationTableName = "dbo.tbl_IPOBulkPINSEImportTranstions";
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSQLBulkCopy.DestinationTableName = "tbl_IPOBulkPINSEImportTranstions";
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
 
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarketType, DBColMarketType));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBuySell, DBColBuySell));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSeries, DBColSeries));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBeneficiaryId, DBColBeneficiaryId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryId, DBColDepositoryId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPrice, DBColPrice));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColInvestorCategory, DBColInvestorCategory));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColQty, DBColQty));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMargin, DBColMargin));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPAN, DBColPAN));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeNo, DBColChequeNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryName, DBColDepositoryName));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOrderNo, DBColOrderNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorCode, DBColErrorCode));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColActionType, DBColActionType));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColUserId, DBColUserId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColRemarks, DBColRemarks));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColMarketType), DBColMarketType));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBuySell), DBColBuySell));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSeries), DBColSeries));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBeneficiaryId), DBColBeneficiaryId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColDepositoryId), DBColDepositoryId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColPrice), DBColPrice));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColInvestorCategory), DBColInvestorCategory));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColQty), DBColQty));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColMargin), DBColMargin));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColPAN), DBColPAN));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColChequeNo), DBColChequeNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColDepositoryName), DBColDepositoryName));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColOrderNo), DBColOrderNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorCode), DBColErrorCode));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColActionType), DBColActionType));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColUserId), DBColUserId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColRemarks), DBColRemarks));
 
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.BatchSize = 5000;
                 objSQLBulkCopy.WriteToServer(dtBulkImport);
-                objSQLBulkCopy.Close();
                 objSQLBulkCopy = null;
 
-                SqlConnection connImport = null;
-                SqlCommand cmdImport = null;
-                SqlDataAdapter sdaImport = null;
+                MySqlConnection connImport = null;
+                MySqlCommand cmdImport = null;
+                MySqlDataAdapter sdaImport = null;
 
                 try
                 {
                     string strImportQry = "";
-                    strImportQry += "Exec stp_IPOImportPINSETranstions ";
-                    strImportQry += "@ImportTransId, @EnteredBy, @FailSuBid";
-                    connImport = new SqlConnection(strConnection);
+                    strImportQry += "CALL stp_IPOImportPINSETranstions(";
+                    strImportQry += "@ImportTransId, @EnteredBy, @FailSuBid)";
+                    connImport = new MySqlConnection(strConnection);
                     connImport.Open();
-                    cmdImport = new SqlCommand(strImportQry, connImport);
+                    cmdImport = new MySqlCommand(strImportQry, connImport);
                     cmdImport.Parameters.AddWithValue("@ImportTransId", strImportTransID);
                     cmdImport.Parameters.AddWithValue("@EnteredBy", objUser.UserUniqueId);
                     cmdImport.Parameters.AddWithValue("@FailSuBid", iFailSuBid);
                     cmdImport.CommandTimeout = 0;
                     cmdImport.ExecuteNonQuery();
 
-                    strImportQry = "Exec stp_IPOGetPIImportTransErrorLogs @ImportTransId, @EnteredBy";
+                    strImportQry = "CALL stp_IPOGetPIImportTransErrorLogs(@ImportTransId, @EnteredBy)";
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strImportQry;
-                    sdaImport = new SqlDataAdapter(cmdImport);
+                    sdaImport = new MySqlDataAdapter(cmdImport);
                     sdaImport.Fill(dsTable);
                 }
                 catch (Exception ex)
@@ -481,56 +477,54 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                SqlBulkCopy objSQLBulkCopy = new SqlBulkCopy(strConnection);
-                objSQLBulkCopy.DestinationTableName = "dbo.tbl_IPOBulkNSEImportTranstions";
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSQLBulkCopy.DestinationTableName = "tbl_IPOBulkNSEImportTranstions";
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
 
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarketType, DBColMarketType));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBuySell, DBColBuySell));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSeries, DBColSeries));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBeneficiaryId, DBColBeneficiaryId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryId, DBColDepositoryId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPrice, DBColPrice));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColInvestorCategory, DBColInvestorCategory));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColQty, DBColQty));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMargin, DBColMargin));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColPAN, DBColPAN));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColChequeNo, DBColChequeNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColDepositoryName, DBColDepositoryName));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOrderNo, DBColOrderNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorCode, DBColErrorCode));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColActionType, DBColActionType));                
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorText, DBColErrorText));                
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColMarketType), DBColMarketType));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBuySell), DBColBuySell));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSeries), DBColSeries));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBeneficiaryId), DBColBeneficiaryId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColDepositoryId), DBColDepositoryId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColPrice), DBColPrice));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColInvestorCategory), DBColInvestorCategory));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColQty), DBColQty));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColMargin), DBColMargin));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColPAN), DBColPAN));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColChequeNo), DBColChequeNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColDepositoryName), DBColDepositoryName));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColOrderNo), DBColOrderNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorCode), DBColErrorCode));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColActionType), DBColActionType));                
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorText), DBColErrorText));                
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.BatchSize = 5000;
                 objSQLBulkCopy.WriteToServer(dtBulkImport);
-                objSQLBulkCopy.Close();
                 objSQLBulkCopy = null;
 
-                SqlConnection connImport = null;
-                SqlCommand cmdImport = null;
-                SqlDataAdapter sdaImport = null;
+                MySqlConnection connImport = null;
+                MySqlCommand cmdImport = null;
+                MySqlDataAdapter sdaImport = null;
 
                 try
                 {
                     string strImportQry = "";
-                    strImportQry += "Exec stp_IPOImportNSETranstions ";
-                    strImportQry += "@ImportTransId, @EnteredBy";
-                    connImport = new SqlConnection(strConnection);
+                    strImportQry += "CALL stp_IPOImportNSETranstions(";
+                    strImportQry += "@ImportTransId, @EnteredBy)";
+                    connImport = new MySqlConnection(strConnection);
                     connImport.Open();
-                    cmdImport = new SqlCommand(strImportQry, connImport);
+                    cmdImport = new MySqlCommand(strImportQry, connImport);
                     cmdImport.Parameters.AddWithValue("@ImportTransId", strImportTransID);
                     cmdImport.Parameters.AddWithValue("@EnteredBy", objUser.UserUniqueId);
                     cmdImport.CommandTimeout = 0;
                     cmdImport.ExecuteNonQuery();
 
-                    strImportQry = "Exec stp_IPOGetImportTransErrorLogs @ImportTransId, @EnteredBy";
+                    strImportQry = "CALL stp_IPOGetImportTransErrorLogs(@ImportTransId, @EnteredBy)";
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strImportQry;
-                    sdaImport = new SqlDataAdapter(cmdImport);
+                    sdaImport = new MySqlDataAdapter(cmdImport);
                     sdaImport.Fill(dsTable);
                 }
                 catch (Exception ex)
@@ -1173,48 +1167,46 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                SqlBulkCopy objSQLBulkCopy = new SqlBulkCopy(strConnection);
-                objSQLBulkCopy.DestinationTableName = "dbo.tbl_OFSBulkNSEImportTranstions";
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBookType, DBColBookType));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBuySell, DBColBuySell));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSeries, DBColSeries));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOFSQty, DBColOFSQty));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOFSPrice, DBColOFSPrice));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProCli, DBColProCli));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColUCC, DBColUCC));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientCPCode, DBColClientCPCode));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBlockCollat, DBColBlockCollat));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColOrderNo, DBColOrderNo));
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorCode, DBColErrorCode));                
-                objSQLBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                objSQLBulkCopy.DestinationTableName = "tbl_OFSBulkNSEImportTranstions";
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBookType), DBColBookType));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBuySell), DBColBuySell));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSymbol), DBColSymbol));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColSeries), DBColSeries));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColOFSQty), DBColOFSQty));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColOFSPrice), DBColOFSPrice));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColProCli), DBColProCli));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColUCC), DBColUCC));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColClientCPCode), DBColClientCPCode));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBlockCollat), DBColBlockCollat));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColOrderNo), DBColOrderNo));
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorCode), DBColErrorCode));                
+                objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.BatchSize = 5000;
                 objSQLBulkCopy.WriteToServer(dtBulkImport);
-                objSQLBulkCopy.Close();
                 objSQLBulkCopy = null;
 
 
-                SqlConnection connImport = null;
-                SqlCommand cmdImport = null;
-                SqlDataAdapter sdaImport = null;
+                MySqlConnection connImport = null;
+                MySqlCommand cmdImport = null;
+                MySqlDataAdapter sdaImport = null;
 
                 try
                 {
-                    string strImportQry = "Exec stp_IPOImportOFSNSETranstions @ImportTransId, @EnteredBy";
-                    connImport = new SqlConnection(strConnection);
+                    string strImportQry = "CALL stp_IPOImportOFSNSETranstions(@ImportTransId, @EnteredBy)";
+                    connImport = new MySqlConnection(strConnection);
                     connImport.Open();
-                    cmdImport = new SqlCommand(strImportQry, connImport);
+                    cmdImport = new MySqlCommand(strImportQry, connImport);
                     cmdImport.Parameters.AddWithValue("@ImportTransId", strImportTransID);
                     cmdImport.Parameters.AddWithValue("@EnteredBy", objUser.UserUniqueId);
                     cmdImport.CommandTimeout = 0;
                     cmdImport.ExecuteNonQuery();
 
-                    strImportQry = "Exec stp_OFSGetImportTransErrorLogs @ImportTransId, @EnteredBy";
+                    strImportQry = "CALL stp_OFSGetImportTransErrorLogs(@ImportTransId, @EnteredBy)";
                     cmdImport.CommandType = CommandType.Text;
                     cmdImport.CommandText = strImportQry;
-                    sdaImport = new SqlDataAdapter(cmdImport);
+                    sdaImport = new MySqlDataAdapter(cmdImport);
                     sdaImport.Fill(dsTable);
                 }
                 catch (Exception ex)

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Text;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
@@ -166,42 +166,40 @@ namespace LORVETRO.IPOBL
             if (dtErrorData.Rows.Count > 0)
             {
 
-                SqlBulkCopy objBulkCopy = new SqlBulkCopy(strNetNetAdminConn);
-                objBulkCopy.DestinationTableName = "dbo.tbl_IPOBulkErrorCode";
+                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(new MySqlConnection(strNetNetAdminConn));
+                objBulkCopy.DestinationTableName = "tbl_IPOBulkErrorCode";
 
-                objBulkCopy.ColumnMappings.Add(0, 1);   // Error Code
-                objBulkCopy.ColumnMappings.Add(1, 2);   // Description
-                objBulkCopy.ColumnMappings.Add(2, 3);   // ExchangeID
-                objBulkCopy.ColumnMappings.Add(3, 4);   // TransactionID
-                objBulkCopy.ColumnMappings.Add(4, 5);   // Entered By
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(0, "sErrorCode"));   // Error Code
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(1, "sErrorDescp"));   // Description
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(2, "nExchangeID"));   // ExchangeID
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(3, "sTransactionId"));   // TransactionID
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(4, "sEnteredBy"));   // Entered By
 
                 // Transfer a batch of rows to the destination database
                 objBulkCopy.BulkCopyTimeout = 0;
-                objBulkCopy.BatchSize = 5000;
                 objBulkCopy.WriteToServer(dtErrorData);
 
-                objBulkCopy.Close();
                 objBulkCopy = null;
 
-                SqlConnection getConnection = null;
-                SqlCommand getCommand = null;
-                SqlDataAdapter getAdapter = null;
+                MySqlConnection getConnection = null;
+                MySqlCommand getCommand = null;
+                MySqlDataAdapter getAdapter = null;
                 try
                 {
                     string sql_cmd = string.Empty;
-                    sql_cmd = "Exec stp_IPOBulkUploadErrorCode @TransactionId, @EnteredBy";
-                    getConnection = new SqlConnection(strNetNetAdminConn);
+                    sql_cmd = "CALL stp_IPOBulkUploadErrorCode(@TransactionId, @EnteredBy)";
+                    getConnection = new MySqlConnection(strNetNetAdminConn);
                     getConnection.Open();
-                    getCommand = new SqlCommand(sql_cmd, getConnection);
+                    getCommand = new MySqlCommand(sql_cmd, getConnection);
                     getCommand.Parameters.AddWithValue("@TransactionId", strTransactionID ?? string.Empty);
                     getCommand.Parameters.AddWithValue("@EnteredBy", strEnteredBy ?? string.Empty);
                     getCommand.CommandTimeout = 0;
                     getCommand.ExecuteNonQuery();
 
-                    sql_cmd = "Exec stp_IPOGetErrorLogs @TransactionId, @EnteredBy";                   
+                    sql_cmd = "CALL stp_IPOGetErrorLogs(@TransactionId, @EnteredBy)";                   
                     getCommand.CommandType = CommandType.Text;
                     getCommand.CommandText = sql_cmd;
-                    getAdapter = new SqlDataAdapter(getCommand);
+                    getAdapter = new MySqlDataAdapter(getCommand);
                     getAdapter.Fill(ds);
                 }
                 catch (Exception e)
@@ -271,46 +269,44 @@ namespace LORVETRO.IPOBL
 
             if (dtLocationBankDetails.Rows.Count > 0)
             {
-                SqlBulkCopy objBulkCopy = new SqlBulkCopy(strWAConnection);
-                objBulkCopy.DestinationTableName = "dbo.tbl_WABulkLocationBankMapping";
+                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(new MySqlConnection(strWAConnection));
+                objBulkCopy.DestinationTableName = "tbl_WABulkLocationBankMapping";
 
-                objBulkCopy.ColumnMappings.Add(DBColTransactionId, DBColTransactionId);
-                objBulkCopy.ColumnMappings.Add(DBColsLocationBankCode, DBColsLocationBankCode);
-                objBulkCopy.ColumnMappings.Add(DBColsLocationCode, DBColsLocationCode);
-                objBulkCopy.ColumnMappings.Add(DBColsLocationBankMapping, DBColsLocationBankMapping);
-                objBulkCopy.ColumnMappings.Add(DBColsLocationBankStatus, DBColsLocationBankStatus);
-                objBulkCopy.ColumnMappings.Add(DBColEnteredBy, DBColEnteredBy);
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColTransactionId), DBColTransactionId));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColsLocationBankCode), DBColsLocationBankCode));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColsLocationCode), DBColsLocationCode));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColsLocationBankMapping), DBColsLocationBankMapping));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColsLocationBankStatus), DBColsLocationBankStatus));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
 
                 // Transfer a batch of rows to the destination database
                 objBulkCopy.BulkCopyTimeout = 0;
-                objBulkCopy.BatchSize = 5000;
                 objBulkCopy.WriteToServer(dtLocationBankDetails);
 
-                objBulkCopy.Close();
                 objBulkCopy = null;
 
-                SqlConnection getConnection = null;
-                SqlCommand getCommand = null;
-                SqlDataAdapter getAdapter = null;
+                MySqlConnection getConnection = null;
+                MySqlCommand getCommand = null;
+                MySqlDataAdapter getAdapter = null;
 
                 try
                 {
-                    string sql_cmd = "Exec stp_WAUploadLocationBankMapping @TransactionId, @UserId";
-                    getConnection = new SqlConnection(strWAConnection);
+                    string sql_cmd = "CALL stp_WAUploadLocationBankMapping(@TransactionId, @UserId)";
+                    getConnection = new MySqlConnection(strWAConnection);
                     getConnection.Open();
-                    getCommand = new SqlCommand(sql_cmd, getConnection);
+                    getCommand = new MySqlCommand(sql_cmd, getConnection);
                     getCommand.Parameters.AddWithValue("@TransactionId", strTransactionId ?? string.Empty);
                     getCommand.Parameters.AddWithValue("@UserId", ((BaseUser)objUser).UserId ?? string.Empty);
                     getCommand.CommandTimeout = 0;
                     getCommand.ExecuteNonQuery();
 
-                    sql_cmd = "Exec stp_WAGetMasterBankUploadErrorLogs @TransactionId, @EnteredBy";
+                    sql_cmd = "CALL stp_WAGetMasterBankUploadErrorLogs(@TransactionId, @EnteredBy)";
                     getCommand.CommandType = CommandType.Text;
                     getCommand.CommandText = sql_cmd;
                     getCommand.Parameters.Clear();
                     getCommand.Parameters.AddWithValue("@TransactionId", strTransactionId ?? string.Empty);
                     getCommand.Parameters.AddWithValue("@EnteredBy", strEnteredBy ?? string.Empty);
-                    getAdapter = new SqlDataAdapter(getCommand);
+                    getAdapter = new MySqlDataAdapter(getCommand);
                     getAdapter.Fill(ds);
                 }
                 catch (Exception e)
@@ -431,7 +427,7 @@ namespace LORVETRO.IPOBL
             string strErrorCode = drUploadDetails[1].ToString();
 
             //Validate Exchange ID
-            if (strExchange.Length == 0)
+            if (!GenericMethods.IsNumeric(strExchange.Trim()))
             {
                 sbErrorReport.Append("Exchange ID invalid");
                 validateDetails = false;
