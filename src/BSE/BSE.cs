@@ -562,7 +562,7 @@ namespace LORVETRO.IPOBL
             
             string strImportTransId = GenerateImportTransactionId(objUser);
 
-            CreateErrorLogTableBSEOFS();                       
+            CreateErrorLogTableOFS();                       
 
             for (int i = 0, iCount = dtDetails.Rows.Count; i < iCount; i++)
             {
