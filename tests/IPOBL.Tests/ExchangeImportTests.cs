@@ -22,6 +22,7 @@ namespace LORVETRO.IPOBL.Tests
         {
             IPO objIPO = IPOData.NewIPO(strCode);
             objIPO.ExchangeDetails = "1," + strCode + "#3," + strCode;
+            objIPO.ApplnNoDetails = "R,1000,1999";
             Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             FPOCategory objCategory = new FPOCategory(Db.Connection)
             {
@@ -65,7 +66,7 @@ namespace LORVETRO.IPOBL.Tests
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
             GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
             Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            return Convert.ToInt64(objPlaced.Messages[0].Split(' ').Last().Split('|')[0]);
+            return Convert.ToInt64(objPlaced.ResponseDataset.Tables[0].Rows[0]["nApplicationNo"]);
         }
 
         private static AdminUser Admin(string strAdminId)
