@@ -192,8 +192,8 @@ CREATE TABLE tblIPOImportErrorLog (
 DELIMITER //
 
 -- ---------------------------------------------------------------- exchange error codes (J45)
--- Adds (mode A or '') or edits (E) an error code of an exchange: 0 done; -1 the code exists already (add); -2 no such
--- exchange (add); 1 no such code (edit)
+-- Adds (mode A or '') or edits (E) an error code of an exchange: 0 done; -1 not added: the code exists already or there is
+-- no such exchange; 1 no such code (edit)
 CREATE OR REPLACE PROCEDURE stp_IPOInsertUpdateExchErrorCode(IN p_sExchange VARCHAR(10), IN p_sErrorCode VARCHAR(10),
     IN p_sErrorDescp VARCHAR(200), IN p_sMode VARCHAR(1))
 BEGIN
@@ -201,7 +201,7 @@ BEGIN
         IF EXISTS (SELECT 1 FROM tblIPOExchangeErrorCode WHERE nExchangeID = p_sExchange AND sErrorCode = TRIM(p_sErrorCode)) THEN
             SELECT -1 AS nResult;
         ELSEIF NOT EXISTS (SELECT 1 FROM tblIPOExchangeMaster WHERE nExchangeID = p_sExchange) THEN
-            SELECT -2 AS nResult;
+            SELECT -1 AS nResult;
         ELSE
             INSERT INTO tblIPOExchangeErrorCode (nExchangeID, sErrorCode, sErrorDescp) VALUES (p_sExchange, TRIM(p_sErrorCode), IFNULL(p_sErrorDescp, ''));
             SELECT 0 AS nResult;
