@@ -496,11 +496,13 @@ BEGIN
     FROM tblIPOImportErrorLog WHERE sImportTransId = p_sImportTransId AND sKind = 'PI' ORDER BY nLogId;
 END //
 
--- T0 summary; T1 the rows of a BSE OFS import that were not applied (Client/CP Code, OrderNo, ErrorMessage)
+-- T0 summary; T1 the rows of a BSE OFS import that were not applied, in the columns of its error table (Symbol,
+-- Client/CP Code, UCC, Quantity, Price, OrderNo, ErrorMessage)
 CREATE OR REPLACE PROCEDURE stp_OFSGetBSEImportTransErrorLogs(IN p_sImportTransId VARCHAR(60), IN p_nUserId VARCHAR(20))
 BEGIN
     CALL stp_IPOImportSummary(p_sImportTransId, 'OFS');
-    SELECT sClientCPCode AS `Client/CP Code`, sOrderNo AS OrderNo, sErrorMessage AS ErrorMessage
+    SELECT sSymbol AS Symbol, sClientCPCode AS `Client/CP Code`, sUCC AS UCC, sQty AS Quantity, sPrice AS Price, sOrderNo AS OrderNo,
+        sErrorMessage AS ErrorMessage
     FROM tblIPOImportErrorLog WHERE sImportTransId = p_sImportTransId AND sKind = 'OFS' ORDER BY nLogId;
 END //
 

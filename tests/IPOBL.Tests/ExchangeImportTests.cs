@@ -18,9 +18,10 @@ namespace LORVETRO.IPOBL.Tests
         private const string GROUP = "X9G";
 
         /// <summary>An offer (lot 50, Rs 90-95, retail) whose symbol is its code on both exchanges</summary>
-        private static void NewOffer(string strCode)
+        private static void NewOffer(string strCode, int nOfferType = 1)
         {
             IPO objIPO = IPOData.NewIPO(strCode);
+            objIPO.OfferType = nOfferType;
             objIPO.ExchangeDetails = "1," + strCode + "#3," + strCode;
             objIPO.ApplnNoDetails = "R,1000,1999";
             Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
@@ -43,7 +44,7 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>Places a new online bid of one line (price in paise) through Transaction and gives its application number</summary>
-        private static long PlaceBid(string strCode, string strClientId, int nExchange, long nQuantity, double dblPrice)
+        private static long PlaceBid(string strCode, string strClientId, int nExchange, long nQuantity, double dblPrice, int nOfferType = 1)
         {
             NewClient(strClientId);
             Transaction objBid = new Transaction(Db.Connection);
@@ -64,7 +65,7 @@ namespace LORVETRO.IPOBL.Tests
             objBid.TotalBids = 1;
             objBid.BestBid = 1;
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, nOfferType.ToString());
             Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
             return Convert.ToInt64(objPlaced.ResponseDataset.Tables[0].Rows[0]["nApplicationNo"]);
         }
@@ -141,6 +142,24 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { lSecond + "||Error Text not provided | " }, Errors(objResponse));
             Assert.Equal("4||X9B01|Beneficiary account not found", Bid("X9BSF", lFirst));
             Assert.Equal("1|||", Bid("X9BSF", lSecond));
+        }
+
+        [Fact]
+        public void BseOfsFileFindsTheBidsByUccAndReportsTheRefusedRows()
+        {
+            NewOffer("X9BOFS", (int)IPOEnums.enOfferType.OFS);
+            long lFirst = PlaceBid("X9BOFS", "X9C9", 3, 50, 9500, (int)IPOEnums.enOfferType.OFS);
+            long lSecond = PlaceBid("X9BOFS", "X9C10", 3, 50, 9500, (int)IPOEnums.enOfferType.OFS);
+
+            // symbol, category, client/CP code, UCC, custodian clearing code, quantity, price, margin, bid id, action code
+            GenericResponse objResponse = new BSE(Db.Connection).ImportTranstactionOFS(File(BSE.TotalColumnOFS_S, "X9BOFS|IND|CP9|BX9C9|CC|50|95.00|1|2025000301|N",
+                "X9BOFS|IND|CP9|BX9C99|CC|50|95.00|1|2025000302|N", "X9BOFS||CP9|BX9C10|CC|50|95.005|1|2025000303|N"), Admin("X9ADM13"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
+
+            Assert.Equal(new[] { "X9BOFS|BX9C10|2025000303|Category not provided | Price should have max 2 decimals | ",
+                "X9BOFS|BX9C99|2025000302|No bid of UCC BX9C99 for 50 at 95.00 found for the offer" },
+                objResponse.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["Symbol"] + "|" + dr["UCC"] + "|" + dr["OrderNo"] + "|" + dr["ErrorMessage"]));
+            Assert.Equal("2|2025000301||", Bid("X9BOFS", lFirst));
+            Assert.Equal("1|||", Bid("X9BOFS", lSecond));
         }
         #endregion
 
