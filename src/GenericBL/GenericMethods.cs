@@ -44,5 +44,13 @@ namespace LORVETRO.GenericBL
             using (System.IO.StreamReader srText = new System.IO.StreamReader(gzStream, System.Text.Encoding.UTF8))
                 return srText.ReadToEnd();
         }
+
+        /// <summary>
+        /// True when the amount has no more decimals than allowed (the same check as IPOCommonMethods.IsDecimalDigits)
+        /// </summary>
+        public static bool IsDecimalDigits(double dblAmount, int intNoOfDecimals)
+        {
+            return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.IO;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using MySqlConnector;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 
@@ -189,7 +189,7 @@ namespace LORVETRO.IPOBL
                     if (_NSEChequeNo == string.Empty)
                     {
                         swFail.WriteLine(dtDirectExport.Rows[i][DBColBondCode].ToString().Trim() + _seperator + _NSEAppNo + _seperator + dtDirectExport.Rows[i]["sUserId"].ToString().Trim() + _seperator + "Cheque No is blank");
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
 
                         iFailedCount = iFailedCount + 1;
                     }
@@ -329,7 +329,7 @@ namespace LORVETRO.IPOBL
                     if (_NSEChequeNo == string.Empty)
                     {
                         swFail.WriteLine(dtDirectExport.Rows[i][DBColBondCode].ToString().Trim() + strSeperator + _NSEAppNo + strSeperator + dtDirectExport.Rows[i]["sUserId"].ToString().Trim() + strSeperator + "Cheque No is blank");
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else
@@ -500,7 +500,7 @@ namespace LORVETRO.IPOBL
                     if (_BSEChequeNo == string.Empty)
                     {
                         swFail.WriteLine(dtDirectExport.Rows[i][DBColBondCode].ToString().Trim() + strSeperator + _BSEOrderType + strSeperator + dtDirectExport.Rows[i]["sUserId"].ToString().Trim() + strSeperator + "Cheque No is blank");
-                        bFailedRecordExists = false;
+                        bFailedRecordExists = true;
                         iFailedCount = iFailedCount + 1;
                     }
                     else
@@ -784,46 +784,44 @@ namespace LORVETRO.IPOBL
 
             if (dtInsertImportBondList.Rows.Count > 0)
             {
-                SqlBulkCopy objSQLCopy = new SqlBulkCopy(this.strConnection);
-                objSQLCopy.DestinationTableName = "dbo.tbl_BondBulkImportTranstions";
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColImportTransId, DBColImportTransId));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColApplicationNo, DBColApplicationNo));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBondName, DBColBondName));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColBondCode, DBColBondCode));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColStatus, DBColStatus));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColConfirmationNo, DBColConfirmationNo));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColRejectionRemark, DBColRejectionRemark));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColErrorText, DBColErrorText));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
-                objSQLCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSeriesId, DBColSeriesId));
+                MySqlBulkCopy objSQLCopy = new MySqlBulkCopy(new MySqlConnection(this.strConnection));
+                objSQLCopy.DestinationTableName = "tbl_BondBulkImportTranstions";
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColApplicationNo), DBColApplicationNo));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColBondName), DBColBondName));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColBondCode), DBColBondCode));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColStatus), DBColStatus));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColConfirmationNo), DBColConfirmationNo));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColRejectionRemark), DBColRejectionRemark));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColErrorText), DBColErrorText));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
+                objSQLCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtInsertImportBondList.Columns.IndexOf(DBColSeriesId), DBColSeriesId));
 
                 objSQLCopy.BulkCopyTimeout = 0;
-                objSQLCopy.BatchSize = 5000;
                 objSQLCopy.WriteToServer(dtInsertImportBondList);
-                objSQLCopy.Close();
                 objSQLCopy = null;
 
-                SqlConnection con = null;
-                SqlCommand objSQLCommand = null;
-                SqlDataAdapter objSQLDataAdapter = null;
+                MySqlConnection con = null;
+                MySqlCommand objSQLCommand = null;
+                MySqlDataAdapter objSQLDataAdapter = null;
                 try
                 {
-                    string strSQL = "Exec stp_BondImportTranstions @ImportTransId, @EnteredBy, @ExchangeId";
+                    string strSQL = "CALL stp_BondImportTranstions(@ImportTransId, @EnteredBy, @ExchangeId)";
 
-                    con = new SqlConnection(this.strConnection);
+                    con = new MySqlConnection(this.strConnection);
                     con.Open();
-                    objSQLCommand = new SqlCommand(strSQL, con);
+                    objSQLCommand = new MySqlCommand(strSQL, con);
                     objSQLCommand.Parameters.AddWithValue("@ImportTransId", strImportTransId);
                     objSQLCommand.Parameters.AddWithValue("@EnteredBy", objUser.UserUniqueId);
                     objSQLCommand.Parameters.AddWithValue("@ExchangeId", nExchangeId);
                     objSQLCommand.CommandTimeout = 0;
                     objSQLCommand.ExecuteNonQuery();
 
-                    strSQL = "Exec stp_BondGetImportTransErrorLogs @ImportTransId, @EnteredBy";
+                    strSQL = "CALL stp_BondGetImportTransErrorLogs(@ImportTransId, @EnteredBy)";
                     objSQLCommand.Parameters.RemoveAt("@ExchangeId");
                     objSQLCommand.CommandType = CommandType.Text;
                     objSQLCommand.CommandText = strSQL;
-                    objSQLDataAdapter = new SqlDataAdapter(objSQLCommand);
+                    objSQLDataAdapter = new MySqlDataAdapter(objSQLCommand);
                     objSQLDataAdapter.Fill(dsBondBatchResults);
 
                 }

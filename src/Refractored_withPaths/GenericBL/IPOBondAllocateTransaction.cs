@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using LORVETRO.GenericBL;

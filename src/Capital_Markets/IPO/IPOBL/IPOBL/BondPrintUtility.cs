@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using GenericDBManipulation;
+using LORVETRO.GenericDBManipulation;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 
@@ -80,7 +80,7 @@ namespace IPOBL
                 int iErrNo = 0;
                 string strErrMsg = "";
 
-                string strSQL = "Exec stp_GetBondDetails";
+                string strSQL = "CALL stp_GetBondDetails()";
 
                 DataTable dtBondDetails = new DataTable();
                 switch (intDBMethod)

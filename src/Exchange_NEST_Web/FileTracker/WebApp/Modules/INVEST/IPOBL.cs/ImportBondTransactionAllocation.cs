@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
@@ -104,52 +104,50 @@ namespace LORVETRO.IPOBL
 
             if (dtTable.Rows.Count > 0)
             {
-                SqlBulkCopy objBulkCopy = new SqlBulkCopy(strNetNetAdminConn);
-                objBulkCopy.DestinationTableName = "dbo.tbl_BondBulkImportTranstionAllocation";
+                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(new MySqlConnection(strNetNetAdminConn));
+                objBulkCopy.DestinationTableName = "tbl_BondBulkImportTranstionAllocation";
 
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 1));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 2));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 3));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 4));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 5));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(5, 6));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(6, 7));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(7, 8));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(8, 9));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(9, 10));
-                objBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(10, 11));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(0, dtTable.Columns[0].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(1, dtTable.Columns[1].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(2, dtTable.Columns[2].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(3, dtTable.Columns[3].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(4, dtTable.Columns[4].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(5, dtTable.Columns[5].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(6, dtTable.Columns[6].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(7, dtTable.Columns[7].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(8, dtTable.Columns[8].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(9, dtTable.Columns[9].ColumnName));
+                objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(10, dtTable.Columns[10].ColumnName));
 
                 objBulkCopy.BulkCopyTimeout = 0;
-                objBulkCopy.BatchSize = 5000;
                 objBulkCopy.WriteToServer(dtTable);
-                objBulkCopy.Close();
                 objBulkCopy = null;
 
-                SqlConnection sqlCon = null;
-                SqlCommand sqlCmd = null;
-                SqlDataAdapter sqlAdp = null;
+                MySqlConnection sqlCon = null;
+                MySqlCommand sqlCmd = null;
+                MySqlDataAdapter sqlAdp = null;
 
                 try
                 {
                     string strSqlQry = string.Empty;
-                    strSqlQry = "Exec stp_BondBulkUploadTransAllocation @TransactionId, @EnteredBy";
+                    strSqlQry = "CALL stp_BondBulkUploadTransAllocation(@TransactionId, @EnteredBy)";
 
-                    sqlCon = new SqlConnection(strNetNetAdminConn);
+                    sqlCon = new MySqlConnection(strNetNetAdminConn);
                     sqlCon.Open();
 
-                    sqlCmd = new SqlCommand(strSqlQry, sqlCon);
+                    sqlCmd = new MySqlCommand(strSqlQry, sqlCon);
                     sqlCmd.CommandTimeout = 0;
                     sqlCmd.Parameters.AddWithValue("@TransactionId", (object)strTransactionID ?? DBNull.Value);
                     sqlCmd.Parameters.AddWithValue("@EnteredBy", (object)strEnteredBy ?? DBNull.Value);
                     sqlCmd.ExecuteNonQuery();
 
                     #region Get Error Log Details if any
-                    strSqlQry = "Exec stp_BondGetAllocationErrorLogs @TransactionId, @EnteredBy";
+                    strSqlQry = "CALL stp_BondGetAllocationErrorLogs(@TransactionId, @EnteredBy)";
 
                     sqlCmd.CommandType = CommandType.Text;
                     sqlCmd.CommandText = strSqlQry;
 
-                    sqlAdp = new SqlDataAdapter(sqlCmd);
+                    sqlAdp = new MySqlDataAdapter(sqlCmd);
                     sqlAdp.Fill(dsResult);
                     #endregion
                 }
