@@ -10,7 +10,8 @@ namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
     /// Exchange export files and allotment (J39-J43): offers made through IPO and FPOCategory, bids placed through
-    /// Transaction.SaveTransaction, cheque details given through PGChequeUpdation. Codes EX..., clients EX...C n, group EXG.
+    /// Transaction.SaveTransaction, cheque details given through PGChequeUpdation, the exchanges' bid ids through the BSE and NSE
+    /// response-file imports. Codes EX..., clients EX...C n, group EXG.
     /// </summary>
     public class ExportTests
     {
@@ -94,6 +95,17 @@ namespace LORVETRO.IPOBL.Tests
             DataTable dt = new DataTable();
             using (MySqlConnector.MySqlConnection conn = new MySqlConnector.MySqlConnection(Db.Connection))
                 new MySqlConnector.MySqlDataAdapter(strSql, conn).Fill(dt);
+            return dt;
+        }
+
+        /// <summary>An exchange response file as the caller parses it: one column a field, the fields of a row separated by |</summary>
+        private static DataTable ResponseFile(int nColumns, params string[] arrRows)
+        {
+            DataTable dt = new DataTable();
+            for (int i = 0; i < nColumns; i++)
+                dt.Columns.Add("C" + i);
+            foreach (string strRow in arrRows)
+                dt.Rows.Add(strRow.Split('|'));
             return dt;
         }
 
@@ -247,14 +259,16 @@ namespace LORVETRO.IPOBL.Tests
         public void OFSAllotmentFileFindsTheBidByUCCAndBSEBidIdOrNSEOrderNo()
         {
             NewOffer("EXOFS", 3);
-            string[] arrBSE = Place("EXOFS", "EXOC1", 4221, 3, 100, 9500, "3");
-            string[] arrNSE = Place("EXOFS", "EXOC2", 4222, 1, 50, 9500, "3");
-            // the ids that the exchanges gave the bids (their response files are imported by the exchange-imports issue)
-            Db.Execute($"UPDATE tblIPOBidDetails SET sBidId = '2024000000000001' WHERE nTransactionNo = {arrBSE[1]};"
-                + $"UPDATE tblIPOBidDetails SET sBidId = '11000000000000002' WHERE nTransactionNo = {arrNSE[1]}");
+            Place("EXOFS", "EXOC1", 4221, 3, 100, 9500, "3");
+            Place("EXOFS", "EXOC2", 4222, 1, 50, 9500, "3");
+            // the exchanges' responses give the bids their BSE bid id and NSE order number
+            new BSE(Db.Connection).ImportTranstactionOFS(ResponseFile(BSE.TotalColumnOFS_S, "EXOFS|IND|CP1|UEXOC1|CC|100|95.00|1|2024000000000001|N"),
+                new AdminUser("EXOFSADM"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
+            new NSE(Db.Connection).ImportTranstactionOFS(ResponseFile(NSE.TotalColumnsOFSNewBid, "RL|B|EXOFS|EQ|50|95.00|CLI|UEXOC2|CP1|N|1100000000000002|"),
+                new AdminUser("EXOFSADM"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
 
             DataTable dtErrors = ImportExportAllocation.SaveOFSUploadedData(AllotmentFile("BSE,EXOFS,UEXOC1,2024000000000001,,30,95",
-                "NSE,EXOFS,UEXOC2,,11000000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("EXOFSADM"), "EXOFS").ResponseDataset.Tables[0];
+                "NSE,EXOFS,UEXOC2,,1100000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("EXOFSADM"), "EXOFS").ResponseDataset.Tables[0];
             Assert.Equal("UEXOC1|2024000000000009||Bid not found for the UCC, Bid Id / Order No and exchange", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
             Assert.Equal(new object[] { 30L, 50L }, Rows("SELECT nAllotedQty FROM tblIPOTransaction WHERE sIPOCode = 'EXOFS' ORDER BY nApplicationNo").Rows.Cast<DataRow>().Select(dr => dr[0]));
             Assert.Equal(5000000 - 285000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EXOC1", 7, GROUP));
