@@ -92,8 +92,7 @@ CREATE OR REPLACE VIEW vwIPOExportBid AS
            t.sDPId, t.sBeneficiaryId, t.sDPType, d.nQuantity, d.nPrice, IF(d.sBidCutOffFlag = 'Y', 2, 1) AS nBidType, d.sBidId,
            t.nMarginAmount, IFNULL(c.sDiscountFlag, '0') AS sDiscountFlag, IFNULL(c.nDiscount, 0) AS nAmtPayable, m.sPyableAmtFlag,
            t.nPaymentMode, IFNULL(t.sChequeNo, '') AS sChequeNo, t.sASBABankCode AS sBankName, t.sASBALocationCode AS sLocation,
-           t.sASBAAccountNumber AS sAccountNo, t.nRevisionNo, t.sBidStatus, t.nBidStatus, t.sExportStatus, t.dtBidDate,
-           t.sEnteredByClientId, t.sEnteredByGroupId
+           t.sASBAAccountNumber AS sAccountNo, t.nRevisionNo, t.sBidStatus, t.nBidStatus, t.sExportStatus, t.dtBidDate
     FROM tblIPOTransaction t
     JOIN tblIPOBidDetails d ON d.nTransactionNo = t.nTransactionNo
     JOIN tblIPOMaster m ON m.sIPOCode = t.sIPOCode
