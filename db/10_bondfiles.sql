@@ -200,14 +200,7 @@ BEGIN
     END IF;
 END //
 
--- The exchange's category code of a client type (its band without amount condition first): sExchangeCode.
--- The IPO exports (08_exports.sql) make the same procedure first; this one stands only where that file is not loaded
-CREATE PROCEDURE IF NOT EXISTS stp_IPOGetExchangeCode(IN p_sClientType VARCHAR(10), IN p_nExchange INT)
-BEGIN
-    SELECT sIPOExchCode AS sExchangeCode, sLabel, nCondition, nAmount FROM tblIPOClientTypeExchangeCode
-    WHERE sClientTypeCode = p_sClientType AND nExchangeID = p_nExchange AND sIPOExchCode <> ''
-    ORDER BY bCounter, nId;
-END //
+-- stp_IPOGetExchangeCode, the exchange's category code of a client type, is 08_exports.sql's
 
 -- The exchange's client category of a bond bid: the code that the bond's category maps the client type to at that exchange
 -- (exchange by name or id), else the bond code of the client type's band that the amount (rupees) falls in
