@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using LORVETRO.GenericBL;
 using LORVETRO.IPOBL;
+using LORVETRO.RMSComp;
 using MySqlConnector;
 
 namespace LORVETRO.IPOBL.Example
@@ -57,6 +58,55 @@ namespace LORVETRO.IPOBL.Example
             Show(objIPO.AddUpdateIPO(""));
             foreach (DataRow dr in IPO.ListIPOs(strIPOConnection, "", "", "-1", "", "", 0).ResponseDataset.Tables[0].Rows)
                 Console.WriteLine("  {0} {1} on {2}", dr["sIPOCode"], dr["sIPOName"], dr["sExchange"]);
+
+            Console.WriteLine("J15/J26/J29 a retail bid in ACME, blocked and released on the PowerGate ledger:");
+            Show(new FPOCategory(strIPOConnection)
+            {
+                OfferCode = "ACME", OfferCategory = 1, StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(3).AddHours(17), FloorPrice = 90,
+                CapPrice = 95, MaxAmt = 200000, MaxBidQtyLots = 4, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1,
+                BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
+            }.AddUpdateFPO("ACME"));
+            // Clients register and pay in through the web admin and PowerGate, outside this layer
+            using (MySqlConnection conn = new MySqlConnection(strConnection))
+            {
+                conn.Open();
+                new MySqlCommand("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode,"
+                    + " nProductAllowed) VALUES ('RAVI', 'G1', 'Ravi', 'Kumar', 'ABCPK1234F', 'NRAVI', 'BRAVI', 'IND', 4);"
+                    + " INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300100', '10000001', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = 'RAVI';"
+                    + " INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP1', 'RAVI', 'G1', 7, 5000000, 'DEP')", conn).ExecuteNonQuery();
+            }
+            Transaction objBid = new Transaction(strIPOConnection);
+            objBid.User.GetRegisteredClientDetails("RAVI", "G1", strIPOConnection, strIPOConnection);
+            objBid.User.IPOCategoryCode = 1;
+            objBid.User.DPId = "IN300100";
+            objBid.User.BeneficiaryId = "10000001";
+            objBid.IPOCode = "ACME";
+            objBid.BidMode = (int)IPOEnums.BidAction.Add;
+            objBid.BidType = 1;
+            objBid.PaymentMode = (int)IPOEnums.IPOPaymentMode.Online;
+            objBid.Exchange = 1;
+            objBid.BidEnteredByClientId = "RAVI";
+            objBid.BidEnteredByGroupId = "G1";
+            objBid.Quantity1 = 100;
+            objBid.Price1 = 9500;
+            objBid.BidIdCutOffFlag1 = "N";
+            objBid.TotalBids = objBid.BestBid = 1;
+            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = 950000;
+            Console.WriteLine("  balance before: {0} paise", new clsFundAllocation().ProductBalance(strIPOConnection, "RAVI", 7, "G1"));
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            Show(objPlaced);
+            Console.WriteLine("  balance after the bid: {0} paise", new clsFundAllocation().ProductBalance(strIPOConnection, "RAVI", 7, "G1"));
+            string strTransactionNo = System.Text.RegularExpressions.Regex.Match(string.Join(" ", objPlaced.Messages), @"\d+\|(\d+)").Groups[1].Value;
+            Show(Transaction.CancelTransaction(false, strTransactionNo, strIPOConnection, "RAVI", "G1"));
+            Console.WriteLine("  balance after the cancel: {0} paise", new clsFundAllocation().ProductBalance(strIPOConnection, "RAVI", 7, "G1"));
+
+            Console.WriteLine("J64 exchange gateway (the stand-in of stubs/ExchangeGateway):");
+            ExchangeGateway.Gateway.Start(ConfigManager.IPO_EXCHANGE_GATEWAY_URL, null);
+            IPOResponse objResponse;
+            string strToken, strStatus;
+            IPOCommonMethods.SendRequestToNodeRestAPI("authenticate", "", 0, out objResponse, out strToken);
+            IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out objResponse, out strStatus, strToken);
+            Console.WriteLine("  token {0}; exchange status {1} (4: NSE and BSE)", strToken == "" ? "refused" : "given", strStatus);
         }
 
         private static void Show(GenericResponse objResponse)
