@@ -34,5 +34,25 @@ namespace LORVETRO.GenericBL
         public static int OCRESTCALL_TIMEOUTVALUE { get { return Convert.ToInt32(GetSetting("OCRESTCALL_TIMEOUTVALUE", "30000")); } }
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
+
+        #region "Bulk bids"
+        /// <summary>
+        /// How a bulk bid is paid (its nPaymentMode): BROKER through the client's funds at the broker (PowerGate, online), CHEQUE, ASBA
+        /// </summary>
+        public enum PAYMENTMODE
+        {
+            BROKER = 1,
+            CHEQUE = 2,
+            ASBA = 3
+        }
+
+        /// <summary>
+        /// How a bid comes in: MANUAL = keyed in or uploaded by the back office, placed as a new bid (IPOEnums.BidAction.Add)
+        /// </summary>
+        public enum BID_MODE
+        {
+            MANUAL = 1
+        }
+        #endregion
     }
 }

@@ -31,5 +31,59 @@ namespace LORVETRO.GenericBL
                     return false;
             return true;
         }
+
+        #region "Bulk bids and exports"
+        /// <summary>
+        /// True when the text holds no pipe and (with strCheckComma "Y") no comma, so that it can stand in a separated file
+        /// </summary>
+        public static bool ContainPipeOrComma(string strValue, string strCheckComma)
+        {
+            string strText = strValue ?? string.Empty;
+            return !(strText.Contains("|") || (strCheckComma == "Y" && strText.Contains(",")));
+        }
+
+        /// <summary>
+        /// True when the text is a PAN: five letters, four digits, one letter
+        /// </summary>
+        public static bool IsValidPANFormat(string strPAN)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(strPAN ?? string.Empty, "^[A-Za-z]{5}[0-9]{4}[A-Za-z]$");
+        }
+
+        /// <summary>
+        /// True when the text is made of letters and digits only
+        /// </summary>
+        public static bool IsAlphaAndNumeric(string strValue)
+        {
+            if (string.IsNullOrEmpty(strValue))
+                return false;
+            foreach (char c in strValue)
+                if (!((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z')))
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// True when the text is a price: digits with at most one decimal point (a leading minus only when bAllowNegative)
+        /// </summary>
+        public static bool IsPrice(string strPrice, bool bAllowNegative)
+        {
+            string strPattern = bAllowNegative ? "^-?([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$" : "^([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$";
+            return System.Text.RegularExpressions.Regex.IsMatch(strPrice ?? string.Empty, strPattern);
+        }
+
+        /// <summary>
+        /// The text that the database's COMPRESS() packed: four bytes of length (low byte first), then a zlib stream
+        /// </summary>
+        public static string UnCompress(byte[] arrCompressed)
+        {
+            if (arrCompressed == null || arrCompressed.Length <= 6)
+                return string.Empty;
+            using (System.IO.MemoryStream msInput = new System.IO.MemoryStream(arrCompressed, 6, arrCompressed.Length - 6))
+            using (System.IO.Compression.DeflateStream dsInflate = new System.IO.Compression.DeflateStream(msInput, System.IO.Compression.CompressionMode.Decompress))
+            using (System.IO.StreamReader srText = new System.IO.StreamReader(dsInflate, System.Text.Encoding.UTF8))
+                return srText.ReadToEnd();
+        }
+        #endregion
     }
 }
