@@ -2552,6 +2552,8 @@ namespace LORVETRO.IPOBL
 
             try
             {
+                if (strQuantity2.Length == 0) strQuantity2 = "0";
+                if (strQuantity3.Length == 0) strQuantity3 = "0";
                 double dblBidValue1 = 0;
                 double dblBidValue2 = 0;
                 double dblBidValue3 = 0;

@@ -89,7 +89,7 @@ namespace LORVETRO.IPOBL
 
             GenericResponse Response = new GenericResponse();
             Database objDatabase = DatabaseFactory.CreateDatabase(strIPOConnection, true);
-            Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_IPOGetTransactionBookACKR", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupID, bClient, iOfferType, strExportStatus, 1 });
+            Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_IPOGetTransactionBookACKR", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupId, bClient, iOfferType, strExportStatus, 1 });
 
             Response.Messages = new List<string>();
             if (Response.ResponseDataset == null)
@@ -462,6 +462,7 @@ namespace LORVETRO.IPOBL
                     fi.WriteLine(strSaveLine);
 
                 }
+                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
@@ -483,7 +484,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
             try
             {
                 Database objDatabase = DatabaseFactory.CreateDatabase(strIPOConnection, true);
-                DbCommand dbCommand = objDatabase.GetStoredProcCommand("stp_OrderBookPrintUtilityExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupID, bClient, iOfferType, strExportStatus });
+                DbCommand dbCommand = objDatabase.GetStoredProcCommand("stp_OrderBookPrintUtilityExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupId, bClient, iOfferType, strExportStatus });
                 dbCommand.CommandTimeout = 0;
                 ResponseData.ResponseDataset = objDatabase.ExecuteDataSet(dbCommand);
 
@@ -518,7 +519,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
             try
             {
                 Database objDatabase = DatabaseFactory.CreateDatabase(strIPOConnection, true);
-                Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_OrderBookChequeExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupID, bClient, iOfferType, strExportStatus });
+                Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_OrderBookChequeExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupId, bClient, iOfferType, strExportStatus });
 
                 Response.Messages = new List<string>();
                 if (Response.ResponseDataset == null)
@@ -549,7 +550,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
             try
             {
                 Database objDatabase = DatabaseFactory.CreateDatabase(strIPOConnection, true);
-                Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_OrderBookBidDetailsExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupID, bClient, iOfferType, strExportStatus });
+                Response.ResponseDataset = objDatabase.ExecuteDataSet("stp_OrderBookBidDetailsExport", new object[] { strIPOCode, strExchange, strStatus, strFromDate, strToDate, bClientCategory, strUserID, strGroupID, intRetailClient, iSubBrokFlag, strSubBrokerId, strSubBrokerCode, strApplnNo, strClientId, strGroupId, bClient, iOfferType, strExportStatus });
 
                 Response.Messages = new List<string>();
                 if (Response.ResponseDataset == null)
@@ -742,6 +743,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                     fi.WriteLine(strSaveLine);
 
                 }
+                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
@@ -817,6 +819,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                      RefNo2 + strComma +
                      ExportStatus);
                 }
+                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
             }
@@ -963,6 +966,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                      strCurrentStatus);
 
                 }
+                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
