@@ -692,9 +692,9 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetDPIds(IN p_sDPType VARCHAR(10))
     WHERE IFNULL(p_sDPType, '') NOT IN ('NSDL', 'CDSL') OR IF(sDPId LIKE 'IN%', 'NSDL', 'CDSL') = p_sDPType
     GROUP BY sDPId ORDER BY sDPId //
 
--- The client types mapped to an offer, per application category
+-- The client types mapped to an offer, per application category (the bulk check reads the code as column 0)
 CREATE OR REPLACE PROCEDURE stp_IPOGetClientTypeForIPO(IN p_sIPOCode VARCHAR(15))
-    SELECT m.nAppCategoryCode, c.sClientTypeCode, c.sClientTypeName, m.sDefaultClientType
+    SELECT c.sClientTypeCode, m.nAppCategoryCode, c.sClientTypeName, m.sDefaultClientType
     FROM tblInstrClientType m JOIN tblIPOClientTypeMaster c ON FIND_IN_SET(c.sClientTypeCode, m.sClientTypeCode)
     WHERE m.sInstrType = 'IPO' AND m.sInstrCode = p_sIPOCode ORDER BY m.nAppCategoryCode, c.sClientTypeName //
 

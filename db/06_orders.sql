@@ -236,7 +236,8 @@ BEGIN
 END //
 
 -- The bank's cheque-printing instructions: one cheque an online (PowerGate) bid that has its cheque details (PG cheque
--- updation), in favour of the offer's escrow of the bid date, under the 18 filters of stp_IPOOrderBookFilter
+-- updation), in favour of the offer's escrow of the bid date, under the 18 filters of stp_IPOOrderBookFilter; commas in
+-- the texts become spaces, as the file is comma-separated
 CREATE OR REPLACE PROCEDURE stp_OrderBookChequeExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -246,15 +247,17 @@ BEGIN
         p_nCategory, p_nSubBrokFlag, p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, p_sClientId, p_sClientGroupId, p_bClient, p_nOfferType, p_sExportStatus);
     SELECT 'Y' AS ChequePrint, '' AS Blank1, v.sChequeAccountNo AS BeneficiaryAccountNumber,
            CAST(v.nBidAmountPaise / 100 AS DECIMAL(20,2)) AS InstrumentAmount,
-           IFNULL((SELECT cf.sFavouring FROM tblIPOChequeInFavour cf WHERE cf.sIPOCode = v.sIPOCode
-                   AND v.dtBidDateTime BETWEEN cf.dtStartDate AND cf.dtEndDate ORDER BY cf.dtStartDate DESC LIMIT 1), '') AS BeneficiaryName,
-           v.sChequeBankBranch1 AS DraweeLocation, v.sChequeBankBranch1 AS PrintLocation,
-           v.sClientName AS BeneAddress1, v.sAddress1 AS BeneAddress2, v.sAddress2 AS BeneAddress3, v.sAddress3 AS BeneAddress4, '' AS BeneAddress5,
+           REPLACE(IFNULL((SELECT cf.sFavouring FROM tblIPOChequeInFavour cf WHERE cf.sIPOCode = v.sIPOCode
+                   AND v.dtBidDateTime BETWEEN cf.dtStartDate AND cf.dtEndDate ORDER BY cf.dtStartDate DESC LIMIT 1), ''), ',', ' ') AS BeneficiaryName,
+           REPLACE(v.sChequeBankBranch1, ',', ' ') AS DraweeLocation, REPLACE(v.sChequeBankBranch1, ',', ' ') AS PrintLocation,
+           REPLACE(v.sClientName, ',', ' ') AS BeneAddress1, REPLACE(v.sAddress1, ',', ' ') AS BeneAddress2,
+           REPLACE(v.sAddress2, ',', ' ') AS BeneAddress3, REPLACE(v.sAddress3, ',', ' ') AS BeneAddress4, '' AS BeneAddress5,
            v.nTransactionNo AS InstructionReferenceNumber, v.nApplicationNo AS CustomerRefrenceNumer,
-           v.sIPOCode AS PaymentDetails1, v.sIPOName AS PaymentDetails2, v.nApplicationNo AS PaymentDetails3, v.ClientId AS PaymentDetails4,
+           v.sIPOCode AS PaymentDetails1, REPLACE(v.sIPOName, ',', ' ') AS PaymentDetails2, v.nApplicationNo AS PaymentDetails3, v.ClientId AS PaymentDetails4,
            v.GroupId AS PaymentDetails5, v.sPAN AS PaymentDetails6, v.sPGRefNo AS PaymentDetails7,
            v.sChequeNo AS ChequeNumber, DATE_FORMAT(v.dtChequeDate, '%d-%m-%Y') AS ChequeDate, '' AS Blank2, '' AS Blank3,
-           v.sChequeBankBranch AS BeneBankName, v.sChequeBankBranch1 AS BeneBankBranchName, v.sEmail AS BeneficiaryMailId,
+           REPLACE(v.sChequeBankBranch, ',', ' ') AS BeneBankName, REPLACE(v.sChequeBankBranch1, ',', ' ') AS BeneBankBranchName,
+           v.sEmail AS BeneficiaryMailId,
            v.sExportStatus AS ExportStatus
     FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
     WHERE v.nPaymentMode = 1 AND v.sChequeNo <> ''

@@ -960,8 +960,7 @@ namespace LORVETRO.IPOBL
                                 intCategory = 3;
                             else if (strIPOCategoryCode == "E")
                                 intCategory = 4;
-                            if (dvAppCategory.Count > 0)
-                                dvAppCategory.RowFilter = "nAppCategoryCode = " + intCategory;
+                            dvAppCategory.RowFilter = "nAppCategoryCode = " + intCategory;
                             if (dvAppCategory.ToTable().Rows.Count == 0)
                             {
                                 strBuilderErrorMessage.Append("Category Details not available for the IPO/FPO  | ");
@@ -1945,7 +1944,7 @@ namespace LORVETRO.IPOBL
                             }
                         }
 
-                        if (!bExtApplnFlag)
+                        if (!bExtApplnFlag && strApplicationNo.Length > 0)
                         {
                             strBuilderErrorMessage.Append("External Application number not allowed | ");
                             bValid = false;
@@ -2854,6 +2853,10 @@ namespace LORVETRO.IPOBL
                     }
                 }
                 objRes = SubmitOrder(strIPOCode, objIPO, objIPOsp);
+                strQuantity1 = drBulkRecord["Bid1Lots"].ToString().Trim().ToUpper();
+                strQuantity2 = drBulkRecord["Bid2Lots"].ToString().Trim().ToUpper();
+                strQuantity3 = drBulkRecord["Bid3Lots"].ToString().Trim().ToUpper();
+                strBidType = drBulkRecord["ApplnType"].ToString().Trim().ToUpper();
 
                 if (objRes.ResponseStatus)
                 {

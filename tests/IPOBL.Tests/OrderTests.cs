@@ -15,14 +15,17 @@ namespace LORVETRO.IPOBL.Tests
     {
         public const string Group = "G1";
 
-        /// <summary>An offer open today: lot 50 shares, retail band 90-95 with full margin, client type IND mapped</summary>
+        /// <summary>An offer open today: lot 50 shares; retail (at most 40 lots, Rs 2 lakh) and NIB, band 90-95 with full margin;
+        /// client type IND mapped</summary>
         public static void NewOffer(string strCode)
         {
             Assert.True(IPOData.NewIPO(strCode).AddUpdateIPO("").ResponseStatus);
-            Assert.True(new FPOCategory(Db.Connection) { OfferCode = strCode, OfferCategory = 1, StartDate = DateTime.Today.AddDays(-1),
-                EndDate = DateTime.Today.AddDays(5).AddHours(17), FloorPrice = 90, CapPrice = 95, MinAmt = 4500, MaxAmt = 200000, MaxBidQtyLots = 40,
-                MinMarginFlag = "1", MinMargin = 100, DiscountFlag = "0", BidModification = 1, BidPriceModification = 1, BidQtyModification = 1,
-                BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin" }.AddUpdateFPO(strCode).ResponseStatus);
+            foreach (int nCategory in new[] { 1, 2 })
+                Assert.True(new FPOCategory(Db.Connection) { OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1),
+                    EndDate = DateTime.Today.AddDays(5).AddHours(17), FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 0,
+                    MaxBidQtyLots = nCategory == 1 ? 40 : 0, MinMarginFlag = "1", MinMargin = 100, DiscountFlag = "0", BidModification = 1,
+                    BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A",
+                    Modifiedby = "admin" }.AddUpdateFPO(strCode).ResponseStatus);
             Assert.True(new ClientType(Db.Connection).SaveInstrTypeClientType(strCode, "IPO", "IND", "", 1, "", "", "A").ResponseStatus);
         }
 
@@ -50,24 +53,44 @@ namespace LORVETRO.IPOBL.Tests
             return new[] { objIPO, objSpIPO };
         }
 
-        /// <summary>Places an online bid of one line (lots of 50 shares at a price in rupees) for a registered client</summary>
-        public static GenericResponse PlaceBid(string strCode, string strClientId, long lLots, double dblPrice)
+        /// <summary>Places an online bid of one line (lots of 50 shares at a price in rupees) for a registered client, as the bid
+        /// screen does; the bid comes back with its application and transaction numbers</summary>
+        public static Transaction PlaceBid(string strCode, string strClientId, long lLots, double dblPrice, int nCategory = 1)
         {
-            Transaction objBid = new Transaction(Db.Connection) { IPOCode = strCode, BidMode = (int)IPOEnums.BidAction.Add, BidType = 1,
+            Transaction objBid = new Transaction(Db.Connection) { IPOCode = strCode, BidMode = (int)IPOEnums.BidAction.Add, BidType = 1, Exchange = 1,
                 PaymentMode = (int)IPOEnums.IPOPaymentMode.Online, BidEnteredByClientId = strClientId, BidEnteredByGroupId = Group };
             Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, Group, Db.Connection, Db.Connection, "").ResponseStatus);
             objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
             objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.User.IPOCategoryCode = 1;
+            objBid.User.IPOCategoryCode = nCategory;
+            SetLine(objBid, lLots, dblPrice);
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
+            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
+            objBid.TransactionNo = arrNos[1];
+            return objBid;
+        }
+
+        /// <summary>Modifies a placed bid to new lots and price, as the modification screen does</summary>
+        public static GenericResponse ModifyBid(Transaction objBid, long lLots, double dblPrice)
+        {
+            objBid.PreviousPaymentMode = objBid.PaymentMode;
+            objBid.PreviousPGRefNo = IPOTransaction.GetOrderBook(Db.Connection, objBid.IPOCode, "", "", "", "", objBid.ApplicationNo.ToString(), "", "", 1, "0", "")
+                .ResponseDataset.Tables[0].Rows[0]["sPGRefNo"].ToString();
+            objBid.PreviousMarginAmt = objBid.MarginAmount;
+            objBid.BidStatus = "P";
+            objBid.Revision = "N";
+            objBid.BidMode = (int)IPOEnums.BidAction.Update;
             SetLine(objBid, lLots, dblPrice);
             return objBid.SaveTransaction(false, false, "1");
         }
 
-        public static void SetLine(Transaction objBid, long lLots, double dblPrice)
+        private static void SetLine(Transaction objBid, long lLots, double dblPrice)
         {
             objBid.Quantity1 = lLots * 50;
             objBid.Price1 = dblPrice * 100;
-            objBid.PayableAmt1 = lLots * 50 * dblPrice;
+            objBid.BidIdCutOffFlag1 = "N";
             objBid.TotalBids = 1;
             objBid.BestBid = 1;
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = lLots * 50 * dblPrice * 100;
@@ -99,7 +122,7 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>The screen's look-ups that the bulk check reads: the offer's banks and categories, the DPs and client types</summary>
-        public static DataSet Lookups(IPO objIPO)
+        public static DataSet Lookups(string strCode, IPO objIPO)
         {
             DataSet dsLookups = new DataSet();
             DataTable dtBanks = objIPO.Bank.Copy();
@@ -113,7 +136,7 @@ namespace LORVETRO.IPOBL.Tests
             dtTypes.Columns.Add("sClientTypeCode");
             dtTypes.Rows.Add("IND");
             dsLookups.Tables.Add(dtTypes);
-            DataTable dtCategories = new IPODetails(Db.Connection).GetIPODetails(objIPO.IPOCode).ResponseDataset.Tables[0].Copy();
+            DataTable dtCategories = new IPODetails(Db.Connection).GetIPODetails(strCode).ResponseDataset.Tables[0].Copy();
             dtCategories.TableName = "AppCategry";
             dsLookups.Tables.Add(dtCategories);
             return dsLookups;
@@ -122,5 +145,174 @@ namespace LORVETRO.IPOBL.Tests
 
     public class OrderTests
     {
+        private static string Temp(string strName)
+        {
+            return Path.Combine(Path.GetTempPath(), "ipobl_orders_" + Guid.NewGuid().ToString("N") + "_" + strName);
+        }
+
+        private static string[] Cells(string strLine) { return strLine.Split(','); }
+
+        #region "Bulk bids (J33, J34)"
+        [Fact]
+        public void BulkFileIsSplitIntoGoodAndRefusedRows()
+        {
+            OrderData.NewOffer("BK8V");
+            OrderData.NewClient("O8V1", "OBKVA1001K", 10000000);
+            OrderData.NewClient("O8V2", "OBKVB1002K", 10000000);
+            IPO[] arrOffer = OrderData.Offer("BK8V");
+
+            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(
+                OrderData.BulkFile("o8v1,R,M,2,95", "O8NONE,R,M,1,95", "O8V2,R,M,41,95"), OrderData.Lookups("BK8V", arrOffer[0]), "BK8V", "1", true,
+                arrOffer[0], arrOffer[1], true);
+
+            Assert.Equal("O8V1", dsResult.Tables[0].Rows.Cast<DataRow>().Single()["ClientID"]);
+            Assert.Equal(new[] { "O8NONE|Invalid Client Id or Group Id | ", "O8V2|Qty1(Lot) should be less than or equal to the Max Qty(Lot) 40| " },
+                dsResult.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]));
+            Assert.Empty(dsResult.Tables[2].Rows);
+        }
+
+        [Fact]
+        public void ValidatedBulkBidsArePlacedWithTheirFundsBlocked()
+        {
+            OrderData.NewOffer("BK8S");
+            OrderData.NewClient("O8S1", "OBKSA1001K", 5000000);
+            OrderData.NewClient("O8S2", "OBKSB1002K", 5000000);
+            OrderData.NewClient("O8S3", "OBKSC1003K", 500000);
+            IPO[] arrOffer = OrderData.Offer("BK8S");
+            DataTable dtValid = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(
+                OrderData.BulkFile("O8S1,R,M,2,95", "O8S2,R,M,3,94", "O8S3,R,M,4,95"), OrderData.Lookups("BK8S", arrOffer[0]), "BK8S", "1", true,
+                arrOffer[0], arrOffer[1], true).Tables[0];
+            Assert.Equal(3, dtValid.Rows.Count);
+
+            DataSet dsSubmitted = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dtValid, "BK8S", arrOffer[0], arrOffer[1],
+                "ADM8", "ADMG", "1", true);
+
+            Assert.Equal(new[] { "O8S1", "O8S2" }, dsSubmitted.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["ClientID"].ToString()));
+            Assert.Equal("O8S3|Insufficient funds.", dsSubmitted.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]).Single());
+            Assert.Equal(5000000 - 950000, OrderData.Balance("O8S1"));
+            Assert.Equal(5000000 - 1410000, OrderData.Balance("O8S2"));
+            Assert.Equal(500000, OrderData.Balance("O8S3"));
+            DataTable dtBook = IPOTransaction.GetOrderBook(Db.Connection, "BK8S", "", "", "", "", "", "", "", 1, "0", "").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "O8S1|100|95.00|9500.00|ADM8", "O8S2|150|94.00|14100.00|ADM8" },
+                dtBook.Rows.Cast<DataRow>().Select(dr => dr["ClientId"] + "|" + dr["nQuantity1"] + "|" + dr["nPrice1"] + "|" + dr["nAmountToPay"] + "|"
+                    + dr["sEnteredByClientId"]).OrderBy(x => x));
+        }
+        #endregion
+
+        #region "Order books (J35)"
+        [Fact]
+        public void OrderBookShowsTheBidsWithTheirModificationAndHistory()
+        {
+            OrderData.NewOffer("OB8B");
+            OrderData.NewClient("O8B1", "OBKBA1001K", 5000000);
+            OrderData.NewClient("O8B2", "OBKBB1002K", 5000000);
+            Transaction objFirst = OrderData.PlaceBid("OB8B", "O8B1", 2, 95);
+            OrderData.PlaceBid("OB8B", "O8B2", 1, 92);
+            GenericResponse objModified = OrderData.ModifyBid(objFirst, 3, 94);
+            Assert.True(objModified.ResponseStatus, string.Join(";", objModified.Messages));
+
+            DataTable dtBook = IPOTransaction.GetOrderBook(Db.Connection, "OB8B", "", "", "", "", "", "", "", 1, "0", "").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "1000|O8B1|150|94.00|14100.00|Retail|ONLINE|NSE", "1001|O8B2|50|92.00|4600.00|Retail|ONLINE|NSE" },
+                dtBook.Rows.Cast<DataRow>().Select(dr => dr["nApplicationNo"] + "|" + dr["ClientId"] + "|" + dr["nQuantity1"] + "|" + dr["nPrice1"] + "|"
+                    + dr["nAmountToPay"] + "|" + dr["AppCategoryName"] + "|" + dr["sPaymentMode"] + "|" + dr["ExchangeName"]).OrderBy(x => x));
+            Assert.Equal("O8B2", IPOTransaction.GetOrderBook(Db.Connection, "OB8B", "", "", "", "", "", "O8B2", OrderData.Group, 1, "0", "")
+                .ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single()["ClientId"]);
+            Assert.Empty(IPOTransaction.GetOrderBook(Db.Connection, "OB8B", "3", "", "", "", "", "", "", 1, "0", "").ResponseDataset.Tables[0].Rows);
+
+            DataTable dtAck = IPOTransaction.GetOrderBook_AckRpt(Db.Connection, "OB8B", "", "", "", "", false, "ADM8", "ADMG", 0, 0, "", "", "", "O8B1",
+                OrderData.Group, false, 1, "").ResponseDataset.Tables[0];
+            Assert.Equal(1000L, Convert.ToInt64(dtAck.Rows.Cast<DataRow>().Single()["nApplicationNo"]));
+
+            DataTable dtHistory = IPOTransaction.GetOrderBookHistory(Db.Connection, "OB8B", "1000", "O8B1", OrderData.Group, 1).ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "A|0|9500.00", "M|1|14100.00" },
+                dtHistory.Rows.Cast<DataRow>().Select(dr => dr["sAction"] + "|" + dr["nRevisionNo"] + "|" + dr["nAmountToPay"]));
+            Assert.Empty(IPOTransaction.GetOrderBookHistory(Db.Connection, "OB8B", "1000", "O8B2", OrderData.Group, 1).ResponseDataset.Tables[0].Rows);
+        }
+
+        [Fact]
+        public void ApplicationsSharingAPANAreListedAndExported()
+        {
+            OrderData.NewOffer("OB8P");
+            OrderData.NewClient("O8P1", "OBKPD1234K", 5000000);
+            OrderData.NewClient("O8P2", "OBKPD1234K", 5000000);
+            OrderData.NewClient("O8P3", "OBKPE5678K", 5000000);
+            OrderData.PlaceBid("OB8P", "O8P1", 1, 95);
+            OrderData.PlaceBid("OB8P", "O8P2", 2, 95, 2);
+            OrderData.PlaceBid("OB8P", "O8P3", 1, 95);
+            IPOTransaction objTransaction = new IPOTransaction();
+
+            DataTable dtDuplicates = objTransaction.GetDuplicatePANDetails(Db.Connection, "OB8P", "", "").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "O8P1", "O8P2" }, dtDuplicates.Rows.Cast<DataRow>().Select(dr => dr["sLoginUserId"].ToString()));
+            Assert.Empty(objTransaction.GetDuplicatePANDetails(Db.Connection, "OB8P", "", "1001").ResponseDataset.Tables[0].Rows);
+            string strFile = Temp("pan.csv");
+            Assert.True(objTransaction.ExportDuplicatePANCSVFile(dtDuplicates, strFile).ResponseStatus);
+            Assert.Equal(new[] { "Walkin client,Group Id,Client Id,Application Number,Client Name,Current Status", "N,G1,O8P1,1000,Meera O8P1,Pending",
+                "N,G1,O8P2,2000,Meera O8P2,Pending" }, File.ReadAllLines(strFile));
+            File.Delete(strFile);
+        }
+        #endregion
+
+        #region "CSV exports (J36)"
+        [Fact]
+        public void PrintUtilityExportIsWrittenToTheGivenFile()
+        {
+            OrderData.NewOffer("EX8P");
+            OrderData.NewClient("O8E1", "OBKEA1001K", 5000000, "9820012345");
+            OrderData.PlaceBid("EX8P", "O8E1", 3, 95);
+            DataTable dtRows = IPOTransaction.GetDataForPrintUtilityCSV(Db.Connection, "EX8P", "", "", "", "", false, "ADM8", "ADMG", 0, 0, "", "", "", "", "",
+                false, 1, "").ResponseDataset.Tables[0];
+            string strFile = Temp("print.csv");
+
+            Assert.True(new IPOTransaction().ExportCSVFile(dtRows, strFile).ResponseStatus);
+
+            string[] arrLines = File.ReadAllLines(strFile);
+            File.Delete(strFile);
+            Assert.Equal(2, arrLines.Length);
+            string[] arrHeader = Cells(arrLines[0]);
+            string[] arrRow = Cells(arrLines[1]);
+            Assert.Equal(67, arrHeader.Length);
+            Assert.Equal(67, arrRow.Length);
+            Func<string, string> Cell = strColumn => arrRow[Array.IndexOf(arrHeader, strColumn)];
+            Assert.Equal(new[] { "1000", "Meera O8E1", "OBKEA1001K", "150", "One Hundred Fifty", "95.00", "Ninety Five", "Fourteen Thousand Two Hundred Fifty" },
+                new[] { "ApplicationNo", "FirstName", "PanNo1", "QuantityOpp1", "QuantityInWord1", "PriceOpp1", "PriceInWord1", "TotalAmount" }.Select(Cell));
+            Assert.Equal(new[] { "9820012345", "9820012345", "o8e1@mail.in", "Fort  Mumbai", "Pending" },
+                new[] { "ContactNo", "MobileNo", "EMailAddress", "Address1", "OrderStatus" }.Select(Cell));
+        }
+
+        [Fact]
+        public void ChequeAndVoucherExportsCarryTheChequesAndMargins()
+        {
+            OrderData.NewOffer("EX8C");
+            OrderData.NewClient("O8C1", "OBKCA1001K", 5000000);
+            OrderData.NewClient("O8C2", "OBKCB1002K", 5000000);
+            OrderData.PlaceBid("EX8C", "O8C1", 2, 95);
+            OrderData.PlaceBid("EX8C", "O8C2", 1, 90);
+            DataTable dtApplication = new DataTable();
+            foreach (string strColumn in new[] { "sIPOCode", "nApplicationNo", "sChequeNo" })
+                dtApplication.Columns.Add(strColumn);
+            dtApplication.Rows.Add("EX8C", "1000", "");
+            Assert.True(new PGChequeUpdation(Db.Connection).UpdatePGChequeDetails(PGChequeUpdation.CreateElementXML("PGCheque", dtApplication), "HDFC BANK",
+                "500101", "500199", "400240002", new DateTime(2025, 3, 15), "5010001", "Fort").ResponseStatus);
+            IPOTransaction objTransaction = new IPOTransaction();
+
+            string strCheques = Temp("cheques.csv");
+            Assert.True(objTransaction.ExportChequeCSVFile(IPOTransaction.GetDataForChequeExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADM8", "ADMG",
+                0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strCheques).ResponseStatus);
+            string[] arrCheques = File.ReadAllLines(strCheques);
+            Assert.Equal(2, arrCheques.Length);
+            Assert.Equal(new[] { "Y", "5010001", "9500.00", "IPO ESCROW", "Fort" }, Cells(arrCheques[1]).Take(6).Where((c, i) => i != 1));
+            Assert.Equal(new[] { "500101", "15/03/2025", "HDFC BANK" }, new[] { 21, 22, 25 }.Select(i => Cells(arrCheques[1])[i]));
+
+            string strVouchers = Temp("vouchers.csv");
+            Assert.True(objTransaction.ExportBidDetailsCSVFile(IPOTransaction.GetDataForBidDetailsExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADM8",
+                "ADMG", 0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strVouchers).ResponseStatus);
+            string[] arrVouchers = File.ReadAllLines(strVouchers);
+            Assert.Equal("Type(P),Bank Code,Date,Man V. no,Account Code,Amount,Chq. No,Narration,Micr Of Bank,Bank Ac Code of Client,ExportStatus", arrVouchers[0]);
+            Assert.Equal(new[] { "P,HDFC BANK," + DateTime.Today.ToString("yyyyMMdd") + ",0,O8C1,9500.00,500101,EX8C|1000|9500.00,0,0,N",
+                "P,," + DateTime.Today.ToString("yyyyMMdd") + ",0,O8C2,4500.00,,EX8C|1001|4500.00,0,0,N" }, arrVouchers.Skip(1));
+            File.Delete(strCheques);
+            File.Delete(strVouchers);
+        }
+        #endregion
     }
 }

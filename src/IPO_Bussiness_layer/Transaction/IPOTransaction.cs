@@ -462,7 +462,6 @@ namespace LORVETRO.IPOBL
                     fi.WriteLine(strSaveLine);
 
                 }
-                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
@@ -743,7 +742,6 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                     fi.WriteLine(strSaveLine);
 
                 }
-                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
@@ -819,7 +817,6 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                      RefNo2 + strComma +
                      ExportStatus);
                 }
-                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
             }
@@ -966,7 +963,6 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                      strCurrentStatus);
 
                 }
-                ResponseData.ResponseStatus = true;
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 fi.Close();
