@@ -96,29 +96,41 @@ namespace LORVETRO.IPOBL.Tests
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = lLots * 50 * dblPrice * 100;
         }
 
-        /// <summary>A bulk bid file of registered clients: "client,category,application type,lots,price" a row</summary>
+        private static readonly string[] arrFileColumns = { "GroupID", "ClientID", "DPID", "BeneficiaryId", "ClientType", "ClientName", "PAN", "Address",
+            "Broker", "SubBroker", "ExApplnNo", "IPOCategory", "ApplnType", "Bid1Lots", "Bid2Lots", "Bid3Lots", "Bid1Price", "Bid2Price", "Bid3Price", "ChequeNo",
+            "ChequeDate", "BankId", "MICRNo", "MappingType", "ASBALocationCode", "ASBABANKCode", "ASBABANKBranch", "AccountNumber" };
+
+        /// <summary>A bulk bid file of registered clients (group G1): "client,category,application type,lots,price" a row, then
+        /// optionally the cheque (number, date, bank, MICR) and ASBA fields (mapping type, location, bank, branch, account)</summary>
         public static DataTable BulkFile(params string[] arrRows)
         {
+            return File(arrRows.Select(strRow => "G1," + strRow.Split(',')[0] + ",,,,,,,,,," + string.Join(",", strRow.Split(',').Skip(1).Take(3)) + ",,,"
+                + strRow.Split(',')[4] + ",,," + string.Join(",", strRow.Split(',').Skip(5))).ToArray());
+        }
+
+        /// <summary>A bulk bid file with all its columns, comma-separated in the file's order</summary>
+        public static DataTable File(params string[] arrRows)
+        {
             DataTable dtFile = new DataTable();
-            foreach (string strColumn in new[] { "GroupID", "ClientID", "DPID", "BeneficiaryId", "ClientType", "ClientName", "PAN", "Address", "Broker",
-                "SubBroker", "ExApplnNo", "IPOCategory", "ApplnType", "Bid1Lots", "Bid2Lots", "Bid3Lots", "Bid1Price", "Bid2Price", "Bid3Price", "ChequeNo",
-                "ChequeDate", "BankId", "MICRNo", "MappingType", "ASBALocationCode", "ASBABANKCode", "ASBABANKBranch", "AccountNumber" })
+            foreach (string strColumn in arrFileColumns)
                 dtFile.Columns.Add(strColumn);
             foreach (string strRow in arrRows)
             {
                 string[] arrFields = strRow.Split(',');
-                DataRow dr = dtFile.NewRow();
-                foreach (DataColumn dc in dtFile.Columns)
-                    dr[dc] = string.Empty;
-                dr["GroupID"] = Group;
-                dr["ClientID"] = arrFields[0];
-                dr["IPOCategory"] = arrFields[1];
-                dr["ApplnType"] = arrFields[2];
-                dr["Bid1Lots"] = arrFields[3];
-                dr["Bid1Price"] = arrFields[4];
-                dtFile.Rows.Add(dr);
+                dtFile.Rows.Add(arrFileColumns.Select((c, i) => (object)(i < arrFields.Length ? arrFields[i] : string.Empty)).ToArray());
             }
             return dtFile;
+        }
+
+        /// <summary>The bids of an offer as the bid table holds them, by application number</summary>
+        public static DataTable Bids(string strCode)
+        {
+            using (MySqlConnector.MySqlConnection conn = new MySqlConnector.MySqlConnection(Db.Connection))
+            {
+                DataTable dtBids = new DataTable();
+                new MySqlConnector.MySqlDataAdapter("SELECT * FROM tblIPOTransaction WHERE sIPOCode = '" + strCode + "' ORDER BY nApplicationNo", conn).Fill(dtBids);
+                return dtBids;
+            }
         }
 
         /// <summary>The screen's look-ups that the bulk check reads: the offer's banks and categories, the DPs and client types</summary>
@@ -196,6 +208,59 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "O8S1|100|95.00|9500.00|ADM8", "O8S2|150|94.00|14100.00|ADM8" },
                 dtBook.Rows.Cast<DataRow>().Select(dr => dr["ClientId"] + "|" + dr["nQuantity1"] + "|" + dr["nPrice1"] + "|" + dr["nAmountToPay"] + "|"
                     + dr["sEnteredByClientId"]).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ChequeAndASBARowsAreCheckedForTheirPaymentDetailsAndPlacedWithThem()
+        {
+            OrderData.NewOffer("BK8M");
+            foreach (string strClient in new[] { "O8M1", "O8M2", "O8M3", "O8M4" })
+                OrderData.NewClient(strClient, "OBKM" + strClient.Substring(2) + "001K", 100000);
+            Db.Execute("INSERT INTO tblWALocationBankMapping VALUES ('O8BK', 'O8CY', 1, 1)");
+            IPO[] arrOffer = OrderData.Offer("BK8M");
+            DataSet dsLookups = OrderData.Lookups("BK8M", arrOffer[0]);
+
+            DataSet dsCheque = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(OrderData.BulkFile(
+                "O8M1,R,M,2,95,123456,15/03/2025,HDFC,400240002", "O8M2,R,M,1,95,12A4567,2025-03-15,AXIS,"), dsLookups, "BK8M", "2", true, arrOffer[0], arrOffer[1], true);
+            Assert.Equal("O8M2|Cheque No should be numeric | Cheque No should not be more than 6 digit | Cheque Date is not in DD/MM/YYYY format | Bank Id does not exist | ",
+                dsCheque.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]).Single());
+            DataSet dsASBA = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(OrderData.BulkFile(
+                "O8M3,R,M,1,94,,,,,1,O8CY,O8BK,Fort,50100200300", "O8M4,R,M,1,94,,,,,1,O8CY,HDFC,Fort,50100200400", "O8M4,R,M,1,94,123456,,,,1,O8CY,O8BK,,"),
+                dsLookups, "BK8M", "3", true, arrOffer[0], arrOffer[1], true);
+            Assert.Equal(new[] { "Either ASBA Bank Code or Location Code is Invalid | ",
+                "Cheque Details should be blank in case of Payment Gateway or ASBA as Payment Mode | Account Number is not provided| " },
+                dsASBA.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
+
+            Assert.Single(new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsCheque.Tables[0], "BK8M", arrOffer[0], arrOffer[1],
+                "ADM8", "ADMG", "2", true).Tables[0].Rows);
+            Assert.Single(new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsASBA.Tables[0], "BK8M", arrOffer[0], arrOffer[1],
+                "ADM8", "ADMG", "3", true).Tables[0].Rows);
+            DataTable dtBids = OrderData.Bids("BK8M");
+            Assert.Equal(new[] { "O8M1|2|123456|2025-03-15|HDFC||950000", "O8M3|3||||O8BK|470000" }, dtBids.Rows.Cast<DataRow>().Select(dr => dr["sClientId"] + "|"
+                + dr["nPaymentMode"] + "|" + dr["sChequeNo"] + "|" + (dr["dtChequeDate"] is DateTime ? ((DateTime)dr["dtChequeDate"]).ToString("yyyy-MM-dd") : "") + "|"
+                + dr["sChequeBankBranch"] + "|" + dr["sASBABankCode"] + "|" + dr["nBidAmount"]));
+            Assert.Equal(100000, OrderData.Balance("O8M1"));
+        }
+
+        [Fact]
+        public void WalkInRowsAreCheckedAndPlacedAsChequeBidsUnderTheirOwnNumbers()
+        {
+            OrderData.NewOffer("BK8W");
+            IPO[] arrOffer = OrderData.Offer("BK8W");
+            DataSet dsChecked = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(OrderData.File(
+                ",,IN300126,12345678,IND,Ravi Kumar,WALKA1234K,MG Road,,,80000001,R,M,1,,,95,,,222333,15/03/2025,HDFC,,,,,,",
+                ",,IN3001,12345678,IND,Ravi|Kumar,ABC12,MG Road,,,80000002,R,M,1,,,95,,,222334,15/03/2025,HDFC,,,,,,"),
+                OrderData.Lookups("BK8W", arrOffer[0]), "BK8W", "2", false, arrOffer[0], arrOffer[1], true);
+            Assert.Equal("DP Id should be of 8 characters | DP Id does not exist | Client Name should not contain pipe or comma | "
+                + "PAN should be alphanumeric and should contains 10 characters | ", dsChecked.Tables[1].Rows[0]["ErrorMessage"]);
+
+            DataSet dsSubmitted = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsChecked.Tables[0], "BK8W", arrOffer[0],
+                arrOffer[1], "ADM8", "ADMG", "2", false);
+
+            Assert.Equal("WALKA1234K", dsSubmitted.Tables[0].Rows.Cast<DataRow>().Single()["PAN"]);
+            DataRow drBid = OrderData.Bids("BK8W").Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { 80000001L, true, "RAVI KUMAR", "WALKA1234K", "IN300126", "12345678", 2, "222333" },
+                new[] { "nApplicationNo", "bManualClient", "sFName", "sPAN", "sDPId", "sBeneficiaryId", "nPaymentMode", "sChequeNo" }.Select(c => drBid[c]));
         }
         #endregion
 
