@@ -266,7 +266,7 @@ BEGIN
 END //
 
 -- The accounting vouchers of the bids, one a bid with a margin, under the 18 filters of stp_IPOOrderBookFilter: the bank
--- (cheque bank, else ASBA bank), bid date, client, margin (paise), cheque number and the narration "offer|application|paise"
+-- (cheque bank id, else its name, else the ASBA bank), bid date, client, margin (paise), cheque number and the narration "offer|application|paise"
 CREATE OR REPLACE PROCEDURE stp_OrderBookBidDetailsExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -274,7 +274,7 @@ CREATE OR REPLACE PROCEDURE stp_OrderBookBidDetailsExport(IN p_sIPOCode VARCHAR(
 BEGIN
     CALL stp_IPOOrderBookFilter(p_sIPOCode, p_sExchange, p_sStatus, p_sFromDate, p_sToDate, p_bClientCategory, p_sUserId, p_sGroupId,
         p_nCategory, p_nSubBrokFlag, p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, p_sClientId, p_sClientGroupId, p_bClient, p_nOfferType, p_sExportStatus);
-    SELECT IF(v.sChequeBankId <> '', v.sChequeBankId, v.sASBABankCode) AS sBankCode, DATE_FORMAT(v.dtBidDateTime, '%Y-%m-%d') AS sApplicationDate,
+    SELECT COALESCE(NULLIF(v.sChequeBankId, ''), NULLIF(v.sChequeBankBranch, ''), v.sASBABankCode) AS sBankCode, DATE_FORMAT(v.dtBidDateTime, '%Y-%m-%d') AS sApplicationDate,
            v.ClientId AS sClientId, v.nMarginPaise AS nMarginAmount, v.sChequeNo AS sChequeNumber,
            CONCAT(v.sIPOCode, '|', v.nApplicationNo, '|', v.nMarginPaise) AS sNarration, v.sExportStatus AS cBidDetailsExportStatus
     FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
