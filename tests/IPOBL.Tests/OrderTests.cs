@@ -173,14 +173,16 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewClient("O8V2", "OBKVB1002K", 10000000);
             IPO[] arrOffer = OrderData.Offer("BK8V");
 
-            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(
-                OrderData.BulkFile("o8v1,R,M,2,95", "O8NONE,R,M,1,95", "O8V2,R,M,41,95"), OrderData.Lookups("BK8V", arrOffer[0]), "BK8V", "1", true,
-                arrOffer[0], arrOffer[1], true);
+            IPOBulkOrderEntry objBulk = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection);
+            DataSet dsResult = objBulk.ValidateBulkOrder(OrderData.BulkFile("o8v1,R,M,2,95", "O8NONE,R,M,1,95", "O8V2,R,M,41,95"),
+                OrderData.Lookups("BK8V", arrOffer[0]), "BK8V", "1", true, arrOffer[0], arrOffer[1], true);
 
             Assert.Equal("O8V1", dsResult.Tables[0].Rows.Cast<DataRow>().Single()["ClientID"]);
             Assert.Equal(new[] { "O8NONE|Invalid Client Id or Group Id | ", "O8V2|Qty1(Lot) should be less than or equal to the Max Qty(Lot) 40| " },
                 dsResult.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]));
             Assert.Empty(dsResult.Tables[2].Rows);
+            Assert.True(objBulk.ValidateClientId("O8V2", OrderData.Group));
+            Assert.False(objBulk.ValidateClientId("O8NONE", OrderData.Group));
         }
 
         [Fact]
