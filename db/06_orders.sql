@@ -2,11 +2,11 @@
 -- (IPOTransaction, J35, J36); the ASBA bank and location check of the bulk bids (IPOBulkOrderEntry, J33, J34).
 -- Reads the bid table of 02_users.sql as 05_bids.sql extends it (amounts and prices in paise); the order books show rupees.
 
--- The client's contacts, as the application forms print them (plain text; the export hands them out COMPRESS()ed)
+-- The client's mobile number and e-mail address, GZip-compressed as the back office keeps them (as 09_bonds.sql has them;
+-- the application forms print them through GenericMethods.UnCompress)
 ALTER TABLE tblWAClientMaster
-    ADD COLUMN IF NOT EXISTS sEmail    VARCHAR(100) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS sMobileNo VARCHAR(20)  NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS sTelNo    VARCHAR(20)  NOT NULL DEFAULT '';
+    ADD COLUMN IF NOT EXISTS bMobileNo VARBINARY(500) NULL,
+    ADD COLUMN IF NOT EXISTS bEmailId  VARBINARY(500) NULL;
 
 -- One row an application: the offer, the bid with its three lines, the client, the payment. Prices and amounts in rupees
 -- under the order book's names; the export procedures read the paise columns (nMarginPaise, nBidAmountPaise...)
@@ -33,7 +33,7 @@ SELECT t.nTransactionNo, t.sIPOCode, m.sIPOName, m.nOfferType, ot.sOfferTypeName
        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName, IF(t.sPAN = '', IFNULL(c.sPAN, ''), t.sPAN) AS sPAN,
        t.sBrokerCode, t.sSubBrokerCode, t.sBranchCode, IF(t.sAddress1 = '', IFNULL(c.sAddress1, ''), t.sAddress1) AS sAddress1,
        IFNULL(c.sAddress2, '') AS sAddress2, IFNULL(c.sAddress3, '') AS sAddress3,
-       IFNULL(c.sEmail, '') AS sEmail, IFNULL(c.sMobileNo, '') AS sMobileNo, IFNULL(c.sTelNo, '') AS sTelNo,
+       NULLIF(c.bMobileNo, '') AS bMobileNo, NULLIF(c.bEmailId, '') AS bEmailId,
        t.sEnteredByClientId, t.sEnteredByGroupId, t.sExportStatus, t.sPGRefNo, t.nMarginAmount AS nMarginPaise, t.nBidAmount AS nBidAmountPaise,
        t.nAmountToPay AS nAmountToPayPaise, IFNULL(t.sChequeNo, '') AS sChequeNo, IFNULL(t.sChequeBankId, '') AS sChequeBankId,
        IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch, IFNULL(t.sChequeBankBranch1, '') AS sChequeBankBranch1, t.dtChequeDate,
@@ -197,7 +197,7 @@ END //
 -- ---------------------------------------------------------------- CSV exports (J36)
 
 -- The application-form rows of the print utility, one an application under the 18 filters of stp_IPOOrderBookFilter.
--- Quantities in shares, prices and amounts in rupees (in figures and in words); the contacts COMPRESS()ed
+-- Quantities in shares, prices and amounts in rupees (in figures and in words); mobile and e-mail as kept (compressed)
 CREATE OR REPLACE PROCEDURE stp_OrderBookPrintUtilityExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -221,12 +221,12 @@ BEGIN
            IF(v.nPaymentMode = 2, 'Y', 'N') AS IsPaidByCheque, 'N' AS IsPaidByDD,
            TRIM(BOTH ' ' FROM CONCAT(v.sChequeBankBranch, ' ', v.sChequeBankBranch1)) AS BankAndBranch, '' AS NameOfFatherOrHusband,
            v.sAddress1 AS Address1, v.sAddress2 AS Address2, v.sAddress3 AS Address3, '' AS Address4,
-           NULLIF(COMPRESS(v.sMobileNo), '') AS ContactNo, '' AS City, '' AS PinCode, NULLIF(COMPRESS(v.sEmail), '') AS EMailAddress,
+           v.bMobileNo AS ContactNo, '' AS City, '' AS PinCode, v.bEmailId AS EMailAddress,
            v.nTransactionNo AS TransactionNo, CASE v.nBidType WHEN 2 THEN 'C' WHEN 3 THEN 'P' ELSE 'M' END AS BidType,
            v.sBrokerCode AS BrokerCode, v.sSubBrokerCode AS SubBrokerCode, '' AS SubBrokerName, v.sBranchCode AS BranchCode, '' AS BranchName,
            v.sChequeNo AS ChequeNo, IFNULL(DATE_FORMAT(v.dtChequeDate, '%d/%m/%Y'), '') AS ChequeDate, v.ClientId AS ClientCode,
-           NULLIF(COMPRESS(v.sMobileNo), '') AS MobileNo, v.sClientTypeCode AS OtherClientTypeCode, v.sClientTypeName AS OtherClientType,
-           IFNULL(v.AppCategoryName, '') AS ClientIPOCategory, NULLIF(COMPRESS(v.sTelNo), '') AS TelNo, '' AS FaxNo,
+           v.bMobileNo AS MobileNo, v.sClientTypeCode AS OtherClientTypeCode, v.sClientTypeName AS OtherClientType,
+           IFNULL(v.AppCategoryName, '') AS ClientIPOCategory, NULL AS TelNo, '' AS FaxNo,
            v.sBidId1 AS Bid1ConfirmationNumber, v.sBidId2 AS Bid2ConfirmationNumber, v.sBidId3 AS Bid3ConfirmationNumber,
            v.sExportStatus AS ExportStatus, IFNULL(v.sBidStatusDesc, '') AS OrderStatus,
            IF(v.nPaymentMode = 3, v.sASBABankCode, '') AS ASBA, IF(v.nPaymentMode = 3, v.sASBAAccountNumber, '') AS `ASBA Bank Acc`
@@ -257,7 +257,7 @@ BEGIN
            v.GroupId AS PaymentDetails5, v.sPAN AS PaymentDetails6, v.sPGRefNo AS PaymentDetails7,
            v.sChequeNo AS ChequeNumber, DATE_FORMAT(v.dtChequeDate, '%d-%m-%Y') AS ChequeDate, '' AS Blank2, '' AS Blank3,
            REPLACE(v.sChequeBankBranch, ',', ' ') AS BeneBankName, REPLACE(v.sChequeBankBranch1, ',', ' ') AS BeneBankBranchName,
-           v.sEmail AS BeneficiaryMailId,
+           '' AS BeneficiaryMailId,
            v.sExportStatus AS ExportStatus
     FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
     WHERE v.nPaymentMode = 1 AND v.sChequeNo <> ''

@@ -32,10 +32,23 @@ namespace LORVETRO.IPOBL.Tests
         /// <summary>A registered client of group G1 with its default DP account and IPO funds (paise)</summary>
         public static void NewClient(string strClientId, string strPAN, long lPaise, string strMobile = "")
         {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, nProductAllowed, sAddress1, sMobileNo, sEmail)"
-                + $" VALUES ('{strClientId}', '{Group}', 'Meera', '{strClientId}', '{strPAN}', 'IND', 4, 'Fort, Mumbai', '{strMobile}', '{strClientId.ToLower()}@mail.in');"
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, nProductAllowed, sAddress1, bMobileNo, bEmailId)"
+                + $" VALUES ('{strClientId}', '{Group}', 'Meera', '{strClientId}', '{strPAN}', 'IND', 4, 'Fort, Mumbai', {Packed(strMobile)}, {Packed(strClientId.ToLower() + "@mail.in")});"
                 + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300126', '1{strPAN.Substring(5, 4)}0008', 1, 'HDFC DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}';"
                 + $"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{Group}', 7, {lPaise}, 'DEP')");
+        }
+
+        /// <summary>A contact as the client record keeps it: GZip-compressed, as an SQL literal (NULL when empty)</summary>
+        private static string Packed(string strText)
+        {
+            if (strText.Length == 0)
+                return "NULL";
+            using (MemoryStream ms = new MemoryStream())
+            {
+                using (System.IO.Compression.GZipStream gz = new System.IO.Compression.GZipStream(ms, System.IO.Compression.CompressionMode.Compress))
+                    gz.Write(System.Text.Encoding.UTF8.GetBytes(strText), 0, strText.Length);
+                return "X'" + BitConverter.ToString(ms.ToArray()).Replace("-", "") + "'";
+            }
         }
 
         public static double Balance(string strClientId)
