@@ -45,6 +45,14 @@ namespace LORVETRO.GenericBL
                 return srText.ReadToEnd();
         }
 
+        /// <summary>
+        /// True when the amount has no more decimals than allowed (the same check as IPOCommonMethods.IsDecimalDigits)
+        /// </summary>
+        public static bool IsDecimalDigits(double dblAmount, int intNoOfDecimals)
+        {
+            return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
+        }
+
         #region "Bulk bids and exports"
         /// <summary>
         /// True when the text holds no pipe and (with strCheckComma "Y") no comma, so that it can stand in a separated file
