@@ -8,8 +8,8 @@ using Xunit;
 namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
-    /// Offers and client types mapped through their jobs, bids placed through Transaction; clients, their DP accounts and
-    /// funds (which no job of this layer makes) written straight in. Clients sit in group G1, the group of the offers' range R
+    /// Offers, client types and ASBA bank mappings made through their jobs, bids placed through Transaction; clients, their DP
+    /// accounts and funds (which no job of this layer makes) written straight in. Clients sit in group G1, the group of the offers' range R
     /// </summary>
     internal static class OrderData
     {
@@ -231,7 +231,12 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewOffer("BK8M");
             foreach (string strClient in new[] { "O8M1", "O8M2", "O8M3", "O8M4" })
                 OrderData.NewClient(strClient, "OBKM" + strClient.Substring(2) + "001K", 100000);
-            Db.Execute("INSERT INTO tblWALocationBankMapping VALUES ('O8BK', 'O8CY', 1, 1)");
+            Db.Execute("INSERT IGNORE INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
+            DataTable dtMapping = new DataTable();
+            foreach (string strColumn in new[] { "City Code", "Bank Code", "Mapping Type", "Status" })
+                dtMapping.Columns.Add(strColumn);
+            dtMapping.Rows.Add("DEL", "KKBK", "1", "1");
+            Assert.True(ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtMapping, new UserBL.AdminUser("ADM8")).ResponseStatus);
             IPO[] arrOffer = OrderData.Offer("BK8M");
             DataSet dsLookups = OrderData.Lookups("BK8M", arrOffer[0]);
 
@@ -240,7 +245,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("O8M2|Cheque No should be numeric | Cheque No should not be more than 6 digit | Cheque Date is not in DD/MM/YYYY format | Bank Id does not exist | ",
                 dsCheque.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]).Single());
             DataSet dsASBA = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(OrderData.BulkFile(
-                "O8M3,R,M,1,94,,,,,1,O8CY,O8BK,Fort,50100200300", "O8M4,R,M,1,94,,,,,1,O8CY,HDFC,Fort,50100200400", "O8M4,R,M,1,94,123456,,,,1,O8CY,O8BK,,"),
+                "O8M3,R,M,1,94,,,,,1,DEL,KKBK,Fort,50100200300", "O8M4,R,M,1,94,,,,,1,DEL,HDFC,Fort,50100200400", "O8M4,R,M,1,94,123456,,,,1,DEL,KKBK,,"),
                 dsLookups, "BK8M", "3", true, arrOffer[0], arrOffer[1], true);
             Assert.Equal(new[] { "Either ASBA Bank Code or Location Code is Invalid | ",
                 "Cheque Details should be blank in case of Payment Gateway or ASBA as Payment Mode | Account Number is not provided| " },
@@ -251,7 +256,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Single(new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsASBA.Tables[0], "BK8M", arrOffer[0], arrOffer[1],
                 "ADM8", "ADMG", "3", true).Tables[0].Rows);
             DataTable dtBids = OrderData.Bids("BK8M");
-            Assert.Equal(new[] { "O8M1|2|123456|2025-03-15|HDFC||950000", "O8M3|3||||O8BK|470000" }, dtBids.Rows.Cast<DataRow>().Select(dr => dr["sClientId"] + "|"
+            Assert.Equal(new[] { "O8M1|2|123456|2025-03-15|HDFC||950000", "O8M3|3||||KKBK|470000" }, dtBids.Rows.Cast<DataRow>().Select(dr => dr["sClientId"] + "|"
                 + dr["nPaymentMode"] + "|" + dr["sChequeNo"] + "|" + (dr["dtChequeDate"] is DateTime ? ((DateTime)dr["dtChequeDate"]).ToString("yyyy-MM-dd") : "") + "|"
                 + dr["sChequeBankBranch"] + "|" + dr["sASBABankCode"] + "|" + dr["nBidAmount"]));
             Assert.Equal(100000, OrderData.Balance("O8M1"));
