@@ -1570,7 +1570,7 @@ namespace LORVETRO.IPOBL
                                         bValid = false;
                                     }
 
-                                    if ((Convert.ToDouble(strPrice1) > 0) && (!(((Convert.ToDouble(strPrice1) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                    if ((Convert.ToDouble(strPrice1) > 0) && (!((Math.Round(Convert.ToDouble(strPrice1) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                     {
                                         strBuilderErrorMessage.Append("Price 1(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                         bValid = false;
@@ -1589,7 +1589,7 @@ namespace LORVETRO.IPOBL
                                             bValid = false;
                                         }
 
-                                        if ((Convert.ToDouble(strPrice2) > 0) && (!(((Convert.ToDouble(strPrice2) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                        if ((Convert.ToDouble(strPrice2) > 0) && (!((Math.Round(Convert.ToDouble(strPrice2) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                             bValid = false;
@@ -1609,7 +1609,7 @@ namespace LORVETRO.IPOBL
                                             bValid = false;
                                         }
 
-                                        if ((Convert.ToDouble(strPrice3) > 0) && (!(((Convert.ToDouble(strPrice3) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                        if ((Convert.ToDouble(strPrice3) > 0) && (!((Math.Round(Convert.ToDouble(strPrice3) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                             bValid = false;

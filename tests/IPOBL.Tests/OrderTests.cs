@@ -15,14 +15,18 @@ namespace LORVETRO.IPOBL.Tests
     {
         public const string Group = "G1";
 
-        /// <summary>An offer open today: lot 50 shares; retail (at most 40 lots, Rs 2 lakh) and NIB, band 90-95 with full margin;
+        /// <summary>An offer open today: lot 50 shares; retail (at most 40 lots, Rs 2 lakh) and NIB, band 90-95 (or as given) with full margin;
         /// client type IND mapped</summary>
-        public static void NewOffer(string strCode)
+        public static void NewOffer(string strCode, double dblTick = 1, double dblFloor = 90, double dblCap = 95)
         {
-            Assert.True(IPOData.NewIPO(strCode).AddUpdateIPO("").ResponseStatus);
+            IPO objIPO = IPOData.NewIPO(strCode);
+            objIPO.TickSize = dblTick;
+            objIPO.MinPrice = dblFloor;
+            objIPO.MaxPrice = dblCap;
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             foreach (int nCategory in new[] { 1, 2 })
                 Assert.True(new FPOCategory(Db.Connection) { OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1),
-                    EndDate = DateTime.Today.AddDays(5).AddHours(17), FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 0,
+                    EndDate = DateTime.Today.AddDays(5).AddHours(17), FloorPrice = dblFloor, CapPrice = dblCap, MaxAmt = nCategory == 1 ? 200000 : 0,
                     MaxBidQtyLots = nCategory == 1 ? 40 : 0, MinMarginFlag = "1", MinMargin = 100, DiscountFlag = "0", BidModification = 1,
                     BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A",
                     Modifiedby = "admin" }.AddUpdateFPO(strCode).ResponseStatus);
@@ -223,6 +227,21 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "O8S1|100|95.00|9500.00|ADM8", "O8S2|150|94.00|14100.00|ADM8" },
                 dtBook.Rows.Cast<DataRow>().Select(dr => dr["ClientId"] + "|" + dr["nQuantity1"] + "|" + dr["nPrice1"] + "|" + dr["nAmountToPay"] + "|"
                     + dr["sEnteredByClientId"]).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void PricesAreCheckedAgainstTheTickSize()
+        {
+            OrderData.NewOffer("BK8T", 0.05, 120, 130);
+            OrderData.NewClient("O8T1", "OBKTA1001K", 1000000);
+            IPO[] arrOffer = OrderData.Offer("BK8T");
+
+            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(
+                OrderData.BulkFile("O8T1,R,M,1,128.05", "O8T1,R,M,1,129.95", "O8T1,R,M,1,128.07"), OrderData.Lookups("BK8T", arrOffer[0]), "BK8T", "1", true,
+                arrOffer[0], arrOffer[1], true);
+
+            Assert.Equal(new[] { "128.05", "129.95" }, dsResult.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["Bid1Price"].ToString()));
+            Assert.Equal("Price 1(Rs.) should be in mulitiples of Tick size 0.05| ", dsResult.Tables[1].Rows.Cast<DataRow>().Single()["ErrorMessage"]);
         }
 
         [Fact]
