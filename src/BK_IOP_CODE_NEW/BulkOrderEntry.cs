@@ -1292,7 +1292,7 @@ namespace LORVETRO.IPOBL
 
                             if ((objIPO.IPOType == 1) && (strBidType == "M")) //For Book Building
                             {
-                                if ((strQuantity2.Length == 0) && ((strPrice2.Length > 0) && (Convert.ToDouble(strPrice2) > 0)))
+                                if ((strQuantity2.Length == 0) && ((strPrice2.Length > 0) && GenericMethods.IsPrice(strPrice2, false) && (Convert.ToDouble(strPrice2) > 0)))
                                 {
                                     strBuilderErrorMessage.Append("Qty2(Lot) for Bid2 is not provided| ");
                                     bValid = false;
@@ -1325,7 +1325,7 @@ namespace LORVETRO.IPOBL
                                     catch { }
                                 }
 
-                                if ((strQuantity3.Length == 0) && ((strPrice3.Length > 0) && (Convert.ToDouble(strPrice3) > 0)))
+                                if ((strQuantity3.Length == 0) && ((strPrice3.Length > 0) && GenericMethods.IsPrice(strPrice3, false) && (Convert.ToDouble(strPrice3) > 0)))
                                 {
                                     strBuilderErrorMessage.Append("Qty3(Lot) for Bid3 is not provided| ");
                                     bValid = false;

@@ -230,18 +230,20 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         [Fact]
-        public void PricesAreCheckedAgainstTheTickSize()
+        public void PricesAreCheckedForTheirFormatAndTheTickSize()
         {
             OrderData.NewOffer("BK8T", 0.05, 120, 130);
             OrderData.NewClient("O8T1", "OBKTA1001K", 1000000);
             IPO[] arrOffer = OrderData.Offer("BK8T");
+            DataTable dtFile = OrderData.BulkFile("O8T1,R,M,1,128.05", "O8T1,R,M,1,129.95", "O8T1,R,M,1,128.07", "O8T1,R,M,1,128.10");
+            dtFile.Rows[3]["Bid2Price"] = "abc";
 
-            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(
-                OrderData.BulkFile("O8T1,R,M,1,128.05", "O8T1,R,M,1,129.95", "O8T1,R,M,1,128.07"), OrderData.Lookups("BK8T", arrOffer[0]), "BK8T", "1", true,
-                arrOffer[0], arrOffer[1], true);
+            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(dtFile,
+                OrderData.Lookups("BK8T", arrOffer[0]), "BK8T", "1", true, arrOffer[0], arrOffer[1], true);
 
             Assert.Equal(new[] { "128.05", "129.95" }, dsResult.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["Bid1Price"].ToString()));
-            Assert.Equal("Price 1(Rs.) should be in mulitiples of Tick size 0.05| ", dsResult.Tables[1].Rows.Cast<DataRow>().Single()["ErrorMessage"]);
+            Assert.Equal(new[] { "Price 1(Rs.) should be in mulitiples of Tick size 0.05| ", "Price2 not in valid format | " },
+                dsResult.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
         }
 
         [Fact]
