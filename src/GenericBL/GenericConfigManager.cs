@@ -55,5 +55,25 @@ namespace LORVETRO.GenericBL
         /// </summary>
         public static string[] configIssueType { get { return Array.ConvertAll(GetSetting("IssueType", string.Empty).ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), s => s.Trim()); } }
         #endregion
+
+        #region "Bulk bids"
+        /// <summary>
+        /// How a bulk bid is paid (its nPaymentMode): BROKER through the client's funds at the broker (PowerGate, online), CHEQUE, ASBA
+        /// </summary>
+        public enum PAYMENTMODE
+        {
+            BROKER = 1,
+            CHEQUE = 2,
+            ASBA = 3
+        }
+
+        /// <summary>
+        /// How a bid comes in: MANUAL = keyed in or uploaded by the back office, placed as a new bid (IPOEnums.BidAction.Add)
+        /// </summary>
+        public enum BID_MODE
+        {
+            MANUAL = 1
+        }
+        #endregion
     }
 }
