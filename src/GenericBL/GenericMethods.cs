@@ -53,6 +53,47 @@ namespace LORVETRO.GenericBL
             return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
         }
 
+        #region "Bulk bids and exports"
+        /// <summary>
+        /// True when the text holds no pipe and (with strCheckComma "Y") no comma, so that it can stand in a separated file
+        /// </summary>
+        public static bool ContainPipeOrComma(string strValue, string strCheckComma)
+        {
+            string strText = strValue ?? string.Empty;
+            return !(strText.Contains("|") || (strCheckComma == "Y" && strText.Contains(",")));
+        }
+
+        /// <summary>
+        /// True when the text is a PAN: five letters, four digits, one letter
+        /// </summary>
+        public static bool IsValidPANFormat(string strPAN)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(strPAN ?? string.Empty, "^[A-Za-z]{5}[0-9]{4}[A-Za-z]$");
+        }
+
+        /// <summary>
+        /// True when the text is made of letters and digits only
+        /// </summary>
+        public static bool IsAlphaAndNumeric(string strValue)
+        {
+            if (string.IsNullOrEmpty(strValue))
+                return false;
+            foreach (char c in strValue)
+                if (!((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z')))
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// True when the text is a price: digits with at most one decimal point (a leading minus only when bAllowNegative)
+        /// </summary>
+        public static bool IsPrice(string strPrice, bool bAllowNegative)
+        {
+            string strPattern = bAllowNegative ? "^-?([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$" : "^([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$";
+            return System.Text.RegularExpressions.Regex.IsMatch(strPrice ?? string.Empty, strPattern);
+        }
+        #endregion
+
         /// <summary>
         /// Sends an HTML mail through the host's SMTP settings (system.net/mailSettings), with the file given attached
         /// (none when the path is empty); "" when it went, else the error text
