@@ -320,4 +320,36 @@ BEGIN
     DROP TEMPORARY TABLE ttReportBid;
 END //
 
+-- The bond bids with the allotment of each series (bond allotment of 10_bondfiles.sql): status A = allotted (some bonds),
+-- N = not allotted (none), P = allotment pending, else all; client: the client's own bids; retail client / walk-in client:
+-- which clients (neither = both); allocation number: one application number; exchange: the exchange whose response file gave
+-- the bid's status (0 = any). Login group as the IPO reports. T0 a row a series of a bid (rupees)
+CREATE OR REPLACE PROCEDURE stp_BondGetAllocationReport(IN p_sBondCode VARCHAR(15), IN p_sStatus VARCHAR(5), IN p_bClient TINYINT(1),
+    IN p_bRetailClient TINYINT(1), IN p_bWalkinClient TINYINT(1), IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_sFromDate VARCHAR(20),
+    IN p_sToDate VARCHAR(20), IN p_sLoginUserId VARCHAR(20), IN p_sLoginGroupId VARCHAR(20), IN p_sAllocationNo VARCHAR(20), IN p_nExchangeID INT)
+BEGIN
+    SELECT t.sBondCode, m.sBondName, t.nApplicationNo, t.sClientId, t.sGroupId, TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName, t.sPAN,
+           IFNULL(p.sPaymentModeName, '') AS sPaymentMode, IFNULL(st.sBidStatusDesc, '') AS sBidStatusDesc, IFNULL(e.sExchangeName, '') AS sExchangeName,
+           s.sSeriesName, ts.nNoOfBonds AS nAppliedQty, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS nAppliedAmount,
+           IFNULL(ts.nAllotedQty, 0) AS nAllotedQty, IFNULL(ts.nAllotedPrice, 0) AS nAllotedPrice,
+           IFNULL(ts.nAllotedQty * ts.nAllotedPrice, 0) AS nAllotedAmount, IFNULL(ts.nRefundAmount, 0) AS nRefundAmount,
+           CASE WHEN ts.nAllotedQty IS NULL THEN 'Pending' WHEN ts.nAllotedQty > 0 THEN 'Allotted' ELSE 'Not allotted' END AS sAllotmentStatus,
+           ts.dtAllotmentDate
+    FROM tblBondTransaction t
+    JOIN tblBondMaster m ON m.sBondCode = t.sBondCode
+    JOIN tblBondTransactionSeries ts ON ts.nTransactionNo = t.nTransactionNo
+    JOIN tblBondSeries s ON s.nSeriesID = ts.nSeriesID
+    LEFT JOIN tblIPOPaymentModeMaster p ON p.nPaymentMode = t.nPaymentMode
+    LEFT JOIN tblIPOOrderStatusMaster st ON st.nBidStatus = t.nBidStatus
+    LEFT JOIN tblIPOExchangeMaster e ON e.nExchangeID = t.nExchangeID
+    WHERE fnIPOReportFilter(t.sBondCode, t.sGroupId, t.bManualClient, 0, t.dtBidDate, p_sBondCode, p_sLoginGroupId,
+                            IF(IFNULL(p_bRetailClient, 0) = IFNULL(p_bWalkinClient, 0), 0, IF(p_bWalkinClient = 1, 2, 1)), 0, p_sFromDate, p_sToDate)
+      AND (IFNULL(p_nExchangeID, 0) = 0 OR t.nExchangeID = p_nExchangeID)
+      AND (IFNULL(p_bClient, 0) = 0 OR (t.sClientId = p_sClientId AND t.sGroupId = IFNULL(p_sGroupId, '')))
+      AND (IFNULL(p_sAllocationNo, '') = '' OR CAST(t.nApplicationNo AS CHAR) = p_sAllocationNo)
+      AND CASE IFNULL(p_sStatus, '') WHEN 'A' THEN ts.nAllotedQty > 0 WHEN 'N' THEN ts.nAllotedQty = 0
+                                     WHEN 'P' THEN ts.nAllotedQty IS NULL ELSE 1 END
+    ORDER BY t.sBondCode, t.nApplicationNo, ts.nSeriesID;
+END //
+
 DELIMITER ;

@@ -284,6 +284,54 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drFund = objReports.GetBidwiseClientFund(0, "RP72", 3, "RP72C3", GROUP, 0, "admin", "", 0).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "4750.0000", "45250.0000" }, new object[] { drFund["nBlockedAmount"].ToString(), drFund["nIPOBalance"].ToString() });
         }
+                [Fact]
+        public void BondAllocationReportShowsEachSeriesWithItsAllotment()
+        {
+            System.Collections.Generic.Dictionary<string, int> dictSeries = BondFileData.AddListedBond("RP72B", 71572001);
+            long nFirst = BondFileData.AddBid("RP72B", "RP72BC1", "RPBPA1572B", dictSeries["S1"], 4, dictSeries["S2"], 6);
+            long nSecond = BondFileData.AddBid("RP72B", "RP72BC2", "RPBPA2572B", dictSeries["S1"], 1);
+            BondAllocateTransaction objAllot = new BondAllocateTransaction(Db.Connection);
+            string strTransNo = objAllot.GetTransactionForAllocation("RP72B", nFirst.ToString(), "admin", "", "").ResponseDataset.Tables[0].Rows[0]["nTransactionNo"].ToString();
+            Assert.True(objAllot.UpdateAllocationDetails("<Allot><Row><nTransactionNo>" + strTransNo + "</nTransactionNo><nSeriesID>" + dictSeries["S1"]
+                + "</nSeriesID><nAllotedQty>3</nAllotedQty></Row><Row><nTransactionNo>" + strTransNo + "</nTransactionNo><nSeriesID>" + dictSeries["S2"]
+                + "</nSeriesID><nAllotedQty>0</nAllotedQty></Row></Allot>").ResponseStatus);
+            Reports objReports = new Reports(Db.Connection);
+
+            DataTable dtAll = objReports.GetBondAllocationReport("RP72B", "", false, false, false, "", "", "", "", "admin", "", "", 0).ResponseDataset.Tables[0];
+            Assert.Equal(new[] { nFirst + ":S1:3:Allotted", nFirst + ":S2:0:Not allotted", nSecond + ":S1:0:Pending" },
+                dtAll.Rows.Cast<DataRow>().Select(dr => dr["nApplicationNo"] + ":" + dr["sSeriesName"] + ":" + dr["nAllotedQty"] + ":" + dr["sAllotmentStatus"]));
+            Assert.Equal(new[] { "S1" }, objReports.GetBondAllocationReport("RP72B", "A", true, false, false, "RP72BC1", dtAll.Rows[0]["sGroupId"].ToString(), "", "", "admin", "", "", 0)
+                .ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sSeriesName"].ToString()));
+        }
+        #endregion
+
+        #region "Rules and error paths"
+        [Fact]
+        public void TRSOfAnUnknownApplicationOrOfTheWrongKindOfOfferIsRefused()
+        {
+            NewOffer("RP73");
+            NewOffer("RP73O", 3);
+            string strBid = Place("RP73", "RP73C1", IPOEnums.IPOPaymentMode.Online, 50, 9500);
+            string strOFS = Place("RP73O", "RP73C2", IPOEnums.IPOPaymentMode.Online, 50, 9500, strOfferType: "3");
+            Reports objReports = new Reports(Db.Connection);
+
+            GenericResponse objUnknown = objReports.GetTRSReport(GROUP, string.Empty, false, "RP73", -1, 1, "1999");
+            Assert.False(objUnknown.ResponseStatus);
+            Assert.True(objUnknown.ResponseDataset.Tables[0].Columns.Contains("Error"));
+            Assert.False(objReports.GetTRSReport(GROUP, "RP73C1", false, "RP73", 1, 0, null).ResponseStatus);
+            Assert.False(objReports.GetTRSReport(GROUP, "RP73C2", false, "RP73O", 0, 0, null).ResponseStatus);
+            Assert.Equal(strOFS, objReports.GetTRSReportForOFS(GROUP, "RP73C2", false, "RP73O", 0, 0, null).ResponseDataset.Tables[0].Rows[0]["nApplicationNo"].ToString());
+
+            GenericResponse objNoPdf = objReports.DownloadTRSPDF(GROUP, "RP73C9", false, "RP73", 0, strPDFTemplate, strTagMap, strOut, 1);
+            Assert.Equal(new object[] { false, "Fail to generate PDF" }, new object[] { objNoPdf.ResponseStatus, objNoPdf.Messages.Last() });
+            Assert.False(objReports.EmailTRS(GROUP, "RP73C9", false, "RP73", 0, strMailTemplate, true, strPDFTemplate, strTagMap, strOut, 1).ResponseStatus);
+            GenericResponse objNoTemplate = objReports.EmailTRS(GROUP, "RP73C1", false, "RP73", 0, strMailTemplate + ".missing", false, strPDFTemplate, strTagMap, strOut, 1);
+            Assert.Equal(new object[] { false, "Fail to compose email" }, new object[] { objNoTemplate.ResponseStatus, objNoTemplate.Messages.Last() });
+            Assert.Empty(MailsTo("RP73C1"));
+            GenericResponse objOFSMail = objReports.EmailTRS(GROUP, "RP73C2", false, "RP73O", 0, strMailTemplate, false, strPDFTemplate, strTagMap, strOut, 3);
+            Assert.True(objOFSMail.ResponseStatus, string.Join(";", objOFSMail.Messages));
+            Assert.Contains("Subject: TRS Report of RP73O Industries", MailsTo("RP73C2").Single());
+        }
         #endregion
     }
 }
