@@ -68,6 +68,13 @@ namespace LORVETRO.IPOBL.Tests
         private static string Place(string strCode, string strClientId, IPOEnums.IPOPaymentMode enMode, long nQuantity, double dblPrice,
             string strSubBroker = "", string strOfferType = "1")
         {
+            return PlaceBid(strCode, strClientId, enMode, nQuantity, dblPrice, strSubBroker, strOfferType).ApplicationNo.ToString();
+        }
+
+        /// <summary>Places the bid (by the client, or by the back-office user given) and gives it with its application and transaction numbers</summary>
+        private static Transaction PlaceBid(string strCode, string strClientId, IPOEnums.IPOPaymentMode enMode, long nQuantity, double dblPrice,
+            string strSubBroker = "", string strOfferType = "1", string strAdminId = null)
+        {
             NewClient(strClientId, strSubBroker);
             Transaction objBid = new Transaction(Db.Connection);
             Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, GROUP, Db.Connection, Db.Connection).ResponseStatus);
@@ -79,7 +86,7 @@ namespace LORVETRO.IPOBL.Tests
             objBid.BidType = 1;
             objBid.PaymentMode = (int)enMode;
             objBid.Exchange = 1;
-            objBid.BidEnteredByClientId = strClientId;
+            objBid.BidEnteredByClientId = strAdminId ?? strClientId;
             objBid.BidEnteredByGroupId = GROUP;
             if (enMode == IPOEnums.IPOPaymentMode.Cheque)
             {
@@ -99,9 +106,12 @@ namespace LORVETRO.IPOBL.Tests
             objBid.TotalBids = 1;
             objBid.BestBid = 1;
             objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, strOfferType);
+            GenericResponse objPlaced = objBid.SaveTransaction(false, strAdminId != null, strOfferType);
             Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            return System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|')[0];
+            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
+            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
+            objBid.TransactionNo = arrNos[1];
+            return objBid;
         }
 
         /// <summary>The mails of this run in the pickup folder of the settings that go to the client</summary>
@@ -331,6 +341,40 @@ namespace LORVETRO.IPOBL.Tests
             GenericResponse objOFSMail = objReports.EmailTRS(GROUP, "RP73C2", false, "RP73O", 0, strMailTemplate, false, strPDFTemplate, strTagMap, strOut, 3);
             Assert.True(objOFSMail.ResponseStatus, string.Join(";", objOFSMail.Messages));
             Assert.Contains("Subject: TRS Report of RP73O Industries", MailsTo("RP73C2").Single());
+        }
+                [Fact]
+        public void ModifiedBidsAndBidsOfBackOfficeUsersAreReportedByTheirCategory()
+        {
+            NewOffer("RP74");
+            Db.Execute("INSERT INTO tblWAAdminCategory VALUES (7401, 'RP74 dealers', '" + GROUP + "'), (7402, 'RP74 branches', 'RP74X');"
+                + "INSERT INTO tblWAAdminUser (sAdminUserId, sAdminName, nAdminCategoryId) VALUES ('RP74ADM', 'Dealer One', 7401)");
+            Transaction objModified = PlaceBid("RP74", "RP74C1", IPOEnums.IPOPaymentMode.Online, 100, 9500);
+            PlaceBid("RP74", "RP74C2", IPOEnums.IPOPaymentMode.Cheque, 50, 9000, strAdminId: "RP74ADM");
+            PlaceBid("RP74", "RP74C3", IPOEnums.IPOPaymentMode.Cheque, 100, 9000, strAdminId: "RP74ADM");
+            objModified.PreviousPaymentMode = objModified.PaymentMode;
+            objModified.PreviousMarginAmt = objModified.MarginAmount;
+            objModified.PreviousPGRefNo = new Reports(Db.Connection).GetTRSReport(GROUP, "RP74C1", false, "RP74", 0, 0, null).ResponseDataset.Tables[0].Rows[0]["sPGRefNo"].ToString();
+            objModified.BidStatus = "P";
+            objModified.Revision = "N";
+            objModified.BidMode = (int)IPOEnums.BidAction.Update;
+            objModified.Quantity1 = 150;
+            objModified.BestBidAmount = objModified.MarginAmount = objModified.PayableAmount = objModified.BidAmount = 150 * 9500;
+            Assert.True(objModified.SaveTransaction(false, false, "1").ResponseStatus);
+            Reports objReports = new Reports(Db.Connection);
+
+            DataRow drModified = objReports.GetModificationRejectionReport("RP74", "NSE", "M", false, false, "", "", "", "", 0, "", true, "admin", GROUP, "", 1)
+                .ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { objModified.ApplicationNo.ToString(), "1", "14250.0000" },
+                new object[] { drModified["nApplicationNo"].ToString(), drModified["nRevisionNo"].ToString(), drModified["nBidAmount"].ToString() });
+            Assert.Empty(objReports.GetModificationRejectionReport("RP74", "", "R", false, false, "", "", "", "", 0, "", true, "admin", "", "", 0).ResponseDataset.Tables[0].Rows);
+            Assert.Equal(1, objReports.GetTRSReport(GROUP, "RP74C1", false, "RP74", 1, 0, null).ResponseDataset.Tables[0].Rows.Count);
+
+            Assert.Equal(new[] { "7401:RP74 dealers" }, objReports.GetAdminCategories("RP74ADM", GROUP).ResponseDataset.Tables[0].Rows.Cast<DataRow>()
+                .Where(dr => dr["sAdminCategoryName"].ToString().StartsWith("RP74")).Select(dr => dr["nAdminCategoryId"] + ":" + dr["sAdminCategoryName"]));
+            DataRow drAdmin = objReports.GetAdminWiseBidCount("RP74", "", 0, "admin", GROUP, 7401, "BIDCOUNT", 1).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "RP74ADM", "Dealer One", "2", "150", "13500.0000" }, new object[] { drAdmin["sAdminUserId"], drAdmin["sAdminName"],
+                drAdmin["nBidCount"].ToString(), drAdmin["nQuantity"].ToString(), drAdmin["nBidAmount"].ToString() });
+            Assert.Empty(objReports.GetAdminWiseBidCount("RP74", "", 0, "admin", GROUP, 7402, "BIDCOUNT", 1).ResponseDataset.Tables[0].Rows);
         }
         #endregion
     }
