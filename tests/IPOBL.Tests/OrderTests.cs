@@ -216,7 +216,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(3, dtValid.Rows.Count);
 
             DataSet dsSubmitted = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dtValid, "BK8S", arrOffer[0], arrOffer[1],
-                "ADM8", "ADMG", "1", true);
+                "ADO8", "ADMG", "1", true);
 
             Assert.Equal(new[] { "O8S1", "O8S2" }, dsSubmitted.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["ClientID"].ToString()));
             Assert.Equal("O8S3|Insufficient funds.", dsSubmitted.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]).Single());
@@ -224,7 +224,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(5000000 - 1410000, OrderData.Balance("O8S2"));
             Assert.Equal(500000, OrderData.Balance("O8S3"));
             DataTable dtBook = IPOTransaction.GetOrderBook(Db.Connection, "BK8S", "", "", "", "", "", "", "", 1, "0", "").ResponseDataset.Tables[0];
-            Assert.Equal(new[] { "O8S1|100|95.00|9500.00|ADM8", "O8S2|150|94.00|14100.00|ADM8" },
+            Assert.Equal(new[] { "O8S1|100|95.00|9500.00|ADO8", "O8S2|150|94.00|14100.00|ADO8" },
                 dtBook.Rows.Cast<DataRow>().Select(dr => dr["ClientId"] + "|" + dr["nQuantity1"] + "|" + dr["nPrice1"] + "|" + dr["nAmountToPay"] + "|"
                     + dr["sEnteredByClientId"]).OrderBy(x => x));
         }
@@ -252,12 +252,12 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewOffer("BK8M");
             foreach (string strClient in new[] { "O8M1", "O8M2", "O8M3", "O8M4" })
                 OrderData.NewClient(strClient, "OBKM" + strClient.Substring(2) + "001K", 100000);
-            Db.Execute("INSERT IGNORE INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
+            Db.Execute("INSERT IGNORE INTO tblWAAdminUser (sAdminUserId) VALUES ('ADO8')");
             DataTable dtMapping = new DataTable();
             foreach (string strColumn in new[] { "City Code", "Bank Code", "Mapping Type", "Status" })
                 dtMapping.Columns.Add(strColumn);
             dtMapping.Rows.Add("DEL", "KKBK", "1", "1");
-            Assert.True(ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtMapping, new UserBL.AdminUser("ADM8")).ResponseStatus);
+            Assert.True(ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtMapping, new UserBL.AdminUser("ADO8")).ResponseStatus);
             IPO[] arrOffer = OrderData.Offer("BK8M");
             DataSet dsLookups = OrderData.Lookups("BK8M", arrOffer[0]);
 
@@ -273,9 +273,9 @@ namespace LORVETRO.IPOBL.Tests
                 dsASBA.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
 
             Assert.Single(new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsCheque.Tables[0], "BK8M", arrOffer[0], arrOffer[1],
-                "ADM8", "ADMG", "2", true).Tables[0].Rows);
+                "ADO8", "ADMG", "2", true).Tables[0].Rows);
             Assert.Single(new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsASBA.Tables[0], "BK8M", arrOffer[0], arrOffer[1],
-                "ADM8", "ADMG", "3", true).Tables[0].Rows);
+                "ADO8", "ADMG", "3", true).Tables[0].Rows);
             DataTable dtBids = OrderData.Bids("BK8M");
             Assert.Equal(new[] { "O8M1|2|123456|2025-03-15|HDFC||950000", "O8M3|3||||KKBK|470000" }, dtBids.Rows.Cast<DataRow>().Select(dr => dr["sClientId"] + "|"
                 + dr["nPaymentMode"] + "|" + dr["sChequeNo"] + "|" + (dr["dtChequeDate"] is DateTime ? ((DateTime)dr["dtChequeDate"]).ToString("yyyy-MM-dd") : "") + "|"
@@ -296,7 +296,7 @@ namespace LORVETRO.IPOBL.Tests
                 + "PAN should be alphanumeric and should contains 10 characters | ", dsChecked.Tables[1].Rows[0]["ErrorMessage"]);
 
             DataSet dsSubmitted = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(dsChecked.Tables[0], "BK8W", arrOffer[0],
-                arrOffer[1], "ADM8", "ADMG", "2", false);
+                arrOffer[1], "ADO8", "ADMG", "2", false);
 
             Assert.Equal("WALKA1234K", dsSubmitted.Tables[0].Rows.Cast<DataRow>().Single()["PAN"]);
             DataRow drBid = OrderData.Bids("BK8W").Rows.Cast<DataRow>().Single();
@@ -325,7 +325,7 @@ namespace LORVETRO.IPOBL.Tests
                 .ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single()["ClientId"]);
             Assert.Empty(IPOTransaction.GetOrderBook(Db.Connection, "OB8B", "3", "", "", "", "", "", "", 1, "0", "").ResponseDataset.Tables[0].Rows);
 
-            DataTable dtAck = IPOTransaction.GetOrderBook_AckRpt(Db.Connection, "OB8B", "", "", "", "", false, "ADM8", "ADMG", 0, 0, "", "", "", "O8B1",
+            DataTable dtAck = IPOTransaction.GetOrderBook_AckRpt(Db.Connection, "OB8B", "", "", "", "", false, "ADO8", "ADMG", 0, 0, "", "", "", "O8B1",
                 OrderData.Group, false, 1, "").ResponseDataset.Tables[0];
             Assert.Equal(1000L, Convert.ToInt64(dtAck.Rows.Cast<DataRow>().Single()["nApplicationNo"]));
 
@@ -365,7 +365,7 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewOffer("EX8P");
             OrderData.NewClient("O8E1", "OBKEA1001K", 5000000, "9820012345");
             OrderData.PlaceBid("EX8P", "O8E1", 3, 95);
-            DataTable dtRows = IPOTransaction.GetDataForPrintUtilityCSV(Db.Connection, "EX8P", "", "", "", "", false, "ADM8", "ADMG", 0, 0, "", "", "", "", "",
+            DataTable dtRows = IPOTransaction.GetDataForPrintUtilityCSV(Db.Connection, "EX8P", "", "", "", "", false, "ADO8", "ADMG", 0, 0, "", "", "", "", "",
                 false, 1, "").ResponseDataset.Tables[0];
             string strFile = Temp("print.csv");
 
@@ -402,7 +402,7 @@ namespace LORVETRO.IPOBL.Tests
             IPOTransaction objTransaction = new IPOTransaction();
 
             string strCheques = Temp("cheques.csv");
-            Assert.True(objTransaction.ExportChequeCSVFile(IPOTransaction.GetDataForChequeExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADM8", "ADMG",
+            Assert.True(objTransaction.ExportChequeCSVFile(IPOTransaction.GetDataForChequeExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADO8", "ADMG",
                 0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strCheques).ResponseStatus);
             string[] arrCheques = File.ReadAllLines(strCheques);
             Assert.Equal(2, arrCheques.Length);
@@ -410,7 +410,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "500101", "15/03/2025", "HDFC BANK" }, new[] { 21, 22, 25 }.Select(i => Cells(arrCheques[1])[i]));
 
             string strVouchers = Temp("vouchers.csv");
-            Assert.True(objTransaction.ExportBidDetailsCSVFile(IPOTransaction.GetDataForBidDetailsExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADM8",
+            Assert.True(objTransaction.ExportBidDetailsCSVFile(IPOTransaction.GetDataForBidDetailsExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADO8",
                 "ADMG", 0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strVouchers).ResponseStatus);
             string[] arrVouchers = File.ReadAllLines(strVouchers);
             Assert.Equal("Type(P),Bank Code,Date,Man V. no,Account Code,Amount,Chq. No,Narration,Micr Of Bank,Bank Ac Code of Client,ExportStatus", arrVouchers[0]);
