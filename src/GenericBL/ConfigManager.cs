@@ -19,5 +19,12 @@ namespace LORVETRO.GenericBL
         /// <summary>Absolute amount (rupees) of an auto-allocated product balance kept back as a reserve; empty = none</summary>
         public static string RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE { get { return GenericConfigManager.GetSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", string.Empty); } }
         #endregion
+
+        #region "REST API"
+        /// <summary>
+        /// True when an offer's details tell the API caller that the client's consent is required
+        /// </summary>
+        public static bool IPO_CONSENT_REQUIRED { get { return System.Convert.ToBoolean(GenericConfigManager.GetSetting("IPO_CONSENT_REQUIRED", "false")); } }
+        #endregion
     }
 }

@@ -75,5 +75,17 @@ namespace LORVETRO.GenericBL
         /// </summary>
         public static string[] configIssueType { get { return Array.ConvertAll(GetSetting("IssueType", string.Empty).ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), s => s.Trim()); } }
         #endregion
+
+        #region "Licence and further connections"
+        /// <summary>
+        /// The NetNet licence flag. No NetNet licence is procured: false on every run, whatever the settings say
+        /// </summary>
+        public static bool IPO_ACTIVE_STATUS { get { return false; } }
+
+        /// <summary>
+        /// The ODIN (trading) database, where the funds of ODIN clients are
+        /// </summary>
+        public static string ODIN_CONN_STRING { get { return GetConnectionString("ODIN"); } }
+        #endregion
     }
 }

@@ -17,7 +17,7 @@ using LORVETRO.IPOBL;
 
 namespace LORVETRO.IPOBL
 {
-    public class IPODataFetcher
+    public partial class IPODataFetcher
     {
         #region Update Dp Status
         public static IPOPushStatusResponse UpdateDpStatus(dynamic queryParameters)

@@ -9,7 +9,7 @@ namespace LORVETRO.IPOBL
     using System.Data;
     using System.Linq;
 
-    public class IPODataFetcher
+    public partial class IPODataFetcher
     {
         public static RestGenericResponse FetchIPODetails(dynamic RequestData)
         {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using LORVETRO.GenericBL;
-using LORVETRO.GenericDBManipulationLayer;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using LORVETRO.UserBL;
 using Newtonsoft.Json;
 
 namespace LORVETRO.IPOBL
@@ -432,7 +430,7 @@ namespace LORVETRO.IPOBL
                             lstResult.Add("Price is not provided of bid " + (i + 1));
                         }
 
-                        else if (!GenericMethods.IsValidPrice(strPrice))
+                        else if (!GenericMethods.IsPrice(strPrice, false))
                         {
                             isValid = false;
                             lstResult.Add("Price is not valid of bid " + (i + 1));

@@ -1,8 +1,5 @@
-using FT;
 using LORVETRO.GenericBL;
-using LORVETRO.UserBL;
 using Newtonsoft.Json.Linq;
-using LORVETRO.RMSComp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,19 +1,15 @@
-using LORVETRO.IPOBL.Entities;
 using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using LORVETRO.UserBL;
 using NetNetSL;
 using System.Data.SqlClient;
-using RestDataContracts;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 using System.Linq;
-using Constants;
 using System.Data.SqlTypes;
 
 namespace LORVETRO.IPOBL

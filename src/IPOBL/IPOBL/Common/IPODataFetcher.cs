@@ -4,7 +4,7 @@ using System.Data;
 namespace LORVETRO.IPOBL
 {
    
-    public class IPODataFetcher
+    public partial class IPODataFetcher
     {
         public static NetNetSL.RestGenericResponse CancelPOOrder(dynamic queryParameters)
         {

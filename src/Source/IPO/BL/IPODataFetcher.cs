@@ -1,16 +1,11 @@
 using System;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using GenericTableAdapter;
 using LORVETRO.GenericBL;
-using FT.GenericTableAdapters;
 using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using System.Web.UI;
-using LORVETRO.UserBL;
 using System.Xml.Serialization;
-using LORVETRO.RMSComp;
-using Constants;
 using NetNetSL;
 
 namespace LORVETRO.IPOBL

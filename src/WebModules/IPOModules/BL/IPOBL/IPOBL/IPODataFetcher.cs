@@ -5,12 +5,11 @@ using DataRow = System.Data.DataRow;
 using System.Data;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using RestDataContracts;
 using LORVETRO.GenericBL;
 
 namespace LORVETRO.IPOBL
 {
-    public class IPODataFetcher
+    public partial class IPODataFetcher
     {
       
         public static NetNetSL.RestGenericResponse FetchIPOOrderBook(dynamic RequestData, string strProductCode)

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using LORVETRO.IPO;
-using Utility;
 
 namespace LORVETRO.IPOBL
 {
