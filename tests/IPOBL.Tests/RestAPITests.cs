@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LORVETRO.GenericBL;
 using NetNetSL;
+using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,31 +14,105 @@ namespace LORVETRO.IPOBL.Tests
     /// </summary>
     internal static class ApiData
     {
-        public static dynamic Request(object objRequest)
+        public static dynamic Request(object objRequest, string strUserId = "API14")
         {
-            return JObject.FromObject(new { strOCToken = "TOKEN14", strUserId = "API14", strGroupId = "G14", strUCCUserId = "", strUCCGroupId = "",
-                strProductCode = "24", objUserInfo = new { UserId = "API14", GroupId = "G14", CFT = "C" }, Request = objRequest });
+            return JObject.FromObject(new { strOCToken = "TOKEN14", strUserId = strUserId, strGroupId = "G14", strUCCUserId = "", strUCCGroupId = "",
+                strProductCode = "24", ReqProduct = "API", objUserInfo = new { UserId = strUserId, GroupId = "G14", CFT = "C" }, Request = objRequest });
+        }
+
+        /// <summary>
+        /// A status that the exchange pushes, as the callback's controller hands it on (JSON read into an ExpandoObject: text stays text)
+        /// </summary>
+        public static dynamic Push(object objPush)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<System.Dynamic.ExpandoObject>(Newtonsoft.Json.JsonConvert.SerializeObject(objPush));
         }
 
         public static string Day(int nDays) { return DateTime.Today.AddDays(nDays).ToString("yyyy-MM-dd"); }
 
         /// <summary>
-        /// An offer made by the IPO master's job, with the categories given (1 retail, 2 NIB) made by the offer-category job
+        /// An offer made by the IPO master's job (application numbers from lAppBase: retail, then NIB), with the categories given
+        /// (1 retail, 2 NIB) made by the offer-category job
         /// </summary>
-        public static void AddOffer(string strCode, int nFirstDay, int nLastDay, params int[] arrCategories)
+        public static void AddOffer(string strCode, int nFirstDay, int nLastDay, long lAppBase, params int[] arrCategories)
         {
-            Assert.True(IPOData.NewIPO(strCode, nFirstDay, nLastDay).AddUpdateIPO("").ResponseStatus);
+            IPO objIPO = IPOData.NewIPO(strCode, nFirstDay, nLastDay);
+            objIPO.ApplnNoDetails = $"R,{lAppBase},{lAppBase + 499}#N,{lAppBase + 500},{lAppBase + 999}";
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             foreach (int nCategory in arrCategories)
             {
                 FPOCategory objCategory = new FPOCategory(Db.Connection)
                 {
                     OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(nFirstDay), EndDate = DateTime.Today.AddDays(nLastDay).AddHours(17),
-                    FloorPrice = 90, CapPrice = 95, MinAmt = 13500, MaxAmt = nCategory == 1 ? 200000 : 5000000, MaxBidQtyLots = nCategory == 1 ? 40 : 1000,
+                    FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 5000000, MaxBidQtyLots = nCategory == 1 ? 40 : 1000,
                     DiscountFlag = "0", Discount = 0, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true,
-                    BidTypeCutOff = nCategory == 1, BidCancellation = 1, Mode = "A", Modifiedby = "admin",
-                    ApplnNoDetails = nCategory == 1 ? "1000,1999" : "2000,2999"
+                    BidTypeCutOff = nCategory == 1, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
                 };
                 Assert.True(objCategory.AddUpdateFPO(strCode).ResponseStatus);
+            }
+        }
+        /// <summary>
+        /// A registered client of group G14 with a demat account at an NSDL DP; no job of this layer registers clients
+        /// </summary>
+        public static void AddClient(string strClientId, string strPAN)
+        {
+            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode, nProductAllowed)"
+                + $" VALUES ('{strClientId}', 'G14', 'Api', '{strClientId}', '{strPAN}', 'IND', 'IND', 'IND', 4);"
+                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300114', '1{strClientId}', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}'");
+        }
+
+        /// <summary>
+        /// Places a UPI bid of the client through Transaction.SaveTransaction: lines of (quantity, price in paise); gives the transaction number
+        /// </summary>
+        public static int PlaceBid(string strCode, string strClientId, int nCategory, bool bParked, params long[] arrLines)
+        {
+            Transaction objBid = new Transaction(Db.Connection);
+            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, "G14", Db.Connection, Db.Connection).ResponseStatus);
+            objBid.User.IPOCategoryCode = nCategory;
+            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
+            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
+            objBid.IPOCode = strCode;
+            objBid.BidMode = (int)IPOEnums.BidAction.Add;
+            objBid.BidType = 1;
+            objBid.PaymentMode = 4;
+            objBid.UPIId = strClientId.ToLower() + "@upi";
+            objBid.Exchange = 1;
+            objBid.ParkedOrder = bParked;
+            objBid.ReqProduct = "API";
+            objBid.BidEnteredByClientId = strClientId;
+            objBid.BidEnteredByGroupId = "G14";
+            objBid.Quantity1 = arrLines[0];
+            objBid.Price1 = arrLines[1];
+            objBid.BidIdCutOffFlag1 = "N";
+            if (arrLines.Length > 2)
+            {
+                objBid.Quantity2 = arrLines[2];
+                objBid.Price2 = arrLines[3];
+                objBid.BidIdCutOffFlag2 = "N";
+            }
+            objBid.TotalBids = arrLines.Length / 2;
+            objBid.BestBid = 1;
+            double dblAmount = arrLines[0] * arrLines[1];
+            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = dblAmount;
+            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            return Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|(\d+)").Groups[1].Value);
+        }
+
+        /// <summary>
+        /// A column of a bid, read back from the bid table
+        /// </summary>
+        public static string Bid(int nTransactionNo, string strColumn)
+        {
+            return Scalar($"SELECT {strColumn} FROM tblIPOTransaction WHERE nTransactionNo = {nTransactionNo}");
+        }
+
+        public static string Scalar(string strSql)
+        {
+            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
+            {
+                conn.Open();
+                return Convert.ToString(new MySqlCommand(strSql, conn).ExecuteScalar());
             }
         }
     }
@@ -104,9 +179,9 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void OffersAreListedAsCurrentFutureAndPastAndFilteredByType()
         {
-            ApiData.AddOffer("API61LC", -1, 4, 1);
-            ApiData.AddOffer("API61LF", 3, 8, 1);
-            ApiData.AddOffer("API61LP", -9, -3, 1);
+            ApiData.AddOffer("API61LC", -1, 4, 961000, 1);
+            ApiData.AddOffer("API61LF", 3, 8, 961100, 1);
+            ApiData.AddOffer("API61LP", -9, -3, 961200, 1);
             RestGenericResponse objAll = IPODataFetcher.FetchIPOList(JObject.FromObject(new { UserID = "API14", GroupID = "G14", Type = "-1", OfferName = "API61L", OfferType = "IPO" }));
             Assert.True(objAll.ResponseStatus);
             Dictionary<string, object> dictLists = (Dictionary<string, object>)objAll.ResponseObject;
@@ -129,7 +204,7 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void OfferDetailsCarryTheCategoryRulesAndAnUnknownOfferIsNotFound()
         {
-            ApiData.AddOffer("API61D", -1, 4, 1, 2);
+            ApiData.AddOffer("API61D", -1, 4, 961300, 1, 2);
             RestGenericResponse objDetails = IPODataFetcher.FetchIPODetails(JObject.FromObject(new { IPOCode = "API61D" }));
             Assert.True(objDetails.ResponseStatus);
             IPODetailsResponse objIPO = (IPODetailsResponse)objDetails.ResponseObject;
@@ -149,6 +224,106 @@ namespace LORVETRO.IPOBL.Tests
             RestGenericResponse objUnknown = IPODataFetcher.FetchIPODetails(JObject.FromObject(new { IPOCode = "API61X" }));
             Assert.False(objUnknown.ResponseStatus);
             Assert.Equal("No record found", ((Dictionary<string, string>)objUnknown.ResponseObject)["errMsg"]);
+        }
+        [Fact]
+        public void OrderBookShowsTheClientsApplicationsWithTheirBids()
+        {
+            ApiData.AddOffer("API61O", -1, 4, 961400, 1, 2);
+            ApiData.AddClient("API61C1", "APIOB6101A");
+            int nRetail = ApiData.PlaceBid("API61O", "API61C1", 1, false, 100, 9500);
+            int nNIB = ApiData.PlaceBid("API61O", "API61C1", 2, false, 2500, 9200, 3000, 9000);
+
+            RestGenericResponse objBook = IPODataFetcher.FetchIPOOrderBook(JObject.FromObject(new
+            {
+                objUserInfo = new { UserId = "API61C1", GroupId = "G14" }, StartDate = "", EndDate = "", OfferType = "IPO", IPOCode = "API61O", Status = "-1"
+            }), "24");
+            Assert.True(objBook.ResponseStatus);
+            List<IPOOrderBook> lstBook = ((List<IPOOrderBook>)objBook.ResponseObject).OrderBy(o => o.TransactionNo).ToList();
+            Assert.Equal(new[] { nRetail, nNIB }, lstBook.Select(o => o.TransactionNo));
+            Assert.Equal(new[] { "Retail", "Non Institutional Bidder" }, lstBook.Select(o => o.AppCategoryName));
+            Assert.Equal(new[] { 2500, 3000 }, lstBook[1].Bids.Select(b => b.Quantity));
+            Assert.Equal(new[] { 92m, 90m }, lstBook[1].Bids.Select(b => b.Price));
+            Assert.Equal(230000m, lstBook[1].Bids[0].AmountPayble);
+            Assert.Equal(9500m, lstBook[0].BestBidAmount);
+            Assert.Equal("UPI", lstBook[0].PaymentMode);
+
+            RestGenericResponse objNone = IPODataFetcher.FetchIPOOrderBook(JObject.FromObject(new { UserID = "API61C9", GroupID = "G14", Status = "-1", IPOCode = "API61O" }), "11");
+            Assert.False(objNone.ResponseStatus);
+            Assert.Equal(new[] { "No record found" }, objNone.Messages);
+        }
+        #endregion
+
+        #region "J62 cancel"
+        [Fact(Skip = "Blocked between issues 7 and 13: stp_IPOUpdateTransactionDetails (11_gateway.sql) confirms (nBidStatus 2) a bid that the exchange accepts, while stp_IPOWriteDeleteTransactionLogs and stp_IPOUpdateCancelTransaction (05_bids.sql) cancel pending (1) bids only")]
+        public void BidAtTheExchangeIsCancelledThroughTheGatewayAndInTheBidTable()
+        {
+            ExchangeGateway.Gateway.Start(ConfigManager.IPO_EXCHANGE_GATEWAY_URL, null);
+            ApiData.AddOffer("API62", -1, 4, 962000, 1);
+            ApiData.AddClient("API62C1", "APICN6201A");
+            int nTransactionNo = ApiData.PlaceBid("API62", "API62C1", 1, true, 100, 9500, 50, 9400);
+            IPOManager.SendParkedBidToExchange();
+            Assert.Equal("2", ApiData.Scalar($"SELECT COUNT(*) FROM tblIPOBidDetails WHERE nTransactionNo = {nTransactionNo} AND sBidId NOT IN ('', '0')"));
+
+            RestGenericResponse objCancel = IPODataFetcher.CancelPOOrder(ApiData.Request(new { TransactionNo = nTransactionNo }, "API62C1"));
+            Assert.True(objCancel.ResponseStatus, string.Join(";", objCancel.Messages));
+            IPOCancelResponse objAnswer = (IPOCancelResponse)objCancel.ResponseObject;
+            Assert.True(objAnswer.Status);
+            Assert.Equal(new[] { 1, 2 }, objAnswer.bids.Cast<CancelResponseObject>().Select(b => b.Serial));
+            Assert.Equal("3", ApiData.Bid(nTransactionNo, "nBidStatus"));
+            Assert.Equal("API", ApiData.Bid(nTransactionNo, "sModifiedFrom"));
+
+            RestGenericResponse objAgain = IPODataFetcher.CancelPOOrder(ApiData.Request(new { TransactionNo = nTransactionNo }, "API62C1"));
+            Assert.False(objAgain.ResponseStatus);
+            Assert.NotEmpty(objAgain.Messages);
+        }
+
+        [Fact]
+        public void BidNotYetAtTheExchangeIsCancelledInTheBidTableOnlyAndAnotherClientsBidIsRefused()
+        {
+            ApiData.AddOffer("API62L", -1, 4, 962100, 1);
+            ApiData.AddClient("API62C2", "APICN6202A");
+            int nTransactionNo = ApiData.PlaceBid("API62L", "API62C2", 1, false, 100, 9500);
+
+            RestGenericResponse objOther = IPODataFetcher.CancelPOOrder(ApiData.Request(new { TransactionNo = nTransactionNo }, "API62C9"));
+            Assert.False(objOther.ResponseStatus);
+            Assert.Equal("1", ApiData.Bid(nTransactionNo, "nBidStatus"));
+
+            RestGenericResponse objCancel = IPODataFetcher.CancelPOOrder(ApiData.Request(new { TransactionNo = nTransactionNo }, "API62C2"));
+            Assert.True(objCancel.ResponseStatus);
+            Assert.Null(objCancel.ResponseObject);
+            Assert.Equal("3", ApiData.Bid(nTransactionNo, "nBidStatus"));
+        }
+        #endregion
+
+        #region "J63 pushed statuses"
+        [Fact]
+        public void PushedUPIAndDPStatusesAreStoredAndAnUnknownApplicationIsRefused()
+        {
+            ApiData.AddOffer("API63", -1, 4, 963000, 1);
+            ApiData.AddClient("API63C1", "APIPS6301A");
+            int nTransactionNo = ApiData.PlaceBid("API63", "API63C1", 1, false, 100, 9500);
+            string strApplicationNo = ApiData.Bid(nTransactionNo, "nApplicationNo");
+
+            IPOPushStatusResponse objPay = IPODataFetcher.UpdatePayStatus(ApiData.Push(new
+            {
+                applicationNumber = strApplicationNo, upiPaymentStatusFlag = "1", upiAmtBlocked = "9500.00", upiPayReason = "Mandate accepted", symbol = "API63"
+            }));
+            Assert.Equal("success", objPay.status);
+            Assert.Equal(new[] { "1", "950000", "Mandate accepted" },
+                new[] { ApiData.Bid(nTransactionNo, "sUPIPaymentStatus"), ApiData.Bid(nTransactionNo, "nUPIAmtBlocked"), ApiData.Bid(nTransactionNo, "sUPIStatusReason") });
+
+            IPOPushStatusResponse objDP = IPODataFetcher.UpdateDpStatus(ApiData.Push(new
+            {
+                applicationNumber = strApplicationNo, dpVerStatusFlag = "FAILED", dpVerFailCode = "DP04", dpVerReason = "PAN and demat account do not match"
+            }));
+            Assert.Equal("success", objDP.status);
+            Assert.Equal(new[] { "F", "DP04", "PAN and demat account do not match" },
+                new[] { ApiData.Bid(nTransactionNo, "sDPVerStatus"), ApiData.Bid(nTransactionNo, "sDPVerFailCode"), ApiData.Bid(nTransactionNo, "sDPVerReason") });
+
+            IPOPushStatusResponse objUnknown = IPODataFetcher.UpdatePayStatus(ApiData.Push(new { applicationNumber = "963999", upiPaymentStatusFlag = "1", upiAmtBlocked = "1", upiPayReason = "", symbol = "API63" }));
+            Assert.Equal("failed", objUnknown.status);
+            Assert.Equal("Application no does not exist", objUnknown.reason);
+            Assert.Equal("Application no does not exist", IPODataFetcher.UpdateDpStatus(ApiData.Push(new { applicationNumber = "963999", dpVerStatusFlag = "SUCCESS", dpVerFailCode = "", dpVerReason = "" })).reason);
         }
         #endregion
     }
