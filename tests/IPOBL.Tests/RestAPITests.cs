@@ -320,10 +320,10 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "F", "DP04", "PAN and demat account do not match" },
                 new[] { ApiData.Bid(nTransactionNo, "sDPVerStatus"), ApiData.Bid(nTransactionNo, "sDPVerFailCode"), ApiData.Bid(nTransactionNo, "sDPVerReason") });
 
-            IPOPushStatusResponse objUnknown = IPODataFetcher.UpdatePayStatus(ApiData.Push(new { applicationNumber = "963999", upiPaymentStatusFlag = "1", upiAmtBlocked = "1", upiPayReason = "", symbol = "API63" }));
+            IPOPushStatusResponse objUnknown = IPODataFetcher.UpdatePayStatus(ApiData.Push(new { applicationNumber = "969999", upiPaymentStatusFlag = "1", upiAmtBlocked = "1", upiPayReason = "", symbol = "API63" }));
             Assert.Equal("failed", objUnknown.status);
             Assert.Equal("Application no does not exist", objUnknown.reason);
-            Assert.Equal("Application no does not exist", IPODataFetcher.UpdateDpStatus(ApiData.Push(new { applicationNumber = "963999", dpVerStatusFlag = "SUCCESS", dpVerFailCode = "", dpVerReason = "" })).reason);
+            Assert.Equal("Application no does not exist", IPODataFetcher.UpdateDpStatus(ApiData.Push(new { applicationNumber = "969999", dpVerStatusFlag = "SUCCESS", dpVerFailCode = "", dpVerReason = "" })).reason);
         }
         #endregion
     }
