@@ -2,11 +2,11 @@
 -- (IPOTransaction, J35, J36); the ASBA bank and location check of the bulk bids (IPOBulkOrderEntry, J33, J34).
 -- Reads the bid table of 02_users.sql as 05_bids.sql extends it (amounts and prices in paise); the order books show rupees.
 
--- The client's contacts, as the application forms print them (plain text; the export hands them out COMPRESS()ed)
+-- The client's mobile number and e-mail address, GZip-compressed as the back office keeps them (as 09_bonds.sql has them;
+-- the application forms print them through GenericMethods.UnCompress)
 ALTER TABLE tblWAClientMaster
-    ADD COLUMN IF NOT EXISTS sEmail    VARCHAR(100) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS sMobileNo VARCHAR(20)  NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS sTelNo    VARCHAR(20)  NOT NULL DEFAULT '';
+    ADD COLUMN IF NOT EXISTS bMobileNo VARBINARY(500) NULL,
+    ADD COLUMN IF NOT EXISTS bEmailId  VARBINARY(500) NULL;
 
 -- One row an application: the offer, the bid with its three lines, the client, the payment. Prices and amounts in rupees
 -- under the order book's names; the export procedures read the paise columns (nMarginPaise, nBidAmountPaise...)
@@ -33,7 +33,7 @@ SELECT t.nTransactionNo, t.sIPOCode, m.sIPOName, m.nOfferType, ot.sOfferTypeName
        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName, IF(t.sPAN = '', IFNULL(c.sPAN, ''), t.sPAN) AS sPAN,
        t.sBrokerCode, t.sSubBrokerCode, t.sBranchCode, IF(t.sAddress1 = '', IFNULL(c.sAddress1, ''), t.sAddress1) AS sAddress1,
        IFNULL(c.sAddress2, '') AS sAddress2, IFNULL(c.sAddress3, '') AS sAddress3,
-       IFNULL(c.sEmail, '') AS sEmail, IFNULL(c.sMobileNo, '') AS sMobileNo, IFNULL(c.sTelNo, '') AS sTelNo,
+       NULLIF(c.bMobileNo, '') AS bMobileNo, NULLIF(c.bEmailId, '') AS bEmailId,
        t.sEnteredByClientId, t.sEnteredByGroupId, t.sExportStatus, t.sPGRefNo, t.nMarginAmount AS nMarginPaise, t.nBidAmount AS nBidAmountPaise,
        t.nAmountToPay AS nAmountToPayPaise, IFNULL(t.sChequeNo, '') AS sChequeNo, IFNULL(t.sChequeBankId, '') AS sChequeBankId,
        IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch, IFNULL(t.sChequeBankBranch1, '') AS sChequeBankBranch1, t.dtChequeDate,
@@ -197,7 +197,7 @@ END //
 -- ---------------------------------------------------------------- CSV exports (J36)
 
 -- The application-form rows of the print utility, one an application under the 18 filters of stp_IPOOrderBookFilter.
--- Quantities in shares, prices and amounts in rupees (in figures and in words); the contacts COMPRESS()ed
+-- Quantities in shares, prices and amounts in rupees (in figures and in words); mobile and e-mail as kept (compressed)
 CREATE OR REPLACE PROCEDURE stp_OrderBookPrintUtilityExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -221,12 +221,12 @@ BEGIN
            IF(v.nPaymentMode = 2, 'Y', 'N') AS IsPaidByCheque, 'N' AS IsPaidByDD,
            TRIM(BOTH ' ' FROM CONCAT(v.sChequeBankBranch, ' ', v.sChequeBankBranch1)) AS BankAndBranch, '' AS NameOfFatherOrHusband,
            v.sAddress1 AS Address1, v.sAddress2 AS Address2, v.sAddress3 AS Address3, '' AS Address4,
-           NULLIF(COMPRESS(v.sMobileNo), '') AS ContactNo, '' AS City, '' AS PinCode, NULLIF(COMPRESS(v.sEmail), '') AS EMailAddress,
+           v.bMobileNo AS ContactNo, '' AS City, '' AS PinCode, v.bEmailId AS EMailAddress,
            v.nTransactionNo AS TransactionNo, CASE v.nBidType WHEN 2 THEN 'C' WHEN 3 THEN 'P' ELSE 'M' END AS BidType,
            v.sBrokerCode AS BrokerCode, v.sSubBrokerCode AS SubBrokerCode, '' AS SubBrokerName, v.sBranchCode AS BranchCode, '' AS BranchName,
            v.sChequeNo AS ChequeNo, IFNULL(DATE_FORMAT(v.dtChequeDate, '%d/%m/%Y'), '') AS ChequeDate, v.ClientId AS ClientCode,
-           NULLIF(COMPRESS(v.sMobileNo), '') AS MobileNo, v.sClientTypeCode AS OtherClientTypeCode, v.sClientTypeName AS OtherClientType,
-           IFNULL(v.AppCategoryName, '') AS ClientIPOCategory, NULLIF(COMPRESS(v.sTelNo), '') AS TelNo, '' AS FaxNo,
+           v.bMobileNo AS MobileNo, v.sClientTypeCode AS OtherClientTypeCode, v.sClientTypeName AS OtherClientType,
+           IFNULL(v.AppCategoryName, '') AS ClientIPOCategory, NULL AS TelNo, '' AS FaxNo,
            v.sBidId1 AS Bid1ConfirmationNumber, v.sBidId2 AS Bid2ConfirmationNumber, v.sBidId3 AS Bid3ConfirmationNumber,
            v.sExportStatus AS ExportStatus, IFNULL(v.sBidStatusDesc, '') AS OrderStatus,
            IF(v.nPaymentMode = 3, v.sASBABankCode, '') AS ASBA, IF(v.nPaymentMode = 3, v.sASBAAccountNumber, '') AS `ASBA Bank Acc`
@@ -236,7 +236,8 @@ BEGIN
 END //
 
 -- The bank's cheque-printing instructions: one cheque an online (PowerGate) bid that has its cheque details (PG cheque
--- updation), in favour of the offer's escrow of the bid date, under the 18 filters of stp_IPOOrderBookFilter
+-- updation), in favour of the offer's escrow of the bid date, under the 18 filters of stp_IPOOrderBookFilter; commas in
+-- the texts become spaces, as the file is comma-separated
 CREATE OR REPLACE PROCEDURE stp_OrderBookChequeExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -246,15 +247,17 @@ BEGIN
         p_nCategory, p_nSubBrokFlag, p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, p_sClientId, p_sClientGroupId, p_bClient, p_nOfferType, p_sExportStatus);
     SELECT 'Y' AS ChequePrint, '' AS Blank1, v.sChequeAccountNo AS BeneficiaryAccountNumber,
            CAST(v.nBidAmountPaise / 100 AS DECIMAL(20,2)) AS InstrumentAmount,
-           IFNULL((SELECT cf.sFavouring FROM tblIPOChequeInFavour cf WHERE cf.sIPOCode = v.sIPOCode
-                   AND v.dtBidDateTime BETWEEN cf.dtStartDate AND cf.dtEndDate ORDER BY cf.dtStartDate DESC LIMIT 1), '') AS BeneficiaryName,
-           v.sChequeBankBranch1 AS DraweeLocation, v.sChequeBankBranch1 AS PrintLocation,
-           v.sClientName AS BeneAddress1, v.sAddress1 AS BeneAddress2, v.sAddress2 AS BeneAddress3, v.sAddress3 AS BeneAddress4, '' AS BeneAddress5,
+           REPLACE(IFNULL((SELECT cf.sFavouring FROM tblIPOChequeInFavour cf WHERE cf.sIPOCode = v.sIPOCode
+                   AND v.dtBidDateTime BETWEEN cf.dtStartDate AND cf.dtEndDate ORDER BY cf.dtStartDate DESC LIMIT 1), ''), ',', ' ') AS BeneficiaryName,
+           REPLACE(v.sChequeBankBranch1, ',', ' ') AS DraweeLocation, REPLACE(v.sChequeBankBranch1, ',', ' ') AS PrintLocation,
+           REPLACE(v.sClientName, ',', ' ') AS BeneAddress1, REPLACE(v.sAddress1, ',', ' ') AS BeneAddress2,
+           REPLACE(v.sAddress2, ',', ' ') AS BeneAddress3, REPLACE(v.sAddress3, ',', ' ') AS BeneAddress4, '' AS BeneAddress5,
            v.nTransactionNo AS InstructionReferenceNumber, v.nApplicationNo AS CustomerRefrenceNumer,
-           v.sIPOCode AS PaymentDetails1, v.sIPOName AS PaymentDetails2, v.nApplicationNo AS PaymentDetails3, v.ClientId AS PaymentDetails4,
+           v.sIPOCode AS PaymentDetails1, REPLACE(v.sIPOName, ',', ' ') AS PaymentDetails2, v.nApplicationNo AS PaymentDetails3, v.ClientId AS PaymentDetails4,
            v.GroupId AS PaymentDetails5, v.sPAN AS PaymentDetails6, v.sPGRefNo AS PaymentDetails7,
            v.sChequeNo AS ChequeNumber, DATE_FORMAT(v.dtChequeDate, '%d-%m-%Y') AS ChequeDate, '' AS Blank2, '' AS Blank3,
-           v.sChequeBankBranch AS BeneBankName, v.sChequeBankBranch1 AS BeneBankBranchName, v.sEmail AS BeneficiaryMailId,
+           REPLACE(v.sChequeBankBranch, ',', ' ') AS BeneBankName, REPLACE(v.sChequeBankBranch1, ',', ' ') AS BeneBankBranchName,
+           '' AS BeneficiaryMailId,
            v.sExportStatus AS ExportStatus
     FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
     WHERE v.nPaymentMode = 1 AND v.sChequeNo <> ''
@@ -263,7 +266,7 @@ BEGIN
 END //
 
 -- The accounting vouchers of the bids, one a bid with a margin, under the 18 filters of stp_IPOOrderBookFilter: the bank
--- (cheque bank, else ASBA bank), bid date, client, margin (paise), cheque number and the narration "offer|application|paise"
+-- (cheque bank id, else its name, else the ASBA bank), bid date, client, margin (paise), cheque number and the narration "offer|application|paise"
 CREATE OR REPLACE PROCEDURE stp_OrderBookBidDetailsExport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(10), IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_bClientCategory TINYINT(1), IN p_sUserId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nCategory INT, IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20),
@@ -271,7 +274,7 @@ CREATE OR REPLACE PROCEDURE stp_OrderBookBidDetailsExport(IN p_sIPOCode VARCHAR(
 BEGIN
     CALL stp_IPOOrderBookFilter(p_sIPOCode, p_sExchange, p_sStatus, p_sFromDate, p_sToDate, p_bClientCategory, p_sUserId, p_sGroupId,
         p_nCategory, p_nSubBrokFlag, p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, p_sClientId, p_sClientGroupId, p_bClient, p_nOfferType, p_sExportStatus);
-    SELECT IF(v.sChequeBankId <> '', v.sChequeBankId, v.sASBABankCode) AS sBankCode, DATE_FORMAT(v.dtBidDateTime, '%Y-%m-%d') AS sApplicationDate,
+    SELECT COALESCE(NULLIF(v.sChequeBankId, ''), NULLIF(v.sChequeBankBranch, ''), v.sASBABankCode) AS sBankCode, DATE_FORMAT(v.dtBidDateTime, '%Y-%m-%d') AS sApplicationDate,
            v.ClientId AS sClientId, v.nMarginPaise AS nMarginAmount, v.sChequeNo AS sChequeNumber,
            CONCAT(v.sIPOCode, '|', v.nApplicationNo, '|', v.nMarginPaise) AS sNarration, v.sExportStatus AS cBidDetailsExportStatus
     FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo

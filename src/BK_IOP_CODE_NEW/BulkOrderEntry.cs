@@ -960,8 +960,7 @@ namespace LORVETRO.IPOBL
                                 intCategory = 3;
                             else if (strIPOCategoryCode == "E")
                                 intCategory = 4;
-                            if (dvAppCategory.Count > 0)
-                                dvAppCategory.RowFilter = "nAppCategoryCode = " + intCategory;
+                            dvAppCategory.RowFilter = "nAppCategoryCode = " + intCategory;
                             if (dvAppCategory.ToTable().Rows.Count == 0)
                             {
                                 strBuilderErrorMessage.Append("Category Details not available for the IPO/FPO  | ");
@@ -1293,7 +1292,7 @@ namespace LORVETRO.IPOBL
 
                             if ((objIPO.IPOType == 1) && (strBidType == "M")) //For Book Building
                             {
-                                if ((strQuantity2.Length == 0) && ((strPrice2.Length > 0) && (Convert.ToDouble(strPrice2) > 0)))
+                                if ((strQuantity2.Length == 0) && ((strPrice2.Length > 0) && GenericMethods.IsPrice(strPrice2, false) && (Convert.ToDouble(strPrice2) > 0)))
                                 {
                                     strBuilderErrorMessage.Append("Qty2(Lot) for Bid2 is not provided| ");
                                     bValid = false;
@@ -1326,7 +1325,7 @@ namespace LORVETRO.IPOBL
                                     catch { }
                                 }
 
-                                if ((strQuantity3.Length == 0) && ((strPrice3.Length > 0) && (Convert.ToDouble(strPrice3) > 0)))
+                                if ((strQuantity3.Length == 0) && ((strPrice3.Length > 0) && GenericMethods.IsPrice(strPrice3, false) && (Convert.ToDouble(strPrice3) > 0)))
                                 {
                                     strBuilderErrorMessage.Append("Qty3(Lot) for Bid3 is not provided| ");
                                     bValid = false;
@@ -1571,7 +1570,7 @@ namespace LORVETRO.IPOBL
                                         bValid = false;
                                     }
 
-                                    if ((Convert.ToDouble(strPrice1) > 0) && (!(((Convert.ToDouble(strPrice1) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                    if ((Convert.ToDouble(strPrice1) > 0) && (!((Math.Round(Convert.ToDouble(strPrice1) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                     {
                                         strBuilderErrorMessage.Append("Price 1(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                         bValid = false;
@@ -1590,7 +1589,7 @@ namespace LORVETRO.IPOBL
                                             bValid = false;
                                         }
 
-                                        if ((Convert.ToDouble(strPrice2) > 0) && (!(((Convert.ToDouble(strPrice2) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                        if ((Convert.ToDouble(strPrice2) > 0) && (!((Math.Round(Convert.ToDouble(strPrice2) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                             bValid = false;
@@ -1610,7 +1609,7 @@ namespace LORVETRO.IPOBL
                                             bValid = false;
                                         }
 
-                                        if ((Convert.ToDouble(strPrice3) > 0) && (!(((Convert.ToDouble(strPrice3) * 100) % (Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
+                                        if ((Convert.ToDouble(strPrice3) > 0) && (!((Math.Round(Convert.ToDouble(strPrice3) * 100) % Math.Round(Convert.ToDouble(objIPO.TickSize * 100))) == 0)))
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) should be in mulitiples of Tick size " + objIPO.TickSize + "| ");
                                             bValid = false;
@@ -1945,7 +1944,7 @@ namespace LORVETRO.IPOBL
                             }
                         }
 
-                        if (!bExtApplnFlag)
+                        if (!bExtApplnFlag && strApplicationNo.Length > 0)
                         {
                             strBuilderErrorMessage.Append("External Application number not allowed | ");
                             bValid = false;
@@ -2854,6 +2853,10 @@ namespace LORVETRO.IPOBL
                     }
                 }
                 objRes = SubmitOrder(strIPOCode, objIPO, objIPOsp);
+                strQuantity1 = drBulkRecord["Bid1Lots"].ToString().Trim().ToUpper();
+                strQuantity2 = drBulkRecord["Bid2Lots"].ToString().Trim().ToUpper();
+                strQuantity3 = drBulkRecord["Bid3Lots"].ToString().Trim().ToUpper();
+                strBidType = drBulkRecord["ApplnType"].ToString().Trim().ToUpper();
 
                 if (objRes.ResponseStatus)
                 {

@@ -35,26 +35,6 @@ namespace LORVETRO.GenericBL
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
 
-        #region "Bulk bids"
-        /// <summary>
-        /// How a bulk bid is paid (its nPaymentMode): BROKER through the client's funds at the broker (PowerGate, online), CHEQUE, ASBA
-        /// </summary>
-        public enum PAYMENTMODE
-        {
-            BROKER = 1,
-            CHEQUE = 2,
-            ASBA = 3
-        }
-
-        /// <summary>
-        /// How a bid comes in: MANUAL = keyed in or uploaded by the back office, placed as a new bid (IPOEnums.BidAction.Add)
-        /// </summary>
-        public enum BID_MODE
-        {
-            MANUAL = 1
-        }
-        #endregion
-
         #region "Exchange gateway"
         /// <summary>
         /// The exchanges by their ids (tblIPOExchangeMaster)
@@ -74,6 +54,26 @@ namespace LORVETRO.GenericBL
         /// The BSE issue types (upper case) whose offers the offer-master download keeps: appSetting IssueType, comma-separated
         /// </summary>
         public static string[] configIssueType { get { return Array.ConvertAll(GetSetting("IssueType", string.Empty).ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), s => s.Trim()); } }
+        #endregion
+
+        #region "Bulk bids"
+        /// <summary>
+        /// How a bulk bid is paid (its nPaymentMode): BROKER through the client's funds at the broker (PowerGate, online), CHEQUE, ASBA
+        /// </summary>
+        public enum PAYMENTMODE
+        {
+            BROKER = 1,
+            CHEQUE = 2,
+            ASBA = 3
+        }
+
+        /// <summary>
+        /// How a bid comes in: MANUAL = keyed in or uploaded by the back office, placed as a new bid (IPOEnums.BidAction.Add)
+        /// </summary>
+        public enum BID_MODE
+        {
+            MANUAL = 1
+        }
         #endregion
 
         #region "Licence and further connections"

@@ -32,6 +32,27 @@ namespace LORVETRO.GenericBL
             return true;
         }
 
+        /// <summary>
+        /// The text of a value kept GZip-compressed (UTF-8) in the database; empty when there is none
+        /// </summary>
+        public static string UnCompress(byte[] arrCompressed)
+        {
+            if (arrCompressed == null || arrCompressed.Length == 0)
+                return string.Empty;
+            using (System.IO.MemoryStream msInput = new System.IO.MemoryStream(arrCompressed))
+            using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(msInput, System.IO.Compression.CompressionMode.Decompress))
+            using (System.IO.StreamReader srText = new System.IO.StreamReader(gzStream, System.Text.Encoding.UTF8))
+                return srText.ReadToEnd();
+        }
+
+        /// <summary>
+        /// True when the amount has no more decimals than allowed (the same check as IPOCommonMethods.IsDecimalDigits)
+        /// </summary>
+        public static bool IsDecimalDigits(double dblAmount, int intNoOfDecimals)
+        {
+            return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
+        }
+
         #region "Bulk bids and exports"
         /// <summary>
         /// True when the text holds no pipe and (with strCheckComma "Y") no comma, so that it can stand in a separated file
@@ -70,19 +91,6 @@ namespace LORVETRO.GenericBL
         {
             string strPattern = bAllowNegative ? "^-?([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$" : "^([0-9]+(\\.[0-9]*)?|\\.[0-9]+)$";
             return System.Text.RegularExpressions.Regex.IsMatch(strPrice ?? string.Empty, strPattern);
-        }
-
-        /// <summary>
-        /// The text that the database's COMPRESS() packed: four bytes of length (low byte first), then a zlib stream
-        /// </summary>
-        public static string UnCompress(byte[] arrCompressed)
-        {
-            if (arrCompressed == null || arrCompressed.Length <= 6)
-                return string.Empty;
-            using (System.IO.MemoryStream msInput = new System.IO.MemoryStream(arrCompressed, 6, arrCompressed.Length - 6))
-            using (System.IO.Compression.DeflateStream dsInflate = new System.IO.Compression.DeflateStream(msInput, System.IO.Compression.CompressionMode.Decompress))
-            using (System.IO.StreamReader srText = new System.IO.StreamReader(dsInflate, System.Text.Encoding.UTF8))
-                return srText.ReadToEnd();
         }
         #endregion
     }
