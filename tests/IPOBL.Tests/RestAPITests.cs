@@ -254,7 +254,7 @@ namespace LORVETRO.IPOBL.Tests
         #endregion
 
         #region "J62 cancel"
-        [Fact(Skip = "Blocked between issues 7 and 13: stp_IPOUpdateTransactionDetails (11_gateway.sql) confirms (nBidStatus 2) a bid that the exchange accepts, while stp_IPOWriteDeleteTransactionLogs and stp_IPOUpdateCancelTransaction (05_bids.sql) cancel pending (1) bids only")]
+        [Fact]
         public void BidAtTheExchangeIsCancelledThroughTheGatewayAndInTheBidTable()
         {
             ExchangeGateway.Gateway.Start(ConfigManager.IPO_EXCHANGE_GATEWAY_URL, null);
