@@ -30,5 +30,12 @@ namespace LORVETRO.GenericBL
         /// <summary>ON when each group has its own member (XPlaza): the TRS shows the member of the client's group</summary>
         public static string XPLAZA_ACTIVE_STATUS { get { return GenericConfigManager.GetSetting("XPLAZA_ACTIVE_STATUS", "OFF"); } }
         #endregion
+
+        #region "REST API"
+        /// <summary>
+        /// True when an offer's details tell the API caller that the client's consent is required
+        /// </summary>
+        public static bool IPO_CONSENT_REQUIRED { get { return System.Convert.ToBoolean(GenericConfigManager.GetSetting("IPO_CONSENT_REQUIRED", "false")); } }
+        #endregion
     }
 }

@@ -80,5 +80,17 @@ namespace LORVETRO.GenericBL
         /// <summary>The sender of the mails to clients (TRS, password reset)</summary>
         public static string SMTP_RESETPASSMAIL_FROM { get { return GetSetting("SMTP_RESETPASSMAIL_FROM", "ipo@localhost"); } }
         #endregion
+
+        #region "Licence and further connections"
+        /// <summary>
+        /// The NetNet licence flag. No NetNet licence is procured: false on every run, whatever the settings say
+        /// </summary>
+        public static bool IPO_ACTIVE_STATUS { get { return false; } }
+
+        /// <summary>
+        /// The ODIN (trading) database, where the funds of ODIN clients are
+        /// </summary>
+        public static string ODIN_CONN_STRING { get { return GetConnectionString("ODIN"); } }
+        #endregion
     }
 }
