@@ -496,18 +496,8 @@ BEGIN
     FROM tblIPOImportErrorLog WHERE sImportTransId = p_sImportTransId AND sKind = 'PI' ORDER BY nLogId;
 END //
 
--- T0 summary; T1 the rows of a BSE OFS import that were not applied, in the columns of its error table (Symbol,
+-- T0 summary; T1 the rows of an OFS import (NSE or BSE) that were not applied, in the columns of the OFS error table (Symbol,
 -- Client/CP Code, UCC, Quantity, Price, OrderNo, ErrorMessage)
-CREATE OR REPLACE PROCEDURE stp_OFSGetBSEImportTransErrorLogs(IN p_sImportTransId VARCHAR(60), IN p_nUserId VARCHAR(20))
-BEGIN
-    CALL stp_IPOImportSummary(p_sImportTransId, 'OFS');
-    SELECT sSymbol AS Symbol, sClientCPCode AS `Client/CP Code`, sUCC AS UCC, sQty AS Quantity, sPrice AS Price, sOrderNo AS OrderNo,
-        sErrorMessage AS ErrorMessage
-    FROM tblIPOImportErrorLog WHERE sImportTransId = p_sImportTransId AND sKind = 'OFS' ORDER BY nLogId;
-END //
-
--- T0 summary; T1 the rows of an NSE OFS import that were not applied (Symbol, Client/CP Code, UCC, Quantity, Price, OrderNo,
--- ErrorMessage)
 CREATE OR REPLACE PROCEDURE stp_OFSGetImportTransErrorLogs(IN p_sImportTransId VARCHAR(60), IN p_sEnteredBy VARCHAR(20))
 BEGIN
     CALL stp_IPOImportSummary(p_sImportTransId, 'OFS');
@@ -515,5 +505,9 @@ BEGIN
         sErrorMessage AS ErrorMessage
     FROM tblIPOImportErrorLog WHERE sImportTransId = p_sImportTransId AND sKind = 'OFS' ORDER BY nLogId;
 END //
+
+-- The error log of a BSE OFS import: the same as the NSE one's
+CREATE OR REPLACE PROCEDURE stp_OFSGetBSEImportTransErrorLogs(IN p_sImportTransId VARCHAR(60), IN p_nUserId VARCHAR(20))
+    CALL stp_OFSGetImportTransErrorLogs(p_sImportTransId, p_nUserId) //
 
 DELIMITER ;
