@@ -8,8 +8,6 @@ CREATE TABLE tblIPOExchangeErrorCode (
     nExchangeID    INT          NOT NULL,
     sErrorCode     VARCHAR(10)  NOT NULL,
     sErrorDescp    VARCHAR(200) NOT NULL DEFAULT '',
-    sModifiedBy    VARCHAR(50)  NOT NULL DEFAULT '',
-    dtModifiedDate DATETIME     NOT NULL DEFAULT CURRENT_TIMESTAMP,
     PRIMARY KEY (nExchangeID, sErrorCode)
 );
 
@@ -169,7 +167,6 @@ CREATE TABLE tblIPOImportWork (
     sErrorCode     VARCHAR(20)  NOT NULL DEFAULT '',
     sErrorText     VARCHAR(200) NOT NULL DEFAULT '',
     sResult        CHAR(1)      NOT NULL DEFAULT '',
-    nTransactionNo INT          NULL,
     KEY (sImportTransId, sKind)
 );
 
@@ -207,7 +204,7 @@ BEGIN
             SELECT 0 AS nResult;
         END IF;
     ELSEIF EXISTS (SELECT 1 FROM tblIPOExchangeErrorCode WHERE nExchangeID = p_sExchange AND sErrorCode = TRIM(p_sErrorCode)) THEN
-        UPDATE tblIPOExchangeErrorCode SET sErrorDescp = IFNULL(p_sErrorDescp, ''), dtModifiedDate = NOW()
+        UPDATE tblIPOExchangeErrorCode SET sErrorDescp = IFNULL(p_sErrorDescp, '')
         WHERE nExchangeID = p_sExchange AND sErrorCode = TRIM(p_sErrorCode);
         SELECT 0 AS nResult;
     ELSE
@@ -249,13 +246,13 @@ BEGIN
                AND d.nExchangeID = b.nExchangeID AND d.sErrorCode = b.sErrorCode) > 1)
     ORDER BY b.nBulkId;
 
-    INSERT INTO tblIPOExchangeErrorCode (nExchangeID, sErrorCode, sErrorDescp, sModifiedBy)
-    SELECT b.nExchangeID, b.sErrorCode, IFNULL(b.sErrorDescp, ''), IFNULL(p_sEnteredBy, '')
+    INSERT INTO tblIPOExchangeErrorCode (nExchangeID, sErrorCode, sErrorDescp)
+    SELECT b.nExchangeID, b.sErrorCode, IFNULL(b.sErrorDescp, '')
     FROM tbl_IPOBulkErrorCode b JOIN tblIPOExchangeMaster x ON x.nExchangeID = b.nExchangeID
     WHERE b.sTransactionId = p_sTransactionId AND CHAR_LENGTH(b.sErrorCode) <= 10 AND CHAR_LENGTH(IFNULL(b.sErrorDescp, '')) <= 200
       AND (SELECT COUNT(*) FROM tbl_IPOBulkErrorCode d WHERE d.sTransactionId = b.sTransactionId
            AND d.nExchangeID = b.nExchangeID AND d.sErrorCode = b.sErrorCode) = 1
-    ON DUPLICATE KEY UPDATE sErrorDescp = VALUES(sErrorDescp), sModifiedBy = VALUES(sModifiedBy), dtModifiedDate = NOW();
+    ON DUPLICATE KEY UPDATE sErrorDescp = VALUES(sErrorDescp);
 END //
 
 -- T0: the rows staged by the upload; T1: the refused rows (ErrorMessage)
@@ -387,13 +384,13 @@ BEGIN
                 IF v_sAction IN ('', 'N') THEN
                     UPDATE tblIPOTransaction SET nBidStatus = 4, dtModifiedDate = NOW() WHERE nTransactionNo = v_nTransNo AND nBidStatus IN (1, 2);
                 END IF;
-                UPDATE tblIPOImportWork SET sResult = 'R', nTransactionNo = v_nTransNo WHERE nWorkId = v_nWorkId;
+                UPDATE tblIPOImportWork SET sResult = 'R' WHERE nWorkId = v_nWorkId;
             ELSE
                 UPDATE tblIPOBidDetails SET sBidId = IF(v_sBidId = '', sBidId, v_sBidId), sErrorCode = '', sErrorText = ''
                 WHERE nTransactionNo = v_nTransNo AND nBidLineNo = v_nLine;
                 UPDATE tblIPOTransaction SET nBidStatus = IF(v_sAction = 'D', 3, 2), dtModifiedDate = NOW()
                 WHERE nTransactionNo = v_nTransNo AND nBidStatus IN (1, 2, 4);
-                UPDATE tblIPOImportWork SET sResult = 'A', nTransactionNo = v_nTransNo WHERE nWorkId = v_nWorkId;
+                UPDATE tblIPOImportWork SET sResult = 'A' WHERE nWorkId = v_nWorkId;
             END IF;
         ELSE
             INSERT INTO tblIPOImportErrorLog (sImportTransId, sKind, sApplicationNo, sOrderNo, sSymbol, sClientCPCode, sUCC, sQty, sPrice, sErrorMessage)
