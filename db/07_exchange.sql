@@ -11,7 +11,7 @@ CREATE TABLE tblIPOExchangeErrorCode (
     PRIMARY KEY (nExchangeID, sErrorCode)
 );
 
--- Staging of an uploaded error-code file (ImportExport bulk-copies into columns 1-5)
+-- Staging of an uploaded error-code file (ImportExport bulk-copies code, description, exchange, upload id and user)
 CREATE TABLE tbl_IPOBulkErrorCode (
     nBulkId        INT AUTO_INCREMENT PRIMARY KEY,
     sErrorCode     VARCHAR(50)  NULL,
@@ -195,9 +195,8 @@ CREATE OR REPLACE PROCEDURE stp_IPOInsertUpdateExchErrorCode(IN p_sExchange VARC
     IN p_sErrorDescp VARCHAR(200), IN p_sMode VARCHAR(1))
 BEGIN
     IF IFNULL(p_sMode, '') IN ('', 'A') THEN
-        IF EXISTS (SELECT 1 FROM tblIPOExchangeErrorCode WHERE nExchangeID = p_sExchange AND sErrorCode = TRIM(p_sErrorCode)) THEN
-            SELECT -1 AS nResult;
-        ELSEIF NOT EXISTS (SELECT 1 FROM tblIPOExchangeMaster WHERE nExchangeID = p_sExchange) THEN
+        IF EXISTS (SELECT 1 FROM tblIPOExchangeErrorCode WHERE nExchangeID = p_sExchange AND sErrorCode = TRIM(p_sErrorCode))
+           OR NOT EXISTS (SELECT 1 FROM tblIPOExchangeMaster WHERE nExchangeID = p_sExchange) THEN
             SELECT -1 AS nResult;
         ELSE
             INSERT INTO tblIPOExchangeErrorCode (nExchangeID, sErrorCode, sErrorDescp) VALUES (p_sExchange, TRIM(p_sErrorCode), IFNULL(p_sErrorDescp, ''));
