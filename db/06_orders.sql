@@ -2,8 +2,8 @@
 -- (IPOTransaction, J35, J36); the ASBA bank and location check of the bulk bids (IPOBulkOrderEntry, J33, J34).
 -- Reads the bid table of 02_users.sql as 05_bids.sql extends it (amounts and prices in paise); the order books show rupees.
 
--- The client's mobile number and e-mail address, GZip-compressed as the back office keeps them (as 09_bonds.sql has them;
--- the application forms print them through GenericMethods.UnCompress)
+-- The client's mobile number and e-mail address, GZip-compressed as the back office keeps them (the application forms of
+-- the print utility, the bond forms and the TRS mail read them through GenericMethods.UnCompress)
 ALTER TABLE tblWAClientMaster
     ADD COLUMN IF NOT EXISTS bMobileNo VARBINARY(500) NULL,
     ADD COLUMN IF NOT EXISTS bEmailId  VARBINARY(500) NULL;
