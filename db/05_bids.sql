@@ -36,7 +36,6 @@ ALTER TABLE tblIPOTransaction
     ADD COLUMN IF NOT EXISTS sAddress1            VARCHAR(200) NOT NULL DEFAULT '' COMMENT 'client snapshot: address',
     ADD COLUMN IF NOT EXISTS sCustodianCode       VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'client snapshot: custodian',
     ADD COLUMN IF NOT EXISTS sUCCCode             VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'client code at the exchange (UCC)',
-    ADD COLUMN IF NOT EXISTS sClientDetails       VARCHAR(500) NOT NULL DEFAULT '' COMMENT 'free client details passed on modification',
     ADD COLUMN IF NOT EXISTS sASBALocationCode    VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'ASBA: location (city) code',
     ADD COLUMN IF NOT EXISTS sASBABankCode        VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'ASBA: SCSB bank code',
     ADD COLUMN IF NOT EXISTS sASBABranchName      VARCHAR(100) NOT NULL DEFAULT '' COMMENT 'ASBA: branch name',
@@ -46,22 +45,18 @@ ALTER TABLE tblIPOTransaction
     ADD COLUMN IF NOT EXISTS bParkedOrder         TINYINT(1)   NOT NULL DEFAULT 0  COMMENT '1 = parked: held to be sent to the exchange later',
     ADD COLUMN IF NOT EXISTS sReqProduct          VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'channel that placed the bid (sInitiatedFrom)',
     ADD COLUMN IF NOT EXISTS sModifiedFrom        VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'channel of the last modification/cancellation',
-    ADD COLUMN IF NOT EXISTS bUpwardModification  TINYINT(1)   NOT NULL DEFAULT 0  COMMENT '1 = last modification raised the margin',
-    ADD COLUMN IF NOT EXISTS sRRFlag              VARCHAR(5)   NOT NULL DEFAULT '' COMMENT 'RR flag passed on modification',
     ADD COLUMN IF NOT EXISTS sModifiedBy          VARCHAR(20)  NOT NULL DEFAULT '' COMMENT 'login of the last change',
     ADD COLUMN IF NOT EXISTS dtModifiedDate       DATETIME     NULL                COMMENT 'time of the last change';
 
--- The bid lines of an application (1 to 3). Quantity in shares; prices, discounts and amounts in paise.
+-- The bid lines of an application (1 to 3). Quantity in shares; prices and amounts in paise.
 CREATE TABLE IF NOT EXISTS tblIPOBidDetails (
     nTransactionNo  INT          NOT NULL COMMENT 'tblIPOTransaction.nTransactionNo',
     nBidLineNo      INT          NOT NULL COMMENT 'line 1, 2 or 3 (Quantity1/Price1 ...)',
     nQuantity       BIGINT       NOT NULL DEFAULT 0,
     nPrice          BIGINT       NOT NULL DEFAULT 0  COMMENT 'paise (the cap price for a cut-off line)',
-    nDiscount       DECIMAL(18,2) NOT NULL DEFAULT 0 COMMENT 'discount a share, as the caller passes it',
     nPayableAmount  BIGINT       NOT NULL DEFAULT 0  COMMENT 'paise: quantity x price (the line''s bid amount)',
     sBidCutOffFlag  CHAR(1)      NOT NULL DEFAULT 'N' COMMENT 'Y = bid at cut-off',
     sBidId          VARCHAR(30)  NOT NULL DEFAULT '' COMMENT 'bid id the exchange gave ("" or "0" = not yet at the exchange)',
-    nBidRefNum      BIGINT       NULL                COMMENT 'bid reference number sent to the exchange',
     sErrorText      VARCHAR(500) NOT NULL DEFAULT '' COMMENT 'exchange error text for the line',
     PRIMARY KEY (nTransactionNo, nBidLineNo)
 );
@@ -143,21 +138,19 @@ CREATE OR REPLACE FUNCTION fnIPOBidWindow(p_sIPOCode VARCHAR(15), p_nCategory IN
                      AND NOT NOW() BETWEEN dtStartDate AND dtEndDate) THEN -2
         ELSE NULL END //
 
--- Writes the bid lines of a bid (replacing the old ones, keeping their exchange bid ids and reference numbers unless new
--- ones are given), then copies the best line into the bid row. Lines with no quantity are left out.
-CREATE OR REPLACE PROCEDURE stp_IPOSaveBidLines(IN p_nTransactionNo INT,
-    IN p_nQty1 BIGINT, IN p_nPrice1 BIGINT, IN p_nDisc1 DECIMAL(18,2), IN p_sCut1 CHAR(1), IN p_nRef1 BIGINT,
-    IN p_nQty2 BIGINT, IN p_nPrice2 BIGINT, IN p_nDisc2 DECIMAL(18,2), IN p_sCut2 CHAR(1), IN p_nRef2 BIGINT,
-    IN p_nQty3 BIGINT, IN p_nPrice3 BIGINT, IN p_nDisc3 DECIMAL(18,2), IN p_sCut3 CHAR(1), IN p_nRef3 BIGINT, IN p_nBestBid INT)
+-- Writes the bid lines of a bid (replacing the old ones, keeping the exchange bid ids of their line numbers), then copies
+-- the best line into the bid row. Lines with no quantity are left out.
+CREATE OR REPLACE PROCEDURE stp_IPOSaveBidLines(IN p_nTransactionNo INT, IN p_nQty1 BIGINT, IN p_nPrice1 BIGINT, IN p_sCut1 CHAR(1),
+    IN p_nQty2 BIGINT, IN p_nPrice2 BIGINT, IN p_sCut2 CHAR(1), IN p_nQty3 BIGINT, IN p_nPrice3 BIGINT, IN p_sCut3 CHAR(1), IN p_nBestBid INT)
 BEGIN
     DECLARE v_nBest INT;
     CREATE OR REPLACE TEMPORARY TABLE ttBidLines AS SELECT * FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo;
     DELETE FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo;
-    INSERT INTO tblIPOBidDetails (nTransactionNo, nBidLineNo, nQuantity, nPrice, nDiscount, nPayableAmount, sBidCutOffFlag, sBidId, nBidRefNum)
-    SELECT p_nTransactionNo, l.n, l.q, l.p, IFNULL(l.d, 0), l.q * l.p, l.c, IFNULL(o.sBidId, ''), IFNULL(NULLIF(l.r, 0), o.nBidRefNum)
-    FROM (SELECT 1 AS n, p_nQty1 AS q, p_nPrice1 AS p, p_nDisc1 AS d, p_sCut1 AS c, p_nRef1 AS r
-          UNION ALL SELECT 2, p_nQty2, p_nPrice2, p_nDisc2, p_sCut2, p_nRef2
-          UNION ALL SELECT 3, p_nQty3, p_nPrice3, p_nDisc3, p_sCut3, p_nRef3) l
+    INSERT INTO tblIPOBidDetails (nTransactionNo, nBidLineNo, nQuantity, nPrice, nPayableAmount, sBidCutOffFlag, sBidId)
+    SELECT p_nTransactionNo, l.n, l.q, l.p, l.q * l.p, l.c, IFNULL(o.sBidId, '')
+    FROM (SELECT 1 AS n, p_nQty1 AS q, p_nPrice1 AS p, p_sCut1 AS c
+          UNION ALL SELECT 2, p_nQty2, p_nPrice2, p_sCut2
+          UNION ALL SELECT 3, p_nQty3, p_nPrice3, p_sCut3) l
     LEFT JOIN ttBidLines o ON o.nBidLineNo = l.n
     WHERE IFNULL(l.q, 0) > 0;
     DROP TEMPORARY TABLE ttBidLines;
@@ -189,8 +182,8 @@ BEGIN
       AND NOT (IFNULL(p_bModification, 0) = 1 AND nApplicationNo = IFNULL(p_nApplicationNo, 0));
 END //
 
--- Places a bid: header, up to 3 lines (quantity; price and discount in paise as passed), client snapshot; the application
--- number is the one given, else the next free one of the category's ranges (the client's group's first).
+-- Places a bid: header, up to 3 lines (quantity; price in paise as passed; the discounts are not kept), client snapshot;
+-- the application number is the one given, else the next free one of the category's ranges (the client's group's first).
 -- T0: nSuccess 0 (with nApplicationNo, nTransactionNo), -1 offer not active, -2 outside the bid dates, -3 error (the
 -- application number is taken), -4 no application number left, -5 a line breaks the offer's limits (sMessage), -6 the
 -- reference number is already used in the offer
@@ -270,8 +263,8 @@ proc: BEGIN
         IFNULL(v_sUCC, ''), IFNULL(p_sASBALocationCode, ''), IFNULL(p_sASBABankCode, ''), IFNULL(p_sASBABranchName, ''), IFNULL(p_sASBAAccountNo, ''),
         IFNULL(p_sUPIId, ''), IFNULL(p_sReferenceNo, ''), IFNULL(p_bParkedOrder, 0), IFNULL(p_sReqProduct, ''), IFNULL(p_sEnteredByClientId, ''), NOW());
     SET v_nTransactionNo = LAST_INSERT_ID();
-    CALL stp_IPOSaveBidLines(v_nTransactionNo, p_nQty1, ROUND(p_nPrice1), p_nDisc1, fnIPOCutOff(p_sCut1), NULL,
-        p_nQty2, ROUND(p_nPrice2), p_nDisc2, fnIPOCutOff(p_sCut2), NULL, p_nQty3, ROUND(p_nPrice3), p_nDisc3, fnIPOCutOff(p_sCut3), NULL, p_nBestBid);
+    CALL stp_IPOSaveBidLines(v_nTransactionNo, p_nQty1, ROUND(p_nPrice1), fnIPOCutOff(p_sCut1),
+        p_nQty2, ROUND(p_nPrice2), fnIPOCutOff(p_sCut2), p_nQty3, ROUND(p_nPrice3), fnIPOCutOff(p_sCut3), p_nBestBid);
     INSERT INTO tblIPOTransactionLog (nTransactionNo, nRevisionNo, sAction, nBidStatus, nAmountToPay, sPGRefNo, sLoginUserId, sLoginGroupId)
     SELECT nTransactionNo, nRevisionNo, 'A', nBidStatus, nBidAmount, sPGRefNo, sEnteredByClientId, sEnteredByGroupId
     FROM tblIPOTransaction WHERE nTransactionNo = v_nTransactionNo;
@@ -279,8 +272,9 @@ proc: BEGIN
     SELECT 0 AS nSuccess, '' AS sMessage, v_nApplicationNo AS nApplicationNo, v_nTransactionNo AS nTransactionNo;
 END //
 
--- Modifies a pending bid (lines, amounts, payment, client details); the revision goes up by one and a bid that the
--- exchange already holds is marked RR. T0: nSuccess 0 (with nTransactionNo, nApplicationNo, nRevisionNo), -1 offer not
+-- Modifies a pending bid (lines, amounts, payment, client details; the discounts, upward flag, free client details, RR
+-- flag and bid reference numbers passed are not kept); the revision goes up by one and a bid that the exchange already
+-- holds is marked RR. T0: nSuccess 0 (with nTransactionNo, nApplicationNo, nRevisionNo), -1 offer not
 -- active, -2 outside the bid dates, -3 error, -4 the bid is no longer pending, -5 no such bid, -6 the reference number is
 -- used by another bid, -7 a line breaks the offer's limits (sMessage), -8 the category does not allow the change (sMessage)
 CREATE OR REPLACE PROCEDURE stp_IPOUpdateTransaction(IN p_sTransactionNo VARCHAR(20), IN p_sIPOCode VARCHAR(15), IN p_nBidType INT,
@@ -346,17 +340,17 @@ proc: BEGIN
         nPaymentMode = IFNULL(p_nPaymentMode, nPaymentMode),
         sPGRefNo = IF(IFNULL(p_nPaymentMode, nPaymentMode) = 1, IFNULL(NULLIF(p_sPGRefNo, '0'), ''), ''),
         sChequeNo = p_sChequeNo, sChequeMICRNo = p_sMICRCode, sChequeBankBranch = p_sChequeBranch, dtChequeDate = p_dtChequeDate,
-        sModifiedBy = IFNULL(p_sEnteredByClientId, ''), bAdminUser = IFNULL(p_bAdminUser, bAdminUser), bUpwardModification = IFNULL(p_bUpwardModification, 0),
+        sModifiedBy = IFNULL(p_sEnteredByClientId, ''), bAdminUser = IFNULL(p_bAdminUser, bAdminUser),
         sUCCCode = IFNULL(NULLIF(p_sUCC, ''), sUCCCode), nExchange = IFNULL(NULLIF(p_nExchange, 0), nExchange), sPAN = IFNULL(NULLIF(p_sPAN, ''), sPAN),
         sBeneficiaryId = IFNULL(NULLIF(p_sBeneficiaryId, ''), sBeneficiaryId), sClientTypeCode = IFNULL(NULLIF(p_sClientType, ''), sClientTypeCode),
-        sClientDetails = IFNULL(p_sClientDetails, ''), sRRFlag = IFNULL(p_sRRFlag, ''), sASBALocationCode = IFNULL(p_sASBALocationCode, ''),
+        sASBALocationCode = IFNULL(p_sASBALocationCode, ''),
         sASBABankCode = IFNULL(p_sASBABankCode, ''), sASBABranchName = IFNULL(p_sASBABranchName, ''), sASBAAccountNumber = IFNULL(p_sASBAAccountNo, ''),
         sUPIId = IFNULL(p_sUPIId, ''), sReferenceNo = IFNULL(NULLIF(p_sReferenceNo, ''), sReferenceNo), bParkedOrder = IFNULL(p_bParkedOrder, 0),
         sRemark = IFNULL(p_sRemark, sRemark), sModifiedFrom = IFNULL(p_sReqProduct, ''), nRevisionNo = nRevisionNo + 1,
         sBidStatus = IF(sBidStatus = 'P', 'P', 'RR'), dtModifiedDate = NOW()
     WHERE nTransactionNo = v_nTransactionNo;
-    CALL stp_IPOSaveBidLines(v_nTransactionNo, p_nQty1, ROUND(p_nPrice1), p_nDisc1, fnIPOCutOff(p_sCut1), p_nRef1,
-        p_nQty2, ROUND(p_nPrice2), p_nDisc2, fnIPOCutOff(p_sCut2), p_nRef2, p_nQty3, ROUND(p_nPrice3), p_nDisc3, fnIPOCutOff(p_sCut3), p_nRef3, p_nBestBid);
+    CALL stp_IPOSaveBidLines(v_nTransactionNo, p_nQty1, ROUND(p_nPrice1), fnIPOCutOff(p_sCut1),
+        p_nQty2, ROUND(p_nPrice2), fnIPOCutOff(p_sCut2), p_nQty3, ROUND(p_nPrice3), fnIPOCutOff(p_sCut3), p_nBestBid);
     INSERT INTO tblIPOTransactionLog (nTransactionNo, nRevisionNo, sAction, nBidStatus, nAmountToPay, sPGRefNo, sLoginUserId, sLoginGroupId)
     SELECT nTransactionNo, nRevisionNo, 'M', nBidStatus, nBidAmount, sPGRefNo, IFNULL(p_sEnteredByClientId, ''), IFNULL(p_sEnteredByGroupId, '')
     FROM tblIPOTransaction WHERE nTransactionNo = v_nTransactionNo;
@@ -463,7 +457,7 @@ BEGIN
     SELECT nTransactionNo INTO v_nTransactionNo FROM tblIPOTransaction
     WHERE CAST(nApplicationNo AS CHAR) = p_sApplicationNo AND sIPOCode = p_sIPOCode;
     SELECT t.nTransactionNo, t.nApplicationNo, t.sIPOCode, t.nBidType, t.nBestBidAmount, t.nMarginAmount, t.nAmountToPay, t.nRevisionNo,
-        t.sBidStatus, t.nBidStatus, t.nExchange, b.nBidLineNo, b.nQuantity, b.nPrice, b.nDiscount, b.sBidCutOffFlag, b.sBidId, b.nBidRefNum,
+        t.sBidStatus, t.nBidStatus, t.nExchange, b.nBidLineNo, b.nQuantity, b.nPrice, b.sBidCutOffFlag, b.sBidId,
         t.nPaymentMode, t.sPGRefNo AS nPGRefNo, t.sChequeNo, t.sChequeMICRNo, t.dtChequeDate, t.sChequeBankBranch, t.sChequeBankBranch1,
         t.sASBALocationCode, t.sASBABankCode, t.sASBABranchName, t.sASBAAccountNumber, t.sUPIId, t.sReferenceNo,
         t.sBeneficiaryId, t.sRemark, t.sDPId, t.sDPName, t.sDPType, t.sUCCCode, t.sClientTypeCode, t.nCategoryCode AS nClientIPOCategory,
@@ -610,7 +604,7 @@ BEGIN
         SELECT 0 AS nSuccess, v_sMessage AS sMessage;
     END IF;
     SELECT b.sBidId, t.nRevisionNo, t.sClientTypeCode, t.nExchange, t.nApplicationNo, t.sDPId, t.sBeneficiaryId, t.nPaymentMode, t.sUPIId,
-        b.nQuantity, b.nPrice, b.sBidCutOffFlag, b.nBidLineNo, t.nTransactionNo
+        b.nQuantity, b.nPrice, b.sBidCutOffFlag
     FROM tblIPOTransaction t JOIN tblIPOBidDetails b ON b.nTransactionNo = t.nTransactionNo
     WHERE t.nTransactionNo = p_nTransactionNo AND v_sMessage = '' ORDER BY b.nBidLineNo;
     SELECT x.sExchangeCode FROM tblIPOTransaction t JOIN tblIPOExchange x ON x.sIPOCode = t.sIPOCode AND x.nExchangeID = t.nExchange
