@@ -6,8 +6,11 @@ namespace LORVETRO.GenericBL
     public static class ConfigManager
     {
         #region "Exchange gateway"
+        /// <summary>The base URL of the exchange gateway (REST)</summary>
         public static string IPO_EXCHANGE_GATEWAY_URL { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_GATEWAY_URL", string.Empty); } }
+        /// <summary>The tenant key with which the exchange gateway is authenticated</summary>
         public static string IPO_EXCHANGE_TENANTAUTHKEY { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTAUTHKEY", string.Empty); } }
+        /// <summary>The tenant id with which the exchange gateway is authenticated</summary>
         public static string IPO_EXCHANGE_TENANTID { get { return GenericConfigManager.GetSetting("IPO_EXCHANGE_TENANTID", string.Empty); } }
         #endregion
 

@@ -10,6 +10,7 @@ namespace LORVETRO.GenericBL
     {
         private static readonly object objLock = new object();
 
+        /// <summary>Appends a line (time, file, method, message) to the log of the day</summary>
         public static void WriteLog(string strFileName, string strMethodName, string strMessage)
         {
             try
@@ -25,6 +26,7 @@ namespace LORVETRO.GenericBL
             }
         }
 
+        /// <summary>Logs an exception: its whole text with the stack trace when bStackTraceStatus, else its message</summary>
         public static void WriteLog(string strFileName, string strMethodName, bool bStackTraceStatus, Exception ex)
         {
             WriteLog(strFileName, strMethodName, bStackTraceStatus ? ex.ToString() : ex.Message);

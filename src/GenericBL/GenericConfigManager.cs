@@ -23,15 +23,22 @@ namespace LORVETRO.GenericBL
         #endregion
 
         #region "Connection strings"
+        /// <summary>The IPO database (connection string IPO)</summary>
         public static string IPO_CONN_STRING { get { return GetConnectionString("IPO"); } }
+        /// <summary>The WebAdmin database: users, clients, members (connection string WebAdmin)</summary>
         public static string WEBADMIN_CONN_STRING { get { return GetConnectionString("WebAdmin"); } }
+        /// <summary>The PowerGate database: the clients' fund ledger (connection string PowerGate)</summary>
         public static string PG_CONN_STRING { get { return GetConnectionString("PowerGate"); } }
+        /// <summary>The ODIN manager database of the ODIN clients' funds (connection string OM)</summary>
         public static string OM_CONN_STRING { get { return GetConnectionString("OM"); } }
         #endregion
 
         #region "Settings"
+        /// <summary>True when the error log takes the stack trace of an exception</summary>
         public static bool EXCEPTION_STACKTRACE_STATUS { get { return Convert.ToBoolean(GetSetting("EXCEPTION_STACKTRACE_STATUS", "false")); } }
+        /// <summary>The timeout of a call to the exchange gateway, in milliseconds</summary>
         public static int OCRESTCALL_TIMEOUTVALUE { get { return Convert.ToInt32(GetSetting("OCRESTCALL_TIMEOUTVALUE", "30000")); } }
+        /// <summary>The folder of the error log (default: Logs under the application folder)</summary>
         public static string ERROR_LOG_PATH { get { return GetSetting("ERROR_LOG_PATH", AppDomain.CurrentDomain.BaseDirectory + "Logs"); } }
         #endregion
 

@@ -21,17 +21,25 @@ namespace LORVETRO.GenericBL
         #endregion
 
         #region "Exchange files"
+        /// <summary>The field separator of the NSE IPO files</summary>
         public static string IPO_NSE_FILESEPERATOR { get { return GenericConfigManager.GetSetting("IPO_NSE_FILESEPERATOR", "|"); } }
+        /// <summary>The field separator of the BSE IPO files</summary>
         public static string IPO_BSE_FILESEPERATOR { get { return GenericConfigManager.GetSetting("IPO_BSE_FILESEPERATOR", "|"); } }
+        /// <summary>The field separator of the NSE OFS export</summary>
         public static string OFS_NSE_EXPORTSEPERATOR { get { return GenericConfigManager.GetSetting("OFS_NSE_EXPORTSEPERATOR", ","); } }
+        /// <summary>The field separator of the BSE OFS export</summary>
         public static string OFS_BSE_EXPORTSEPERATOR { get { return GenericConfigManager.GetSetting("OFS_BSE_EXPORTSEPERATOR", "|"); } }
         /// <summary>The most bids that one BSE OFS export file holds</summary>
         public static string OFS_NO_OF_RECORDS_BSE_EXPORT_ALLOWED { get { return GenericConfigManager.GetSetting("OFS_NO_OF_RECORDS_BSE_EXPORT_ALLOWED", "10000"); } }
         /// <summary>The clearing participant code of the OFS files</summary>
         public static string OFS_CP_CODE { get { return GenericConfigManager.GetSetting("OFS_CP_CODE", string.Empty); } }
+        /// <summary>The bank code that the NSE file carries for a bid that is not ASBA</summary>
         public static string IPO_NON_ASBA_BANK_CODE_FOR_NSE { get { return GenericConfigManager.GetSetting("IPO_NON_ASBA_BANK_CODE_FOR_NSE", string.Empty); } }
+        /// <summary>The bank code that the BSE file carries for a bid that is not ASBA</summary>
         public static string IPO_NON_ASBA_BANK_CODE_FOR_BSE { get { return GenericConfigManager.GetSetting("IPO_NON_ASBA_BANK_CODE_FOR_BSE", string.Empty); } }
+        /// <summary>The location code that the NSE file carries for a bid that is not ASBA</summary>
         public static string IPO_NON_ASBA_LOCATION_CODE_FOR_NSE { get { return GenericConfigManager.GetSetting("IPO_NON_ASBA_LOCATION_CODE_FOR_NSE", string.Empty); } }
+        /// <summary>The location code that the BSE file carries for a bid that is not ASBA</summary>
         public static string IPO_NON_ASBA_LOCATION_CODE_FOR_BSE { get { return GenericConfigManager.GetSetting("IPO_NON_ASBA_LOCATION_CODE_FOR_BSE", string.Empty); } }
         /// <summary>How many days after the issue a post-issue modification is allowed</summary>
         public static string IPO_PIMODIFICATION_ALLOWED_DAYS { get { return GenericConfigManager.GetSetting("IPO_PIMODIFICATION_ALLOWED_DAYS", "3"); } }

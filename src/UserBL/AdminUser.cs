@@ -16,6 +16,7 @@ namespace LORVETRO.UserBL
         #endregion
 
         #region "Constructor"
+        /// <summary>Loads the admin's record; an admin without one keeps its id and an empty unique id</summary>
         public AdminUser(string strUserId)
         {
             UserId = strUserId;

@@ -6,7 +6,9 @@ namespace LORVETRO.UserBL
     public class BaseUser
     {
         #region "Properties"
+        /// <summary>The login id</summary>
         public string UserId { get; protected set; }
+        /// <summary>The session data and database connections of the user</summary>
         public UserInfo UserInfo { get; protected set; }
         #endregion
     }

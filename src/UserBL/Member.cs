@@ -12,21 +12,32 @@ namespace LORVETRO.UserBL
     {
         #region "Member Variables"
         private string strConnection;
+        /// <summary>The first address line (callers test the field and read Address1)</summary>
         public string strAddress1 = string.Empty;
         #endregion
 
         #region "Properties"
+        /// <summary>The member's name</summary>
         public string MemberName { get; private set; }
+        /// <summary>The member's syndicate code</summary>
         public string SyndicateCode { get; private set; }
+        /// <summary>The first address line</summary>
         public string Address1 { get { return strAddress1; } }
+        /// <summary>The second address line</summary>
         public string Address2 { get; private set; }
+        /// <summary>The third address line</summary>
         public string Address3 { get; private set; }
+        /// <summary>The first phone number</summary>
         public string PhoneNo1 { get; private set; }
+        /// <summary>The second phone number</summary>
         public string PhoneNo2 { get; private set; }
+        /// <summary>The fax number</summary>
         public string FaxNo1 { get; private set; }
+        /// <summary>The e-mail address</summary>
         public string EmailID { get; private set; }
         #endregion
 
+        /// <summary>A member not yet loaded, read from the WebAdmin database given</summary>
         public Member(string strConnString)
         {
             strConnection = strConnString;

@@ -11,10 +11,13 @@ namespace LORVETRO.UserBL
     public class User : BaseUser
     {
         #region "Properties"
+        /// <summary>The client's group</summary>
         public string GroupId { get; private set; }
+        /// <summary>True when the client trades through ODIN (its funds are in the ODIN database)</summary>
         public bool OdinUser { get; private set; }
         /// <summary>The address of the client's order manager, as its record holds it</summary>
         public string ManagerIP { get; private set; }
+        /// <summary>The version of the client's order manager, as its record holds it</summary>
         public string ManagerVersion { get; private set; }
         #endregion
 

@@ -10,16 +10,19 @@ using MySqlConnector;
 
 namespace Microsoft.Practices.EnterpriseLibrary.Data
 {
+    /// <summary>A database reached through one connection string, whose stored procedures it runs</summary>
     public class Database
     {
         private static readonly ConcurrentDictionary<string, MySqlParameter[]> dictParameters = new ConcurrentDictionary<string, MySqlParameter[]>();
         private readonly string strConnection;
 
+        /// <summary>The database of the connection string</summary>
         public Database(string strConnectionString)
         {
             strConnection = strConnectionString;
         }
 
+        /// <summary>A command of the procedure with the values given assigned to its parameters in order; the rest NULL</summary>
         public DbCommand GetStoredProcCommand(string strProcedure, params object[] objValues)
         {
             MySqlCommand cmd = new MySqlCommand(strProcedure) { CommandType = CommandType.StoredProcedure };
@@ -36,11 +39,13 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return cmd;
         }
 
+        /// <summary>Runs the procedure with the values given; its result sets in order</summary>
         public DataSet ExecuteDataSet(string strProcedure, params object[] objValues)
         {
             return ExecuteDataSet(GetStoredProcCommand(strProcedure, objValues));
         }
 
+        /// <summary>Runs the command; its result sets in order</summary>
         public DataSet ExecuteDataSet(DbCommand cmd)
         {
             DataSet ds = new DataSet();
@@ -48,6 +53,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return ds;
         }
 
+        /// <summary>Runs the procedure with the values given; the first column of its first row</summary>
         public object ExecuteScalar(string strProcedure, params object[] objValues)
         {
             object objResult = null;
@@ -55,6 +61,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return objResult;
         }
 
+        /// <summary>Runs the procedure with the values given; the rows it changed</summary>
         public int ExecuteNonQuery(string strProcedure, params object[] objValues)
         {
             int nRows = 0;
