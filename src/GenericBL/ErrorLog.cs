@@ -10,6 +10,7 @@ namespace LORVETRO.GenericBL
     {
         private static readonly object objLock = new object();
 
+        #region "Public Methods"
         /// <summary>Appends a line (time, file, method, message) to the log of the day</summary>
         public static void WriteLog(string strFileName, string strMethodName, string strMessage)
         {
@@ -31,5 +32,6 @@ namespace LORVETRO.GenericBL
         {
             WriteLog(strFileName, strMethodName, bStackTraceStatus ? ex.ToString() : ex.Message);
         }
+        #endregion
     }
 }

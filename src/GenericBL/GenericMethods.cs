@@ -10,6 +10,7 @@ namespace LORVETRO.GenericBL
     {
         private static readonly string[] arrDateFormats = { "d/M/yyyy", "d/MMM/yyyy", "d/MMMM/yyyy" };
 
+        #region "Checks"
         /// <summary>
         /// True when the text is a date written day/month/year (the month in digits or by name)
         /// </summary>
@@ -52,6 +53,7 @@ namespace LORVETRO.GenericBL
         {
             return LORVETRO.IPOBL.IPOCommonMethods.IsDecimalDigits(dblAmount, intNoOfDecimals);
         }
+        #endregion
 
         #region "Bulk bids and exports"
         /// <summary>
@@ -94,6 +96,7 @@ namespace LORVETRO.GenericBL
         }
         #endregion
 
+        #region "Mail"
         /// <summary>
         /// Sends an HTML mail through the host's SMTP settings (system.net/mailSettings), with the file given attached
         /// (none when the path is empty); "" when it went, else the error text
@@ -125,5 +128,6 @@ namespace LORVETRO.GenericBL
                 return ex.Message;
             }
         }
+        #endregion
     }
 }

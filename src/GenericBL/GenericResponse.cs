@@ -23,6 +23,7 @@ namespace LORVETRO.GenericBL
         public int ResponseCode { get; set; }
         #endregion
 
+        #region "Public Methods"
         /// <summary>A successful response with no messages</summary>
         public GenericResponse()
         {
@@ -38,5 +39,6 @@ namespace LORVETRO.GenericBL
             if (lstMessages != null)
                 Messages.AddRange(lstMessages);
         }
+        #endregion
     }
 }

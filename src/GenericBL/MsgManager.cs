@@ -44,6 +44,7 @@ namespace LORVETRO.GenericBL
             { "WAMF415", "Schedule time overlaps an existing schedule." }
         };
 
+        #region "Public Methods"
         /// <summary>
         /// Gets the text of a message code; an unknown code comes back as it is
         /// </summary>
@@ -52,5 +53,6 @@ namespace LORVETRO.GenericBL
             string strText;
             return dictMessages.TryGetValue(strMsgCode, out strText) ? strText : strMsgCode;
         }
+        #endregion
     }
 }
