@@ -54,7 +54,6 @@ CREATE TABLE IF NOT EXISTS tblIPOBidDetails (
     nBidLineNo      INT          NOT NULL COMMENT 'line 1, 2 or 3 (Quantity1/Price1 ...)',
     nQuantity       BIGINT       NOT NULL DEFAULT 0,
     nPrice          BIGINT       NOT NULL DEFAULT 0  COMMENT 'paise (the cap price for a cut-off line)',
-    nPayableAmount  BIGINT       NOT NULL DEFAULT 0  COMMENT 'paise: quantity x price (the line''s bid amount)',
     sBidCutOffFlag  CHAR(1)      NOT NULL DEFAULT 'N' COMMENT 'Y = bid at cut-off',
     sBidId          VARCHAR(30)  NOT NULL DEFAULT '' COMMENT 'bid id the exchange gave ("" or "0" = not yet at the exchange)',
     sErrorText      VARCHAR(500) NOT NULL DEFAULT '' COMMENT 'exchange error text for the line',
@@ -146,8 +145,8 @@ BEGIN
     DECLARE v_nBest INT;
     CREATE OR REPLACE TEMPORARY TABLE ttBidLines AS SELECT * FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo;
     DELETE FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo;
-    INSERT INTO tblIPOBidDetails (nTransactionNo, nBidLineNo, nQuantity, nPrice, nPayableAmount, sBidCutOffFlag, sBidId)
-    SELECT p_nTransactionNo, l.n, l.q, l.p, l.q * l.p, l.c, IFNULL(o.sBidId, '')
+    INSERT INTO tblIPOBidDetails (nTransactionNo, nBidLineNo, nQuantity, nPrice, sBidCutOffFlag, sBidId)
+    SELECT p_nTransactionNo, l.n, l.q, l.p, l.c, IFNULL(o.sBidId, '')
     FROM (SELECT 1 AS n, p_nQty1 AS q, p_nPrice1 AS p, p_sCut1 AS c
           UNION ALL SELECT 2, p_nQty2, p_nPrice2, p_sCut2
           UNION ALL SELECT 3, p_nQty3, p_nPrice3, p_sCut3) l
@@ -155,7 +154,7 @@ BEGIN
     WHERE IFNULL(l.q, 0) > 0;
     DROP TEMPORARY TABLE ttBidLines;
     SELECT nBidLineNo INTO v_nBest FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo
-    ORDER BY (nBidLineNo = p_nBestBid) DESC, nPayableAmount DESC, nPrice DESC LIMIT 1;
+    ORDER BY (nBidLineNo = p_nBestBid) DESC, nQuantity * nPrice DESC, nPrice DESC LIMIT 1;
     UPDATE tblIPOTransaction t JOIN tblIPOBidDetails l ON l.nTransactionNo = t.nTransactionNo AND l.nBidLineNo = v_nBest
     SET t.nBestBid = v_nBest, t.nQuantity = l.nQuantity, t.nPrice = l.nPrice, t.bCutOffFlag = (l.sBidCutOffFlag = 'Y'),
         t.nTotalBids = (SELECT COUNT(*) FROM tblIPOBidDetails WHERE nTransactionNo = p_nTransactionNo)
@@ -368,7 +367,7 @@ BEGIN
     SELECT nTransactionNo INTO v_nTransactionNo FROM tblIPOTransaction WHERE CAST(nTransactionNo AS CHAR) = p_sTransactionNo AND nBidStatus = 1;
     IF v_nTransactionNo IS NOT NULL THEN
         UPDATE tblIPOBidDetails b JOIN tblIPOTransaction t ON t.nTransactionNo = b.nTransactionNo
-        SET b.nPrice = v_nPrice, b.nPayableAmount = b.nQuantity * v_nPrice
+        SET b.nPrice = v_nPrice
         WHERE b.nTransactionNo = v_nTransactionNo
           AND (b.sBidCutOffFlag = 'Y' OR (b.nBidLineNo = t.nBestBid AND NOT EXISTS (SELECT 1 FROM tblIPOBidDetails c
                WHERE c.nTransactionNo = v_nTransactionNo AND c.sBidCutOffFlag = 'Y')));
