@@ -564,6 +564,9 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetTransactionBidDetails(IN p_sIPOCode VARCHA
 CREATE OR REPLACE PROCEDURE stp_IPOUpdatePendingBidPrice(IN p_sIPOCode VARCHAR(15), IN p_sNewPrice VARCHAR(20))
 BEGIN
     IF p_sNewPrice REGEXP '^[0-9]+(\\.[0-9]+)?$' THEN
+        UPDATE tblIPOBidDetails b JOIN tblIPOTransaction t ON t.nTransactionNo = b.nTransactionNo
+        SET b.nPrice = ROUND(CAST(p_sNewPrice AS DECIMAL(18,2)) * 100)
+        WHERE t.sIPOCode = p_sIPOCode AND t.nBidStatus = 1 AND b.sBidCutOffFlag = 'Y';
         UPDATE tblIPOTransaction SET nPrice = ROUND(CAST(p_sNewPrice AS DECIMAL(18,2)) * 100)
         WHERE sIPOCode = p_sIPOCode AND nBidStatus = 1 AND bCutOffFlag = 1;
     END IF;
