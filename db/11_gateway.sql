@@ -258,8 +258,7 @@ BEGIN
     DROP TEMPORARY TABLE tmpGatewayOffer;
 END //
 
--- The master data that the service caches: 1 the active offers, their exchange symbols and UPI categories; 2 the exchanges;
--- 3 the payment modes; 4 the application categories
+-- The master data that the service caches: 1 the active offers, their exchange symbols and UPI categories; 2 the exchanges
 CREATE OR REPLACE PROCEDURE stp_IPOGetMasters(IN p_nCacheItemId INT)
 BEGIN
     IF p_nCacheItemId = 1 THEN
@@ -273,12 +272,7 @@ BEGIN
         FROM tblIPOExchangeCategory c JOIN tblIPOMaster m ON m.sIPOCode = c.sIPOCode
         WHERE m.sStatus = 'A' ORDER BY c.sIPOCode, c.nExchangeID, c.sCategoryCode;
     ELSEIF p_nCacheItemId = 2 THEN
-        SELECT nExchangeID, sExchangeName, sExchangeDesc FROM tblIPOExchangeMaster ORDER BY nExchangeID;
-    ELSEIF p_nCacheItemId = 3 THEN
-        SELECT nPaymentMode, sPaymentModeName FROM tblIPOPaymentModeMaster ORDER BY nPaymentMode;
-    ELSE
-        SELECT nAppCategoryCode, sAppShortDesc, sAppCategoryDesc, sAppRangeCode FROM tblIPOAppCategoryMaster
-        WHERE p_nCacheItemId = 4 ORDER BY nAppCategoryCode;
+        CALL stp_IPOGetExchangeList();
     END IF;
 END //
 
