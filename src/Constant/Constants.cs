@@ -6,7 +6,14 @@ namespace FT.Constant
     public static class Constants
     {
         #region "Depositories"
+        /// <summary>
+        /// National Securities Depository Ltd (DP ids starting with IN)
+        /// </summary>
         public const string C_S_NSDL = "NSDL";
+
+        /// <summary>
+        /// Central Depository Services Ltd (numeric DP ids)
+        /// </summary>
         public const string C_S_CDSL = "CDSL";
         #endregion
     }
