@@ -245,8 +245,7 @@ namespace ExchangeGateway
             {
                 objApplication = new Application
                 {
-                    Exchange = strExchange, Symbol = strSymbol, ApplicationNo = strApplicationNo, Pan = Text(objData, "pan"),
-                    Depository = Text(objData, "depository"), DPId = Text(objData, "dpId"), ClientBenId = Text(objData, "clientBenId"),
+                    ApplicationNo = strApplicationNo, Pan = Text(objData, "pan"), DPId = Text(objData, "dpId"), ClientBenId = Text(objData, "clientBenId"),
                     PaymentMode = Text(objData, "paymentmode").ToUpper(), UPI = Text(objData, "upi"), AccountNo = Text(objData, "accountNo")
                 };
             }
@@ -373,12 +372,18 @@ namespace ExchangeGateway
         #endregion
 
         #region "Held applications"
+        /// <summary>
+        /// An application that the gateway holds (keyed by exchange, symbol and application number) with its live bids
+        /// </summary>
         private class Application
         {
-            public string Exchange, Symbol, ApplicationNo, Pan, Depository, DPId, ClientBenId, PaymentMode, UPI, AccountNo;
+            public string ApplicationNo, Pan, DPId, ClientBenId, PaymentMode, UPI, AccountNo;
             public readonly List<Bid> Bids = new List<Bid>();
         }
 
+        /// <summary>
+        /// A live bid of an application: its bid reference number, quantity, rate and cut-off flag
+        /// </summary>
         private class Bid
         {
             public long BidRefNo;
