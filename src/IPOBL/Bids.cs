@@ -61,7 +61,7 @@ namespace LORVETRO.IPOBL
         {
             BidId = Convert.ToString(objBidId);
             Quantity = nQuantity;
-            Rate = (objPrice == null || objPrice == DBNull.Value || Convert.ToString(objPrice) == string.Empty) ? 0 : Convert.ToDecimal(objPrice) / 100;
+            Rate = Convert.ToDecimal(objPrice) / 100;
             CutOffFlag = bCutOff;
             OrderNo = strOrderNo;
             ActionCode = strActionCode;
