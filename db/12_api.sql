@@ -17,13 +17,12 @@ BEGIN
         m.dtFirstDate, m.dtLastDate, m.nTotalIssueQty, m.nFaceValueRs, m.nMarketLotBidQty AS nMarketLotBIDQty,
         m.nMinimumLotBidQty AS nMinimumLotBIDQty, m.nTickSize, m.dtDailyStartTime, m.dtDailyEndTime,
         IFNULL(r.sRegistrarName, '') AS sRegistrarName, m.sRatingAgency, m.nIPORating, m.sProspecteusLink, m.sRTALink,
-        IFNULL(m.sBrokerReco, '') AS sBrokerReco, m.nType, m.bPreApplyAllow, m.nListing,
-        IFNULL((SELECT GROUP_CONCAT(x.sExchangeName ORDER BY x.nExchangeID) FROM tblIPOExchange e
-                JOIN tblIPOExchangeMaster x ON x.nExchangeID = e.nExchangeID WHERE e.sIPOCode = m.sIPOCode), '') AS nExchangeName,
+        IFNULL(m.sBrokerReco, '') AS sBrokerReco, m.nType, m.bPreApplyAllow, m.nListing, v.sExchange AS nExchangeName,
         c.sAppShortDesc, c.sAppCategoryDesc, d.nMinPrice, d.nMaxPrice,
         DATE_FORMAT(d.dtStartDate, '%Y-%m-%d %H:%i:%s') AS sStartDate, DATE_FORMAT(d.dtEndDate, '%Y-%m-%d %H:%i:%s') AS sEndDate,
         d.nMaxBidQtyInLots, d.nMinAmt, d.nMaxAmt, d.sDiscountFlag, d.nDiscount, d.bBidCutOffFlag
     FROM tblIPOMaster m
+    JOIN vwIPOMasterList v ON v.sIPOCode = m.sIPOCode
     JOIN tblIPOCategoryDetails d ON d.sIPOCode = m.sIPOCode
     JOIN tblIPOAppCategoryMaster c ON c.nAppCategoryCode = d.nAppCategoryCode
     LEFT JOIN tblIPORegistrarMaster r ON r.nRegistrarID = m.nRegistrarID
