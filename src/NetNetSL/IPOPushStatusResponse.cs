@@ -5,7 +5,16 @@ namespace NetNetSL
     /// </summary>
     public class IPOPushStatusResponse
     {
+        #region "Properties"
+        /// <summary>
+        /// "success" or "failed"
+        /// </summary>
         public string status { get; set; }
+
+        /// <summary>
+        /// Why it failed, else empty
+        /// </summary>
         public string reason { get; set; }
+        #endregion
     }
 }
