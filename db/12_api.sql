@@ -40,7 +40,7 @@ BEGIN
     SET t.sUPIPaymentStatus = IFNULL(p_sUPIPaymentStatus, ''), t.nUPIAmtBlocked = ROUND(IFNULL(p_nUPIAmtBlocked, 0)),
         t.sUPIStatusReason = LEFT(IFNULL(p_sUPIStatusReason, ''), 500), t.dtModifiedDate = NOW()
     WHERE t.nApplicationNo = p_nApplicationNo
-      AND (IFNULL(p_nExchange, 0) = 0 OR t.nExchange = p_nExchange)
+      AND t.nExchange = p_nExchange
       AND (IFNULL(p_sSymbol, '') = '' OR EXISTS (SELECT 1 FROM tblIPOExchange e WHERE e.sIPOCode = t.sIPOCode
                                                    AND e.nExchangeID = t.nExchange AND e.sExchangeCode = p_sSymbol));
     SELECT IF(ROW_COUNT() > 0, '1', '0') AS Error;
@@ -57,7 +57,7 @@ BEGIN
         t.sDPVerFailCode = LEFT(IFNULL(p_sDPVerFailCode, ''), 20), t.sDPVerReason = LEFT(IFNULL(p_sDPVerReason, ''), 500),
         t.dtModifiedDate = NOW()
     WHERE t.nApplicationNo = p_nApplicationNo
-      AND (IFNULL(p_nExchange, 0) = 0 OR t.nExchange = p_nExchange);
+      AND t.nExchange = p_nExchange;
     SELECT IF(ROW_COUNT() > 0, '1', '0') AS Error;
 END //
 
