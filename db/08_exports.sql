@@ -9,7 +9,6 @@ ALTER TABLE tblIPOTransaction
     ADD COLUMN IF NOT EXISTS nAllotedQty     BIGINT      NULL COMMENT 'shares allotted (NULL = no allotment yet)',
     ADD COLUMN IF NOT EXISTS nAllotedPrice   BIGINT      NULL COMMENT 'paise: allotment price a share',
     ADD COLUMN IF NOT EXISTS nRefundAmount   BIGINT      NULL COMMENT 'paise: amount refunded (released) on allotment',
-    ADD COLUMN IF NOT EXISTS sAllotedBy      VARCHAR(50) NULL COMMENT 'login that applied the allotment',
     ADD COLUMN IF NOT EXISTS dtAllotmentDate DATETIME    NULL COMMENT 'time the allotment was applied';
 
 -- ---------------------------------------------------------------- exports
@@ -72,7 +71,6 @@ CREATE TABLE IF NOT EXISTS tbl_OFSBulkImportTranstionAllocation (
 CREATE TABLE IF NOT EXISTS tblIPOAllocationErrorLog (
     nId            INT AUTO_INCREMENT PRIMARY KEY,
     sTransactionId VARCHAR(50)  NOT NULL,
-    sEnteredBy     VARCHAR(50)  NOT NULL DEFAULT '',
     sOfferKind     VARCHAR(5)   NOT NULL COMMENT 'IPO or OFS',
     sApplicationNo VARCHAR(30)  NOT NULL DEFAULT '',
     sClientCode    VARCHAR(30)  NOT NULL DEFAULT '',
@@ -304,7 +302,7 @@ END //
 -- amount blocked/payable). An online (PowerGate) bid gets the refund released to the client's IPO product (7) under its reference
 -- number; the allotted amount stays blocked. Returns the error in p_sError (NULL = applied)
 CREATE OR REPLACE PROCEDURE stp_IPOApplyAllotment(IN p_nTransactionNo INT, IN p_nAllotedQty BIGINT, IN p_nAllotedPrice BIGINT,
-    IN p_nRefundAmount BIGINT, IN p_sEnteredBy VARCHAR(50), OUT p_sError VARCHAR(200))
+    IN p_nRefundAmount BIGINT, OUT p_sError VARCHAR(200))
 BEGIN
     DECLARE v_nBidStatus INT;
     DECLARE v_nMaxQty BIGINT;
@@ -334,7 +332,7 @@ BEGIN
     ELSE
         SET v_nRefund = IFNULL(p_nRefundAmount, GREATEST(v_nBidAmount - p_nAllotedQty * p_nAllotedPrice, 0));
         UPDATE tblIPOTransaction SET nAllotedQty = p_nAllotedQty, nAllotedPrice = p_nAllotedPrice, nRefundAmount = v_nRefund,
-            sAllotedBy = IFNULL(p_sEnteredBy, ''), dtAllotmentDate = NOW()
+            dtAllotmentDate = NOW()
         WHERE nTransactionNo = p_nTransactionNo;
         IF v_nPaymentMode = 1 AND v_nRefund > 0 AND IFNULL(v_sPGRefNo, '') NOT IN ('', '0') THEN
             INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType, sDescription)
@@ -368,11 +366,11 @@ BEGIN
         IF v_nTransactionNo IS NULL THEN
             SET v_sError = 'Application No not found for the offer';
         ELSE
-            CALL stp_IPOApplyAllotment(v_nTransactionNo, v_nAllotedQty, ROUND(v_dblAllotedPrice), ROUND(v_dblRefund), p_sEnteredBy, v_sError);
+            CALL stp_IPOApplyAllotment(v_nTransactionNo, v_nAllotedQty, ROUND(v_dblAllotedPrice), ROUND(v_dblRefund), v_sError);
         END IF;
         IF v_sError IS NOT NULL THEN
-            INSERT INTO tblIPOAllocationErrorLog (sTransactionId, sEnteredBy, sOfferKind, sApplicationNo, sClientCode, sErrorMessage)
-            VALUES (p_sTransactionId, IFNULL(p_sEnteredBy, ''), 'IPO', IFNULL(v_nApplicationNo, ''), IFNULL(v_sClientCode, ''), v_sError);
+            INSERT INTO tblIPOAllocationErrorLog (sTransactionId, sOfferKind, sApplicationNo, sClientCode, sErrorMessage)
+            VALUES (p_sTransactionId, 'IPO', IFNULL(v_nApplicationNo, ''), IFNULL(v_sClientCode, ''), v_sError);
         END IF;
     END LOOP;
     CLOSE curRows;
@@ -416,11 +414,11 @@ BEGIN
         IF v_nTransactionNo IS NULL THEN
             SET v_sError = 'Bid not found for the UCC, Bid Id / Order No and exchange';
         ELSE
-            CALL stp_IPOApplyAllotment(v_nTransactionNo, v_nAllotedQty, ROUND(v_dblAllotedPrice), NULL, p_sEnteredBy, v_sError);
+            CALL stp_IPOApplyAllotment(v_nTransactionNo, v_nAllotedQty, ROUND(v_dblAllotedPrice), NULL, v_sError);
         END IF;
         IF v_sError IS NOT NULL THEN
-            INSERT INTO tblIPOAllocationErrorLog (sTransactionId, sEnteredBy, sOfferKind, sClientCode, sBidId, sOrderNo, sErrorMessage)
-            VALUES (p_sTransactionId, IFNULL(p_sEnteredBy, ''), 'OFS', IFNULL(v_sUCCCode, ''), IFNULL(v_sBidId, ''), IFNULL(v_sOrderNo, ''), v_sError);
+            INSERT INTO tblIPOAllocationErrorLog (sTransactionId, sOfferKind, sClientCode, sBidId, sOrderNo, sErrorMessage)
+            VALUES (p_sTransactionId, 'OFS', IFNULL(v_sUCCCode, ''), IFNULL(v_sBidId, ''), IFNULL(v_sOrderNo, ''), v_sError);
         END IF;
     END LOOP;
     CLOSE curRows;
@@ -470,7 +468,7 @@ BEGIN
             SET v_sError = 'Alloted Qty or Price is invalid';
         ELSE
             CALL stp_IPOApplyAllotment(CAST(NULLIF(ExtractValue(p_sAllocateXML, CONCAT('/*[', i, ']/nTransactionNo')), '') AS UNSIGNED),
-                CAST(v_sQty AS UNSIGNED), ROUND(CAST(v_sPrice AS DECIMAL(18,2)) * 100), NULL, 'MANUAL', v_sError);
+                CAST(v_sQty AS UNSIGNED), ROUND(CAST(v_sPrice AS DECIMAL(18,2)) * 100), NULL, v_sError);
         END IF;
         SET i = i + 1;
     END WHILE;

@@ -10,9 +10,7 @@ ALTER TABLE tblBondTransaction
     ADD COLUMN IF NOT EXISTS nExchangeID          INT          NULL COMMENT 'exchange whose response file gave the status',
     ADD COLUMN IF NOT EXISTS sExchangeStatus      VARCHAR(15)  NULL COMMENT '1 accepted, 0 rejected (response file)',
     ADD COLUMN IF NOT EXISTS sConfirmationNo      VARCHAR(16)  NULL COMMENT 'the exchange''s bid id / confirmation number',
-    ADD COLUMN IF NOT EXISTS sRejectionRemarks    VARCHAR(100) NULL,
-    ADD COLUMN IF NOT EXISTS sExchangeErrorText   VARCHAR(100) NULL,
-    ADD COLUMN IF NOT EXISTS dtExchangeStatusDate DATETIME     NULL;
+    ADD COLUMN IF NOT EXISTS sRejectionRemarks    VARCHAR(100) NULL;
 
 -- ---------------------------------------------------------------- allotment on the series of a bid
 -- nAllotedQty NULL = not allotted yet
@@ -62,7 +60,6 @@ CREATE TABLE IF NOT EXISTS tbl_BondBulkImportTranstions (
 CREATE TABLE IF NOT EXISTS tblBondImportErrorLog (
     nLogId         INT AUTO_INCREMENT PRIMARY KEY,
     sImportTransId VARCHAR(60)  NOT NULL,
-    sEnteredBy     VARCHAR(20)  NOT NULL DEFAULT '',
     sApplicationNo VARCHAR(20)  NOT NULL DEFAULT '',
     sErrorMessage  VARCHAR(500) NOT NULL,
     KEY (sImportTransId)
@@ -91,7 +88,6 @@ CREATE TABLE IF NOT EXISTS tbl_BondBulkImportTranstionAllocation (
 CREATE TABLE IF NOT EXISTS tblBondAllocationErrorLog (
     nLogId         INT AUTO_INCREMENT PRIMARY KEY,
     sTransactionId VARCHAR(60)  NOT NULL,
-    sEnteredBy     VARCHAR(50)  NOT NULL DEFAULT '',
     sApplicationNo VARCHAR(30)  NOT NULL DEFAULT '',
     sClientCode    VARCHAR(30)  NOT NULL DEFAULT '',
     sErrorMessage  VARCHAR(500) NOT NULL,
@@ -247,7 +243,6 @@ BEGIN
             CASE WHEN TRIM(IFNULL(i.sStatus, '')) = '' THEN IF(TRIM(IFNULL(i.sConfirmationNumber, '')) <> '', '1', '0')
                  ELSE TRIM(i.sStatus) END AS sResult,
             NULLIF(TRIM(IFNULL(i.sConfirmationNumber, '')), '') AS sConfirmationNo, NULLIF(TRIM(IFNULL(i.sRejectionRemarks, '')), '') AS sRemarks,
-            NULLIF(TRIM(IFNULL(i.sErrorText, '')), '') AS sErrorText,
             (SELECT MAX(t.nTransactionNo) FROM tblBondTransaction t
              WHERE CAST(t.nApplicationNo AS CHAR) = TRIM(i.sApplicationNo)
                AND (t.sBondCode = TRIM(i.sBondCode) OR EXISTS (SELECT 1 FROM tblBondExchange x WHERE x.sBondCode = t.sBondCode
@@ -261,9 +256,9 @@ BEGIN
                         ELSE NULL END;
     UPDATE tblBondTransaction t JOIN tmpBondImport w ON w.nTransactionNo = t.nTransactionNo AND w.sError IS NULL
     SET t.nExchangeID = v_nExchange, t.sExchangeStatus = w.sResult, t.sConfirmationNo = w.sConfirmationNo, t.sRejectionRemarks = w.sRemarks,
-        t.sExchangeErrorText = w.sErrorText, t.dtExchangeStatusDate = NOW(), t.nBidStatus = IF(w.sResult = '1', 2, 4), t.dtModifiedDate = NOW();
-    INSERT INTO tblBondImportErrorLog (sImportTransId, sEnteredBy, sApplicationNo, sErrorMessage)
-        SELECT p_sImportTransId, IFNULL(p_sEnteredBy, ''), sApplicationNo, sError FROM tmpBondImport WHERE sError IS NOT NULL ORDER BY nRowId;
+        t.nBidStatus = IF(w.sResult = '1', 2, 4), t.dtModifiedDate = NOW();
+    INSERT INTO tblBondImportErrorLog (sImportTransId, sApplicationNo, sErrorMessage)
+        SELECT p_sImportTransId, sApplicationNo, sError FROM tmpBondImport WHERE sError IS NOT NULL ORDER BY nRowId;
     UPDATE tbl_BondBulkImportTranstions i JOIN tmpBondImport w ON w.nRowId = i.nRowId SET i.sResult = IF(w.sError IS NULL, 'A', 'E');
     DROP TEMPORARY TABLE tmpBondImport;
 END //
@@ -370,8 +365,8 @@ BEGIN
     SET ts.nAllotedQty = w.nAllotedQty, ts.nAllotedPrice = IFNULL(w.nAllotedPrice, s.nFaceValue),
         ts.nRefundAmount = IFNULL(w.nRefundAmount, GREATEST(ts.nTotalAmount / 100 - w.nAllotedQty * IFNULL(w.nAllotedPrice, s.nFaceValue), 0)),
         ts.sAllotedBy = IFNULL(p_sEnteredBy, ''), ts.dtAllotmentDate = NOW();
-    INSERT INTO tblBondAllocationErrorLog (sTransactionId, sEnteredBy, sApplicationNo, sClientCode, sErrorMessage)
-        SELECT p_sTransactionId, IFNULL(p_sEnteredBy, ''), IFNULL(nApplicationNo, ''), IFNULL(sClientCode, ''), sError FROM tmpBondAllotUpload
+    INSERT INTO tblBondAllocationErrorLog (sTransactionId, sApplicationNo, sClientCode, sErrorMessage)
+        SELECT p_sTransactionId, IFNULL(nApplicationNo, ''), IFNULL(sClientCode, ''), sError FROM tmpBondAllotUpload
         WHERE sError IS NOT NULL ORDER BY nId;
     UPDATE tbl_BondBulkImportTranstionAllocation u JOIN tmpBondAllotUpload w ON w.nId = u.nId SET u.sResult = IF(w.sError IS NULL, 'A', 'E');
     DROP TEMPORARY TABLE tmpBondAllotUpload;
