@@ -99,10 +99,10 @@ CREATE OR REPLACE VIEW vwIPOExportBid AS
 
 DELIMITER //
 
--- A date given as dd/MM/yyyy, dd-MMM-yyyy, yyyy-MM-dd or MM/dd/yyyy hh:mm:ss AM; NULL when empty or unreadable
+-- The date of a filter given as dd/MM/yyyy, else in a form of fnIPOToDateTime (dd-MMM-yyyy, yyyy-MM-dd, MM/dd/yyyy hh:mm:ss AM...);
+-- NULL when empty or unreadable
 CREATE OR REPLACE FUNCTION fnIPOExportDate(p_sDate VARCHAR(50)) RETURNS DATE DETERMINISTIC
-    RETURN COALESCE(STR_TO_DATE(NULLIF(TRIM(p_sDate), ''), '%d/%m/%Y'), DATE(fnIPOToDateTime(p_sDate)),
-                    STR_TO_DATE(NULLIF(TRIM(p_sDate), ''), '%d-%b-%Y'), STR_TO_DATE(NULLIF(TRIM(p_sDate), ''), '%Y-%m-%d')) //
+    RETURN IF(TRIM(p_sDate) REGEXP '^[0-9]{1,2}/[0-9]{1,2}/[0-9]{4}$', STR_TO_DATE(TRIM(p_sDate), '%d/%m/%Y'), DATE(fnIPOToDateTime(p_sDate))) //
 
 -- ---------------------------------------------------------------- offer lists (J39, J43)
 

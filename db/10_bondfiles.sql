@@ -135,8 +135,9 @@ END //
 -- ---------------------------------------------------------------- bid selection (J55)
 
 -- The bid lines to export: bond; bid status (P, CF, ... or 1-4; '' = every bid not cancelled or rejected); the bid dates
--- (dd/MM/yyyy, dd-MMM-yyyy ...) when the date flag is 1; the admin's group (a group's admin sees its own group's bids) and the
--- bid group; export status Y/N; the exchange (the bond must be listed there; its code there is sExchangeCode).
+-- (dd/MM/yyyy ..., as fnIPOExportDate of 08_exports.sql reads them) when the date flag is 1; the admin's group (a group's
+-- admin sees its own group's bids) and the bid group; export status Y/N; the exchange (the bond must be listed there; its
+-- code there is sExchangeCode).
 -- The admin id is the viewer's and filters nothing. Each NULL, 0 or '' = not given
 CREATE OR REPLACE PROCEDURE stp_GetBondTransactionForExport(IN p_sBondCode VARCHAR(15), IN p_sBidStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(50), IN p_sToDate VARCHAR(50), IN p_sAdminId VARCHAR(20), IN p_sAdminGroupId VARCHAR(20), IN p_nDateFlag INT,
@@ -146,8 +147,8 @@ BEGIN
     LEFT JOIN tblBondExchange x ON x.sBondCode = v.sBondCode AND x.nExchangeID = IFNULL(p_nExchange, 0)
     WHERE (IFNULL(p_sBondCode, '') = '' OR v.sBondCode = p_sBondCode)
       AND (IF(IFNULL(p_sBidStatus, '') = '', v.nBidStatus NOT IN (3, 4), p_sBidStatus IN (v.sBidStatus, CAST(v.nBidStatus AS CHAR))))
-      AND (IFNULL(p_nDateFlag, 0) <> 1 OR ((fnBondToDateTime(p_sFromDate) IS NULL OR DATE(v.dtBidDate) >= DATE(fnBondToDateTime(p_sFromDate)))
-                                         AND (fnBondToDateTime(p_sToDate) IS NULL OR DATE(v.dtBidDate) <= DATE(fnBondToDateTime(p_sToDate)))))
+      AND (IFNULL(p_nDateFlag, 0) <> 1 OR ((fnIPOExportDate(p_sFromDate) IS NULL OR DATE(v.dtBidDate) >= fnIPOExportDate(p_sFromDate))
+                                         AND (fnIPOExportDate(p_sToDate) IS NULL OR DATE(v.dtBidDate) <= fnIPOExportDate(p_sToDate))))
       AND (IFNULL(p_sAdminGroupId, '') = '' OR v.sGroupId = p_sAdminGroupId)
       AND (IFNULL(p_sGroupId, '') = '' OR v.sGroupId = p_sGroupId)
       AND (IFNULL(p_sExportStatus, '') = '' OR v.sExportStatus = p_sExportStatus)
