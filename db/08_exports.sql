@@ -106,12 +106,9 @@ CREATE OR REPLACE FUNCTION fnIPOExportDate(p_sDate VARCHAR(50)) RETURNS DATE DET
 
 -- ---------------------------------------------------------------- offer lists (J39, J43)
 
--- Offers that have opened (current and past), the latest first
+-- Offers of any type that have opened (current and past), the latest first
 CREATE OR REPLACE PROCEDURE stp_GetCurrPastIPO()
-BEGIN
-    SELECT sIPOCode, sIPOName, nOfferType, dtFirstDate, dtLastDate FROM tblIPOMaster
-    WHERE dtFirstDate <= NOW() ORDER BY dtLastDate DESC, sIPOCode;
-END //
+    CALL stp_GetCurrPastIPOForExport(NULL) //
 
 -- The IPOs and FPOs that have opened
 CREATE OR REPLACE PROCEDURE stp_GetCurrPastIPOFPO()
@@ -120,7 +117,7 @@ BEGIN
     WHERE dtFirstDate <= NOW() AND nOfferType IN (1, 2) ORDER BY dtLastDate DESC, sIPOCode;
 END //
 
--- The offers of a type (NULL = any) that have opened, for the export screen
+-- The offers of a type (NULL = any) that have opened, the latest first
 CREATE OR REPLACE PROCEDURE stp_GetCurrPastIPOForExport(IN p_nOfferType INT)
 BEGIN
     SELECT sIPOCode, sIPOName, nOfferType, dtFirstDate, dtLastDate FROM tblIPOMaster
@@ -218,10 +215,10 @@ END //
 
 -- ---------------------------------------------------------------- exchange codes and dates (J41)
 
--- The exchange's category code of a client type (its band without amount condition first): sExchangeCode
+-- The exchange's category code of a client type: sExchangeCode, its band's code first, then its counter band's
 CREATE OR REPLACE PROCEDURE stp_IPOGetExchangeCode(IN p_sClientType VARCHAR(10), IN p_nExchange INT)
 BEGIN
-    SELECT sIPOExchCode AS sExchangeCode, sLabel, nCondition, nAmount FROM tblIPOClientTypeExchangeCode
+    SELECT sIPOExchCode AS sExchangeCode FROM tblIPOClientTypeExchangeCode
     WHERE sClientTypeCode = p_sClientType AND nExchangeID = p_nExchange AND sIPOExchCode <> ''
     ORDER BY bCounter, nId;
 END //

@@ -96,25 +96,23 @@ CREATE TABLE IF NOT EXISTS tblBondAllocationErrorLog (
 
 -- ---------------------------------------------------------------- the bid lines as the export files read them
 -- One row a series of a bid with what ExportFile/ExportNSEFile/ExportBSEFile read (the exchange's bond code is added by the
--- selection, for the exchange chosen). nTotalAmount the series' amount in rupees, nAmountToPay the bid's in paise;
--- GoldBond True/False; the client code of a gold-bond line is the bid's client id
+-- selection, for the exchange chosen), on the bids as the bond lists read them (vwBondTransaction: bond name, DP name and
+-- type, status text). nTotalAmount the series' amount in rupees, nAmountToPay the bid's in paise; GoldBond True/False;
+-- the client code of a gold-bond line is the bid's client id
 CREATE OR REPLACE VIEW vwBondExportBid AS
-    SELECT t.nTransactionNo, t.sBondCode, m.sBondName, t.nApplicationNo, t.sGroupId, t.sClientId AS sUserId,
-        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sUserName, t.sPAN, t.sDPId,
-        IFNULL((SELECT MAX(d.sDPName) FROM tblWAClientDPDetails d WHERE d.nWAUserId = t.nWAUserId AND d.sDPId = t.sDPId
-                AND d.sClientBeneficiaryId = t.sBeneficiaryId), '') AS sDPName,
-        IF(t.sDPId LIKE 'IN%', 'NSDL', 'CDSL') AS sDPType, t.sBeneficiaryId, IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch,
+    SELECT t.nTransactionNo, t.sBondCode, t.sBondName, t.nApplicationNo, t.sGroupId, t.sClientId AS sUserId,
+        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sUserName, t.sPAN, t.sDPId, t.sDPName, t.sDPType, t.sBeneficiaryId,
+        IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch,
         IFNULL(t.sChequeNo, '') AS sChequeNo, IFNULL(DATE_FORMAT(t.dtChequeDate, '%d/%m/%Y'), '') AS dtChequeDate,
         ts.nSeriesID, s.sSeriesName, ts.nNoOfBonds, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS nTotalAmount,
         t.sClientTypeCode, t.nClientCategory, t.nAmountToPay, s.nFaceValue, IF(IFNULL(m.bGoldBond, 0) = 1, 'True', 'False') AS GoldBond,
         s.sNSESeriesCode, s.sBSESeriesCode, t.sClientId AS sClientCode, IFNULL(p.sBSECode, '') AS sBSECategory, '' AS sGuardianName,
         '' AS sGuardianPan, '' AS sIFSC, IFNULL(t.sChequeAccountNo, '') AS sAccountNo, '' AS sAccountTypeDesc,
-        t.nPaymentMode, t.nBidStatus, IFNULL(o.sBidStatus, '') AS sBidStatus, t.sExportStatus, t.nRevisionNo, t.dtBidDate
-    FROM tblBondTransaction t
+        t.nPaymentMode, t.nBidStatus, IFNULL(t.sBidStatus, '') AS sBidStatus, t.sExportStatus, t.nRevisionNo, t.dtBidDate
+    FROM vwBondTransaction t
     JOIN tblBondMaster m ON m.sBondCode = t.sBondCode
     JOIN tblBondTransactionSeries ts ON ts.nTransactionNo = t.nTransactionNo
     JOIN tblBondSeries s ON s.nSeriesID = ts.nSeriesID
-    LEFT JOIN tblIPOOrderStatusMaster o ON o.nBidStatus = t.nBidStatus
     LEFT JOIN tblBondCategoryClientTypeMap p ON p.sBondCode = t.sBondCode AND p.nAppCategoryCode = t.nClientCategory
         AND p.sClientTypeCode = t.sClientTypeCode;
 
@@ -282,11 +280,10 @@ END //
 CREATE OR REPLACE PROCEDURE stp_GetBondTransactionForAllocation(IN p_sBondCode VARCHAR(15), IN p_sApplnNo VARCHAR(20), IN p_sAdminId VARCHAR(20),
     IN p_sAdminGroupId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_nDays INT)
 BEGIN
-    SELECT t.nTransactionNo, t.sBondCode, m.sBondName, t.nApplicationNo, t.sClientId, t.sGroupId, TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName,
+    SELECT t.nTransactionNo, t.sBondCode, b.sBondName, t.nApplicationNo, t.sClientId, t.sGroupId, TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName,
         t.sPAN, t.nBidStatus, ts.nSeriesID, s.sSeriesName, s.nFaceValue, ts.nNoOfBonds, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS nTotalAmount,
         ts.nAllotedQty, ts.nAllotedPrice, ts.nRefundAmount
     FROM tblBondTransaction t
-    JOIN tblBondMaster m ON m.sBondCode = t.sBondCode
     JOIN vwBondMasterList b ON b.sBondCode = t.sBondCode
     JOIN tblBondTransactionSeries ts ON ts.nTransactionNo = t.nTransactionNo
     JOIN tblBondSeries s ON s.nSeriesID = ts.nSeriesID
