@@ -6,7 +6,9 @@ namespace Constants
     /// </summary>
     public enum ExchangeDataSheet
     {
+        /// <summary>The NSE file and client categories</summary>
         NSE = 1,
+        /// <summary>The BSE file and client categories</summary>
         BSE = 3,
         /// <summary>The BSE offer-for-sale file: it takes the BSE client categories</summary>
         OFSBSE = 3
