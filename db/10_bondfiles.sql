@@ -10,9 +10,7 @@ ALTER TABLE tblBondTransaction
     ADD COLUMN IF NOT EXISTS nExchangeID          INT          NULL COMMENT 'exchange whose response file gave the status',
     ADD COLUMN IF NOT EXISTS sExchangeStatus      VARCHAR(15)  NULL COMMENT '1 accepted, 0 rejected (response file)',
     ADD COLUMN IF NOT EXISTS sConfirmationNo      VARCHAR(16)  NULL COMMENT 'the exchange''s bid id / confirmation number',
-    ADD COLUMN IF NOT EXISTS sRejectionRemarks    VARCHAR(100) NULL,
-    ADD COLUMN IF NOT EXISTS sExchangeErrorText   VARCHAR(100) NULL,
-    ADD COLUMN IF NOT EXISTS dtExchangeStatusDate DATETIME     NULL;
+    ADD COLUMN IF NOT EXISTS sRejectionRemarks    VARCHAR(100) NULL;
 
 -- ---------------------------------------------------------------- allotment on the series of a bid
 -- nAllotedQty NULL = not allotted yet
@@ -62,7 +60,6 @@ CREATE TABLE IF NOT EXISTS tbl_BondBulkImportTranstions (
 CREATE TABLE IF NOT EXISTS tblBondImportErrorLog (
     nLogId         INT AUTO_INCREMENT PRIMARY KEY,
     sImportTransId VARCHAR(60)  NOT NULL,
-    sEnteredBy     VARCHAR(20)  NOT NULL DEFAULT '',
     sApplicationNo VARCHAR(20)  NOT NULL DEFAULT '',
     sErrorMessage  VARCHAR(500) NOT NULL,
     KEY (sImportTransId)
@@ -91,7 +88,6 @@ CREATE TABLE IF NOT EXISTS tbl_BondBulkImportTranstionAllocation (
 CREATE TABLE IF NOT EXISTS tblBondAllocationErrorLog (
     nLogId         INT AUTO_INCREMENT PRIMARY KEY,
     sTransactionId VARCHAR(60)  NOT NULL,
-    sEnteredBy     VARCHAR(50)  NOT NULL DEFAULT '',
     sApplicationNo VARCHAR(30)  NOT NULL DEFAULT '',
     sClientCode    VARCHAR(30)  NOT NULL DEFAULT '',
     sErrorMessage  VARCHAR(500) NOT NULL,
@@ -100,25 +96,23 @@ CREATE TABLE IF NOT EXISTS tblBondAllocationErrorLog (
 
 -- ---------------------------------------------------------------- the bid lines as the export files read them
 -- One row a series of a bid with what ExportFile/ExportNSEFile/ExportBSEFile read (the exchange's bond code is added by the
--- selection, for the exchange chosen). nTotalAmount the series' amount in rupees, nAmountToPay the bid's in paise;
--- GoldBond True/False; the client code of a gold-bond line is the bid's client id
+-- selection, for the exchange chosen), on the bids as the bond lists read them (vwBondTransaction: bond name, DP name and
+-- type, status text). nTotalAmount the series' amount in rupees, nAmountToPay the bid's in paise; GoldBond True/False;
+-- the client code of a gold-bond line is the bid's client id
 CREATE OR REPLACE VIEW vwBondExportBid AS
-    SELECT t.nTransactionNo, t.sBondCode, m.sBondName, t.nApplicationNo, t.sGroupId, t.sClientId AS sUserId,
-        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sUserName, t.sPAN, t.sDPId,
-        IFNULL((SELECT MAX(d.sDPName) FROM tblWAClientDPDetails d WHERE d.nWAUserId = t.nWAUserId AND d.sDPId = t.sDPId
-                AND d.sClientBeneficiaryId = t.sBeneficiaryId), '') AS sDPName,
-        IF(t.sDPId LIKE 'IN%', 'NSDL', 'CDSL') AS sDPType, t.sBeneficiaryId, IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch,
+    SELECT t.nTransactionNo, t.sBondCode, t.sBondName, t.nApplicationNo, t.sGroupId, t.sClientId AS sUserId,
+        TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sUserName, t.sPAN, t.sDPId, t.sDPName, t.sDPType, t.sBeneficiaryId,
+        IFNULL(t.sChequeBankBranch, '') AS sChequeBankBranch,
         IFNULL(t.sChequeNo, '') AS sChequeNo, IFNULL(DATE_FORMAT(t.dtChequeDate, '%d/%m/%Y'), '') AS dtChequeDate,
         ts.nSeriesID, s.sSeriesName, ts.nNoOfBonds, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS nTotalAmount,
         t.sClientTypeCode, t.nClientCategory, t.nAmountToPay, s.nFaceValue, IF(IFNULL(m.bGoldBond, 0) = 1, 'True', 'False') AS GoldBond,
         s.sNSESeriesCode, s.sBSESeriesCode, t.sClientId AS sClientCode, IFNULL(p.sBSECode, '') AS sBSECategory, '' AS sGuardianName,
         '' AS sGuardianPan, '' AS sIFSC, IFNULL(t.sChequeAccountNo, '') AS sAccountNo, '' AS sAccountTypeDesc,
-        t.nPaymentMode, t.nBidStatus, IFNULL(o.sBidStatus, '') AS sBidStatus, t.sExportStatus, t.nRevisionNo, t.dtBidDate
-    FROM tblBondTransaction t
+        t.nPaymentMode, t.nBidStatus, IFNULL(t.sBidStatus, '') AS sBidStatus, t.sExportStatus, t.nRevisionNo, t.dtBidDate
+    FROM vwBondTransaction t
     JOIN tblBondMaster m ON m.sBondCode = t.sBondCode
     JOIN tblBondTransactionSeries ts ON ts.nTransactionNo = t.nTransactionNo
     JOIN tblBondSeries s ON s.nSeriesID = ts.nSeriesID
-    LEFT JOIN tblIPOOrderStatusMaster o ON o.nBidStatus = t.nBidStatus
     LEFT JOIN tblBondCategoryClientTypeMap p ON p.sBondCode = t.sBondCode AND p.nAppCategoryCode = t.nClientCategory
         AND p.sClientTypeCode = t.sClientTypeCode;
 
@@ -139,8 +133,9 @@ END //
 -- ---------------------------------------------------------------- bid selection (J55)
 
 -- The bid lines to export: bond; bid status (P, CF, ... or 1-4; '' = every bid not cancelled or rejected); the bid dates
--- (dd/MM/yyyy, dd-MMM-yyyy ...) when the date flag is 1; the admin's group (a group's admin sees its own group's bids) and the
--- bid group; export status Y/N; the exchange (the bond must be listed there; its code there is sExchangeCode).
+-- (dd/MM/yyyy ..., as fnIPOExportDate of 08_exports.sql reads them) when the date flag is 1; the admin's group (a group's
+-- admin sees its own group's bids) and the bid group; export status Y/N; the exchange (the bond must be listed there; its
+-- code there is sExchangeCode).
 -- The admin id is the viewer's and filters nothing. Each NULL, 0 or '' = not given
 CREATE OR REPLACE PROCEDURE stp_GetBondTransactionForExport(IN p_sBondCode VARCHAR(15), IN p_sBidStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(50), IN p_sToDate VARCHAR(50), IN p_sAdminId VARCHAR(20), IN p_sAdminGroupId VARCHAR(20), IN p_nDateFlag INT,
@@ -150,8 +145,8 @@ BEGIN
     LEFT JOIN tblBondExchange x ON x.sBondCode = v.sBondCode AND x.nExchangeID = IFNULL(p_nExchange, 0)
     WHERE (IFNULL(p_sBondCode, '') = '' OR v.sBondCode = p_sBondCode)
       AND (IF(IFNULL(p_sBidStatus, '') = '', v.nBidStatus NOT IN (3, 4), p_sBidStatus IN (v.sBidStatus, CAST(v.nBidStatus AS CHAR))))
-      AND (IFNULL(p_nDateFlag, 0) <> 1 OR ((fnBondToDateTime(p_sFromDate) IS NULL OR DATE(v.dtBidDate) >= DATE(fnBondToDateTime(p_sFromDate)))
-                                         AND (fnBondToDateTime(p_sToDate) IS NULL OR DATE(v.dtBidDate) <= DATE(fnBondToDateTime(p_sToDate)))))
+      AND (IFNULL(p_nDateFlag, 0) <> 1 OR ((fnIPOExportDate(p_sFromDate) IS NULL OR DATE(v.dtBidDate) >= fnIPOExportDate(p_sFromDate))
+                                         AND (fnIPOExportDate(p_sToDate) IS NULL OR DATE(v.dtBidDate) <= fnIPOExportDate(p_sToDate))))
       AND (IFNULL(p_sAdminGroupId, '') = '' OR v.sGroupId = p_sAdminGroupId)
       AND (IFNULL(p_sGroupId, '') = '' OR v.sGroupId = p_sGroupId)
       AND (IFNULL(p_sExportStatus, '') = '' OR v.sExportStatus = p_sExportStatus)
@@ -247,7 +242,6 @@ BEGIN
             CASE WHEN TRIM(IFNULL(i.sStatus, '')) = '' THEN IF(TRIM(IFNULL(i.sConfirmationNumber, '')) <> '', '1', '0')
                  ELSE TRIM(i.sStatus) END AS sResult,
             NULLIF(TRIM(IFNULL(i.sConfirmationNumber, '')), '') AS sConfirmationNo, NULLIF(TRIM(IFNULL(i.sRejectionRemarks, '')), '') AS sRemarks,
-            NULLIF(TRIM(IFNULL(i.sErrorText, '')), '') AS sErrorText,
             (SELECT MAX(t.nTransactionNo) FROM tblBondTransaction t
              WHERE CAST(t.nApplicationNo AS CHAR) = TRIM(i.sApplicationNo)
                AND (t.sBondCode = TRIM(i.sBondCode) OR EXISTS (SELECT 1 FROM tblBondExchange x WHERE x.sBondCode = t.sBondCode
@@ -261,9 +255,9 @@ BEGIN
                         ELSE NULL END;
     UPDATE tblBondTransaction t JOIN tmpBondImport w ON w.nTransactionNo = t.nTransactionNo AND w.sError IS NULL
     SET t.nExchangeID = v_nExchange, t.sExchangeStatus = w.sResult, t.sConfirmationNo = w.sConfirmationNo, t.sRejectionRemarks = w.sRemarks,
-        t.sExchangeErrorText = w.sErrorText, t.dtExchangeStatusDate = NOW(), t.nBidStatus = IF(w.sResult = '1', 2, 4), t.dtModifiedDate = NOW();
-    INSERT INTO tblBondImportErrorLog (sImportTransId, sEnteredBy, sApplicationNo, sErrorMessage)
-        SELECT p_sImportTransId, IFNULL(p_sEnteredBy, ''), sApplicationNo, sError FROM tmpBondImport WHERE sError IS NOT NULL ORDER BY nRowId;
+        t.nBidStatus = IF(w.sResult = '1', 2, 4), t.dtModifiedDate = NOW();
+    INSERT INTO tblBondImportErrorLog (sImportTransId, sApplicationNo, sErrorMessage)
+        SELECT p_sImportTransId, sApplicationNo, sError FROM tmpBondImport WHERE sError IS NOT NULL ORDER BY nRowId;
     UPDATE tbl_BondBulkImportTranstions i JOIN tmpBondImport w ON w.nRowId = i.nRowId SET i.sResult = IF(w.sError IS NULL, 'A', 'E');
     DROP TEMPORARY TABLE tmpBondImport;
 END //
@@ -286,11 +280,10 @@ END //
 CREATE OR REPLACE PROCEDURE stp_GetBondTransactionForAllocation(IN p_sBondCode VARCHAR(15), IN p_sApplnNo VARCHAR(20), IN p_sAdminId VARCHAR(20),
     IN p_sAdminGroupId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_nDays INT)
 BEGIN
-    SELECT t.nTransactionNo, t.sBondCode, m.sBondName, t.nApplicationNo, t.sClientId, t.sGroupId, TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName,
+    SELECT t.nTransactionNo, t.sBondCode, b.sBondName, t.nApplicationNo, t.sClientId, t.sGroupId, TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName,
         t.sPAN, t.nBidStatus, ts.nSeriesID, s.sSeriesName, s.nFaceValue, ts.nNoOfBonds, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS nTotalAmount,
         ts.nAllotedQty, ts.nAllotedPrice, ts.nRefundAmount
     FROM tblBondTransaction t
-    JOIN tblBondMaster m ON m.sBondCode = t.sBondCode
     JOIN vwBondMasterList b ON b.sBondCode = t.sBondCode
     JOIN tblBondTransactionSeries ts ON ts.nTransactionNo = t.nTransactionNo
     JOIN tblBondSeries s ON s.nSeriesID = ts.nSeriesID
@@ -370,8 +363,8 @@ BEGIN
     SET ts.nAllotedQty = w.nAllotedQty, ts.nAllotedPrice = IFNULL(w.nAllotedPrice, s.nFaceValue),
         ts.nRefundAmount = IFNULL(w.nRefundAmount, GREATEST(ts.nTotalAmount / 100 - w.nAllotedQty * IFNULL(w.nAllotedPrice, s.nFaceValue), 0)),
         ts.sAllotedBy = IFNULL(p_sEnteredBy, ''), ts.dtAllotmentDate = NOW();
-    INSERT INTO tblBondAllocationErrorLog (sTransactionId, sEnteredBy, sApplicationNo, sClientCode, sErrorMessage)
-        SELECT p_sTransactionId, IFNULL(p_sEnteredBy, ''), IFNULL(nApplicationNo, ''), IFNULL(sClientCode, ''), sError FROM tmpBondAllotUpload
+    INSERT INTO tblBondAllocationErrorLog (sTransactionId, sApplicationNo, sClientCode, sErrorMessage)
+        SELECT p_sTransactionId, IFNULL(nApplicationNo, ''), IFNULL(sClientCode, ''), sError FROM tmpBondAllotUpload
         WHERE sError IS NOT NULL ORDER BY nId;
     UPDATE tbl_BondBulkImportTranstionAllocation u JOIN tmpBondAllotUpload w ON w.nId = u.nId SET u.sResult = IF(w.sError IS NULL, 'A', 'E');
     DROP TEMPORARY TABLE tmpBondAllotUpload;
