@@ -1,6 +1,6 @@
 -- Reports (J69-J72): the TRS (transaction registration slip) of a bid and the report data sets of the back office.
--- Reads the bids (02_users.sql as 05_bids.sql extends it), their exports and allotments (08_exports.sql), the client
--- record (e-mail, 09_bonds.sql) and the bond bids (09_bonds.sql). Bids keep paise; the reports show rupees.
+-- Reads the bids through the order book's view and filter (06_orders.sql), their exports and allotments (08_exports.sql),
+-- the client record (e-mail, 06_orders.sql) and the bond bids (09_bonds.sql). Bids keep paise; the reports show rupees.
 -- Filters common to the reports: a NULL or empty argument means "any"; dates are dd/mm/yyyy; a login group other than ''
 -- sees only the bids of its group (the trading member's logins, group '', see all); the client search flag is 0 all
 -- clients, 1 registered clients only, 2 walk-in clients only; an offer type of 0 means any.
@@ -14,41 +14,7 @@ CREATE TABLE IF NOT EXISTS tblWAAdminCategory (
 );
 ALTER TABLE tblWAAdminUser ADD COLUMN IF NOT EXISTS nAdminCategoryId INT NOT NULL DEFAULT 0 COMMENT 'tblWAAdminCategory; 0 = none';
 
--- One row a bid with the names the reports show; amounts and prices in rupees
-CREATE OR REPLACE VIEW vwIPOReportBid AS
-    SELECT t.nTransactionNo, t.sIPOCode, m.sIPOName, m.nOfferType, t.nApplicationNo, t.nWAUserId, t.sClientId, t.sGroupId,
-           TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sClientName, t.sPAN, t.bManualClient, t.bAdminUser,
-           t.sEnteredByClientId, t.sEnteredByGroupId, t.sBranchCode, t.sSubBrokerCode, t.nCategoryCode,
-           IFNULL(a.sAppCategoryDesc, '') AS sAppCategoryDesc, t.nExchange, IFNULL(e.sExchangeName, '') AS sExchangeName,
-           t.nPaymentMode, IFNULL(p.sPaymentModeName, '') AS sPaymentMode, t.nBidStatus, IFNULL(s.sBidStatusDesc, '') AS sBidStatusDesc,
-           t.sBidStatus AS sExchangeStatus, t.nRevisionNo, t.nQuantity, t.nPrice / 100 AS nPrice, t.bCutOffFlag,
-           t.nBidAmount / 100 AS nBidAmount, t.sPGRefNo, t.sExportStatus, t.dtBidDate, t.dtModifiedDate, t.sModifiedBy,
-           t.nAllotedQty, t.nAllotedPrice / 100 AS nAllotedPrice, t.nRefundAmount / 100 AS nRefundAmount, t.dtAllotmentDate
-    FROM tblIPOTransaction t
-    JOIN tblIPOMaster m ON m.sIPOCode = t.sIPOCode
-    LEFT JOIN tblIPOAppCategoryMaster a ON a.nAppCategoryCode = t.nCategoryCode
-    LEFT JOIN tblIPOExchangeMaster e ON e.nExchangeID = t.nExchange
-    LEFT JOIN tblIPOPaymentModeMaster p ON p.nPaymentMode = t.nPaymentMode
-    LEFT JOIN tblIPOOrderStatusMaster s ON s.nBidStatus = t.nBidStatus;
-
 DELIMITER //
-
--- ---------------------------------------------------------------- filters
-
--- 1 when the bid passes the filters shared by the reports (see the head of this file)
-CREATE OR REPLACE FUNCTION fnIPOReportFilter(p_sBidIPOCode VARCHAR(15), p_sBidGroupId VARCHAR(20), p_bManualClient TINYINT, p_nOfferType INT,
-    p_dtBidDate DATETIME, p_sIPOCode VARCHAR(15), p_sLoginGroupId VARCHAR(20), p_nClientSearchFlag INT, p_nOffer INT,
-    p_sFromDate VARCHAR(20), p_sToDate VARCHAR(20)) RETURNS TINYINT DETERMINISTIC
-RETURN (IFNULL(p_sIPOCode, '') = '' OR p_sBidIPOCode = p_sIPOCode)
-   AND (IFNULL(p_sLoginGroupId, '') = '' OR p_sBidGroupId = p_sLoginGroupId)
-   AND (IFNULL(p_nClientSearchFlag, 0) = 0 OR p_bManualClient = IF(p_nClientSearchFlag = 2, 1, 0))
-   AND (IFNULL(p_nOffer, 0) = 0 OR p_nOfferType = p_nOffer)
-   AND (IFNULL(p_sFromDate, '') = '' OR DATE(p_dtBidDate) >= STR_TO_DATE(p_sFromDate, '%d/%m/%Y'))
-   AND (IFNULL(p_sToDate, '') = '' OR DATE(p_dtBidDate) <= STR_TO_DATE(p_sToDate, '%d/%m/%Y')) //
-
--- 1 when the bid's exchange is the one given (its id or its name; NULL, '' or '0' = any)
-CREATE OR REPLACE FUNCTION fnIPOReportExchange(p_nExchange INT, p_sExchangeName VARCHAR(20), p_sExchange VARCHAR(20)) RETURNS TINYINT DETERMINISTIC
-RETURN IFNULL(p_sExchange, '') IN ('', '0') OR CAST(p_nExchange AS CHAR) = p_sExchange OR p_sExchangeName = p_sExchange //
 
 -- ---------------------------------------------------------------- TRS (J69)
 
@@ -110,15 +76,46 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetTRSDetailsForOFS(IN p_sGroupId VARCHAR(20)
 
 -- ---------------------------------------------------------------- report data sets (J72)
 
+-- The bids of the reports' filters into the temporary table ttReportBid, a row a bid of the order book (vwIPOOrderBook)
+-- picked by its filter stp_IPOOrderBookFilter: offer, exchange (id or name), bid status (1-4, else all), sub-broker (flag 1:
+-- the sub-broker code, or the bids entered by the sub-broker's id), application number, with p_bClient the client's own bids
+-- (client id and group), the login group's bids, offer type; then the clients of the client search flag and the bid dates
+-- (dd/mm/yyyy). With the report's names: prices and amounts in rupees, the admin category of the back-office user who entered it
+CREATE OR REPLACE PROCEDURE stp_IPOReportBids(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(20), IN p_sBidStatus VARCHAR(5),
+    IN p_nSubBrokFlag INT, IN p_sSubBrokerId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_sApplnNo VARCHAR(20), IN p_bClient TINYINT(1),
+    IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_sLoginGroupId VARCHAR(20), IN p_nOfferType INT, IN p_nClientSearchFlag INT,
+    IN p_sFromDate VARCHAR(20), IN p_sToDate VARCHAR(20))
+BEGIN
+    CALL stp_IPOOrderBookFilter(p_sIPOCode, p_sExchange, p_sBidStatus, NULL, NULL, 0, p_sClientId, IFNULL(p_sGroupId, ''), NULL, p_nSubBrokFlag,
+                                p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, NULL, p_sLoginGroupId, p_bClient, p_nOfferType, NULL);
+    CREATE OR REPLACE TEMPORARY TABLE ttReportBid AS
+        SELECT v.nTransactionNo, v.sIPOCode, v.sIPOName, v.nApplicationNo, v.ClientId AS sClientId, v.GroupId AS sGroupId, v.sClientName,
+               v.sPAN, v.bManualClient, t.bAdminUser, v.sEnteredByClientId, v.sBranchCode, v.sSubBrokerCode,
+               IFNULL(v.AppCategoryName, '') AS sAppCategoryDesc, IFNULL(v.ExchangeName, '') AS sExchangeName, v.sPaymentMode, v.nBidStatus,
+               v.sBidStatusDesc, t.sBidStatus AS sExchangeStatus, v.nRevisionNo, t.nQuantity, t.nPrice / 100 AS nPrice,
+               v.nBidAmountPaise / 100 AS nBidAmount, v.sPGRefNo, v.sExportStatus, v.dtBidDateTime AS dtBidDate, t.dtModifiedDate,
+               t.sModifiedBy, t.nAllotedQty, t.nAllotedPrice / 100 AS nAllotedPrice, t.nRefundAmount / 100 AS nRefundAmount,
+               t.dtAllotmentDate, IFNULL(u.nAdminCategoryId, 0) AS nAdminCategoryId
+        FROM tmpIPOOrderBookFilter f
+        JOIN vwIPOOrderBook v ON v.nTransactionNo = f.nTransactionNo
+        JOIN tblIPOTransaction t ON t.nTransactionNo = f.nTransactionNo
+        LEFT JOIN tblWAAdminUser u ON t.bAdminUser = 1 AND u.sAdminUserId = t.sEnteredByClientId
+        WHERE (IFNULL(p_nClientSearchFlag, 0) = 0 OR v.bManualClient = IF(p_nClientSearchFlag = 2, 1, 0))
+          AND (IFNULL(p_sFromDate, '') = '' OR DATE(v.dtBidDateTime) >= fnIPOExportDate(p_sFromDate))
+          AND (IFNULL(p_sToDate, '') = '' OR DATE(v.dtBidDateTime) <= fnIPOExportDate(p_sToDate));
+    DROP TEMPORARY TABLE tmpIPOOrderBookFilter;
+END //
+
 -- The bids modified or rejected, with the reasons: status M = modified (revision above 0), R = rejected (bid rejected or a
 -- line with an exchange error), else both. Client: only the client's own bids (client id and group); manual client:
--- walk-in bids only. Sub-broker: with the flag 1, the sub-broker code given (else the sub-broker's id). A non-admin
--- login sees only the bids that it entered. T0 a row a bid
+-- walk-in bids only. Sub-broker: as the order book (flag 1). A non-admin login sees only the bids that it entered. T0 a row a bid
 CREATE OR REPLACE PROCEDURE stp_IPOGetModificationRejectionReport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(20), IN p_sStatus VARCHAR(5),
     IN p_bClient TINYINT(1), IN p_bManualClient TINYINT(1), IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_sFromDate VARCHAR(20),
     IN p_sToDate VARCHAR(20), IN p_nSubBrokFlag INT, IN p_sSubBroker VARCHAR(20), IN p_bAdminUser TINYINT(1), IN p_sLoginUserId VARCHAR(20),
     IN p_sLoginGroupId VARCHAR(20), IN p_sSubBrokerCode VARCHAR(20), IN p_nOfferType INT)
 BEGIN
+    CALL stp_IPOReportBids(p_sIPOCode, p_sExchange, NULL, p_nSubBrokFlag, p_sSubBroker, p_sSubBrokerCode, NULL, p_bClient, p_sClientId, p_sGroupId,
+                           p_sLoginGroupId, p_nOfferType, IF(IFNULL(p_bManualClient, 0) = 1, 2, 0), p_sFromDate, p_sToDate);
     SELECT * FROM (
         SELECT r.sIPOCode, r.sIPOName, r.nApplicationNo, r.sClientId, r.sGroupId, r.sClientName, r.sPAN, r.sExchangeName,
                r.sPaymentMode, r.sBidStatusDesc, r.nRevisionNo, r.nBidAmount, r.dtBidDate, r.dtModifiedDate, r.sModifiedBy,
@@ -126,18 +123,13 @@ BEGIN
                     THEN 'R' ELSE 'M' END AS sStatus,
                IFNULL((SELECT GROUP_CONCAT(d.sErrorText ORDER BY d.nBidLineNo SEPARATOR '; ') FROM tblIPOBidDetails d
                        WHERE d.nTransactionNo = r.nTransactionNo AND d.sErrorText <> ''), '') AS sReason
-        FROM vwIPOReportBid r
-        WHERE fnIPOReportFilter(r.sIPOCode, r.sGroupId, r.bManualClient, r.nOfferType, r.dtBidDate, p_sIPOCode, p_sLoginGroupId, 0,
-                                p_nOfferType, p_sFromDate, p_sToDate)
-          AND fnIPOReportExchange(r.nExchange, r.sExchangeName, p_sExchange)
-          AND (IFNULL(p_bClient, 0) = 0 OR (r.sClientId = p_sClientId AND r.sGroupId = IFNULL(p_sGroupId, '')))
-          AND (IFNULL(p_bManualClient, 0) = 0 OR r.bManualClient = 1)
-          AND (IFNULL(p_nSubBrokFlag, 0) = 0 OR r.sSubBrokerCode = IF(p_nSubBrokFlag = 1, p_sSubBrokerCode, p_sSubBroker))
-          AND (IFNULL(p_bAdminUser, 1) = 1 OR r.sEnteredByClientId = p_sLoginUserId)
-          AND (r.nRevisionNo > 0 OR r.nBidStatus = 4 OR EXISTS (SELECT 1 FROM tblIPOBidDetails d WHERE d.nTransactionNo = r.nTransactionNo AND d.sErrorText <> ''))
+        FROM ttReportBid r
+        WHERE (IFNULL(p_bAdminUser, 1) = 1 OR r.sEnteredByClientId = p_sLoginUserId)
     ) x
-    WHERE IFNULL(p_sStatus, '') = '' OR x.sStatus = p_sStatus OR (p_sStatus = 'M' AND x.nRevisionNo > 0)
+    WHERE (x.nRevisionNo > 0 OR x.sStatus = 'R')
+      AND (IFNULL(p_sStatus, '') = '' OR x.sStatus = p_sStatus OR (p_sStatus = 'M' AND x.nRevisionNo > 0))
     ORDER BY x.sIPOCode, x.nApplicationNo;
+    DROP TEMPORARY TABLE ttReportBid;
 END //
 
 -- The bids with their allotment: status A = allotted (some shares), N = not allotted (none), P = allotment pending, else all.
@@ -148,62 +140,49 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetAllocationReport(IN p_sIPOCode VARCHAR(15)
     IN p_sFromDate VARCHAR(20), IN p_sToDate VARCHAR(20), IN p_sLoginUserId VARCHAR(20), IN p_sLoginGroupId VARCHAR(20),
     IN p_sAllocationNo VARCHAR(20), IN p_nOfferType INT)
 BEGIN
+    CALL stp_IPOReportBids(p_sIPOCode, p_sExchange, NULL, 0, NULL, NULL, p_sAllocationNo, p_bClient, p_sClientId, p_sGroupId, p_sLoginGroupId,
+                           p_nOfferType, IF(IFNULL(p_bRetailClient, 0) = IFNULL(p_bWalkinClient, 0), 0, IF(p_bWalkinClient = 1, 2, 1)),
+                           p_sFromDate, p_sToDate);
     SELECT r.sIPOCode, r.sIPOName, r.nApplicationNo, r.sClientId, r.sGroupId, r.sClientName, r.sPAN, r.sExchangeName, r.sAppCategoryDesc,
            r.sPaymentMode, r.sBidStatusDesc, r.nQuantity AS nAppliedQty, r.nPrice AS nAppliedPrice, r.nBidAmount,
            IFNULL(r.nAllotedQty, 0) AS nAllotedQty, IFNULL(r.nAllotedPrice, 0) AS nAllotedPrice,
            IFNULL(r.nAllotedQty * r.nAllotedPrice, 0) AS nAllotedAmount, IFNULL(r.nRefundAmount, 0) AS nRefundAmount,
            CASE WHEN r.nAllotedQty IS NULL THEN 'Pending' WHEN r.nAllotedQty > 0 THEN 'Allotted' ELSE 'Not allotted' END AS sAllotmentStatus,
            r.dtAllotmentDate
-    FROM vwIPOReportBid r
-    WHERE fnIPOReportFilter(r.sIPOCode, r.sGroupId, r.bManualClient, r.nOfferType, r.dtBidDate, p_sIPOCode, p_sLoginGroupId,
-                            IF(IFNULL(p_bRetailClient, 0) = IFNULL(p_bWalkinClient, 0), 0, IF(p_bWalkinClient = 1, 2, 1)),
-                            p_nOfferType, p_sFromDate, p_sToDate)
-      AND fnIPOReportExchange(r.nExchange, r.sExchangeName, p_sExchange)
-      AND (IFNULL(p_bClient, 0) = 0 OR (r.sClientId = p_sClientId AND r.sGroupId = IFNULL(p_sGroupId, '')))
-      AND (IFNULL(p_sAllocationNo, '') = '' OR CAST(r.nApplicationNo AS CHAR) = p_sAllocationNo)
-      AND CASE IFNULL(p_sStatus, '') WHEN 'A' THEN r.nAllotedQty > 0 WHEN 'N' THEN r.nAllotedQty = 0
+    FROM ttReportBid r
+    WHERE CASE IFNULL(p_sStatus, '') WHEN 'A' THEN r.nAllotedQty > 0 WHEN 'N' THEN r.nAllotedQty = 0
                                      WHEN 'P' THEN r.nAllotedQty IS NULL ELSE 1 END
     ORDER BY r.sIPOCode, r.nApplicationNo;
+    DROP TEMPORARY TABLE ttReportBid;
 END //
 
--- What happened to the bids, one row a step of the bid log (placed A, modified M, re-priced P, cancelled C...): status =
--- the bid's status (1-4, else all); client: the client's own; manual client: walk-in bids only
+-- What happened to the bids, one row a step of the bid log (placed A, modified M, re-priced P, cancelled C...) dated from/to:
+-- status = the bid's status (1-4, else all); client: the client's own; manual client: walk-in bids only
 CREATE OR REPLACE PROCEDURE stp_IPOGetTradeHistory(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(20), IN p_sStatus VARCHAR(5),
     IN p_bClient TINYINT(1), IN p_bManualClient TINYINT(1), IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_sFromDate VARCHAR(20), IN p_sToDate VARCHAR(20))
 BEGIN
+    CALL stp_IPOReportBids(p_sIPOCode, p_sExchange, p_sStatus, 0, NULL, NULL, NULL, p_bClient, p_sClientId, p_sGroupId, NULL, 0,
+                           IF(IFNULL(p_bManualClient, 0) = 1, 2, 0), NULL, NULL);
     SELECT r.sIPOCode, r.sIPOName, r.nApplicationNo, r.sClientId, r.sGroupId, r.sClientName, r.sExchangeName, r.sPaymentMode,
            l.nRevisionNo, CASE l.sAction WHEN 'A' THEN 'Added' WHEN 'M' THEN 'Modified' WHEN 'P' THEN 'Re-priced' WHEN 'C' THEN 'Cancelled'
                                          WHEN 'D' THEN 'Delete requested' WHEN 'DP' THEN 'DP modified' ELSE l.sAction END AS sAction,
            IFNULL(s.sBidStatusDesc, '') AS sBidStatusDesc, l.nAmountToPay / 100 AS nAmount, l.sPGRefNo, l.sLoginUserId, l.dtLogDate
     FROM tblIPOTransactionLog l
-    JOIN vwIPOReportBid r ON r.nTransactionNo = l.nTransactionNo
+    JOIN ttReportBid r ON r.nTransactionNo = l.nTransactionNo
     LEFT JOIN tblIPOOrderStatusMaster s ON s.nBidStatus = l.nBidStatus
-    WHERE fnIPOReportFilter(r.sIPOCode, r.sGroupId, r.bManualClient, r.nOfferType, l.dtLogDate, p_sIPOCode, NULL, 0, 0, p_sFromDate, p_sToDate)
-      AND fnIPOReportExchange(r.nExchange, r.sExchangeName, p_sExchange)
-      AND (IFNULL(p_sStatus, '') IN ('', '0') OR CAST(r.nBidStatus AS CHAR) = p_sStatus)
-      AND (IFNULL(p_bClient, 0) = 0 OR (r.sClientId = p_sClientId AND r.sGroupId = IFNULL(p_sGroupId, '')))
-      AND (IFNULL(p_bManualClient, 0) = 0 OR r.bManualClient = 1)
+    WHERE (IFNULL(p_sFromDate, '') = '' OR DATE(l.dtLogDate) >= fnIPOExportDate(p_sFromDate))
+      AND (IFNULL(p_sToDate, '') = '' OR DATE(l.dtLogDate) <= fnIPOExportDate(p_sToDate))
     ORDER BY r.sIPOCode, r.nApplicationNo, l.nLogId;
-END //
-
--- The bids of the filters (bid status 1-4, else all) for the count reports below, into the temporary table ttReportBid
-CREATE OR REPLACE PROCEDURE stp_IPOReportBids(IN p_sIPOCode VARCHAR(15), IN p_sBidStatus VARCHAR(5), IN p_nClientSearchFlag INT,
-    IN p_sLoggedInGroupId VARCHAR(20), IN p_nOfferType INT)
-BEGIN
-    CREATE OR REPLACE TEMPORARY TABLE ttReportBid AS
-        SELECT r.*, IFNULL(u.nAdminCategoryId, 0) AS nAdminCategoryId FROM vwIPOReportBid r
-        LEFT JOIN tblWAAdminUser u ON r.bAdminUser = 1 AND u.sAdminUserId = r.sEnteredByClientId
-        WHERE fnIPOReportFilter(r.sIPOCode, r.sGroupId, r.bManualClient, r.nOfferType, r.dtBidDate, p_sIPOCode, p_sLoggedInGroupId,
-                                p_nClientSearchFlag, p_nOfferType, NULL, NULL)
-          AND (IFNULL(p_sBidStatus, '') IN ('', '0') OR CAST(r.nBidStatus AS CHAR) = p_sBidStatus);
+    DROP TEMPORARY TABLE ttReportBid;
 END //
 
 -- Bid count by branch (report type BIDWISE_FUND: one row a bid with its funds, by branch). T0
 CREATE OR REPLACE PROCEDURE stp_IPOGetBranchwiseReport(IN p_sIPOCode VARCHAR(15), IN p_sBidStatus VARCHAR(5), IN p_nClientSearchFlag INT,
     IN p_sLoggedInUserId VARCHAR(20), IN p_sLoggedInGroupId VARCHAR(20), IN p_sReportType VARCHAR(20), IN p_sOfferType VARCHAR(5))
 BEGIN
-    CALL stp_IPOReportBids(p_sIPOCode, p_sBidStatus, p_nClientSearchFlag, p_sLoggedInGroupId, CAST(NULLIF(p_sOfferType, '') AS SIGNED));
+    CALL stp_IPOReportBids(p_sIPOCode, NULL, p_sBidStatus, 0, NULL, NULL, NULL, 0, NULL, NULL, p_sLoggedInGroupId,
+                           CAST(NULLIF(p_sOfferType, '') AS SIGNED), p_nClientSearchFlag, NULL, NULL);
     IF IFNULL(p_sReportType, '') = 'BIDWISE_FUND' THEN
         SELECT sBranchCode, sIPOCode, nApplicationNo, sClientId, sGroupId, sClientName, sPaymentMode, sBidStatusDesc, nBidAmount, sPGRefNo
         FROM ttReportBid ORDER BY sBranchCode, sIPOCode, nApplicationNo;
@@ -219,7 +198,7 @@ END //
 CREATE OR REPLACE PROCEDURE stp_IPOGetPIModificationReport(IN p_sIPOCode VARCHAR(15), IN p_nClientSearchFlag INT, IN p_sLoggedInUserId VARCHAR(20),
     IN p_sLoggedInGroupId VARCHAR(20), IN p_sReportType VARCHAR(20))
 BEGIN
-    CALL stp_IPOReportBids(p_sIPOCode, NULL, p_nClientSearchFlag, p_sLoggedInGroupId, 0);
+    CALL stp_IPOReportBids(p_sIPOCode, NULL, NULL, 0, NULL, NULL, NULL, 0, NULL, NULL, p_sLoggedInGroupId, 0, p_nClientSearchFlag, NULL, NULL);
     IF IFNULL(p_sReportType, '') = 'COUNT' THEN
         SELECT sExchangeName, COUNT(*) AS nBidCount, SUM(nBidAmount) AS nBidAmount FROM ttReportBid
         WHERE sExchangeStatus = 'PIMR' GROUP BY sExchangeName ORDER BY sExchangeName;
@@ -235,7 +214,8 @@ END //
 CREATE OR REPLACE PROCEDURE stp_IPOGetExportwiseReport(IN p_sIPOCode VARCHAR(15), IN p_nClientSearchFlag INT, IN p_sLoggedInUserId VARCHAR(20),
     IN p_sLoggedInGroupId VARCHAR(20), IN p_sReportType VARCHAR(20), IN p_sOfferType VARCHAR(5))
 BEGIN
-    CALL stp_IPOReportBids(p_sIPOCode, NULL, p_nClientSearchFlag, p_sLoggedInGroupId, CAST(NULLIF(p_sOfferType, '') AS SIGNED));
+    CALL stp_IPOReportBids(p_sIPOCode, NULL, NULL, 0, NULL, NULL, NULL, 0, NULL, NULL, p_sLoggedInGroupId,
+                           CAST(NULLIF(p_sOfferType, '') AS SIGNED), p_nClientSearchFlag, NULL, NULL);
     IF IFNULL(p_sReportType, '') = 'BIDWISE_FUND' THEN
         SELECT x.sExportFileName, r.sIPOCode, r.nApplicationNo, r.sClientId, r.sClientName, x.sBidStatus, x.nQuantity, x.nPrice / 100 AS nPrice,
                x.nQuantity * x.nPrice / 100 AS nAmount, x.sExportedBy, x.dtExportDate
@@ -259,15 +239,14 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetBidwiseClientFundReport(IN p_nIPOSearchFla
     IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_nApplicationNo BIGINT, IN p_sLoggedInUserId VARCHAR(20),
     IN p_sLoggedInGroupId VARCHAR(20), IN p_nOfferType INT)
 BEGIN
-    CALL stp_IPOReportBids(IF(IFNULL(p_nIPOSearchFlag, 0) = 0, p_sIPOCode, NULL), NULL, IF(p_nClientSearchFlag IN (1, 2), p_nClientSearchFlag, 0),
-                           p_sLoggedInGroupId, p_nOfferType);
+    CALL stp_IPOReportBids(IF(IFNULL(p_nIPOSearchFlag, 0) = 0, p_sIPOCode, NULL), NULL, NULL, 0, NULL, NULL, NULLIF(p_nApplicationNo, 0),
+                           IF(p_nClientSearchFlag = 3, 1, 0), p_sClientId, p_sGroupId, p_sLoggedInGroupId, p_nOfferType,
+                           IF(p_nClientSearchFlag IN (1, 2), p_nClientSearchFlag, 0), NULL, NULL);
     SELECT r.sIPOCode, r.sIPOName, r.nApplicationNo, r.sClientId, r.sGroupId, r.sClientName, r.sPaymentMode, r.sBidStatusDesc,
            r.nBidAmount AS nBlockedAmount, r.sPGRefNo,
            IFNULL((SELECT SUM(g.nAmount) FROM tblPGTransaction g WHERE g.sClientId = r.sClientId AND g.sGroupId = r.sGroupId
                    AND g.nProductCode = 7), 0) / 100 AS nIPOBalance
     FROM ttReportBid r
-    WHERE (IFNULL(p_nClientSearchFlag, 0) <> 3 OR (r.sClientId = p_sClientId AND r.sGroupId = IFNULL(p_sGroupId, '')))
-      AND (IFNULL(p_nApplicationNo, 0) = 0 OR r.nApplicationNo = p_nApplicationNo)
     ORDER BY r.sIPOCode, r.nApplicationNo;
     DROP TEMPORARY TABLE ttReportBid;
 END //
@@ -276,7 +255,8 @@ END //
 CREATE OR REPLACE PROCEDURE stp_IPOGetAdminWiseReport(IN p_sIPOCode VARCHAR(15), IN p_sBidStatus VARCHAR(5), IN p_nClientSearchFlag INT,
     IN p_sLoggedInUserId VARCHAR(20), IN p_sLoggedInGroupId VARCHAR(20), IN p_nAdminCategoryId INT, IN p_sReportType VARCHAR(20), IN p_nOfferType INT)
 BEGIN
-    CALL stp_IPOReportBids(p_sIPOCode, p_sBidStatus, p_nClientSearchFlag, p_sLoggedInGroupId, p_nOfferType);
+    CALL stp_IPOReportBids(p_sIPOCode, NULL, p_sBidStatus, 0, NULL, NULL, NULL, 0, NULL, NULL, p_sLoggedInGroupId, p_nOfferType,
+                           p_nClientSearchFlag, NULL, NULL);
     IF IFNULL(p_sReportType, '') = 'BIDWISE_FUND' THEN
         SELECT sEnteredByClientId AS sAdminUserId, sIPOCode, nApplicationNo, sClientId, sGroupId, sClientName, sBidStatusDesc, nBidAmount, sPGRefNo
         FROM ttReportBid WHERE bAdminUser = 1 AND (IFNULL(p_nAdminCategoryId, 0) = 0 OR nAdminCategoryId = p_nAdminCategoryId)
@@ -307,7 +287,8 @@ CREATE OR REPLACE PROCEDURE stp_IPOGetSubBrokerWiseReport(IN p_sIPOCode VARCHAR(
     IN p_sSubBrokerCode VARCHAR(20), IN p_sReportType VARCHAR(20), IN p_nOfferType INT)
 BEGIN
     DECLARE v_sSubBroker VARCHAR(20) DEFAULT IFNULL(NULLIF(p_sSubBrokerCode, ''), NULLIF(p_sSubBrokerId, ''));
-    CALL stp_IPOReportBids(p_sIPOCode, p_sBidStatus, p_nClientSearchFlag, p_sLoggedInGroupId, p_nOfferType);
+    CALL stp_IPOReportBids(p_sIPOCode, NULL, p_sBidStatus, 0, NULL, NULL, NULL, 0, NULL, NULL, p_sLoggedInGroupId, p_nOfferType,
+                           p_nClientSearchFlag, NULL, NULL);
     DELETE FROM ttReportBid WHERE (v_sSubBroker IS NOT NULL AND sSubBrokerCode <> v_sSubBroker)
                                OR (IFNULL(p_nAdminCategoryId, 0) <> 0 AND nAdminCategoryId <> p_nAdminCategoryId);
     IF IFNULL(p_sReportType, '') = 'BIDWISE_FUND' THEN
@@ -342,8 +323,11 @@ BEGIN
     LEFT JOIN tblIPOPaymentModeMaster p ON p.nPaymentMode = t.nPaymentMode
     LEFT JOIN tblIPOOrderStatusMaster st ON st.nBidStatus = t.nBidStatus
     LEFT JOIN tblIPOExchangeMaster e ON e.nExchangeID = t.nExchangeID
-    WHERE fnIPOReportFilter(t.sBondCode, t.sGroupId, t.bManualClient, 0, t.dtBidDate, p_sBondCode, p_sLoginGroupId,
-                            IF(IFNULL(p_bRetailClient, 0) = IFNULL(p_bWalkinClient, 0), 0, IF(p_bWalkinClient = 1, 2, 1)), 0, p_sFromDate, p_sToDate)
+    WHERE (IFNULL(p_sBondCode, '') = '' OR t.sBondCode = p_sBondCode)
+      AND (IFNULL(p_sLoginGroupId, '') = '' OR t.sGroupId = p_sLoginGroupId)
+      AND (IFNULL(p_bRetailClient, 0) = IFNULL(p_bWalkinClient, 0) OR t.bManualClient = p_bWalkinClient)
+      AND (IFNULL(p_sFromDate, '') = '' OR DATE(t.dtBidDate) >= fnIPOExportDate(p_sFromDate))
+      AND (IFNULL(p_sToDate, '') = '' OR DATE(t.dtBidDate) <= fnIPOExportDate(p_sToDate))
       AND (IFNULL(p_nExchangeID, 0) = 0 OR t.nExchangeID = p_nExchangeID)
       AND (IFNULL(p_bClient, 0) = 0 OR (t.sClientId = p_sClientId AND t.sGroupId = IFNULL(p_sGroupId, '')))
       AND (IFNULL(p_sAllocationNo, '') = '' OR CAST(t.nApplicationNo AS CHAR) = p_sAllocationNo)
