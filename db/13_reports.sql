@@ -108,7 +108,8 @@ END //
 
 -- The bids modified or rejected, with the reasons: status M = modified (revision above 0), R = rejected (bid rejected or a
 -- line with an exchange error), else both. Client: only the client's own bids (client id and group); manual client:
--- walk-in bids only. Sub-broker: as the order book (flag 1). A non-admin login sees only the bids that it entered. T0 a row a bid
+-- walk-in bids only. Sub-broker flag 1: the bids of the sub-broker code, or entered by the sub-broker's id. A non-admin login
+-- sees only the bids that it entered. T0 a row a bid
 CREATE OR REPLACE PROCEDURE stp_IPOGetModificationRejectionReport(IN p_sIPOCode VARCHAR(15), IN p_sExchange VARCHAR(20), IN p_sStatus VARCHAR(5),
     IN p_bClient TINYINT(1), IN p_bManualClient TINYINT(1), IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20), IN p_sFromDate VARCHAR(20),
     IN p_sToDate VARCHAR(20), IN p_nSubBrokFlag INT, IN p_sSubBroker VARCHAR(20), IN p_bAdminUser TINYINT(1), IN p_sLoginUserId VARCHAR(20),
