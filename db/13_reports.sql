@@ -21,7 +21,8 @@ DELIMITER //
 -- The TRS of one bid: the bid of the client (registered: client id and group; walk-in: the client id or PAN of the bid) in
 -- the offer, or, with a search mode other than 0, the bid of the application number given. p_bOFS 1 = offers for sale
 -- only, 0 = the other offers. The revision given must be the bid's own (NULL or below 0 = any).
--- T0 the header (sEmail: the client's e-mail, GZip-compressed), T1 a row a bid line; no bid: T0 with one column Error
+-- T0 the header from the order book's row of the bid (sEmail: the client's e-mail, GZip-compressed), T1 a row a bid line;
+-- no bid: T0 with one column Error
 CREATE OR REPLACE PROCEDURE stp_IPOTRSDetails(IN p_sGroupId VARCHAR(20), IN p_sClientId VARCHAR(20), IN p_bIsWalkin TINYINT(1),
     IN p_sIPOCode VARCHAR(15), IN p_nRevision INT, IN p_nSearchMode INT, IN p_sApplicationNo VARCHAR(20), IN p_bOFS TINYINT(1))
 BEGIN
@@ -38,25 +39,22 @@ BEGIN
     IF v_nTransactionNo IS NULL THEN
         SELECT 'No bid found for the TRS' AS Error;
     ELSE
-        SELECT t.nApplicationNo, t.nRevisionNo, IF(t.nRevisionNo = 0, 'Original', CONCAT('Revision ', t.nRevisionNo)) AS sRevisionNo,
-               IFNULL(p.sPaymentModeName, '') AS sPaymentMode, IFNULL(t.sChequeNo, '') AS sChequeNo, t.sPGRefNo,
-               IF(t.bManualClient = 1 AND t.sClientId = '', t.sPAN, t.sClientId) AS sUserId, t.sGroupId,
-               TRIM(CONCAT(t.sFName, ' ', t.sLName)) AS sUserName, t.sPAN, t.sAddress1 AS sAddress,
-               DATE_FORMAT(IFNULL(t.dtModifiedDate, t.dtBidDate), '%d-%b-%Y %H:%i:%s') AS sDate, t.sIPOCode, m.sIPOName,
-               m.nFaceValueRs, IFNULL(e.sExchangeName, '') AS sExchangeName, t.sBeneficiaryId, t.sDPId,
-               IFNULL(a.sAppCategoryDesc, '') AS sAppCategoryDesc, IF(t.bCutOffFlag = 1, 'Cut-off', 'Price') AS sBidType,
-               CAST(t.nMarginAmount / 100 AS DECIMAL(20,2)) AS nMarginAmount, IFNULL(c.bEmailId, X'') AS sEmail,
-               IFNULL(b.sBankName, t.sASBABankCode) AS sBankName, IFNULL(ct.sCityDesc, t.sASBALocationCode) AS sCityDesc,
-               t.sASBABranchName, t.sASBAAccountNumber
-        FROM tblIPOTransaction t
-        JOIN tblIPOMaster m ON m.sIPOCode = t.sIPOCode
-        LEFT JOIN tblIPOPaymentModeMaster p ON p.nPaymentMode = t.nPaymentMode
-        LEFT JOIN tblIPOExchangeMaster e ON e.nExchangeID = t.nExchange
-        LEFT JOIN tblIPOAppCategoryMaster a ON a.nAppCategoryCode = t.nCategoryCode
-        LEFT JOIN tblWAClientMaster c ON c.nWAUserId = t.nWAUserId
-        LEFT JOIN tblIPOBankMaster b ON b.sBankId = t.sASBABankCode
-        LEFT JOIN tblWACityMaster ct ON ct.sCityCode = t.sASBALocationCode
-        WHERE t.nTransactionNo = v_nTransactionNo;
+        SELECT v.nApplicationNo, v.nRevisionNo, IF(v.nRevisionNo = 0, 'Original', CONCAT('Revision ', v.nRevisionNo)) AS sRevisionNo,
+               IFNULL(v.sPaymentMode, '') AS sPaymentMode, v.sChequeNo, v.sPGRefNo,
+               IF(v.bManualClient = 1 AND v.ClientId = '', v.sPAN, v.ClientId) AS sUserId, v.GroupId AS sGroupId,
+               v.sClientName AS sUserName, v.sPAN, v.sAddress1 AS sAddress,
+               DATE_FORMAT(IFNULL(t.dtModifiedDate, t.dtBidDate), '%d-%b-%Y %H:%i:%s') AS sDate, v.sIPOCode, v.sIPOName,
+               m.nFaceValueRs, IFNULL(v.ExchangeName, '') AS sExchangeName, v.sBeneficiaryId, v.sDPId,
+               IFNULL(v.AppCategoryName, '') AS sAppCategoryDesc, IF(t.bCutOffFlag = 1, 'Cut-off', 'Price') AS sBidType,
+               v.nMarginAmount, IFNULL(v.bEmailId, X'') AS sEmail,
+               IFNULL(b.sBankName, v.sASBABankCode) AS sBankName, IFNULL(ct.sCityDesc, v.sASBALocationCode) AS sCityDesc,
+               v.sASBABranchName, v.sASBAAccountNumber
+        FROM vwIPOOrderBook v
+        JOIN tblIPOTransaction t ON t.nTransactionNo = v.nTransactionNo
+        JOIN tblIPOMaster m ON m.sIPOCode = v.sIPOCode
+        LEFT JOIN tblIPOBankMaster b ON b.sBankId = v.sASBABankCode
+        LEFT JOIN tblWACityMaster ct ON ct.sCityCode = v.sASBALocationCode
+        WHERE v.nTransactionNo = v_nTransactionNo;
         SELECT IF(d.sBidId IN ('', '0'), '-', d.sBidId) AS sBidId, d.nQuantity,
                IF(d.sBidCutOffFlag = 'Y', 'Cut-off', CAST(d.nPrice / 100 AS DECIMAL(20,2))) AS nPrice,
                CAST(d.nQuantity * d.nPrice / 100 AS DECIMAL(20,2)) AS nValue, d.sErrorText AS sErrorCode
