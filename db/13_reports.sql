@@ -88,7 +88,7 @@ BEGIN
                                 p_sSubBrokerId, p_sSubBrokerCode, p_sApplnNo, NULL, p_sLoginGroupId, p_bClient, p_nOfferType, NULL);
     CREATE OR REPLACE TEMPORARY TABLE ttReportBid AS
         SELECT v.nTransactionNo, v.sIPOCode, v.sIPOName, v.nApplicationNo, v.ClientId AS sClientId, v.GroupId AS sGroupId, v.sClientName,
-               v.sPAN, v.bManualClient, t.bAdminUser, v.sEnteredByClientId, v.sBranchCode, v.sSubBrokerCode,
+               v.sPAN, t.bAdminUser, v.sEnteredByClientId, v.sBranchCode, v.sSubBrokerCode,
                IFNULL(v.AppCategoryName, '') AS sAppCategoryDesc, IFNULL(v.ExchangeName, '') AS sExchangeName, v.sPaymentMode, v.nBidStatus,
                v.sBidStatusDesc, t.sBidStatus AS sExchangeStatus, v.nRevisionNo, t.nQuantity, t.nPrice / 100 AS nPrice,
                v.nBidAmountPaise / 100 AS nBidAmount, v.sPGRefNo, v.sExportStatus, v.dtBidDateTime AS dtBidDate, t.dtModifiedDate,
