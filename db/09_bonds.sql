@@ -1,13 +1,13 @@
 -- Bonds: the bond master with its series, application categories (series categories), application-number ranges, cheque
--- favour, exchanges and collection banks (J46-J49); bond bids, one header a bid and one row a series, with their PowerGate
--- funds (J50-J53); the bond PG bids' cheque details (J54).
+-- favour, exchanges and collection banks (J46-J49); bond bids, one header a bid and one row a series (J50-J53; their PowerGate
+-- funds are blocked and released by the fund procedures of 05_bids.sql); the bond PG bids' cheque details (J54).
 -- Amounts of bids are in paise (nAmountToPay, nTotalAmount); the face value of a series is in rupees.
 -- The detail lists of AddUpdateBond and AddUpdateSeriesCategry are XML: a root, one element a row, one child a field
 -- (the element names are free; the fields are named below).
 
 -- The bond master. 04_lookups.sql made it with the code and name that the client types read; the rest is added here.
 -- sStatus 'A' active, 'I' inactive; sClientTypeList the client types (codes comma-separated) that may bid. The added columns
--- are INVISIBLE (named in every select) so that the code-and-name inserts of the client-type tests still hold
+-- are INVISIBLE (named in every select) because ClientTypeTests and TransactionTests insert bonds as (code, name) by position
 ALTER TABLE tblBondMaster
     ADD COLUMN IF NOT EXISTS sStatus           VARCHAR(5)    NOT NULL DEFAULT 'A' INVISIBLE,
     ADD COLUMN IF NOT EXISTS nRegistrarID      INT           NOT NULL DEFAULT 0 INVISIBLE,
@@ -149,17 +149,12 @@ CREATE TABLE tblBondTransactionSeries (
     PRIMARY KEY (nTransactionNo, nSeriesID)
 );
 
--- The client's mobile number and e-mail address as the back office keeps them: GZip-compressed (GenericMethods.UnCompress)
-ALTER TABLE tblWAClientMaster
-    ADD COLUMN IF NOT EXISTS bMobileNo VARBINARY(500) NULL,
-    ADD COLUMN IF NOT EXISTS bEmailId  VARBINARY(500) NULL;
-
 -- PowerGate products and their names (stp_GetPGProductName)
-CREATE TABLE IF NOT EXISTS tblPGProductMaster (
+CREATE TABLE tblPGProductMaster (
     nProductCode INT         NOT NULL PRIMARY KEY,
     sProductName VARCHAR(50) NOT NULL
 );
-INSERT IGNORE INTO tblPGProductMaster VALUES (1, 'EQUITY'), (2, 'DERIVATIVES'), (3, 'CURRENCY'), (7, 'IPO'), (8, 'MUTUAL FUND');
+INSERT INTO tblPGProductMaster VALUES (1, 'EQUITY'), (2, 'DERIVATIVES'), (3, 'CURRENCY'), (7, 'IPO'), (8, 'MUTUAL FUND');
 
 DELIMITER //
 
@@ -529,8 +524,7 @@ CREATE OR REPLACE PROCEDURE stp_GetClientTypeValidAmount(IN p_sClientTypeCode VA
       AND (IFNULL(p_sClientTypeName, '') = '' OR ct.sClientTypeName = p_sClientTypeName)
     ORDER BY m.nAppCategoryCode //
 
--- ===== PowerGate: the fund block of a bid, its release and description =====
--- The fund procedures (stp_GetOrderTxnDetails, stp_PGInsertFundAllocationRequest, ...) are 05_bids.sql's.
+-- ===== PowerGate product names (the fund procedures, stp_GetOrderTxnDetails, stp_PGInsertFundAllocationRequest, ..., are 05_bids.sql's) =====
 
 -- The name of a product
 CREATE OR REPLACE PROCEDURE stp_GetPGProductName(IN p_sProductCode VARCHAR(10))
