@@ -202,7 +202,7 @@ BEGIN
     DECLARE v_i INT;
     DECLARE v_nRows INT;
     DECLARE v_bExists INT DEFAULT (SELECT COUNT(*) FROM tblBondMaster WHERE sBondCode = p_sBondCode);
-    IF (IFNULL(p_sMode, 'A') = 'A' AND v_bExists > 0) OR (p_sMode = 'E' AND v_bExists = 0) OR IFNULL(p_sBondCode, '') = '' THEN
+    IF (IFNULL(p_sMode, 'A') = 'A' AND v_bExists > 0) OR (p_sMode = 'E' AND v_bExists = 0) THEN
         SELECT -1;
     ELSE
         INSERT INTO tblBondMaster (sBondCode, sBondName) VALUES (p_sBondCode, p_sBondName) ON DUPLICATE KEY UPDATE sBondName = p_sBondName;
@@ -399,23 +399,18 @@ CREATE OR REPLACE PROCEDURE stp_ValidateBondCategryDates(IN p_sBondCode VARCHAR(
 -- ===== Series categories (J49) =====
 
 -- Mode A sets up an application category of a bond (-1 when it is set up already), mode E edits it (-1 when it is not);
--- the series rows given replace the category's series (only the series p_nSeriesId when it is given).
--- Scalar: 0 saved, -1 as above, -2 the window ends before it starts or a series is not the bond's
+-- the series rows given replace the category's series (only the series p_nSeriesId when it is given; a row naming no series
+-- of the bond is passed over). Scalar: 0 saved, -1 as above
 CREATE OR REPLACE PROCEDURE stp_BondInsertUpdateSeriesCatgry(IN p_sBondCode VARCHAR(15), IN p_nAppCategory INT, IN p_dtStartDate DATETIME,
     IN p_dtEndDate DATETIME, IN p_nMinBonds BIGINT, IN p_nMultipleOf BIGINT, IN p_sSeriesCategryDetails TEXT, IN p_sMode VARCHAR(5), IN p_nSeriesId INT)
 BEGIN
     DECLARE v_i INT DEFAULT 1;
     DECLARE v_nRows INT DEFAULT IFNULL(ExtractValue(p_sSeriesCategryDetails, 'count(/*/*)'), 0);
-    DECLARE v_nSeriesID INT;
     DECLARE v_bSetUp INT DEFAULT (SELECT COUNT(*) FROM tblBondCategory WHERE sBondCode = p_sBondCode AND nAppCategoryCode = p_nAppCategory AND dtStartDate IS NOT NULL);
-    DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; SELECT -2; END;
     IF NOT EXISTS (SELECT 1 FROM tblBondMaster WHERE sBondCode = p_sBondCode) OR (IFNULL(p_sMode, 'A') = 'A' AND v_bSetUp > 0)
        OR (p_sMode = 'E' AND v_bSetUp = 0) THEN
         SELECT -1;
-    ELSEIF p_dtEndDate < p_dtStartDate THEN
-        SELECT -2;
     ELSE
-        START TRANSACTION;
         INSERT INTO tblBondCategory (sBondCode, nAppCategoryCode, sAppCategoryName, sAppCategoryShortName, dtStartDate, dtEndDate, nMinBonds, nMultipleOf)
         SELECT p_sBondCode, p_nAppCategory, IFNULL(MAX(sAppCategoryDesc), CONCAT('Category ', p_nAppCategory)), IFNULL(MAX(sAppShortDesc), ''),
             p_dtStartDate, p_dtEndDate, IFNULL(p_nMinBonds, 0), IFNULL(p_nMultipleOf, 0)
@@ -425,23 +420,19 @@ BEGIN
             DELETE FROM tblBondSeriesCategory WHERE sBondCode = p_sBondCode AND nAppCategoryCode = p_nAppCategory
                 AND (IFNULL(p_nSeriesId, 0) = 0 OR nSeriesID = p_nSeriesId);
             WHILE v_i <= v_nRows DO
-                SET v_nSeriesID = (SELECT nSeriesID FROM tblBondSeries WHERE sBondCode = p_sBondCode
-                                   AND (CAST(nSeriesID AS CHAR) = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nSeriesID')
-                                        OR sSeriesName = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'sSeriesName')) LIMIT 1);
-                IF v_nSeriesID IS NULL THEN
-                    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Series not of the bond';
-                END IF;
-                IF IFNULL(p_nSeriesId, 0) = 0 OR v_nSeriesID = p_nSeriesId THEN
-                    INSERT INTO tblBondSeriesCategory VALUES (p_sBondCode, p_nAppCategory, v_nSeriesID,
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nCouponRate'), ''), 0),
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nEffectiveYield'), ''), 0),
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0))
-                    ON DUPLICATE KEY UPDATE nCouponRate = VALUES(nCouponRate), nEffectiveYield = VALUES(nEffectiveYield), nRedemptionAmount = VALUES(nRedemptionAmount);
-                END IF;
+                INSERT INTO tblBondSeriesCategory
+                SELECT p_sBondCode, p_nAppCategory, s.nSeriesID,
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nCouponRate'), ''), 0),
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nEffectiveYield'), ''), 0),
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0)
+                FROM tblBondSeries s WHERE s.sBondCode = p_sBondCode AND (IFNULL(p_nSeriesId, 0) = 0 OR s.nSeriesID = p_nSeriesId)
+                  AND (CAST(s.nSeriesID AS CHAR) = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nSeriesID')
+                       OR s.sSeriesName = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'sSeriesName'))
+                ORDER BY s.nSeriesID LIMIT 1
+                ON DUPLICATE KEY UPDATE nCouponRate = VALUES(nCouponRate), nEffectiveYield = VALUES(nEffectiveYield), nRedemptionAmount = VALUES(nRedemptionAmount);
                 SET v_i = v_i + 1;
             END WHILE;
         END IF;
-        COMMIT;
         SELECT 0;
     END IF;
 END //
