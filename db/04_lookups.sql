@@ -28,7 +28,7 @@ INSERT INTO tblIPOClientTypeExchangeCode (sClientTypeCode, sLabel, nExchangeID, 
     SELECT c.sClientTypeCode, c.sClientTypeName, x.nExchangeID, c.sClientTypeCode, c.sClientTypeCode
     FROM tblIPOClientTypeMaster c CROSS JOIN tblIPOExchangeMaster x;
 
--- Bonds and their categories, as far as the client types read them (the bond issue owns these tables)
+-- Bonds and their categories, as far as the client types read them (09_bonds.sql adds the rest of their columns)
 CREATE TABLE IF NOT EXISTS tblBondMaster (
     sBondCode VARCHAR(15)  NOT NULL PRIMARY KEY,
     sBondName VARCHAR(100) NOT NULL
@@ -389,7 +389,9 @@ END //
 CREATE OR REPLACE PROCEDURE stp_BidPlacedForBonds()
 BEGIN
     SELECT DISTINCT t.sIPOCode AS sBondCode, t.nCategoryCode AS nAppCategoryCode, t.sClientTypeCode
-    FROM tblIPOTransaction t JOIN tblBondMaster b ON b.sBondCode = t.sIPOCode
+    FROM (SELECT sIPOCode, nCategoryCode, sClientTypeCode, nBidStatus FROM tblIPOTransaction
+          UNION ALL SELECT sBondCode, nClientCategory, sClientTypeCode, nBidStatus FROM tblBondTransaction) t
+    JOIN tblBondMaster b ON b.sBondCode = t.sIPOCode
     WHERE t.nBidStatus NOT IN (3, 4) ORDER BY t.sIPOCode, t.nCategoryCode, t.sClientTypeCode;
 END //
 
