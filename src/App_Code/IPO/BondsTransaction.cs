@@ -1640,7 +1640,7 @@ namespace LORVETRO.IPOBL
                                                     , iSubBrokFlag
                                                     , strSubBrokerId
                                                     , strSubBrokerCode
-                                                    , strApplnNo,strClientId,strGroupID,bClient);
+                                                    , strApplnNo,strClientId,strGroupId,bClient);
 
             objResponse.Messages = new List<string>();
             if (objResponse.ResponseDataset == null)
@@ -1686,7 +1686,7 @@ namespace LORVETRO.IPOBL
                                                     , bRetailClient
                                                     , strApplnNo
                                                     , strClientId
-                                                    , strGroupID,bClient);
+                                                    , strGroupId,bClient);
 
             objResponse.Messages = new List<string>();
             if (objResponse.ResponseDataset == null)
