@@ -1514,7 +1514,7 @@ namespace LORVETRO.IPOBL
                     }
                     else if (intSuccess == -1)
                     {
-                        objResponse.ResponseStatus = true;
+                        objResponse.ResponseStatus = false;
                         objResponse.Messages.Add("Bid Modification allowed only for active bid");
                     }
                     else if (intSuccess == -2)
