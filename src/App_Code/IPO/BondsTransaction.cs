@@ -840,6 +840,11 @@ namespace LORVETRO.IPOBL
                                     objResponse = BondsTransaction.PGDeleteTransactions(this.PreviousPGRefNo, objUser, this.strEnteredByClientId, this.BondCode, "Fund Released for Modification");
                                 }
                             }
+                            else
+                            {
+                                if (IsAmtAvailableForMod(strPGRefrenceNo, objUser, this.BondCode, this.dblTotalAmount, this.dblPreviousMrgnAmt))
+                                    objResponse = BondsTransaction.PGDeleteTransactions(this.PreviousPGRefNo, objUser, this.strEnteredByClientId, this.BondCode, "Fund Released for Modification");
+                            }
                         }
                         else if (intBidMode == 1)
                         {
