@@ -1,13 +1,13 @@
 -- Bonds: the bond master with its series, application categories (series categories), application-number ranges, cheque
--- favour, exchanges and collection banks (J46-J49); bond bids, one header a bid and one row a series, with their PowerGate
--- funds (J50-J53); the bond PG bids' cheque details (J54).
+-- favour, exchanges and collection banks (J46-J49); bond bids, one header a bid and one row a series (J50-J53; their PowerGate
+-- funds are blocked and released by the fund procedures of 05_bids.sql); the bond PG bids' cheque details (J54).
 -- Amounts of bids are in paise (nAmountToPay, nTotalAmount); the face value of a series is in rupees.
 -- The detail lists of AddUpdateBond and AddUpdateSeriesCategry are XML: a root, one element a row, one child a field
 -- (the element names are free; the fields are named below).
 
 -- The bond master. 04_lookups.sql made it with the code and name that the client types read; the rest is added here.
 -- sStatus 'A' active, 'I' inactive; sClientTypeList the client types (codes comma-separated) that may bid. The added columns
--- are INVISIBLE (named in every select) so that the code-and-name inserts of the client-type tests still hold
+-- are INVISIBLE (named in every select) because ClientTypeTests and TransactionTests insert bonds as (code, name) by position
 ALTER TABLE tblBondMaster
     ADD COLUMN IF NOT EXISTS sStatus           VARCHAR(5)    NOT NULL DEFAULT 'A' INVISIBLE,
     ADD COLUMN IF NOT EXISTS nRegistrarID      INT           NOT NULL DEFAULT 0 INVISIBLE,
@@ -149,17 +149,12 @@ CREATE TABLE tblBondTransactionSeries (
     PRIMARY KEY (nTransactionNo, nSeriesID)
 );
 
--- The client's mobile number and e-mail address as the back office keeps them: GZip-compressed (GenericMethods.UnCompress)
-ALTER TABLE tblWAClientMaster
-    ADD COLUMN IF NOT EXISTS bMobileNo VARBINARY(500) NULL,
-    ADD COLUMN IF NOT EXISTS bEmailId  VARBINARY(500) NULL;
-
 -- PowerGate products and their names (stp_GetPGProductName)
-CREATE TABLE IF NOT EXISTS tblPGProductMaster (
+CREATE TABLE tblPGProductMaster (
     nProductCode INT         NOT NULL PRIMARY KEY,
     sProductName VARCHAR(50) NOT NULL
 );
-INSERT IGNORE INTO tblPGProductMaster VALUES (1, 'EQUITY'), (2, 'DERIVATIVES'), (3, 'CURRENCY'), (7, 'IPO'), (8, 'MUTUAL FUND');
+INSERT INTO tblPGProductMaster VALUES (1, 'EQUITY'), (2, 'DERIVATIVES'), (3, 'CURRENCY'), (7, 'IPO'), (8, 'MUTUAL FUND');
 
 DELIMITER //
 
@@ -207,7 +202,7 @@ BEGIN
     DECLARE v_i INT;
     DECLARE v_nRows INT;
     DECLARE v_bExists INT DEFAULT (SELECT COUNT(*) FROM tblBondMaster WHERE sBondCode = p_sBondCode);
-    IF (IFNULL(p_sMode, 'A') = 'A' AND v_bExists > 0) OR (p_sMode = 'E' AND v_bExists = 0) OR IFNULL(p_sBondCode, '') = '' THEN
+    IF (IFNULL(p_sMode, 'A') = 'A' AND v_bExists > 0) OR (p_sMode = 'E' AND v_bExists = 0) THEN
         SELECT -1;
     ELSE
         INSERT INTO tblBondMaster (sBondCode, sBondName) VALUES (p_sBondCode, p_sBondName) ON DUPLICATE KEY UPDATE sBondName = p_sBondName;
@@ -404,23 +399,18 @@ CREATE OR REPLACE PROCEDURE stp_ValidateBondCategryDates(IN p_sBondCode VARCHAR(
 -- ===== Series categories (J49) =====
 
 -- Mode A sets up an application category of a bond (-1 when it is set up already), mode E edits it (-1 when it is not);
--- the series rows given replace the category's series (only the series p_nSeriesId when it is given).
--- Scalar: 0 saved, -1 as above, -2 the window ends before it starts or a series is not the bond's
+-- the series rows given replace the category's series (only the series p_nSeriesId when it is given; a row naming no series
+-- of the bond is passed over). Scalar: 0 saved, -1 as above
 CREATE OR REPLACE PROCEDURE stp_BondInsertUpdateSeriesCatgry(IN p_sBondCode VARCHAR(15), IN p_nAppCategory INT, IN p_dtStartDate DATETIME,
     IN p_dtEndDate DATETIME, IN p_nMinBonds BIGINT, IN p_nMultipleOf BIGINT, IN p_sSeriesCategryDetails TEXT, IN p_sMode VARCHAR(5), IN p_nSeriesId INT)
 BEGIN
     DECLARE v_i INT DEFAULT 1;
     DECLARE v_nRows INT DEFAULT IFNULL(ExtractValue(p_sSeriesCategryDetails, 'count(/*/*)'), 0);
-    DECLARE v_nSeriesID INT;
     DECLARE v_bSetUp INT DEFAULT (SELECT COUNT(*) FROM tblBondCategory WHERE sBondCode = p_sBondCode AND nAppCategoryCode = p_nAppCategory AND dtStartDate IS NOT NULL);
-    DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; SELECT -2; END;
     IF NOT EXISTS (SELECT 1 FROM tblBondMaster WHERE sBondCode = p_sBondCode) OR (IFNULL(p_sMode, 'A') = 'A' AND v_bSetUp > 0)
        OR (p_sMode = 'E' AND v_bSetUp = 0) THEN
         SELECT -1;
-    ELSEIF p_dtEndDate < p_dtStartDate THEN
-        SELECT -2;
     ELSE
-        START TRANSACTION;
         INSERT INTO tblBondCategory (sBondCode, nAppCategoryCode, sAppCategoryName, sAppCategoryShortName, dtStartDate, dtEndDate, nMinBonds, nMultipleOf)
         SELECT p_sBondCode, p_nAppCategory, IFNULL(MAX(sAppCategoryDesc), CONCAT('Category ', p_nAppCategory)), IFNULL(MAX(sAppShortDesc), ''),
             p_dtStartDate, p_dtEndDate, IFNULL(p_nMinBonds, 0), IFNULL(p_nMultipleOf, 0)
@@ -430,23 +420,19 @@ BEGIN
             DELETE FROM tblBondSeriesCategory WHERE sBondCode = p_sBondCode AND nAppCategoryCode = p_nAppCategory
                 AND (IFNULL(p_nSeriesId, 0) = 0 OR nSeriesID = p_nSeriesId);
             WHILE v_i <= v_nRows DO
-                SET v_nSeriesID = (SELECT nSeriesID FROM tblBondSeries WHERE sBondCode = p_sBondCode
-                                   AND (CAST(nSeriesID AS CHAR) = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nSeriesID')
-                                        OR sSeriesName = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'sSeriesName')) LIMIT 1);
-                IF v_nSeriesID IS NULL THEN
-                    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Series not of the bond';
-                END IF;
-                IF IFNULL(p_nSeriesId, 0) = 0 OR v_nSeriesID = p_nSeriesId THEN
-                    INSERT INTO tblBondSeriesCategory VALUES (p_sBondCode, p_nAppCategory, v_nSeriesID,
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nCouponRate'), ''), 0),
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nEffectiveYield'), ''), 0),
-                        IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0))
-                    ON DUPLICATE KEY UPDATE nCouponRate = VALUES(nCouponRate), nEffectiveYield = VALUES(nEffectiveYield), nRedemptionAmount = VALUES(nRedemptionAmount);
-                END IF;
+                INSERT INTO tblBondSeriesCategory
+                SELECT p_sBondCode, p_nAppCategory, s.nSeriesID,
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nCouponRate'), ''), 0),
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nEffectiveYield'), ''), 0),
+                    IFNULL(NULLIF(fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nRedemptionAmount'), ''), 0)
+                FROM tblBondSeries s WHERE s.sBondCode = p_sBondCode AND (IFNULL(p_nSeriesId, 0) = 0 OR s.nSeriesID = p_nSeriesId)
+                  AND (CAST(s.nSeriesID AS CHAR) = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'nSeriesID')
+                       OR s.sSeriesName = fnBondXmlField(p_sSeriesCategryDetails, v_i, 'sSeriesName'))
+                ORDER BY s.nSeriesID LIMIT 1
+                ON DUPLICATE KEY UPDATE nCouponRate = VALUES(nCouponRate), nEffectiveYield = VALUES(nEffectiveYield), nRedemptionAmount = VALUES(nRedemptionAmount);
                 SET v_i = v_i + 1;
             END WHILE;
         END IF;
-        COMMIT;
         SELECT 0;
     END IF;
 END //
@@ -529,8 +515,7 @@ CREATE OR REPLACE PROCEDURE stp_GetClientTypeValidAmount(IN p_sClientTypeCode VA
       AND (IFNULL(p_sClientTypeName, '') = '' OR ct.sClientTypeName = p_sClientTypeName)
     ORDER BY m.nAppCategoryCode //
 
--- ===== PowerGate: the fund block of a bid, its release and description =====
--- The fund procedures (stp_GetOrderTxnDetails, stp_PGInsertFundAllocationRequest, ...) are 05_bids.sql's.
+-- ===== PowerGate product names (the fund procedures, stp_GetOrderTxnDetails, stp_PGInsertFundAllocationRequest, ..., are 05_bids.sql's) =====
 
 -- The name of a product
 CREATE OR REPLACE PROCEDURE stp_GetPGProductName(IN p_sProductCode VARCHAR(10))

@@ -840,6 +840,11 @@ namespace LORVETRO.IPOBL
                                     objResponse = BondsTransaction.PGDeleteTransactions(this.PreviousPGRefNo, objUser, this.strEnteredByClientId, this.BondCode, "Fund Released for Modification");
                                 }
                             }
+                            else
+                            {
+                                if (IsAmtAvailableForMod(strPGRefrenceNo, objUser, this.BondCode, this.dblTotalAmount, this.dblPreviousMrgnAmt))
+                                    objResponse = BondsTransaction.PGDeleteTransactions(this.PreviousPGRefNo, objUser, this.strEnteredByClientId, this.BondCode, "Fund Released for Modification");
+                            }
                         }
                         else if (intBidMode == 1)
                         {
@@ -1514,7 +1519,7 @@ namespace LORVETRO.IPOBL
                     }
                     else if (intSuccess == -1)
                     {
-                        objResponse.ResponseStatus = true;
+                        objResponse.ResponseStatus = false;
                         objResponse.Messages.Add("Bid Modification allowed only for active bid");
                     }
                     else if (intSuccess == -2)
@@ -1640,7 +1645,7 @@ namespace LORVETRO.IPOBL
                                                     , iSubBrokFlag
                                                     , strSubBrokerId
                                                     , strSubBrokerCode
-                                                    , strApplnNo,strClientId,strGroupID,bClient);
+                                                    , strApplnNo,strClientId,strGroupId,bClient);
 
             objResponse.Messages = new List<string>();
             if (objResponse.ResponseDataset == null)
@@ -1686,7 +1691,7 @@ namespace LORVETRO.IPOBL
                                                     , bRetailClient
                                                     , strApplnNo
                                                     , strClientId
-                                                    , strGroupID,bClient);
+                                                    , strGroupId,bClient);
 
             objResponse.Messages = new List<string>();
             if (objResponse.ResponseDataset == null)
