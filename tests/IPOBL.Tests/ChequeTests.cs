@@ -76,7 +76,7 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         [Fact]
-        public void UploadTakesTheChequesAndReturnsTheRefusedRows()
+        public void UploadTakesTheChequesAndReturnsTheRefusedRowsAndNumbersUsedTwice()
         {
             Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
             AddBids("('PGC8', 8001, 'C8', 'G8', 1, 1, 100), ('PGC8', 8002, 'C8', 'G8', 1, 1, 100), ('PGC8', 8003, 'X8', 'G8', 1, 1, 100)");
@@ -91,17 +91,13 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new object[] { "400101", "ICICI BANK", "Andheri", new DateTime(2025, 3, 15), "400229001" },
                 new[] { "sChequeNo", "sChequeBankBranch", "sChequeBankBranch1", "dtChequeDate", "sChequeMICRNo" }.Select(c => dtBids.Rows[0][c]));
             Assert.Equal("400102", dtBids.Rows[1]["sChequeNo"]);
-        }
 
-        [Fact]
-        public void UploadRefusesAChequeNumberUsedTwice()
-        {
             Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM9')");
             AddBids("('PGC9', 9001, 'C9', 'G9', 1, 1, 100), ('PGC9', 9002, 'C9', 'G9', 1, 1, 100), ('PGC9', 9003, 'C9', 'G9', 1, 1, 100)");
             AdminUser objAdmin = new AdminUser("ADM9");
             new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500001,"), objAdmin);
 
-            DataTable dtLog = new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9002,UCO,Fort,15/03/2025,500001,",
+            dtLog = new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9002,UCO,Fort,15/03/2025,500001,",
                 "G9,C9,PGC9,9003,UCO,Fort,15/03/2025,500007,", "G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500007,"), objAdmin).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "9001|Cheque number repeated in the file", "9002|Cheque number already used", "9003|Cheque number repeated in the file" },
                 dtLog.Rows.Cast<DataRow>().Select(dr => dr["ApplicationNo"] + "|" + dr["ErrorMessage"]).OrderBy(s => s));

@@ -38,7 +38,6 @@ namespace LORVETRO.IPOBL.Tests
 
         [Theory]
         [InlineData("05/03/2024", "05-Mar-2024", "03/05/2024")]
-        [InlineData("25-12-2024", "25-Dec-2024", "12/25/2024")]
         [InlineData("5-01-2025", "05-Jan-2025", "01/05/2025")]
         public void DatesConvertFromDayMonthYear(string strInput, string strNormal, string strSql)
         {

@@ -61,7 +61,7 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         [Fact]
-        public void ErrorCodeUploadTakesTheGoodRowsAndReturnsTheRefusedOnes()
+        public void ErrorCodeUploadTakesTheGoodRowsAndReturnsTheRefusedAndRepeatedOnes()
         {
             new ExchangeErrorCode(Db.Connection) { Exchange = "3", ErrorCode = "X9U1", ErrorDescp = "old text" }.SubmitExchError("A");
             DataTable dtFile = File(new[] { "Exchange", "Error Code", "Error Description" },
@@ -74,13 +74,9 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "NSE|X9U2|Invalid PAN" }, Codes("1", "X9U2"));
             Assert.Empty(Codes("", "X9U3"));
             Assert.Empty(Codes("", "X9U4"));
-        }
 
-        [Fact]
-        public void ErrorCodeRepeatedInTheFileIsRefused()
-        {
-            DataTable dtFile = File(new[] { "Exchange", "Error Code", "Error Description" }, "1,X9R1,First text", "1,X9R1,Second text", "3,X9R1,BSE text");
-            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Admin("X9ADM2")).ResponseDataset.Tables[0];
+            dtFile = File(new[] { "Exchange", "Error Code", "Error Description" }, "1,X9R1,First text", "1,X9R1,Second text", "3,X9R1,BSE text");
+            dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Admin("X9ADM2")).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "Error Code X9R1: Error Code repeated in the file for the exchange", "Error Code X9R1: Error Code repeated in the file for the exchange" },
                 dtLog.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
             Assert.Equal(new[] { "BSE|X9R1|BSE text" }, Codes("", "X9R1"));

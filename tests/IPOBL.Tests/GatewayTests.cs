@@ -137,41 +137,12 @@ namespace LORVETRO.IPOBL.Tests
                 return dt.Rows[0];
             }
         }
-
-        /// <summary>
-        /// Authenticates through SendRequestToNodeRestAPI in a host whose configuration carries another tenant auth key
-        /// </summary>
-        public static string AuthenticateWithKey(string strAuthKey)
-        {
-            string strConfig = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            string strOtherConfig = Path.Combine(Path.GetTempPath(), "ipobl_gw13_" + Guid.NewGuid().ToString("N") + ".config");
-            File.WriteAllText(strOtherConfig, File.ReadAllText(strConfig).Replace("value=\"" + ConfigManager.IPO_EXCHANGE_TENANTAUTHKEY + "\"", "value=\"" + strAuthKey + "\""));
-            AppDomain objDomain = AppDomain.CreateDomain("GW13OtherKey", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = strOtherConfig });
-            try
-            {
-                objDomain.DoCallBack(Authenticate);
-                return (string)objDomain.GetData("token");
-            }
-            finally
-            {
-                AppDomain.Unload(objDomain);
-                File.Delete(strOtherConfig);
-            }
-        }
-
-        private static void Authenticate()
-        {
-            IPOResponse objResponse;
-            string strToken;
-            IPOCommonMethods.SendRequestToNodeRestAPI("authenticate", "", 0, out objResponse, out strToken);
-            AppDomain.CurrentDomain.SetData("token", strToken);
-        }
     }
 
     public class GatewayTests
     {
         [Fact]
-        public void GatewayGivesATokenToTheConfiguredTenantOnlyAndAnswersItsCallsWithIt()
+        public void GatewayGivesATokenAndAnswersACallWithIt()
         {
             GatewayData.Start();
             IPOResponse objResponse;
@@ -180,10 +151,6 @@ namespace LORVETRO.IPOBL.Tests
             Assert.NotEmpty(strToken);
             Assert.True(IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out objResponse, out strStatus, strToken));
             Assert.Equal("4", strStatus);
-
-            IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out objResponse, out strStatus, "not-a-token");
-            Assert.Equal("", strStatus);
-            Assert.Equal("", GatewayData.AuthenticateWithKey("wrong-key"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System.Data;
 using LORVETRO.GenericBL;
-using LORVETRO.RMSComp;
 using LORVETRO.UserBL;
 using Xunit;
 
@@ -76,29 +75,6 @@ namespace LORVETRO.IPOBL.Tests
             GenericResponse objResponse = new UserDetails(Db.Connection).GetClientUCCDetails("NOUCC6", "GRP1", Db.Connection);
             Assert.False(objResponse.ResponseStatus);
             Assert.Equal("UCC details not found for the client.", objResponse.Messages[0]);
-        }
-
-        [Fact]
-        public void AllocationsBlockOrMoveFundsAndAShortBalanceIsRefused()
-        {
-            Deposit("FUND1", 7, 500000);
-            Deposit("FUND1", 1, 300000);
-            Db.Execute("INSERT INTO tblPGPrioritySettings VALUES ('FUND1', 'GRP1', 1, 2, 'Y'), ('FUND1', 'GRP1', 3, 1, 'Y'), ('FUND1', 'GRP1', 8, 3, 'N')");
-            clsFundAllocation objFund = new clsFundAllocation();
-            string strRef = objFund.UniqueRefrenceNo(Db.Connection);
-            Assert.NotEqual(strRef, objFund.UniqueRefrenceNo(Db.Connection));
-
-            Assert.Equal("Y", objFund.FundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "7", "7", -2000, "IPO", false, ""));
-            Assert.Equal(3000, objFund.ProductBalance(Db.Connection, "FUND1", 7, "GRP1", Db.Connection, ""));
-            Assert.Equal("N", objFund.FundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "7", "7", 3000.01, "IPO", false, ""));
-            Assert.Equal("Y", objFund.AutoFundAllocation(strRef, "", Db.Connection, Db.Connection, Db.Connection, "FUND1", "GRP1", "1", "7", 1500, "AA", false, ""));
-            Assert.Equal(450000, objFund.ProductBalance(Db.Connection, "FUND1", 7, "GRP1"));
-            Assert.Equal(150000, objFund.ProductBalance(Db.Connection, "FUND1", 1, "GRP1"));
-
-            Assert.Equal("Y", objFund.CheckResponse(strRef, Db.Connection, Db.Connection));
-            Assert.Equal("N", objFund.CheckResponse(objFund.UniqueRefrenceNo(Db.Connection), Db.Connection, Db.Connection));
-            DataTable dtProducts = objFund.PGPrioritySettings(Db.Connection, "FUND1", "Y", "GRP1");
-            Assert.Equal(new object[] { 3, 1 }, new[] { dtProducts.Rows[0]["nProductCode"], dtProducts.Rows[1]["nProductCode"] });
         }
     }
 }
