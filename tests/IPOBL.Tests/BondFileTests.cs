@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
-using MySqlConnector;
 using Xunit;
 
 namespace LORVETRO.IPOBL.Tests
@@ -36,35 +35,10 @@ namespace LORVETRO.IPOBL.Tests
             return BondData.ApplicationNo(objResponse);
         }
 
-        /// <summary>A file read into a table of text columns, one row a line</summary>
-        public static DataTable File(int nColumns, params string[][] arrRows)
+        /// <summary>An NSE response line (21 fields, separated by |): "code-series", application no., status at 18, confirmation at 19, remark at 20</summary>
+        public static string NseResponse(string strCodeSeries, string strApplicationNo, string strStatus, string strConfirmation, string strRemark)
         {
-            DataTable dtFile = new DataTable();
-            for (int i = 0; i < nColumns; i++)
-                dtFile.Columns.Add("C" + i);
-            foreach (string[] arrRow in arrRows)
-                dtFile.Rows.Add(arrRow.Concat(Enumerable.Repeat(string.Empty, nColumns - arrRow.Length)).ToArray());
-            return dtFile;
-        }
-
-        /// <summary>An NSE response line (21 fields): "code-series", application no., status at 18, confirmation at 19, remark at 20</summary>
-        public static string[] NseResponse(string strCodeSeries, string strApplicationNo, string strStatus, string strConfirmation, string strRemark)
-        {
-            string[] arrRow = Enumerable.Repeat(string.Empty, 21).ToArray();
-            arrRow[0] = strCodeSeries;
-            arrRow[1] = strApplicationNo;
-            arrRow[18] = strStatus;
-            arrRow[19] = strConfirmation;
-            arrRow[20] = strRemark;
-            return arrRow;
-        }
-
-        public static DataTable Query(string strSql)
-        {
-            DataTable dtResult = new DataTable();
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-                new MySqlDataAdapter(strSql, conn).Fill(dtResult);
-            return dtResult;
+            return strCodeSeries + "|" + strApplicationNo + new string('|', 17) + strStatus + "|" + strConfirmation + "|" + strRemark;
         }
     }
 
@@ -90,7 +64,7 @@ namespace LORVETRO.IPOBL.Tests
             DataTable dtExport = objExport.GetBondExportDetailsForView("BD12X", "", "", "", "admin", "", 0, 1, "", "N").ResponseDataset.Tables[0];
             Assert.Equal(new[] { nWithCheque.ToString(), nWithCheque.ToString(), nWithout.ToString() }, LookupData.Column(dtExport, "nApplicationNo"));
 
-            string strFile = Path.Combine(Path.GetTempPath(), "BD12X_NSE.txt"), strFailed = Path.Combine(Path.GetTempPath(), "BD12X_NSE_failed.txt");
+            string strFile = Db.TempFile("BD12X_NSE.txt"), strFailed = Db.TempFile("BD12X_NSE_failed.txt");
             bool bFailed = false;
             int nCount = 0, nFailedCount = 0;
             Assert.True(objExport.ExportNSEFile(dtExport, "CF", strFile, "BD12X_NSE.txt", "admin", "BDG", "N", strFailed, ref bFailed, ref nCount, ref nFailedCount, "NSE", Db.Connection).ResponseStatus);
@@ -109,13 +83,13 @@ namespace LORVETRO.IPOBL.Tests
 
             DataTable dtSelected = objExport.GetBondSelectedExport("<Trans><Bid><nTransactionNo>" + dtExport.Rows[0]["nTransactionNo"] + "</nTransactionNo></Bid></Trans>", "", 3).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "BD12XB", "BD12XB" }, LookupData.Column(dtSelected, "sExchangeCode"));
-            strFile = Path.Combine(Path.GetTempPath(), "BD12X_BSE.txt");
+            strFile = Db.TempFile("BD12X_BSE.txt");
             nCount = 0;
             Assert.True(objExport.ExportBSEFile(dtSelected, "CF", strFile, "BD12X_BSE.txt", "admin", "BDG", "N", strFailed, ref bFailed, ref nCount, ref nFailedCount, "BSE", Db.Connection).ResponseStatus);
             Assert.Equal(new[] { "BD12XB", nWithCheque.ToString(), "IND" }, System.IO.File.ReadAllLines(strFile)[1].Split('|').Take(3));
             Assert.Equal("B2", System.IO.File.ReadAllLines(strFile)[1].Split('|')[18]);
             Assert.Equal(new[] { "BD12X_NSE.txt", "BD12X_NSE.txt", "BD12X_BSE.txt", "BD12X_BSE.txt" },
-                LookupData.Column(BondFileData.Query("SELECT sExportFileName FROM tblBondExportInfo WHERE nTransactionNo = " + dtExport.Rows[0]["nTransactionNo"] + " ORDER BY nExportId"), "sExportFileName"));
+                LookupData.Column(Db.Query("SELECT sExportFileName FROM tblBondExportInfo WHERE nTransactionNo = " + dtExport.Rows[0]["nTransactionNo"] + " ORDER BY nExportId"), "sExportFileName"));
         }
 
         [Fact]
@@ -142,17 +116,16 @@ namespace LORVETRO.IPOBL.Tests
             Dictionary<string, int> dictSeries = BondFileData.AddListedBond("BD12I", 71200201);
             long nAccepted = BondFileData.AddBid("BD12I", "BD12CI1", "BDIPA1212I", dictSeries["S1"], 2);
             long nRejected = BondFileData.AddBid("BD12I", "BD12CI2", "BDIPA2212I", dictSeries["S2"], 1);
-            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM12I')");
-            DataTable dtFile = BondFileData.File(21, BondFileData.NseResponse("BD12IN-N1", nAccepted.ToString(), "1", "NSEB000001", ""),
+            DataTable dtFile = Db.File(21, '|', BondFileData.NseResponse("BD12IN-N1", nAccepted.ToString(), "1", "NSEB000001", ""),
                 BondFileData.NseResponse("BD12IN-N2", nRejected.ToString(), "0", "", "Invalid DP"),
                 BondFileData.NseResponse("BD12IN-N1", "71299999", "1", "NSEB000003", ""),
                 BondFileData.NseResponse("BD12IN-N1", nRejected.ToString(), "1", "", ""));
 
-            DataTable dtLog = new BondImportExportTransaction(Db.Connection).ImportTranstaction(dtFile, new AdminUser("ADM12I"), (int)IPOEnums.FailSuccessBid.SUCCESS, 1)
+            DataTable dtLog = new BondImportExportTransaction(Db.Connection).ImportTranstaction(dtFile, Db.Admin("ADM12I"), (int)IPOEnums.FailSuccessBid.SUCCESS, 1)
                 .ResponseDataset.Tables[0];
             Assert.Equal(new[] { nRejected.ToString(), "71299999" }, LookupData.Column(dtLog, "ApplicationNo"));
             Assert.Equal(new[] { "Confirmation No not provided | ", "Application No not found for the Bond" }, LookupData.Column(dtLog, "ErrorMessage"));
-            DataTable dtBids = BondFileData.Query("SELECT nApplicationNo, nBidStatus, sExchangeStatus, IFNULL(sConfirmationNo, '') AS sConfirmationNo, IFNULL(sRejectionRemarks, '') AS sRemarks"
+            DataTable dtBids = Db.Query("SELECT nApplicationNo, nBidStatus, sExchangeStatus, IFNULL(sConfirmationNo, '') AS sConfirmationNo, IFNULL(sRejectionRemarks, '') AS sRemarks"
                 + " FROM tblBondTransaction WHERE sBondCode = 'BD12I' ORDER BY nApplicationNo");
             Assert.Equal(new[] { "2", "4" }, LookupData.Column(dtBids, "nBidStatus"));
             Assert.Equal(new[] { "NSEB000001", "" }, LookupData.Column(dtBids, "sConfirmationNo"));
@@ -180,7 +153,7 @@ namespace LORVETRO.IPOBL.Tests
                 + "</nSeriesID><nAllotedQty>3</nAllotedQty><sAllotedBy>admin</sAllotedBy></Row><Row><nTransactionNo>" + strTransNo + "</nTransactionNo><nSeriesID>"
                 + dictSeries["S2"] + "</nSeriesID><nAllotedQty>6</nAllotedQty><nAllotedPrice>990.50</nAllotedPrice><nRefundAmount>0</nRefundAmount></Row></Allot>").ResponseStatus);
             Assert.Equal(new[] { "BD12CM2" }, LookupData.Column(objAllot.GetTransactionForAllocation("BD12M", "", "admin", "", "").ResponseDataset.Tables[0], "sClientId"));
-            DataTable dtAllotted = BondFileData.Query("SELECT nAllotedQty, nAllotedPrice, nRefundAmount FROM tblBondTransactionSeries WHERE nTransactionNo = " + strTransNo + " ORDER BY nSeriesID");
+            DataTable dtAllotted = Db.Query("SELECT nAllotedQty, nAllotedPrice, nRefundAmount FROM tblBondTransactionSeries WHERE nTransactionNo = " + strTransNo + " ORDER BY nSeriesID");
             Assert.Equal(new[] { "3", "6" }, LookupData.Column(dtAllotted, "nAllotedQty"));
             Assert.Equal(new[] { "1000.00", "990.50" }, LookupData.Column(dtAllotted, "nAllotedPrice"));
             Assert.Equal(new[] { "1000.00", "0.00" }, LookupData.Column(dtAllotted, "nRefundAmount"));
@@ -192,19 +165,18 @@ namespace LORVETRO.IPOBL.Tests
             Dictionary<string, int> dictSeries = BondFileData.AddListedBond("BD12U", 71200401);
             long nFirst = BondFileData.AddBid("BD12U", "BD12CU1", "BDUPA1212U", dictSeries["S1"], 4, dictSeries["S2"], 6);
             long nSecond = BondFileData.AddBid("BD12U", "BD12CU2", "BDUPA2212U", dictSeries["S1"], 1);
-            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM12U')");
-            DataTable dtFile = BondFileData.File(9,
-                new[] { "BD12UN", "BD12U", nFirst.ToString(), "S1", "4", "BD12CU1", "2", "", "" },
-                new[] { "BD12UN", "BD12U", nFirst.ToString(), "N2", "6", "BDUPA1212U", "6", "1000", "0" },
-                new[] { "BD12UN", "BD12U", nSecond.ToString(), "S1", "1", "BD12CU2", "", "", "" },
-                new[] { "BD12UN", "BD12U", nSecond.ToString(), "S2", "1", "BD12CU2", "1", "", "" },
-                new[] { "BD12UN", "BD12X", nSecond.ToString(), "S1", "1", "BD12CU2", "1", "", "" });
+            DataTable dtFile = Db.File(9, '|',
+                "BD12UN|BD12U|" + nFirst + "|S1|4|BD12CU1|2||",
+                "BD12UN|BD12U|" + nFirst + "|N2|6|BDUPA1212U|6|1000|0",
+                "BD12UN|BD12U|" + nSecond + "|S1|1|BD12CU2|||",
+                "BD12UN|BD12U|" + nSecond + "|S2|1|BD12CU2|1||",
+                "BD12UN|BD12X|" + nSecond + "|S1|1|BD12CU2|1||");
 
-            DataTable dtLog = ImportBondTransactionAllocation.SaveUploadedData(dtFile, new AdminUser("ADM12U"), "BD12U").ResponseDataset.Tables[0];
+            DataTable dtLog = ImportBondTransactionAllocation.SaveUploadedData(dtFile, Db.Admin("ADM12U"), "BD12U").ResponseDataset.Tables[0];
             Assert.Equal(new[] { nSecond.ToString(), nSecond.ToString(), nSecond.ToString() }, LookupData.Column(dtLog, "ApplicationNo"));
             Assert.Equal(new[] { "Alloted Qty is blank | ", "System Bond Code is not equal to the selected Bond Code | ", "Series not applied for in this application" },
                 LookupData.Column(dtLog, "ErrorMessage"));
-            DataTable dtAllotted = BondFileData.Query("SELECT ts.nAllotedQty, ts.nRefundAmount, ts.sAllotedBy FROM tblBondTransactionSeries ts JOIN tblBondTransaction t"
+            DataTable dtAllotted = Db.Query("SELECT ts.nAllotedQty, ts.nRefundAmount, ts.sAllotedBy FROM tblBondTransactionSeries ts JOIN tblBondTransaction t"
                 + " ON t.nTransactionNo = ts.nTransactionNo WHERE t.sBondCode = 'BD12U' ORDER BY t.nApplicationNo, ts.nSeriesID");
             Assert.Equal(new[] { "2", "6", "" }, LookupData.Column(dtAllotted, "nAllotedQty"));
             Assert.Equal(new[] { "2000.00", "0.00", "" }, LookupData.Column(dtAllotted, "nRefundAmount"));

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using LORVETRO.GenericBL;
 using Xunit;
 
@@ -56,17 +54,7 @@ namespace LORVETRO.IPOBL.Tests
         /// <summary>A registered client with a DP account and nPaise in its IPO product; its mobile number kept compressed</summary>
         public static void AddClient(string strClientId, string strPAN, long nPaise)
         {
-            byte[] arrMobile;
-            using (MemoryStream ms = new MemoryStream())
-            {
-                using (GZipStream gz = new GZipStream(ms, CompressionMode.Compress))
-                    gz.Write(Encoding.UTF8.GetBytes("9820012345"), 0, 10);
-                arrMobile = ms.ToArray();
-            }
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, sBrokerCode, nProductAllowed, bMobileNo)"
-                + $" VALUES ('{strClientId}', 'BDG', 'Meena', 'Iyer', '{strPAN}', 'IND', 'BRK11', 4, X'{BitConverter.ToString(arrMobile).Replace("-", "")}');"
-                + $" INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN301111', '11110000', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}';"
-                + $" INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', 'BDG', 7, {nPaise}, 'DEP')");
+            Db.AddClient(strClientId, "BDG", "Meena", strPAN, "IN301111", "11110000", nPaise, "sLName='Iyer'", "sBrokerCode='BRK11'", "bMobileNo=" + Db.Packed("9820012345"));
         }
 
         /// <summary>The client's IPO balance in rupees</summary>
@@ -353,7 +341,7 @@ namespace LORVETRO.IPOBL.Tests
 
             DataTable dtConfirmed = BondsTransaction.GetConfirmedOrders(Db.Connection, "BD11E", "", "", false, "admin", "BDG", false, "", "", "", false).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "11900001", "11900001", "11900002" }, LookupData.Column(dtConfirmed, "ApplicationNo"));
-            string strFile = Path.Combine(Path.GetTempPath(), "BD11E_confirmed.csv");
+            string strFile = Db.TempFile("BD11E_confirmed.csv");
             Assert.True(new BondsTransaction(Db.Connection).ExportConfirmedBidsCSVFile(dtConfirmed, strFile).ResponseStatus);
             string[] arrLines = File.ReadAllLines(strFile);
             Assert.Equal(4, arrLines.Length);
@@ -363,7 +351,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "N", "1000.00", "200", "200000.00", "600", "600000.00" }, arrFields.Skip(26).Take(6));
             Assert.Equal(new[] { "ONLINE", "N" }, new[] { arrFields[33], arrFields[42] });
 
-            string strAllotFile = Path.Combine(Path.GetTempPath(), "BD11E_book.csv");
+            string strAllotFile = Db.TempFile("BD11E_book.csv");
             BondsTransaction.ExportCSVFile(BondData.OrderBook("BD11E"), strAllotFile);
             Assert.Equal(new[] { "BD11E", "S1", "BD11E Tax Free Bonds", "11900001", "BDG", "BD11CE", "Meena Iyer", "31" },
                 File.ReadAllLines(strAllotFile)[1].Split(',').Take(8));

@@ -67,24 +67,18 @@ namespace LORVETRO.IPOBL.Tests
 
         private static DataTable UploadFile(params string[] arrRows)
         {
-            DataTable dt = new DataTable();
-            for (int i = 0; i < PGChequeUpload.TotalColumn; i++)
-                dt.Columns.Add("C" + i);
-            foreach (string strRow in arrRows)
-                dt.Rows.Add(strRow.Split(','));
-            return dt;
+            return Db.File(PGChequeUpload.TotalColumn, ',', arrRows);
         }
 
         [Fact]
         public void UploadTakesTheChequesAndReturnsTheRefusedRowsAndNumbersUsedTwice()
         {
-            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM8')");
             AddBids("('PGC8', 8001, 'C8', 'G8', 1, 1, 100), ('PGC8', 8002, 'C8', 'G8', 1, 1, 100), ('PGC8', 8003, 'X8', 'G8', 1, 1, 100)");
             DataTable dtFile = UploadFile("G8,C8,PGC8,8001,Icici Bank,Andheri,15/03/2025,400101,400229001", "G8,C8,PGC8,8002,Icici Bank,Andheri,16/03/2025,400102,",
                 "G8,C8,PGC8,8003,Icici Bank,Andheri,15/03/2025,400103,", "G8,C8,PGC8,8999,Icici Bank,Andheri,15/03/2025,400104,",
                 "G8,C8,PGC8,8002,Icici Bank,Andheri,31/02/2025,40A105,");
 
-            DataTable dtLog = new PGChequeUpload(Db.Connection).UploadDetails(dtFile, new AdminUser("ADM8")).ResponseDataset.Tables[0];
+            DataTable dtLog = new PGChequeUpload(Db.Connection).UploadDetails(dtFile, Db.Admin("ADM8")).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "8002|Cheque Date is not Valid | Cheque No contains invalid character |", "8003|Application does not belong to the client",
                 "8999|Application number not found for the IPO" }, dtLog.Rows.Cast<DataRow>().Select(dr => dr["ApplicationNo"] + "|" + dr["ErrorMessage"]));
             DataTable dtBids = ChequeList("PGC8");
@@ -92,9 +86,8 @@ namespace LORVETRO.IPOBL.Tests
                 new[] { "sChequeNo", "sChequeBankBranch", "sChequeBankBranch1", "dtChequeDate", "sChequeMICRNo" }.Select(c => dtBids.Rows[0][c]));
             Assert.Equal("400102", dtBids.Rows[1]["sChequeNo"]);
 
-            Db.Execute("INSERT INTO tblWAAdminUser (sAdminUserId) VALUES ('ADM9')");
             AddBids("('PGC9', 9001, 'C9', 'G9', 1, 1, 100), ('PGC9', 9002, 'C9', 'G9', 1, 1, 100), ('PGC9', 9003, 'C9', 'G9', 1, 1, 100)");
-            AdminUser objAdmin = new AdminUser("ADM9");
+            AdminUser objAdmin = Db.Admin("ADM9");
             new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9001,UCO,Fort,15/03/2025,500001,"), objAdmin);
 
             dtLog = new PGChequeUpload(Db.Connection).UploadDetails(UploadFile("G9,C9,PGC9,9002,UCO,Fort,15/03/2025,500001,",

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Linq;
 using LORVETRO.GenericBL;
-using LORVETRO.UserBL;
 using Xunit;
 
 namespace LORVETRO.IPOBL.Tests
@@ -12,22 +11,6 @@ namespace LORVETRO.IPOBL.Tests
     /// </summary>
     public class ExchangeErrorCodeTests
     {
-        private static AdminUser Admin(string strAdminId)
-        {
-            Db.Execute("INSERT IGNORE INTO tblWAAdminUser (sAdminUserId) VALUES ('" + strAdminId + "')");
-            return new AdminUser(strAdminId);
-        }
-
-        private static DataTable File(string[] arrColumns, params string[] arrRows)
-        {
-            DataTable dt = new DataTable();
-            foreach (string strColumn in arrColumns)
-                dt.Columns.Add(strColumn);
-            foreach (string strRow in arrRows)
-                dt.Rows.Add(strRow.Split(','));
-            return dt;
-        }
-
         private static string[] Codes(string strExchangeId, string strErrorCode)
         {
             return new ExchangeErrorCode(Db.Connection).ListExchErrorCodes(strExchangeId, strErrorCode).ResponseDataset.Tables[0].Rows.Cast<DataRow>()
@@ -64,10 +47,10 @@ namespace LORVETRO.IPOBL.Tests
         public void ErrorCodeUploadTakesTheGoodRowsAndReturnsTheRefusedAndRepeatedOnes()
         {
             new ExchangeErrorCode(Db.Connection) { Exchange = "3", ErrorCode = "X9U1", ErrorDescp = "old text" }.SubmitExchError("A");
-            DataTable dtFile = File(new[] { "Exchange", "Error Code", "Error Description" },
+            DataTable dtFile = Db.File(new[] { "Exchange", "Error Code", "Error Description" }, ',',
                 "3,X9U1,Bid rejected by the exchange RMS", "1,X9U2,Invalid PAN", ",X9U3,No exchange", "NSE,X9U5,Exchange by name", "7,X9U4,Unknown exchange");
 
-            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Admin("X9ADM1")).ResponseDataset.Tables[0];
+            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Db.Admin("X9ADM1")).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "Exchange ID invalid", "Exchange ID invalid", "Error Code X9U4: Exchange ID 7 invalid" },
                 dtLog.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
             Assert.Equal(new[] { "BSE|X9U1|Bid rejected by the exchange RMS" }, Codes("3", "X9U1"));
@@ -75,8 +58,8 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Empty(Codes("", "X9U3"));
             Assert.Empty(Codes("", "X9U4"));
 
-            dtFile = File(new[] { "Exchange", "Error Code", "Error Description" }, "1,X9R1,First text", "1,X9R1,Second text", "3,X9R1,BSE text");
-            dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Admin("X9ADM2")).ResponseDataset.Tables[0];
+            dtFile = Db.File(new[] { "Exchange", "Error Code", "Error Description" }, ',', "1,X9R1,First text", "1,X9R1,Second text", "3,X9R1,BSE text");
+            dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, Db.Admin("X9ADM2")).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "Error Code X9R1: Error Code repeated in the file for the exchange", "Error Code X9R1: Error Code repeated in the file for the exchange" },
                 dtLog.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
             Assert.Equal(new[] { "BSE|X9R1|BSE text" }, Codes("", "X9R1"));
@@ -85,10 +68,10 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void LocationBankMappingUploadMapsTheBanksOfTheCities()
         {
-            DataTable dtFile = File(new[] { "City Code", "Bank Code", "Mapping Type", "Status" },
+            DataTable dtFile = Db.File(new[] { "City Code", "Bank Code", "Mapping Type", "Status" }, ',',
                 "KOL,KKBK,2,1", "CHE,KKBK,2,1", "CHE,UTIB,2,0", "X9CITY,KKBK,2,1", "KOL,X9BANK,2,1", "BLR,KKBK,5,1", ",KKBK,2,1");
 
-            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtFile, Admin("X9ADM3")).ResponseDataset.Tables[0];
+            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtFile, Db.Admin("X9ADM3")).ResponseDataset.Tables[0];
             Assert.Equal(new[] { "KKBK|Mapping Type should be 0 or 1 or 2 | ", "KKBK|City Code is not provided | ", "KKBK|City Code X9CITY not found",
                 "X9BANK|Bank Code X9BANK not found" }, dtLog.Rows.Cast<DataRow>().Select(dr => dr["BankCode"] + "|" + dr["ErrorMessage"]));
 

@@ -17,58 +17,14 @@ namespace LORVETRO.IPOBL.Tests
     {
         #region "Data"
         private const string GROUP = "EXG";
-        private static readonly string strFolder = Path.Combine(Path.GetTempPath(), "ipobl_exports", Guid.NewGuid().ToString("N"));
 
-        /// <summary>An open offer (lot 50, Rs 90-95, symbol = its code on NSE and BSE) with a retail category</summary>
-        private static void NewOffer(string strCode, int nOfferType = 1)
-        {
-            IPO objIPO = IPOData.NewIPO(strCode);
-            objIPO.ApplnNoDetails = "R,1000,1999";
-            objIPO.OfferType = nOfferType;
-            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
-            FPOCategory objRetail = new FPOCategory(Db.Connection)
-            {
-                OfferCode = strCode, OfferCategory = 1, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
-                FloorPrice = 90, CapPrice = 95, MaxAmt = 200000, MaxBidQtyLots = 4, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1,
-                BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
-            };
-            Assert.True(objRetail.AddUpdateFPO(strCode).ResponseStatus);
-        }
-
-        /// <summary>A registered client (PAN EXPAN + 4 digits) with a demat account and Rs 50,000 (paise 5000000) on the IPO product; no job of this layer registers clients</summary>
-        private static void NewClient(string strClientId, int nPANNo)
-        {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode, nProductAllowed)"
-                + $" VALUES ('{strClientId}', '{GROUP}', 'Meera', '{strClientId}', 'EXPAN{nPANNo}F', 'U{strClientId}', 'U{strClientId}', 'IND', 4);"
-                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN301010', '1010{nPANNo}', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}';"
-                + $"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{GROUP}', 7, 5000000, 'DEP')");
-        }
-
-        /// <summary>Places an online retail bid of one line (price in paise) on the exchange; gives its application and transaction numbers</summary>
+        /// <summary>A new client (PAN EXPAN + 4 digits, Rs 50,000 on the IPO product) places an online retail bid of one line (price in paise)
+        /// on the exchange; gives its application and transaction numbers</summary>
         private static string[] Place(string strCode, string strClientId, int nPANNo, int nExchange, long nQuantity, double dblPrice, string strOfferType = "1")
         {
-            NewClient(strClientId, nPANNo);
-            Transaction objBid = new Transaction(Db.Connection);
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, GROUP, Db.Connection, Db.Connection).ResponseStatus);
-            objBid.User.IPOCategoryCode = 1;
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.IPOCode = strCode;
-            objBid.BidMode = (int)IPOEnums.BidAction.Add;
-            objBid.BidType = 1;
-            objBid.PaymentMode = (int)IPOEnums.IPOPaymentMode.Online;
-            objBid.Exchange = nExchange;
-            objBid.BidEnteredByClientId = strClientId;
-            objBid.BidEnteredByGroupId = GROUP;
-            objBid.Quantity1 = nQuantity;
-            objBid.Price1 = dblPrice;
-            objBid.BidIdCutOffFlag1 = "N";
-            objBid.TotalBids = 1;
-            objBid.BestBid = 1;
-            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, strOfferType);
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            return System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
+            Db.AddClient(strClientId, GROUP, "Meera", $"EXPAN{nPANNo}F", "IN301010", "1010" + nPANNo, 5000000, $"sNSECode='U{strClientId}'", $"sBSECode='U{strClientId}'");
+            Transaction objBid = IPOData.Place(IPOData.NewBid(strCode, strClientId, GROUP, nQuantity, dblPrice, nExchange: nExchange), strOfferType);
+            return new[] { objBid.ApplicationNo.ToString(), objBid.TransactionNo };
         }
 
         /// <summary>Gives the PG bids of the offer cheque numbers from the series starting at the number given</summary>
@@ -79,54 +35,22 @@ namespace LORVETRO.IPOBL.Tests
                 DateTime.Today, "5010001", "Fort").ResponseStatus);
         }
 
-        private static string Folder(string strName)
-        {
-            Directory.CreateDirectory(strFolder);
-            return Path.Combine(strFolder, strName);
-        }
-
         private static DataTable Select(string strCode, int nExchange)
         {
             return new ImportExportTransaction(Db.Connection).GetIPOExportDetailsForView(1, strCode, "P", "", "", "admin", "", 0, nExchange, "").ResponseDataset.Tables[0];
         }
 
-        private static DataTable Rows(string strSql)
-        {
-            DataTable dt = new DataTable();
-            using (MySqlConnector.MySqlConnection conn = new MySqlConnector.MySqlConnection(Db.Connection))
-                new MySqlConnector.MySqlDataAdapter(strSql, conn).Fill(dt);
-            return dt;
-        }
-
-        /// <summary>An exchange response file as the caller parses it: one column a field, the fields of a row separated by |</summary>
-        private static DataTable ResponseFile(int nColumns, params string[] arrRows)
-        {
-            DataTable dt = new DataTable();
-            for (int i = 0; i < nColumns; i++)
-                dt.Columns.Add("C" + i);
-            foreach (string strRow in arrRows)
-                dt.Rows.Add(strRow.Split('|'));
-            return dt;
-        }
-
+        /// <summary>An allotment file: comma-separated fields, as many columns as its longest row</summary>
         private static DataTable AllotmentFile(params string[] arrRows)
         {
-            DataTable dt = new DataTable();
-            foreach (string strRow in arrRows)
-            {
-                string[] arrFields = strRow.Split(',');
-                while (dt.Columns.Count < arrFields.Length)
-                    dt.Columns.Add("C" + dt.Columns.Count);
-                dt.Rows.Add(arrFields);
-            }
-            return dt;
+            return Db.File(arrRows.Max(r => r.Split(',').Length), ',', arrRows);
         }
         #endregion
 
         [Fact]
         public void OffersAndTheBidsToExportAreListed()
         {
-            NewOffer("EX39");
+            IPOData.AddOffer("EX39", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX39", "EX39C1", 3901, 1, 50, 9500);
             string[] arrSecond = Place("EX39", "EX39C2", 3902, 1, 100, 9400);
             Place("EX39", "EX39C3", 3903, 3, 50, 9500);
@@ -146,7 +70,7 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void NSEAndBSEFilesAreWrittenAndABidWithoutChequeGoesToTheFailedFile()
         {
-            NewOffer("EX40");
+            IPOData.AddOffer("EX40", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX40", "EX40C1", 4001, 1, 50, 9500);
             string[] arrNoCheque = Place("EX40", "EX40C2", 4002, 1, 50, 9500);
             string[] arrSecond = Place("EX40", "EX40C3", 4003, 1, 100, 9300);
@@ -157,34 +81,34 @@ namespace LORVETRO.IPOBL.Tests
 
             bool bFailed = false;
             int nCount = 0, nFailed = 0;
-            GenericResponse objNSE = objExport.ExportNSEFile(Select("EX40", 1), "P", Folder("EX40_NSE.txt"), "EX40_NSE.txt", "admin", GROUP, "N",
-                Folder("EX40_NSE_failed.txt"), ref bFailed, ref nCount, ref nFailed);
+            GenericResponse objNSE = objExport.ExportNSEFile(Select("EX40", 1), "P", Db.TempFile("EX40_NSE.txt"), "EX40_NSE.txt", "admin", GROUP, "N",
+                Db.TempFile("EX40_NSE_failed.txt"), ref bFailed, ref nCount, ref nFailed);
             Assert.True(objNSE.ResponseStatus);
             Assert.Equal(new object[] { true, 2, 1 }, new object[] { bFailed, nCount, nFailed });
             Assert.Equal(new[] {
                 $"EX40|{arrFirst[0]}|IND|Meera EX40C1|NSDL|IN301010|10104001|50|0|95.00|N|4750|400100|EXPAN4001F||||0|N",
                 $"EX40|{arrSecond[0]}|IND|Meera EX40C3|NSDL|IN301010|10104003|100|0|93.00|N|9300|400101|EXPAN4003F||||0|N" },
-                File.ReadAllLines(Folder("EX40_NSE.txt")));
-            Assert.Equal(new[] { $"{arrNoCheque[1]}|EX40|{arrNoCheque[0]}|EX40C2|Cheque No is blank" }, File.ReadAllLines(Folder("EX40_NSE_failed.txt")));
+                File.ReadAllLines(Db.TempFile("EX40_NSE.txt")));
+            Assert.Equal(new[] { $"{arrNoCheque[1]}|EX40|{arrNoCheque[0]}|EX40C2|Cheque No is blank" }, File.ReadAllLines(Db.TempFile("EX40_NSE_failed.txt")));
 
             bFailed = false;
             nCount = nFailed = 0;
-            GenericResponse objBSE = objExport.ExportBSEFile(Select("EX40", 3), "P", Folder("EX40_BSE.txt"), "EX40_BSE.txt", "admin", GROUP, "N",
-                Folder("EX40_BSE_failed.txt"), ref bFailed, ref nCount, ref nFailed);
+            GenericResponse objBSE = objExport.ExportBSEFile(Select("EX40", 3), "P", Db.TempFile("EX40_BSE.txt"), "EX40_BSE.txt", "admin", GROUP, "N",
+                Db.TempFile("EX40_BSE_failed.txt"), ref bFailed, ref nCount, ref nFailed);
             Assert.True(objBSE.ResponseStatus);
             Assert.Empty(objBSE.Messages);
             Assert.Equal(new object[] { false, 2, 0 }, new object[] { bFailed, nCount, nFailed });
             Assert.Equal(new[] {
                 $"EX40|{arrBSE1[0]}|IND|Meera EX40C4|NSDL|IN301010|10104004|50|0|95.00|N|4750|400102|EXPAN4004F||||0|N",
                 $"EX40|{arrBSE2[0]}|IND|Meera EX40C5|NSDL|IN301010|10104005|150|0|90.00|N|13500|400103|EXPAN4005F||||0|N" },
-                File.ReadAllLines(Folder("EX40_BSE.txt")));
-            Assert.Empty(File.ReadAllLines(Folder("EX40_BSE_failed.txt")));
+                File.ReadAllLines(Db.TempFile("EX40_BSE.txt")));
+            Assert.Empty(File.ReadAllLines(Db.TempFile("EX40_BSE_failed.txt")));
         }
 
         [Fact]
         public void ExportIsRecordedAndItsFileRegeneratedWithoutRecordingAgain()
         {
-            NewOffer("EX41");
+            IPOData.AddOffer("EX41", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX41", "EX41C1", 4101, 1, 50, 9500);
             string[] arrSecond = Place("EX41", "EX41C2", 4102, 1, 100, 9200);
             GiveCheques("EX41", 410100, arrFirst[0], arrSecond[0]);
@@ -192,10 +116,10 @@ namespace LORVETRO.IPOBL.Tests
             string strFile = "EX41_" + Guid.NewGuid().ToString("N") + ".txt";
             bool bFailed = false;
             int nCount = 0, nFailed = 0;
-            objExport.ExportNSEFile(Select("EX41", 1), "P", Folder(strFile), strFile, "admin", GROUP, "N", Folder("EX41_failed.txt"), ref bFailed, ref nCount, ref nFailed);
+            objExport.ExportNSEFile(Select("EX41", 1), "P", Db.TempFile(strFile), strFile, "admin", GROUP, "N", Db.TempFile("EX41_failed.txt"), ref bFailed, ref nCount, ref nFailed);
 
             Assert.Empty(Select("EX41", 1).Rows);
-            Assert.Equal(new[] { "Y", "Y" }, Rows("SELECT sExportStatus FROM tblIPOTransaction WHERE sIPOCode = 'EX41'").Rows.Cast<DataRow>().Select(dr => dr[0].ToString()));
+            Assert.Equal(new[] { "Y", "Y" }, Db.Query("SELECT sExportStatus FROM tblIPOTransaction WHERE sIPOCode = 'EX41'").Rows.Cast<DataRow>().Select(dr => dr[0].ToString()));
             DataRow drFile = objExport.GetIPOExportFile(DateTime.Today.ToString("dd/MM/yyyy"), "admin", "", GROUP).ResponseDataset.Tables[0].Rows.Cast<DataRow>()
                 .Single(dr => dr["sExportFileName"].ToString() == strFile);
             Assert.Equal(new object[] { 1, "P", 2L }, new[] { drFile["nExchangeID"], drFile["sBidStatus"], drFile["nRecords"] });
@@ -203,11 +127,11 @@ namespace LORVETRO.IPOBL.Tests
             GenericResponse objRegen = objExport.GetIPOExportDetailsRegenerate(strFile, "");
             Assert.True(objRegen.ResponseStatus);
             nCount = 0;
-            GenericResponse objWritten = objExport.ExportNSEFile(objRegen.ResponseDataset.Tables[0], "P", Folder("again_" + strFile), strFile, "admin", GROUP, "R",
-                Folder("EX41_failed2.txt"), ref bFailed, ref nCount, ref nFailed);
+            GenericResponse objWritten = objExport.ExportNSEFile(objRegen.ResponseDataset.Tables[0], "P", Db.TempFile("again_" + strFile), strFile, "admin", GROUP, "R",
+                Db.TempFile("EX41_failed2.txt"), ref bFailed, ref nCount, ref nFailed);
             Assert.Empty(objWritten.Messages);
-            Assert.Equal(File.ReadAllLines(Folder(strFile)), File.ReadAllLines(Folder("again_" + strFile)));
-            Assert.Equal(2L, Rows($"SELECT COUNT(*) FROM tblIPOExportInfo WHERE sExportFileName = '{strFile}'").Rows[0][0]);
+            Assert.Equal(File.ReadAllLines(Db.TempFile(strFile)), File.ReadAllLines(Db.TempFile("again_" + strFile)));
+            Assert.Equal(2L, Db.Query($"SELECT COUNT(*) FROM tblIPOExportInfo WHERE sExportFileName = '{strFile}'").Rows[0][0]);
             GenericResponse objNone = objExport.GetIPOExportDetailsRegenerate("EX41_none.txt", "");
             Assert.False(objNone.ResponseStatus);
             Assert.Equal("No records found.", objNone.Messages[0]);
@@ -221,24 +145,24 @@ namespace LORVETRO.IPOBL.Tests
         [Fact]
         public void AllotmentFileIsAppliedAndTheRefundReleasedWithUnknownApplicationsReported()
         {
-            NewOffer("EX42");
+            IPOData.AddOffer("EX42", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX42", "EX42C1", 4201, 1, 50, 9500);
             string[] arrSecond = Place("EX42", "EX42C2", 4202, 1, 100, 9500);
             DataTable dtFile = AllotmentFile($"EX42,EX42,{arrFirst[0]},50,UEX42C1,95,20,95,", $"EX42,EX42,{arrSecond[0]},100,UEX42C2,95,0,95,9500", "EX42,EX42,7777,50,UX,95,50,95,");
 
             DataTable dtErrors = ImportExportAllocation.SaveUploadedData(dtFile, new AdminUser("EX42ADM"), "EX42").ResponseDataset.Tables[0];
             Assert.Equal("7777|UX|Application No not found for the offer", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
-            DataTable dtBids = Rows("SELECT nAllotedQty, nAllotedPrice, nRefundAmount FROM tblIPOTransaction WHERE sIPOCode = 'EX42' ORDER BY nApplicationNo");
+            DataTable dtBids = Db.Query("SELECT nAllotedQty, nAllotedPrice, nRefundAmount FROM tblIPOTransaction WHERE sIPOCode = 'EX42' ORDER BY nApplicationNo");
             Assert.Equal(new object[] { 20L, 9500L, 285000L }, dtBids.Rows[0].ItemArray);
             Assert.Equal(new object[] { 0L, 9500L, 950000L }, dtBids.Rows[1].ItemArray);
-            Assert.Equal(5000000 - 190000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42C1", 7, GROUP));
-            Assert.Equal(5000000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42C2", 7, GROUP));
+            Assert.Equal(5000000 - 190000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42C1", 7, GROUP));
+            Assert.Equal(5000000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42C2", 7, GROUP));
         }
 
         [Fact]
         public void AllotmentRowsAgainstTheRulesOrAllottedBeforeAreRefused()
         {
-            NewOffer("EX42R");
+            IPOData.AddOffer("EX42R", "R,1000,1999", 1, 1);
             string[] arrBid = Place("EX42R", "EX42RC1", 4211, 1, 50, 9500);
             string[] arrOther = Place("EX42R", "EX42RC2", 4212, 1, 50, 9500);
             ImportExportAllocation.SaveUploadedData(AllotmentFile($"EX42R,EX42R,{arrBid[0]},50,C1,95,50,95,"), new AdminUser("EX42RADM"), "EX42R");
@@ -251,33 +175,33 @@ namespace LORVETRO.IPOBL.Tests
                 "Allotment Price should have max 2 decimals | ",
                 "Allotment already applied to the application",
                 "Alloted Qty is more than the Qty applied" }, dtErrors.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
-            Assert.Equal(5000000 - 475000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42RC1", 7, GROUP));
-            Assert.Equal(0L, Rows($"SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'EX42R' AND nAllotedQty IS NOT NULL AND nApplicationNo = {arrOther[0]}").Rows[0][0]);
+            Assert.Equal(5000000 - 475000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42RC1", 7, GROUP));
+            Assert.Equal(0L, Db.Query($"SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'EX42R' AND nAllotedQty IS NOT NULL AND nApplicationNo = {arrOther[0]}").Rows[0][0]);
         }
 
         [Fact]
         public void OFSAllotmentFileFindsTheBidByUCCAndBSEBidIdOrNSEOrderNo()
         {
-            NewOffer("EXOFS", 3);
+            IPOData.AddOffer("EXOFS", "R,1000,1999", 3, 1);
             Place("EXOFS", "EXOC1", 4221, 3, 100, 9500, "3");
             Place("EXOFS", "EXOC2", 4222, 1, 50, 9500, "3");
             // the exchanges' responses give the bids their BSE bid id and NSE order number
-            new BSE(Db.Connection).ImportTranstactionOFS(ResponseFile(BSE.TotalColumnOFS_S, "EXOFS|IND|CP1|UEXOC1|CC|100|95.00|1|2024000000000001|N"),
+            new BSE(Db.Connection).ImportTranstactionOFS(Db.File(BSE.TotalColumnOFS_S, '|', "EXOFS|IND|CP1|UEXOC1|CC|100|95.00|1|2024000000000001|N"),
                 new AdminUser("EXOFSADM"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
-            new NSE(Db.Connection).ImportTranstactionOFS(ResponseFile(NSE.TotalColumnsOFSNewBid, "RL|B|EXOFS|EQ|50|95.00|CLI|UEXOC2|CP1|N|1100000000000002|"),
+            new NSE(Db.Connection).ImportTranstactionOFS(Db.File(NSE.TotalColumnsOFSNewBid, '|', "RL|B|EXOFS|EQ|50|95.00|CLI|UEXOC2|CP1|N|1100000000000002|"),
                 new AdminUser("EXOFSADM"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
 
             DataTable dtErrors = ImportExportAllocation.SaveOFSUploadedData(AllotmentFile("BSE,EXOFS,UEXOC1,2024000000000001,,30,95",
                 "NSE,EXOFS,UEXOC2,,1100000000000002,50,95", "BSE,EXOFS,UEXOC1,2024000000000009,,10,95"), new AdminUser("EXOFSADM"), "EXOFS").ResponseDataset.Tables[0];
             Assert.Equal("UEXOC1|2024000000000009||Bid not found for the UCC, Bid Id / Order No and exchange", string.Join("|", dtErrors.Rows.Cast<DataRow>().Single().ItemArray));
-            Assert.Equal(new object[] { 30L, 50L }, Rows("SELECT nAllotedQty FROM tblIPOTransaction WHERE sIPOCode = 'EXOFS' ORDER BY nApplicationNo").Rows.Cast<DataRow>().Select(dr => dr[0]));
-            Assert.Equal(5000000 - 285000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EXOC1", 7, GROUP));
+            Assert.Equal(new object[] { 30L, 50L }, Db.Query("SELECT nAllotedQty FROM tblIPOTransaction WHERE sIPOCode = 'EXOFS' ORDER BY nApplicationNo").Rows.Cast<DataRow>().Select(dr => dr[0]));
+            Assert.Equal(5000000 - 285000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EXOC1", 7, GROUP));
         }
 
         [Fact]
         public void AllotmentIsEnteredByHandAllOrNothing()
         {
-            NewOffer("EX43");
+            IPOData.AddOffer("EX43", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX43", "EX43C1", 4301, 1, 50, 9500);
             string[] arrSecond = Place("EX43", "EX43C2", 4302, 1, 100, 9500);
             IPO objClosed = IPOData.NewIPO("EX43", -5, -1);
@@ -300,7 +224,7 @@ namespace LORVETRO.IPOBL.Tests
                 + $"<Allot><nTransactionNo>{arrSecond[1]}</nTransactionNo><nAllotedQty>40</nAllotedQty><nAllotedPrice>95.00</nAllotedPrice></Allot>").ResponseStatus);
             DataRow drSecond = objAllocate.GetTransactionForAllocation("EX43", "admin", "", GROUP, 1, "EX43C2", GROUP).ResponseDataset.Tables[0].Rows[0];
             Assert.Equal(new object[] { 40L, 9500L, 570000L }, new[] { drSecond["nAllotedQty"], drSecond["nAllotedPrice"], drSecond["nRefundAmount"] });
-            Assert.Equal(5000000 - 380000, new LORVETRO.RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX43C2", 7, GROUP));
+            Assert.Equal(5000000 - 380000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX43C2", 7, GROUP));
         }
     }
 }

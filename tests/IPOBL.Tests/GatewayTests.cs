@@ -4,14 +4,13 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using LORVETRO.GenericBL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
-    /// The exchange gateway stand-in started on the configured URL, the offers it lists, and reads of what the jobs stored
+    /// The exchange gateway stand-in started on the configured URL, the offers it lists, clients and their parked bids, and the bids as stored
     /// </summary>
     internal static class GatewayData
     {
@@ -20,15 +19,6 @@ namespace LORVETRO.IPOBL.Tests
         public static void Start()
         {
             ExchangeGateway.Gateway.Start(ConfigManager.IPO_EXCHANGE_GATEWAY_URL, OffersFile);
-        }
-
-        public static object Scalar(string strSql)
-        {
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-            {
-                conn.Open();
-                return new MySqlCommand(strSql, conn).ExecuteScalar();
-            }
         }
 
         private static string Day(int nDays) { return DateTime.Today.AddDays(nDays).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture); }
@@ -69,29 +59,11 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>
-        /// An offer GW13.. (lot 50, Rs 90-95, its symbol at NSE its code) with a retail category, made through the IPO master jobs
-        /// </summary>
-        public static void NewOffer(string strCode)
-        {
-            IPO objIPO = IPOData.NewIPO(strCode);
-            objIPO.ApplnNoDetails = "R,1000,1999";
-            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
-            Assert.True(new FPOCategory(Db.Connection)
-            {
-                OfferCode = strCode, OfferCategory = 1, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
-                FloorPrice = 90, CapPrice = 95, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true,
-                BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
-            }.AddUpdateFPO(strCode).ResponseStatus);
-        }
-
-        /// <summary>
         /// A registered client of group GW13G with a valid PAN and a demat account; no job of this layer registers clients
         /// </summary>
         public static void NewClient(string strClientId, string strPAN, string strBeneficiaryId)
         {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, nProductAllowed)"
-                + " VALUES ('" + strClientId + "', 'GW13G', 'Gateway', '" + strClientId + "', '" + strPAN + "', 'IND', 4);"
-                + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300100', '" + strBeneficiaryId + "', 1, 'NSDL DP One' FROM tblWAClientMaster WHERE sLoginUserId = '" + strClientId + "'");
+            Db.AddClient(strClientId, "GW13G", "Gateway", strPAN, "IN300100", strBeneficiaryId, 0);
         }
 
         /// <summary>
@@ -99,29 +71,10 @@ namespace LORVETRO.IPOBL.Tests
         /// </summary>
         public static int ParkUPIBid(string strCode, string strClientId, string strUPIId)
         {
-            Transaction objBid = new Transaction(Db.Connection);
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, "GW13G", Db.Connection, Db.Connection).ResponseStatus);
-            objBid.User.IPOCategoryCode = 1;
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.IPOCode = strCode;
-            objBid.BidMode = (int)IPOEnums.BidAction.Add;
-            objBid.BidType = 1;
-            objBid.PaymentMode = 4;
+            Transaction objBid = IPOData.NewBid(strCode, strClientId, "GW13G", 50, 9500, nPaymentMode: 4);
             objBid.UPIId = strUPIId;
-            objBid.Exchange = 1;
             objBid.ParkedOrder = true;
-            objBid.BidEnteredByClientId = strClientId;
-            objBid.BidEnteredByGroupId = "GW13G";
-            objBid.Quantity1 = 50;
-            objBid.Price1 = 9500;
-            objBid.BidIdCutOffFlag1 = "N";
-            objBid.TotalBids = 1;
-            objBid.BestBid = 1;
-            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = 50 * 9500;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            return Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|(\d+)").Groups[1].Value);
+            return Convert.ToInt32(IPOData.Place(objBid).TransactionNo);
         }
 
         /// <summary>
@@ -129,13 +82,8 @@ namespace LORVETRO.IPOBL.Tests
         /// </summary>
         public static DataRow Bid(int nTransactionNo)
         {
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-            {
-                DataTable dt = new DataTable();
-                new MySqlDataAdapter("SELECT t.*, d.sBidId, d.sErrorText FROM tblIPOTransaction t JOIN tblIPOBidDetails d ON d.nTransactionNo = t.nTransactionNo AND d.nBidLineNo = 1"
-                    + " WHERE t.nTransactionNo = " + nTransactionNo, conn).Fill(dt);
-                return dt.Rows[0];
-            }
+            return Db.Query("SELECT t.*, d.sBidId, d.sErrorText FROM tblIPOTransaction t JOIN tblIPOBidDetails d ON d.nTransactionNo = t.nTransactionNo AND d.nBidLineNo = 1"
+                + " WHERE t.nTransactionNo = " + nTransactionNo).Rows[0];
         }
     }
 
@@ -192,13 +140,13 @@ namespace LORVETRO.IPOBL.Tests
             IPO objBeta = new IPO(Db.Connection);
             objBeta.GetIPOCommonDetails("GW13B");
             Assert.Equal(1, objBeta.Listing);
-            Assert.Equal("2 2", GatewayData.Scalar("SELECT CONCAT(nIPOType, ' ', nType) FROM tblIPOMaster WHERE sIPOCode = 'GW13B'"));
-            Assert.Equal(0L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sIPOCode = 'GW13D'"));
+            Assert.Equal("2 2", Db.Scalar("SELECT CONCAT(nIPOType, ' ', nType) FROM tblIPOMaster WHERE sIPOCode = 'GW13B'"));
+            Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sIPOCode = 'GW13D'"));
 
             GatewayData.WriteOffers(98, 104);
             IPOManager.GetIPOMaster("NSE");
             IPOManager.GetIPOMaster("BSE");
-            Assert.Equal(2L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sISINName IN ('INE13A000001', 'INE13B000001')"));
+            Assert.Equal(2L, Db.Scalar("SELECT COUNT(*) FROM tblIPOMaster WHERE sISINName IN ('INE13A000001', 'INE13B000001')"));
             objAlpha.GetIPOCommonDetails("GW13A");
             Assert.Equal(104, objAlpha.MaxPrice);
 
@@ -211,7 +159,7 @@ namespace LORVETRO.IPOBL.Tests
         public void ParkedBidsAreSentToTheExchangeWithTheirApplicationNumbersAndBidReferencesStored()
         {
             GatewayData.Start();
-            GatewayData.NewOffer("GW13P");
+            IPOData.AddOffer("GW13P", "R,1000,1999", 1, 1);
             GatewayData.NewClient("GW13C1", "GWCPA1301A", "10013001");
             GatewayData.NewClient("GW13C2", "GWCPA1302B", "10013002");
             GatewayData.NewClient("GW13C3", "GWCPA1303C", "10013003");
@@ -235,14 +183,14 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drRejected = GatewayData.Bid(nBadUPI);
             Assert.Equal(4, Convert.ToInt32(drRejected["nBidStatus"]));
             Assert.Equal("Invalid UPI id", drRejected["sErrorText"]);
-            Assert.Equal(0L, GatewayData.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'GW13P' AND bParkedOrder = 1"));
+            Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'GW13P' AND bParkedOrder = 1"));
         }
 
         [Fact]
         public void DPAndUPIStatusesArePulledForTheBidsAtTheExchangeAndStored()
         {
             GatewayData.Start();
-            GatewayData.NewOffer("GW13Q");
+            IPOData.AddOffer("GW13Q", "R,1000,1999", 1, 1);
             GatewayData.NewClient("GW13C4", "GWCPA1304D", "10013004");
             GatewayData.NewClient("GW13C5", "GWCPA1305E", "13005");
             int nVerified = GatewayData.ParkUPIBid("GW13Q", "GW13C4", "gw13c4@okbank");

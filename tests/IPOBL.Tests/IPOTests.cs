@@ -8,7 +8,8 @@ using Xunit;
 namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
-    /// Offers made through the IPO master's own jobs, and bids (which no job of this layer makes yet) written straight in
+    /// Offers made through the IPO master's and the offer category's jobs, bids placed through Transaction.SaveTransaction, and bids
+    /// written straight in where a test needs one that no job makes
     /// </summary>
     internal static class IPOData
     {
@@ -27,6 +28,77 @@ namespace LORVETRO.IPOBL.Tests
                 ApplnNoDetails = "R,1000,1999,G1#N,2000,2999", CheqInFavDetails = Date(DateTime.Today) + "," + Date(DateTime.Today.AddDays(9)) + ",IPO ESCROW,B01",
                 CheqNoDetails = "HDFC BANK,500100,500199"
             };
+        }
+
+        /// <summary>A category of an offer open since yesterday for four days (Rs 90-95; retail at most 4 lots and Rs 2 lakh), as the category screen fills it</summary>
+        public static FPOCategory NewCategory(string strCode, int nCategory)
+        {
+            return new FPOCategory(Db.Connection)
+            {
+                OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
+                FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 0, MaxBidQtyLots = nCategory == 1 ? 4 : 0,
+                BidModification = 1, BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true,
+                BidCancellation = 1, WalkinRevisionAllowed = 1, Mode = "A", Modifiedby = "admin"
+            };
+        }
+
+        /// <summary>An offer (lot 50) with the application ranges and the categories (NewCategory) given, made through the IPO master's jobs</summary>
+        public static void AddOffer(string strCode, string strRanges, int nOfferType, params int[] arrCategories)
+        {
+            IPO objIPO = NewIPO(strCode);
+            objIPO.ApplnNoDetails = strRanges;
+            objIPO.OfferType = nOfferType;
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+            foreach (int nCategory in arrCategories)
+                Assert.True(NewCategory(strCode, nCategory).AddUpdateFPO(strCode).ResponseStatus);
+        }
+
+        /// <summary>A new bid of one line (price in paise) of a registered client, as the bid screen fills it</summary>
+        public static Transaction NewBid(string strCode, string strClientId, string strGroupId, long lQuantity, double dblPrice, int nCategory = 1,
+            int nPaymentMode = (int)IPOEnums.IPOPaymentMode.Online, int nExchange = 1)
+        {
+            Transaction objBid = new Transaction(Db.Connection) { IPOCode = strCode, BidMode = (int)IPOEnums.BidAction.Add, BidType = 1, PaymentMode = nPaymentMode,
+                Exchange = nExchange, BidEnteredByClientId = strClientId, BidEnteredByGroupId = strGroupId };
+            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, strGroupId, Db.Connection, Db.Connection).ResponseStatus);
+            objBid.User.IPOCategoryCode = nCategory;
+            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
+            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
+            SetLine(objBid, lQuantity, dblPrice);
+            return objBid;
+        }
+
+        /// <summary>Makes the bid one line of the quantity and price (paise) given, its amounts that line's</summary>
+        public static void SetLine(Transaction objBid, long lQuantity, double dblPrice)
+        {
+            objBid.Quantity1 = lQuantity;
+            objBid.Price1 = dblPrice;
+            objBid.BidIdCutOffFlag1 = "N";
+            objBid.TotalBids = 1;
+            objBid.BestBid = 1;
+            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = lQuantity * dblPrice;
+        }
+
+        /// <summary>Places the bid through Transaction.SaveTransaction; the bid comes back with its application and transaction numbers</summary>
+        public static Transaction Place(Transaction objBid, string strOfferType = "1", bool bAdminUser = false)
+        {
+            GenericResponse objPlaced = objBid.SaveTransaction(false, bAdminUser, strOfferType);
+            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
+            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
+            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
+            objBid.TransactionNo = arrNos[1];
+            return objBid;
+        }
+
+        /// <summary>Turns a placed bid into its modification to the line given, as the modification screen does after loading it</summary>
+        public static void ToModification(Transaction objBid, long lQuantity, double dblPrice)
+        {
+            objBid.PreviousPaymentMode = objBid.PaymentMode;
+            objBid.PreviousPGRefNo = Convert.ToString(Db.Scalar("SELECT sPGRefNo FROM tblIPOTransaction WHERE nTransactionNo = " + objBid.TransactionNo));
+            objBid.PreviousMarginAmt = objBid.MarginAmount;
+            objBid.BidStatus = "P";
+            objBid.Revision = "N";
+            objBid.BidMode = (int)IPOEnums.BidAction.Update;
+            SetLine(objBid, lQuantity, dblPrice);
         }
 
         public static void AddBid(string strCode, long lApplicationNo, int nCategory, int nStatus = 1, string strChequeNo = "NULL", int nDay = 0)

@@ -25,34 +25,25 @@ namespace LORVETRO.IPOBL.Tests
             objIPO.MaxPrice = dblCap;
             Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             foreach (int nCategory in new[] { 1, 2 })
-                Assert.True(new FPOCategory(Db.Connection) { OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1),
-                    EndDate = DateTime.Today.AddDays(5).AddHours(17), FloorPrice = dblFloor, CapPrice = dblCap, MaxAmt = nCategory == 1 ? 200000 : 0,
-                    MaxBidQtyLots = nCategory == 1 ? 40 : 0, MinMarginFlag = "1", MinMargin = 100, DiscountFlag = "0", BidModification = 1,
-                    BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A",
-                    Modifiedby = "admin" }.AddUpdateFPO(strCode).ResponseStatus);
+            {
+                FPOCategory objCategory = IPOData.NewCategory(strCode, nCategory);
+                objCategory.EndDate = DateTime.Today.AddDays(5).AddHours(17);
+                objCategory.FloorPrice = dblFloor;
+                objCategory.CapPrice = dblCap;
+                objCategory.MaxBidQtyLots = nCategory == 1 ? 40 : 0;
+                objCategory.MinMarginFlag = "1";
+                objCategory.MinMargin = 100;
+                objCategory.DiscountFlag = "0";
+                Assert.True(objCategory.AddUpdateFPO(strCode).ResponseStatus);
+            }
             Assert.True(new ClientType(Db.Connection).SaveInstrTypeClientType(strCode, "IPO", "IND", "", 1, "", "", "A").ResponseStatus);
         }
 
         /// <summary>A registered client of group G1 with its default DP account and IPO funds (paise)</summary>
         public static void NewClient(string strClientId, string strPAN, long lPaise, string strMobile = "")
         {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sClientTypeCode, nProductAllowed, sAddress1, bMobileNo, bEmailId)"
-                + $" VALUES ('{strClientId}', '{Group}', 'Meera', '{strClientId}', '{strPAN}', 'IND', 4, 'Fort, Mumbai', {Packed(strMobile)}, {Packed(strClientId.ToLower() + "@mail.in")});"
-                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300126', '1{strPAN.Substring(5, 4)}0008', 1, 'HDFC DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}';"
-                + $"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{Group}', 7, {lPaise}, 'DEP')");
-        }
-
-        /// <summary>A contact as the client record keeps it: GZip-compressed, as an SQL literal (NULL when empty)</summary>
-        private static string Packed(string strText)
-        {
-            if (strText.Length == 0)
-                return "NULL";
-            using (MemoryStream ms = new MemoryStream())
-            {
-                using (System.IO.Compression.GZipStream gz = new System.IO.Compression.GZipStream(ms, System.IO.Compression.CompressionMode.Compress))
-                    gz.Write(System.Text.Encoding.UTF8.GetBytes(strText), 0, strText.Length);
-                return "X'" + BitConverter.ToString(ms.ToArray()).Replace("-", "") + "'";
-            }
+            Db.AddClient(strClientId, Group, "Meera", strPAN, "IN300126", "1" + strPAN.Substring(5, 4) + "0008", lPaise, "sAddress1='Fort, Mumbai'",
+                "bMobileNo=" + Db.Packed(strMobile), "bEmailId=" + Db.Packed(strClientId.ToLower() + "@mail.in"));
         }
 
         public static double Balance(string strClientId)
@@ -74,43 +65,14 @@ namespace LORVETRO.IPOBL.Tests
         /// screen does; the bid comes back with its application and transaction numbers</summary>
         public static Transaction PlaceBid(string strCode, string strClientId, long lLots, double dblPrice, int nCategory = 1)
         {
-            Transaction objBid = new Transaction(Db.Connection) { IPOCode = strCode, BidMode = (int)IPOEnums.BidAction.Add, BidType = 1, Exchange = 1,
-                PaymentMode = (int)IPOEnums.IPOPaymentMode.Online, BidEnteredByClientId = strClientId, BidEnteredByGroupId = Group };
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, Group, Db.Connection, Db.Connection, "").ResponseStatus);
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.User.IPOCategoryCode = nCategory;
-            SetLine(objBid, lLots, dblPrice);
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
-            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
-            objBid.TransactionNo = arrNos[1];
-            return objBid;
+            return IPOData.Place(IPOData.NewBid(strCode, strClientId, Group, lLots * 50, dblPrice * 100, nCategory));
         }
 
         /// <summary>Modifies a placed bid to new lots and price, as the modification screen does</summary>
         public static GenericResponse ModifyBid(Transaction objBid, long lLots, double dblPrice)
         {
-            objBid.PreviousPaymentMode = objBid.PaymentMode;
-            objBid.PreviousPGRefNo = IPOTransaction.GetOrderBook(Db.Connection, objBid.IPOCode, "", "", "", "", objBid.ApplicationNo.ToString(), "", "", 1, "0", "")
-                .ResponseDataset.Tables[0].Rows[0]["sPGRefNo"].ToString();
-            objBid.PreviousMarginAmt = objBid.MarginAmount;
-            objBid.BidStatus = "P";
-            objBid.Revision = "N";
-            objBid.BidMode = (int)IPOEnums.BidAction.Update;
-            SetLine(objBid, lLots, dblPrice);
+            IPOData.ToModification(objBid, lLots * 50, dblPrice * 100);
             return objBid.SaveTransaction(false, false, "1");
-        }
-
-        private static void SetLine(Transaction objBid, long lLots, double dblPrice)
-        {
-            objBid.Quantity1 = lLots * 50;
-            objBid.Price1 = dblPrice * 100;
-            objBid.BidIdCutOffFlag1 = "N";
-            objBid.TotalBids = 1;
-            objBid.BestBid = 1;
-            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = lLots * 50 * dblPrice * 100;
         }
 
         private static readonly string[] arrFileColumns = { "GroupID", "ClientID", "DPID", "BeneficiaryId", "ClientType", "ClientName", "PAN", "Address",
@@ -128,26 +90,13 @@ namespace LORVETRO.IPOBL.Tests
         /// <summary>A bulk bid file with all its columns, comma-separated in the file's order</summary>
         public static DataTable File(params string[] arrRows)
         {
-            DataTable dtFile = new DataTable();
-            foreach (string strColumn in arrFileColumns)
-                dtFile.Columns.Add(strColumn);
-            foreach (string strRow in arrRows)
-            {
-                string[] arrFields = strRow.Split(',');
-                dtFile.Rows.Add(arrFileColumns.Select((c, i) => (object)(i < arrFields.Length ? arrFields[i] : string.Empty)).ToArray());
-            }
-            return dtFile;
+            return Db.File(arrFileColumns, ',', arrRows);
         }
 
         /// <summary>The bids of an offer as the bid table holds them, by application number</summary>
         public static DataTable Bids(string strCode)
         {
-            using (MySqlConnector.MySqlConnection conn = new MySqlConnector.MySqlConnection(Db.Connection))
-            {
-                DataTable dtBids = new DataTable();
-                new MySqlConnector.MySqlDataAdapter("SELECT * FROM tblIPOTransaction WHERE sIPOCode = '" + strCode + "' ORDER BY nApplicationNo", conn).Fill(dtBids);
-                return dtBids;
-            }
+            return Db.Query("SELECT * FROM tblIPOTransaction WHERE sIPOCode = '" + strCode + "' ORDER BY nApplicationNo");
         }
 
         /// <summary>The screen's look-ups that the bulk check reads: the offer's banks and categories, the DPs and client types</summary>
@@ -174,11 +123,6 @@ namespace LORVETRO.IPOBL.Tests
 
     public class OrderTests
     {
-        private static string Temp(string strName)
-        {
-            return Path.Combine(Path.GetTempPath(), "ipobl_orders_" + Guid.NewGuid().ToString("N") + "_" + strName);
-        }
-
         private static string[] Cells(string strLine) { return strLine.Split(','); }
 
         #region "Bulk bids (J33, J34)"
@@ -252,12 +196,8 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewOffer("BK8M");
             foreach (string strClient in new[] { "O8M1", "O8M2", "O8M3", "O8M4" })
                 OrderData.NewClient(strClient, "OBKM" + strClient.Substring(2) + "001K", 100000);
-            Db.Execute("INSERT IGNORE INTO tblWAAdminUser (sAdminUserId) VALUES ('ADO8')");
-            DataTable dtMapping = new DataTable();
-            foreach (string strColumn in new[] { "City Code", "Bank Code", "Mapping Type", "Status" })
-                dtMapping.Columns.Add(strColumn);
-            dtMapping.Rows.Add("DEL", "KKBK", "1", "1");
-            Assert.True(ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtMapping, new UserBL.AdminUser("ADO8")).ResponseStatus);
+            DataTable dtMapping = Db.File(new[] { "City Code", "Bank Code", "Mapping Type", "Status" }, ',', "DEL,KKBK,1,1");
+            Assert.True(ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(), dtMapping, Db.Admin("ADO8")).ResponseStatus);
             IPO[] arrOffer = OrderData.Offer("BK8M");
             DataSet dsLookups = OrderData.Lookups("BK8M", arrOffer[0]);
 
@@ -350,7 +290,7 @@ namespace LORVETRO.IPOBL.Tests
             DataTable dtDuplicates = objTransaction.GetDuplicatePANDetails(Db.Connection, "OB8P", "", "").ResponseDataset.Tables[0];
             Assert.Equal(new[] { "O8P1", "O8P2" }, dtDuplicates.Rows.Cast<DataRow>().Select(dr => dr["sLoginUserId"].ToString()));
             Assert.Empty(objTransaction.GetDuplicatePANDetails(Db.Connection, "OB8P", "", "1001").ResponseDataset.Tables[0].Rows);
-            string strFile = Temp("pan.csv");
+            string strFile = Db.TempFile("pan.csv");
             Assert.True(objTransaction.ExportDuplicatePANCSVFile(dtDuplicates, strFile).ResponseStatus);
             Assert.Equal(new[] { "Walkin client,Group Id,Client Id,Application Number,Client Name,Current Status", "N,G1,O8P1,1000,Meera O8P1,Pending",
                 "N,G1,O8P2,2000,Meera O8P2,Pending" }, File.ReadAllLines(strFile));
@@ -367,7 +307,7 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.PlaceBid("EX8P", "O8E1", 3, 95);
             DataTable dtRows = IPOTransaction.GetDataForPrintUtilityCSV(Db.Connection, "EX8P", "", "", "", "", false, "ADO8", "ADMG", 0, 0, "", "", "", "", "",
                 false, 1, "").ResponseDataset.Tables[0];
-            string strFile = Temp("print.csv");
+            string strFile = Db.TempFile("print.csv");
 
             Assert.True(new IPOTransaction().ExportCSVFile(dtRows, strFile).ResponseStatus);
 
@@ -401,7 +341,7 @@ namespace LORVETRO.IPOBL.Tests
                 "500101", "500199", "400240002", new DateTime(2025, 3, 15), "5010001", "Fort").ResponseStatus);
             IPOTransaction objTransaction = new IPOTransaction();
 
-            string strCheques = Temp("cheques.csv");
+            string strCheques = Db.TempFile("cheques.csv");
             Assert.True(objTransaction.ExportChequeCSVFile(IPOTransaction.GetDataForChequeExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADO8", "ADMG",
                 0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strCheques).ResponseStatus);
             string[] arrCheques = File.ReadAllLines(strCheques);
@@ -409,7 +349,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "Y", "5010001", "9500.00", "IPO ESCROW", "Fort" }, Cells(arrCheques[1]).Take(6).Where((c, i) => i != 1));
             Assert.Equal(new[] { "500101", "15/03/2025", "HDFC BANK" }, new[] { 21, 22, 25 }.Select(i => Cells(arrCheques[1])[i]));
 
-            string strVouchers = Temp("vouchers.csv");
+            string strVouchers = Db.TempFile("vouchers.csv");
             Assert.True(objTransaction.ExportBidDetailsCSVFile(IPOTransaction.GetDataForBidDetailsExportCSV(Db.Connection, "EX8C", "", "", "", "", false, "ADO8",
                 "ADMG", 0, 0, "", "", "", "", "", false, 1, "").ResponseDataset.Tables[0], strVouchers).ResponseStatus);
             string[] arrVouchers = File.ReadAllLines(strVouchers);

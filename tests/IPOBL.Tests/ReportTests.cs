@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Configuration;
 using System.Text;
@@ -30,38 +29,12 @@ namespace LORVETRO.IPOBL.Tests
         private static readonly string strTagMap = Path.Combine(strTemplates, "PDF", "TRSTagMap.xml");
         private static readonly string strMailTemplate = Path.Combine(strTemplates, "Email", "TRSReportHTML.htm");
 
-        /// <summary>An open offer (lot 50, Rs 90-95) of the offer type given, with a retail category</summary>
+        /// <summary>An open offer (lot 50, Rs 90-95) of the offer type given, with a retail category, and the broker's member record</summary>
         private static void NewOffer(string strCode, int nOfferType = 1)
         {
-            IPO objIPO = IPOData.NewIPO(strCode);
-            objIPO.ApplnNoDetails = "R,1000,1999";
-            objIPO.OfferType = nOfferType;
-            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
-            Assert.True(new FPOCategory(Db.Connection)
-            {
-                OfferCode = strCode, OfferCategory = 1, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
-                FloorPrice = 90, CapPrice = 95, MaxAmt = 200000, MaxBidQtyLots = 4, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1,
-                BidTypeManual = true, BidTypeCutOff = true, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
-            }.AddUpdateFPO(strCode).ResponseStatus);
+            IPOData.AddOffer(strCode, "R,1000,1999", nOfferType, 1);
             Db.Execute("INSERT IGNORE INTO tblWAMemberMaster (sLoginGroupId, sMemberName, sSyndicateCode, sAddress1, sPhoneNo1, sEmailID)"
                 + " VALUES ('', 'Lorvetro Securities', 'SYN01', '1 Dalal Street, Mumbai', '022-4000', 'ipo@lorvetro.example')");
-        }
-
-        /// <summary>A registered client with a demat account, Rs 50,000 on the IPO product and its e-mail GZip-compressed as the
-        /// back office keeps it; no job of this layer registers clients</summary>
-        private static void NewClient(string strClientId, string strSubBroker = "")
-        {
-            byte[] arrEmail;
-            using (MemoryStream ms = new MemoryStream())
-            {
-                using (GZipStream gz = new GZipStream(ms, CompressionMode.Compress))
-                    gz.Write(Encoding.UTF8.GetBytes(strClientId.ToLower() + "@client.example"), 0, strClientId.Length + 15);
-                arrEmail = ms.ToArray();
-            }
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sClientTypeCode, nProductAllowed, sSubBrokerCode, bEmailId)"
-                + $" VALUES ('{strClientId}', '{GROUP}', 'Asha', '{strClientId}', 'P{strClientId}', 'U{strClientId}', 'IND', 4, '{strSubBroker}', X'{BitConverter.ToString(arrEmail).Replace("-", "")}');"
-                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN302020', '2020{strClientId}', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}';"
-                + $"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{GROUP}', 7, 5000000, 'DEP')");
         }
 
         /// <summary>Places a retail bid of one line (price in paise) as the bid screen does; gives its application number</summary>
@@ -71,23 +44,15 @@ namespace LORVETRO.IPOBL.Tests
             return PlaceBid(strCode, strClientId, enMode, nQuantity, dblPrice, strSubBroker, strOfferType).ApplicationNo.ToString();
         }
 
-        /// <summary>Places the bid (by the client, or by the back-office user given) and gives it with its application and transaction numbers</summary>
+        /// <summary>A new client (Rs 50,000 on the IPO product, its e-mail kept compressed) places the bid (or the back-office user given
+        /// places it for the client); the bid comes back with its application and transaction numbers</summary>
         private static Transaction PlaceBid(string strCode, string strClientId, IPOEnums.IPOPaymentMode enMode, long nQuantity, double dblPrice,
             string strSubBroker = "", string strOfferType = "1", string strAdminId = null)
         {
-            NewClient(strClientId, strSubBroker);
-            Transaction objBid = new Transaction(Db.Connection);
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, GROUP, Db.Connection, Db.Connection).ResponseStatus);
-            objBid.User.IPOCategoryCode = 1;
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.IPOCode = strCode;
-            objBid.BidMode = (int)IPOEnums.BidAction.Add;
-            objBid.BidType = 1;
-            objBid.PaymentMode = (int)enMode;
-            objBid.Exchange = 1;
+            Db.AddClient(strClientId, GROUP, "Asha", "P" + strClientId, "IN302020", "2020" + strClientId, 5000000, $"sNSECode='U{strClientId}'",
+                $"sSubBrokerCode='{strSubBroker}'", "bEmailId=" + Db.Packed(strClientId.ToLower() + "@client.example"));
+            Transaction objBid = IPOData.NewBid(strCode, strClientId, GROUP, nQuantity, dblPrice, nPaymentMode: (int)enMode);
             objBid.BidEnteredByClientId = strAdminId ?? strClientId;
-            objBid.BidEnteredByGroupId = GROUP;
             if (enMode == IPOEnums.IPOPaymentMode.Cheque)
             {
                 objBid.ChequeNo = "7" + strClientId.Substring(strClientId.Length - 1) + "0001";
@@ -100,18 +65,7 @@ namespace LORVETRO.IPOBL.Tests
                 objBid.ASBABranchName = "Fort";
                 objBid.ASBAAccountNo = "3001" + strClientId;
             }
-            objBid.Quantity1 = nQuantity;
-            objBid.Price1 = dblPrice;
-            objBid.BidIdCutOffFlag1 = "N";
-            objBid.TotalBids = 1;
-            objBid.BestBid = 1;
-            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = nQuantity * dblPrice;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, strAdminId != null, strOfferType);
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
-            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
-            objBid.TransactionNo = arrNos[1];
-            return objBid;
+            return IPOData.Place(objBid, strOfferType, strAdminId != null);
         }
 
         /// <summary>The mails of this run in the pickup folder of the settings that go to the client</summary>
@@ -294,7 +248,8 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drFund = objReports.GetBidwiseClientFund(0, "RP72", 3, "RP72C3", GROUP, 0, "admin", "", 0).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "4750.0000", "45250.0000" }, new object[] { drFund["nBlockedAmount"].ToString(), drFund["nIPOBalance"].ToString() });
         }
-                [Fact]
+
+        [Fact]
         public void BondAllocationReportShowsEachSeriesWithItsAllotment()
         {
             System.Collections.Generic.Dictionary<string, int> dictSeries = BondFileData.AddListedBond("RP72B", 71572001);
@@ -342,7 +297,8 @@ namespace LORVETRO.IPOBL.Tests
             Assert.True(objOFSMail.ResponseStatus, string.Join(";", objOFSMail.Messages));
             Assert.Contains("Subject: TRS Report of RP73O Industries", MailsTo("RP73C2").Single());
         }
-                [Fact]
+
+        [Fact]
         public void ModifiedBidsAndBidsOfBackOfficeUsersAreReportedByTheirCategory()
         {
             NewOffer("RP74");
@@ -351,14 +307,7 @@ namespace LORVETRO.IPOBL.Tests
             Transaction objModified = PlaceBid("RP74", "RP74C1", IPOEnums.IPOPaymentMode.Online, 100, 9500);
             PlaceBid("RP74", "RP74C2", IPOEnums.IPOPaymentMode.Cheque, 50, 9000, strAdminId: "RP74ADM");
             PlaceBid("RP74", "RP74C3", IPOEnums.IPOPaymentMode.Cheque, 100, 9000, strAdminId: "RP74ADM");
-            objModified.PreviousPaymentMode = objModified.PaymentMode;
-            objModified.PreviousMarginAmt = objModified.MarginAmount;
-            objModified.PreviousPGRefNo = new Reports(Db.Connection).GetTRSReport(GROUP, "RP74C1", false, "RP74", 0, 0, null).ResponseDataset.Tables[0].Rows[0]["sPGRefNo"].ToString();
-            objModified.BidStatus = "P";
-            objModified.Revision = "N";
-            objModified.BidMode = (int)IPOEnums.BidAction.Update;
-            objModified.Quantity1 = 150;
-            objModified.BestBidAmount = objModified.MarginAmount = objModified.PayableAmount = objModified.BidAmount = 150 * 9500;
+            IPOData.ToModification(objModified, 150, 9500);
             Assert.True(objModified.SaveTransaction(false, false, "1").ResponseStatus);
             Reports objReports = new Reports(Db.Connection);
 

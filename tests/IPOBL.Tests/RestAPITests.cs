@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LORVETRO.GenericBL;
 using NetNetSL;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -41,24 +40,23 @@ namespace LORVETRO.IPOBL.Tests
             Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
             foreach (int nCategory in arrCategories)
             {
-                FPOCategory objCategory = new FPOCategory(Db.Connection)
-                {
-                    OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(nFirstDay), EndDate = DateTime.Today.AddDays(nLastDay).AddHours(17),
-                    FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 5000000, MaxBidQtyLots = nCategory == 1 ? 40 : 1000,
-                    DiscountFlag = "0", Discount = 0, BidModification = 1, BidPriceModification = 1, BidQtyModification = 1, BidTypeManual = true,
-                    BidTypeCutOff = nCategory == 1, BidCancellation = 1, Mode = "A", Modifiedby = "admin"
-                };
+                FPOCategory objCategory = IPOData.NewCategory(strCode, nCategory);
+                objCategory.StartDate = DateTime.Today.AddDays(nFirstDay);
+                objCategory.EndDate = DateTime.Today.AddDays(nLastDay).AddHours(17);
+                objCategory.MaxAmt = nCategory == 1 ? 200000 : 5000000;
+                objCategory.MaxBidQtyLots = nCategory == 1 ? 40 : 1000;
+                objCategory.DiscountFlag = "0";
+                objCategory.BidTypeCutOff = nCategory == 1;
                 Assert.True(objCategory.AddUpdateFPO(strCode).ResponseStatus);
             }
         }
+
         /// <summary>
         /// A registered client of group G14 with a demat account at an NSDL DP; no job of this layer registers clients
         /// </summary>
         public static void AddClient(string strClientId, string strPAN)
         {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode, nProductAllowed)"
-                + $" VALUES ('{strClientId}', 'G14', 'Api', '{strClientId}', '{strPAN}', 'IND', 'IND', 'IND', 4);"
-                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300114', '1{strClientId}', 1, 'NSDL DP' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}'");
+            Db.AddClient(strClientId, "G14", "Api", strPAN, "IN300114", "1" + strClientId, 0, "sNSECode='IND'", "sBSECode='IND'");
         }
 
         /// <summary>
@@ -66,24 +64,10 @@ namespace LORVETRO.IPOBL.Tests
         /// </summary>
         public static int PlaceBid(string strCode, string strClientId, int nCategory, bool bParked, params long[] arrLines)
         {
-            Transaction objBid = new Transaction(Db.Connection);
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, "G14", Db.Connection, Db.Connection).ResponseStatus);
-            objBid.User.IPOCategoryCode = nCategory;
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.IPOCode = strCode;
-            objBid.BidMode = (int)IPOEnums.BidAction.Add;
-            objBid.BidType = 1;
-            objBid.PaymentMode = 4;
+            Transaction objBid = IPOData.NewBid(strCode, strClientId, "G14", arrLines[0], arrLines[1], nCategory, 4);
             objBid.UPIId = strClientId.ToLower() + "@upi";
-            objBid.Exchange = 1;
             objBid.ParkedOrder = bParked;
             objBid.ReqProduct = "API";
-            objBid.BidEnteredByClientId = strClientId;
-            objBid.BidEnteredByGroupId = "G14";
-            objBid.Quantity1 = arrLines[0];
-            objBid.Price1 = arrLines[1];
-            objBid.BidIdCutOffFlag1 = "N";
             if (arrLines.Length > 2)
             {
                 objBid.Quantity2 = arrLines[2];
@@ -91,12 +75,7 @@ namespace LORVETRO.IPOBL.Tests
                 objBid.BidIdCutOffFlag2 = "N";
             }
             objBid.TotalBids = arrLines.Length / 2;
-            objBid.BestBid = 1;
-            double dblAmount = arrLines[0] * arrLines[1];
-            objBid.BestBidAmount = objBid.MarginAmount = objBid.PayableAmount = objBid.BidAmount = dblAmount;
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            return Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|(\d+)").Groups[1].Value);
+            return Convert.ToInt32(IPOData.Place(objBid).TransactionNo);
         }
 
         /// <summary>
@@ -109,11 +88,7 @@ namespace LORVETRO.IPOBL.Tests
 
         public static string Scalar(string strSql)
         {
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-            {
-                conn.Open();
-                return Convert.ToString(new MySqlCommand(strSql, conn).ExecuteScalar());
-            }
+            return Convert.ToString(Db.Scalar(strSql));
         }
     }
 
@@ -225,6 +200,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.False(objUnknown.ResponseStatus);
             Assert.Equal("No record found", ((Dictionary<string, string>)objUnknown.ResponseObject)["errMsg"]);
         }
+
         [Fact]
         public void OrderBookShowsTheClientsApplicationsWithTheirBids()
         {

@@ -4,7 +4,6 @@ using System.Linq;
 using LORVETRO.GenericBL;
 using LORVETRO.RMSComp;
 using LORVETRO.UserBL;
-using MySqlConnector;
 using Xunit;
 
 namespace LORVETRO.IPOBL.Tests
@@ -18,41 +17,23 @@ namespace LORVETRO.IPOBL.Tests
         #region "Data"
         private const string GROUP = "TXG";
 
-        /// <summary>A category of the offer (Rs 90-95; retail at most 4 lots and Rs 2 lakh), as the category screen fills it</summary>
-        private static FPOCategory NewCategory(string strCode, int nCategory, int nPriceModify = 1)
-        {
-            return new FPOCategory(Db.Connection)
-            {
-                OfferCode = strCode, OfferCategory = nCategory, StartDate = DateTime.Today.AddDays(-1), EndDate = DateTime.Today.AddDays(3).AddHours(17),
-                FloorPrice = 90, CapPrice = 95, MaxAmt = nCategory == 1 ? 200000 : 0, MaxBidQtyLots = nCategory == 1 ? 4 : 0,
-                BidModification = 1, BidPriceModification = nPriceModify, BidQtyModification = 1, BidTypeManual = true, BidTypeCutOff = true,
-                BidCancellation = 1, WalkinRevisionAllowed = 1, Mode = "A", Modifiedby = "admin"
-            };
-        }
-
-        /// <summary>An offer (lot 50) with a retail and a NIB category, made through the IPO master jobs</summary>
+        /// <summary>An offer (lot 50) with a retail and a NIB category (IPOData.NewCategory) whose price modification rule is the one given</summary>
         private static void NewOffer(string strCode, int nPriceModify = 1)
         {
-            IPO objIPO = IPOData.NewIPO(strCode);
-            objIPO.ApplnNoDetails = "R,1000,1999#N,2000,2999";
-            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+            IPOData.AddOffer(strCode, "R,1000,1999#N,2000,2999", 1);
             foreach (int nCategory in new[] { 1, 2 })
-                Assert.True(NewCategory(strCode, nCategory, nPriceModify).AddUpdateFPO(strCode).ResponseStatus);
+            {
+                FPOCategory objCategory = IPOData.NewCategory(strCode, nCategory);
+                objCategory.BidPriceModification = nPriceModify;
+                Assert.True(objCategory.AddUpdateFPO(strCode).ResponseStatus);
+            }
         }
 
         /// <summary>A registered client with a demat account and an IPO (product 7) balance in paise; no job of this layer registers clients</summary>
         private static void NewClient(string strClientId, long nPaise, bool bOdin = false)
         {
-            Db.Execute("INSERT INTO tblWAClientMaster (sLoginUserId, sLoginGroupId, sFName, sLName, sPAN, sNSECode, sBSECode, sClientTypeCode, nProductAllowed, bODINUser)"
-                + $" VALUES ('{strClientId}', '{GROUP}', 'First', '{strClientId}', 'PAN{strClientId}', 'N{strClientId}', 'B{strClientId}', 'IND', 4, {(bOdin ? 1 : 0)});"
-                + $"INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300100', '1{strClientId}', 1, 'NSDL DP One' FROM tblWAClientMaster WHERE sLoginUserId = '{strClientId}'");
-            Deposit(strClientId, 7, nPaise);
-        }
-
-        private static void Deposit(string strClientId, int nProduct, long nPaise)
-        {
-            if (nPaise != 0)
-                Db.Execute($"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strClientId}', '{GROUP}', {nProduct}, {nPaise}, 'DEP')");
+            Db.AddClient(strClientId, GROUP, "First", "PAN" + strClientId, "IN300100", "1" + strClientId, nPaise, $"sNSECode='N{strClientId}'",
+                $"sBSECode='B{strClientId}'", "bODINUser=" + (bOdin ? 1 : 0));
         }
 
         private static double Balance(string strClientId, int nProduct = 7)
@@ -60,79 +41,22 @@ namespace LORVETRO.IPOBL.Tests
             return new clsFundAllocation().ProductBalance(Db.Connection, strClientId, nProduct, GROUP);
         }
 
-        private static object Scalar(string strSql)
-        {
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-            {
-                conn.Open();
-                return new MySqlCommand(strSql, conn).ExecuteScalar();
-            }
-        }
-
         /// <summary>A new online bid of one line (price in paise), as the bid screen fills it</summary>
         private static Transaction NewBid(string strCode, string strClientId, long nQuantity, double dblPrice, int nCategory = 1)
         {
-            Transaction objBid = new Transaction(Db.Connection);
-            Assert.True(objBid.User.GetRegisteredClientDetails(strClientId, GROUP, Db.Connection, Db.Connection).ResponseStatus);
-            objBid.User.IPOCategoryCode = nCategory;
-            objBid.User.DPId = objBid.User.BeneficiaryDetails.Rows[0]["sDPId"].ToString();
-            objBid.User.BeneficiaryId = objBid.User.BeneficiaryDetails.Rows[0]["sClientBeneficiaryId"].ToString();
-            objBid.IPOCode = strCode;
-            objBid.BidMode = (int)IPOEnums.BidAction.Add;
-            objBid.BidType = 1;
-            objBid.PaymentMode = (int)IPOEnums.IPOPaymentMode.Online;
-            objBid.Exchange = 1;
-            objBid.BidEnteredByClientId = strClientId;
-            objBid.BidEnteredByGroupId = GROUP;
-            SetLine(objBid, nQuantity, dblPrice);
-            return objBid;
-        }
-
-        private static void SetLine(Transaction objBid, long nQuantity, double dblPrice)
-        {
-            objBid.Quantity1 = nQuantity;
-            objBid.Price1 = dblPrice;
-            objBid.BidIdCutOffFlag1 = "N";
-            objBid.TotalBids = 1;
-            objBid.BestBid = 1;
-            double dblAmount = nQuantity * dblPrice;
-            objBid.BestBidAmount = dblAmount;
-            objBid.MarginAmount = dblAmount;
-            objBid.PayableAmount = dblAmount;
-            objBid.BidAmount = dblAmount;
+            return IPOData.NewBid(strCode, strClientId, GROUP, nQuantity, dblPrice, nCategory);
         }
 
         /// <summary>Places the bid and gives its application and transaction numbers</summary>
         private static string[] Place(Transaction objBid)
         {
-            GenericResponse objPlaced = objBid.SaveTransaction(false, false, "1");
-            Assert.True(objPlaced.ResponseStatus, string.Join(";", objPlaced.Messages));
-            string[] arrNos = System.Text.RegularExpressions.Regex.Match(objPlaced.Messages[0], @"\d+\|\d+").Value.Split('|');
-            objBid.ApplicationNo = Convert.ToInt64(arrNos[0]);
-            objBid.TransactionNo = arrNos[1];
-            return arrNos;
+            IPOData.Place(objBid);
+            return new[] { objBid.ApplicationNo.ToString(), objBid.TransactionNo };
         }
 
         private static DataRow Bid(string strCode, long lApplicationNo)
         {
-            using (MySqlConnection conn = new MySqlConnection(Db.Connection))
-            {
-                DataTable dt = new DataTable();
-                new MySqlDataAdapter($"SELECT * FROM tblIPOTransaction WHERE sIPOCode = '{strCode}' AND nApplicationNo = {lApplicationNo}", conn).Fill(dt);
-                return dt.Rows[0];
-            }
-        }
-
-        /// <summary>Turns a placed bid into its modification, as the modification screen does after loading it</summary>
-        private static void ToModification(Transaction objBid, long nQuantity, double dblPrice)
-        {
-            objBid.PreviousPaymentMode = objBid.PaymentMode;
-            objBid.PreviousPGRefNo = Bid(objBid.IPOCode, objBid.ApplicationNo)["sPGRefNo"].ToString();
-            objBid.PreviousMarginAmt = objBid.MarginAmount;
-            objBid.BidStatus = "P";
-            objBid.Revision = "N";
-            objBid.BidMode = (int)IPOEnums.BidAction.Update;
-            SetLine(objBid, nQuantity, dblPrice);
+            return Db.Query($"SELECT * FROM tblIPOTransaction WHERE sIPOCode = '{strCode}' AND nApplicationNo = {lApplicationNo}").Rows[0];
         }
         #endregion
 
@@ -161,7 +85,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("NTXC2", drSecond["sUCCCode"]);
             Assert.Equal(1380000L, Convert.ToInt64(drSecond["nBidAmount"]));
 
-            ToModification(objFirst, 200, 9400);
+            IPOData.ToModification(objFirst, 200, 9400);
             GenericResponse objModified = objFirst.SaveTransaction(false, false, "1");
             Assert.True(objModified.ResponseStatus, string.Join(";", objModified.Messages));
             Assert.Equal(arrFirst[1] + "|1000|1", objModified.ResponseString);
@@ -181,11 +105,11 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(1050000, Balance("TXC3"));
             string strWAUserId = objBid.User.WAUserId;
 
-            FPOCategory objCategory = NewCategory("TXPRICE", 1);
+            FPOCategory objCategory = IPOData.NewCategory("TXPRICE", 1);
             objCategory.Mode = "E";
             objCategory.CapPrice = 98;
             Assert.True(objCategory.AddUpdateFPO("TXPRICE").ResponseStatus);
-            SetLine(objBid, 100, 9800);
+            IPOData.SetLine(objBid, 100, 9800);
             GenericResponse objRepriced = objBid.SavePendingOrders(strWAUserId, Bid("TXPRICE", 1000)["sPGRefNo"].ToString(), "TXPRICE");
             Assert.True(objRepriced.ResponseStatus, string.Join(";", objRepriced.Messages));
             Assert.Equal(1020000, Balance("TXC3"));
@@ -263,7 +187,7 @@ namespace LORVETRO.IPOBL.Tests
             string strRef = objFund.UniqueRefrenceNo(Db.Connection);
             Assert.True(objBid.PGFundTransfer(strRef, objUser, "TXFUND").ResponseStatus);
             Assert.Equal(1050000, Balance("TXC7"));
-            Assert.Equal("IPO - TXFUND Industries - Order Placed", Scalar($"SELECT sDescription FROM tblPGTransaction WHERE sTxnRefNo = '{strRef}'"));
+            Assert.Equal("IPO - TXFUND Industries - Order Placed", Db.Scalar($"SELECT sDescription FROM tblPGTransaction WHERE sTxnRefNo = '{strRef}'"));
             Transaction.PGDeleteTransactions(strRef, objUser, "admin", "TXFUND", "Cancelled");
             Transaction.PGDeleteTransactions(strRef, objUser, "admin", "TXFUND", "Cancelled");
             Assert.Equal(2000000, Balance("TXC7"));
@@ -276,7 +200,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(4, Convert.ToInt32(Bid("TXFUND", 1000)["nBidStatus"]));
 
             NewClient("TXC8", 300000, true);
-            Deposit("TXC8", 1, 2000000);
+            Db.Deposit("TXC8", GROUP, 1, 2000000);
             Db.Execute($"INSERT INTO tblPGPrioritySettings VALUES ('TXC8', '{GROUP}', 7, 1, 'Y'), ('TXC8', '{GROUP}', 1, 2, 'Y')");
             Transaction objOdin = NewBid("TXFUND", "TXC8", 100, 9000);
             User objOdinUser = new User("TXC8", GROUP);
@@ -363,7 +287,7 @@ namespace LORVETRO.IPOBL.Tests
                 Assert.Equal("Error occured while placing new bid. Please try after sometime", objRefused.Messages[0]);
                 Assert.Equal(5000000, Balance("TXC12"));
             }
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXLIMIT'")));
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXLIMIT'")));
         }
 
         [Fact]
@@ -387,7 +311,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.False(objRefused.ResponseStatus);
             Assert.Equal("Insufficient funds.", objRefused.Messages[0]);
             Assert.Equal(900000, Balance("TXC14"));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXSHORT'")));
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXSHORT'")));
         }
 
         [Fact]
@@ -397,7 +321,7 @@ namespace LORVETRO.IPOBL.Tests
             NewClient("TXC15", 5000000);
             Transaction objBid = NewBid("TXMOD", "TXC15", 100, 9500);
             Place(objBid);
-            ToModification(objBid, 100, 9400);
+            IPOData.ToModification(objBid, 100, 9400);
             GenericResponse objRefused = objBid.SaveTransaction(false, false, "1");
             Assert.False(objRefused.ResponseStatus);
             Assert.Equal("Price modification is not allowed for the category", objRefused.Messages[0]);
@@ -408,14 +332,14 @@ namespace LORVETRO.IPOBL.Tests
             objClosed.Mode = "E";
             objClosed.Status = "C";
             Assert.True(objClosed.AddUpdateIPO("").ResponseStatus);
-            ToModification(objBid, 150, 9500);
+            IPOData.ToModification(objBid, 150, 9500);
             objRefused = objBid.SaveTransaction(false, false, "1");
             Assert.False(objRefused.ResponseStatus);
             Assert.Equal("Bid Modification allowed only for active bid", objRefused.Messages[0]);
 
             Transaction.CancelTransaction(true, objBid.TransactionNo, Db.Connection, "admin", "");
             Assert.Equal(5000000, Balance("TXC15"));
-            ToModification(objBid, 150, 9500);
+            IPOData.ToModification(objBid, 150, 9500);
             objBid.PreviousMarginAmt = 0;
             objRefused = objBid.SaveTransaction(false, false, "1");
             Assert.Equal("Bid Modification not allowed for the transaction", objRefused.Messages[0]);

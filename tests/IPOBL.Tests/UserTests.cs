@@ -13,18 +13,13 @@ namespace LORVETRO.IPOBL.Tests
                 + $" VALUES ('{strUserId}', 'GRP1', 'Asha', 'Rao', '{strPAN}', '{strNSECode}', 'IND', 4, 1)");
         }
 
-        private static void Deposit(string strUserId, int nProduct, long nPaise)
-        {
-            Db.Execute($"INSERT INTO tblPGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTxnType) VALUES ('DEP', '{strUserId}', 'GRP1', {nProduct}, {nPaise}, 'DEP')");
-        }
-
         [Fact]
         public void RegisteredClientIsLoadedWithDPAccountsAndFundBalance()
         {
             AddClient("REG4", "ABCDE1234F", "N4");
             Db.Execute("INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300001', '10000001', 0, '' FROM tblWAClientMaster WHERE sLoginUserId = 'REG4';"
                 + "INSERT INTO tblWAClientDPDetails SELECT nWAUserId, 'IN300002', '10000002', 1, '' FROM tblWAClientMaster WHERE sLoginUserId = 'REG4'");
-            Deposit("REG4", 7, 1250050);
+            Db.Deposit("REG4", "GRP1", 7, 1250050);
             UserDetails objUser = new UserDetails(Db.Connection);
 
             GenericResponse objResponse = objUser.GetRegisteredClientDetails("REG4", "GRP1", Db.Connection, Db.Connection);
