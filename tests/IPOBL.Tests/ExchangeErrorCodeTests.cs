@@ -7,8 +7,9 @@ namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
     /// The exchange error-code master (J45) and the master uploads of ImportExport (J44). ImportExport keeps its error table
-    /// in a static field, so all its uploads run in this one class.
+    /// in a static field, so the classes that upload through it (this and OrderTests) share one collection and never run at once.
     /// </summary>
+    [Collection("ImportExport uploads")]
     public class ExchangeErrorCodeTests
     {
         private static string[] Codes(string strExchangeId, string strErrorCode)

@@ -87,6 +87,7 @@ namespace LORVETRO.IPOBL.Tests
         }
     }
 
+    [Collection("Exchange gateway")]
     public class GatewayTests
     {
         [Fact]

@@ -92,6 +92,7 @@ namespace LORVETRO.IPOBL.Tests
         }
     }
 
+    [Collection("Exchange gateway")]
     public class RestAPITests
     {
         #region "J60 validations"
