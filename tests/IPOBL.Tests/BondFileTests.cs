@@ -51,11 +51,7 @@ namespace LORVETRO.IPOBL.Tests
             Dictionary<string, int> dictSeries = BondFileData.AddListedBond("BD12X", 71200001);
             long nWithCheque = BondFileData.AddBid("BD12X", "BD12CX1", "BDXPA1212X", dictSeries["S1"], 2, dictSeries["S2"], 3);
             long nWithout = BondFileData.AddBid("BD12X", "BD12CX2", "BDXPA2212X", dictSeries["S1"], 1);
-            DataTable dtBids = new DataTable();
-            dtBids.Columns.Add("sBondCode");
-            dtBids.Columns.Add("nApplicationNo");
-            dtBids.Columns.Add("sChequeNo");
-            dtBids.Rows.Add("BD12X", nWithCheque, "");
+            DataTable dtBids = Db.File(new[] { "sBondCode", "nApplicationNo", "sChequeNo" }, ',', "BD12X," + nWithCheque + ",");
             Assert.True(new BondPGChequeUpdation(Db.Connection).UpdatePGChequeDetails(BondPGChequeUpdation.CreateElementXML("PGCheque", dtBids), "ICIC", "500101",
                 "500110", "400229002", new DateTime(2026, 12, 10), "0001234", "Fort").ResponseStatus);
 

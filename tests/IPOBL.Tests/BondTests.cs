@@ -381,12 +381,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "12000001", "12000002" }, LookupData.Column(objUpdation.GetPGChequeList().ResponseDataset.Tables[0], "nApplicationNo"));
             Assert.Single(new BondPGChequeUpdation(Db.Connection) { BondCode = "BD11P", IsClient = true, ClientId = "BD11CP2", GroupId = "BDG" }.GetPGChequeList().ResponseDataset.Tables[0].Rows);
 
-            DataTable dtBids = new DataTable();
-            dtBids.Columns.Add("sBondCode");
-            dtBids.Columns.Add("nApplicationNo");
-            dtBids.Columns.Add("sChequeNo");
-            dtBids.Rows.Add("BD11P", 12000001, "");
-            dtBids.Rows.Add("BD11P", 12000002, "");
+            DataTable dtBids = Db.File(new[] { "sBondCode", "nApplicationNo", "sChequeNo" }, ',', "BD11P,12000001,", "BD11P,12000002,");
             GenericResponse objResponse = objUpdation.UpdatePGChequeDetails(BondPGChequeUpdation.CreateElementXML("PGCheque", dtBids), "ICIC", "500101", "500110",
                 "400229002", new DateTime(2026, 12, 10), "0001234", "Nariman Point");
             Assert.True(objResponse.ResponseStatus);

@@ -30,13 +30,7 @@ namespace LORVETRO.IPOBL.Tests
         /// <summary>The exchange codes of a client type, one row an exchange: "exchange id,IPO code,bond code"</summary>
         public static DataTable Codes(params string[] arrRows)
         {
-            DataTable dtCodes = new DataTable();
-            dtCodes.Columns.Add("nExchangeID");
-            dtCodes.Columns.Add("sIPOExchCode");
-            dtCodes.Columns.Add("sBondExchCode");
-            foreach (string strRow in arrRows)
-                dtCodes.Rows.Add(strRow.Split(','));
-            return dtCodes;
+            return Db.File(new[] { "nExchangeID", "sIPOExchCode", "sBondExchCode" }, ',', arrRows);
         }
 
         /// <summary>A bond category's client-type map: "client type,NSE code,BSE code" a row</summary>

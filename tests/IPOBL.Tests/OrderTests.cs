@@ -334,10 +334,7 @@ namespace LORVETRO.IPOBL.Tests
             OrderData.NewClient("O8C2", "OBKCB1002K", 5000000);
             OrderData.PlaceBid("EX8C", "O8C1", 2, 95);
             OrderData.PlaceBid("EX8C", "O8C2", 1, 90);
-            DataTable dtApplication = new DataTable();
-            foreach (string strColumn in new[] { "sIPOCode", "nApplicationNo", "sChequeNo" })
-                dtApplication.Columns.Add(strColumn);
-            dtApplication.Rows.Add("EX8C", "1000", "");
+            DataTable dtApplication = Db.File(new[] { "sIPOCode", "nApplicationNo", "sChequeNo" }, ',', "EX8C,1000,");
             Assert.True(new PGChequeUpdation(Db.Connection).UpdatePGChequeDetails(PGChequeUpdation.CreateElementXML("PGCheque", dtApplication), "HDFC BANK",
                 "500101", "500199", "400240002", new DateTime(2025, 3, 15), "5010001", "Fort").ResponseStatus);
             IPOTransaction objTransaction = new IPOTransaction();
