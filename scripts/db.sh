@@ -22,6 +22,8 @@ if ! mariadb-admin --socket="$SOCK" ping >/dev/null 2>&1; then
 fi
 mariadb --socket="$SOCK" <<SQL
 DELETE FROM mysql.global_priv WHERE User = '';
+-- SQL Server's default isolation: no gap locks, so bids placed at the same time don't deadlock
+SET GLOBAL TRANSACTION ISOLATION LEVEL READ COMMITTED;
 FLUSH PRIVILEGES;
 DROP DATABASE IF EXISTS $DB;
 CREATE DATABASE $DB CHARACTER SET utf8mb4;
