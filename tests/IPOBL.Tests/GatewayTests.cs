@@ -169,6 +169,20 @@ namespace LORVETRO.IPOBL.Tests
             int nBadUPI = GatewayData.ParkUPIBid("GW13P", "GW13C3", "gw13c3-no-handle");
             long lRangeNo = Convert.ToInt64(GatewayData.Bid(nFirst)["nApplicationNo"]);
 
+            // While the gateway is logged out of the exchanges, the bids stay parked
+            ExchangeGateway.Gateway.SetConnected("NSE", false);
+            ExchangeGateway.Gateway.SetConnected("BSE", false);
+            try
+            {
+                IPOManager.SendParkedBidToExchange();
+            }
+            finally
+            {
+                ExchangeGateway.Gateway.SetConnected("NSE", true);
+                ExchangeGateway.Gateway.SetConnected("BSE", true);
+            }
+            Assert.Equal(3L, Db.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'GW13P' AND bParkedOrder = 1"));
+
             IPOManager.SendParkedBidToExchange();
 
             foreach (int nTransactionNo in new[] { nFirst, nSecond })
