@@ -40,6 +40,20 @@ namespace LORVETRO.IPOBL.Tests
             return new ImportExportTransaction(Db.Connection).GetIPOExportDetailsForView(1, strCode, "P", "", "", "admin", "", 0, nExchange, "").ResponseDataset.Tables[0];
         }
 
+        /// <summary>Moves an offer's dates (days from today) through the IPO master's edit, as the master screen does</summary>
+        private static void MoveDates(string strCode, int nFirstDay, int nLastDay)
+        {
+            IPO objIPO = IPOData.NewIPO(strCode, nFirstDay, nLastDay);
+            objIPO.ApplnNoDetails = "R,1000,1999";
+            objIPO.Mode = "E";
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+        }
+
+        private static string[] Codes(GenericResponse objOffers)
+        {
+            return objOffers.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sIPOCode"].ToString()).ToArray();
+        }
+
         /// <summary>An allotment file: comma-separated fields, as many columns as its longest row</summary>
         private static DataTable AllotmentFile(params string[] arrRows)
         {
@@ -225,6 +239,58 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drSecond = objAllocate.GetTransactionForAllocation("EX43", "admin", "", GROUP, 1, "EX43C2", GROUP).ResponseDataset.Tables[0].Rows[0];
             Assert.Equal(new object[] { 40L, 9500L, 570000L }, new[] { drSecond["nAllotedQty"], drSecond["nAllotedPrice"], drSecond["nRefundAmount"] });
             Assert.Equal(5000000 - 380000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX43C2", 7, GROUP));
+        }
+
+        [Fact]
+        public void OFSFilesForBSEAndNSEAreWrittenWithTheClientsUCCAndRecorded()
+        {
+            IPOData.AddOffer("T1OFS", "R,1000,1999", 3, 1);
+            string[] arrBSE = Place("T1OFS", "T1OC1", 7101, 3, 100, 9500, "3");
+            Place("T1OFS", "T1OC2", 7102, 1, 50, 9400, "3");
+            ImportExportTransaction objExport = new ImportExportTransaction(Db.Connection);
+            bool bFailed = false;
+            int nCount = 0, nFailed = 0;
+
+            DataTable dtBSE = objExport.GetIPOExportDetailsForView(3, "T1OFS", "P", "", "", "admin", "", 0, 3, "").ResponseDataset.Tables[0];
+            Assert.True(objExport.ExportOFSBSEFile(dtBSE, "P", Db.TempFile("T1OFS_BSE.txt"), "T1OFS_BSE.txt", "admin", GROUP, "N",
+                Db.TempFile("T1OFS_BSE_failed.txt"), ref bFailed, ref nCount, ref nFailed).ResponseStatus);
+            DataTable dtNSE = objExport.GetIPOExportDetailsForView(3, "T1OFS", "P", "", "", "admin", "", 0, 1, "").ResponseDataset.Tables[0];
+            Assert.True(objExport.ExportOFSNSEFile(dtNSE, "P", Db.TempFile("T1OFS_NSE.txt"), "T1OFS_NSE.txt", "admin", GROUP, "N",
+                Db.TempFile("T1OFS_NSE_failed.txt"), ref bFailed, ref nCount, ref nFailed).ResponseStatus);
+
+            Assert.Equal(new[] { $"T1OFS|IND|{arrBSE[0]}|UT1OC1||100|95.00|2|0|N" }, File.ReadAllLines(Db.TempFile("T1OFS_BSE.txt")));
+            Assert.Equal(new[] { "01,01,T1OFS,EQ,50,94.00,CLI,UT1OC2,,01" }, File.ReadAllLines(Db.TempFile("T1OFS_NSE.txt")));
+            // the OFS exports have no check that refuses a bid: the failed files stay empty
+            Assert.Equal(new object[] { false, 2, 0 }, new object[] { bFailed, nCount, nFailed });
+            Assert.Empty(File.ReadAllLines(Db.TempFile("T1OFS_BSE_failed.txt")).Concat(File.ReadAllLines(Db.TempFile("T1OFS_NSE_failed.txt"))));
+            Assert.Equal(new[] { "T1OFS_BSE.txt:3", "T1OFS_NSE.txt:1" }, Db.Query("SELECT sExportFileName, nExchangeID FROM tblIPOExportInfo"
+                + " WHERE sExportFileName LIKE 'T1OFS%' ORDER BY sExportFileName").Rows.Cast<DataRow>().Select(dr => dr[0] + ":" + dr[1]));
+            Assert.Empty(objExport.GetIPOExportDetailsForView(3, "T1OFS", "P", "", "", "admin", "", 0, 0, "").ResponseDataset.Tables[0].Rows);
+        }
+
+        [Fact]
+        public void PostIssueModificationsOfARecentlyClosedOfferAreListedForExport()
+        {
+            IPOData.AddOffer("T1PI", "R,1000,1999", 1, 1);
+            IPOData.AddOffer("T1PX", "R,1000,1999", 1, 1);
+            string[] arrKept = Place("T1PI", "T1PC1", 7201, 1, 50, 9500);
+            string[] arrModified = Place("T1PI", "T1PC2", 7202, 1, 100, 9400);
+            // no job of this layer marks a post-issue modification: the bid gets the exchange-side status the modification would leave
+            Db.Execute($"UPDATE tblIPOTransaction SET sBidStatus = 'PIMR' WHERE nTransactionNo = {arrModified[1]}");
+            ImportExportTransaction objExport = new ImportExportTransaction(Db.Connection);
+            Assert.Empty(objExport.GetIPOPIExportDetailsForView("T1PI", "PIMR", "", "", "admin", "", 0, 1, "").ResponseDataset.Tables[0].Rows);
+            MoveDates("T1PI", -5, -1);
+            MoveDates("T1PX", -10, -5);
+
+            Assert.Contains("T1PI", Codes(objExport.BindPostIssueIPO()));
+            Assert.DoesNotContain("T1PX", Codes(objExport.BindPostIssueIPO()));
+            Assert.Contains("T1PX", Codes(objExport.BindCurrPastIPO()));
+            Assert.Contains("T1PI", Codes(objExport.BindCurrPastIPOFPO()));
+            DataTable dtPI = objExport.GetIPOPIExportDetailsForView("T1PI", "", "", "", "admin", "", 0, 1, "").ResponseDataset.Tables[0];
+            Assert.Equal(arrModified[0] + ":PIMR:100", string.Join("|", dtPI.Rows.Cast<DataRow>().Select(dr => dr["nApplicationNo"] + ":" + dr["sBidStatus"] + ":" + dr["nQuantity"])));
+            DataTable dtPicked = objExport.GetPIIPOSelectedExport($"<Trans><nTransactionNo>{arrKept[1]}</nTransactionNo></Trans>"
+                + $"<Trans><nTransactionNo>{arrModified[1]}</nTransactionNo></Trans>", 1, "PIMR").ResponseDataset.Tables[0];
+            Assert.Equal(arrModified[0], dtPicked.Rows.Cast<DataRow>().Single()["nApplicationNo"].ToString());
         }
     }
 }
