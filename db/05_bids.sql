@@ -480,9 +480,13 @@ BEGIN
     ELSEIF IFNULL(p_sDPId, '') = '' OR IFNULL(p_sBeneficiaryId, '') = '' THEN
         SELECT -2 AS nSuccess;
     ELSE
-        UPDATE tblIPOTransaction t SET t.sDPId = p_sDPId, t.sBeneficiaryId = p_sBeneficiaryId, t.sDPType = IF(p_sDPId LIKE 'IN%', 'NSDL', 'CDSL'),
+        -- after the offer has closed the bid goes to the exchange again as a post-issue modification (PIMR), live again if the
+        -- exchange had rejected it (the caller funds a post-issue rejected bid again)
+        UPDATE tblIPOTransaction t JOIN tblIPOMaster m ON m.sIPOCode = t.sIPOCode
+        SET t.sDPId = p_sDPId, t.sBeneficiaryId = p_sBeneficiaryId, t.sDPType = IF(p_sDPId LIKE 'IN%', 'NSDL', 'CDSL'),
             t.sDPName = IFNULL((SELECT MAX(d.sDPName) FROM tblWAClientDPDetails d WHERE d.nWAUserId = t.nWAUserId AND d.sDPId = p_sDPId), ''),
-            t.dtModifiedDate = NOW()
+            t.nBidStatus = IF(m.dtLastDate < NOW() AND t.nBidStatus = 4, 1, t.nBidStatus),
+            t.sBidStatus = IF(m.dtLastDate < NOW(), 'PIMR', t.sBidStatus), t.dtModifiedDate = NOW()
         WHERE t.nTransactionNo = v_nTransactionNo;
         INSERT INTO tblIPOTransactionLog (nTransactionNo, nRevisionNo, sAction, nBidStatus, nAmountToPay, sPGRefNo)
         SELECT nTransactionNo, nRevisionNo, 'DP', nBidStatus, nBidAmount, sPGRefNo FROM tblIPOTransaction WHERE nTransactionNo = v_nTransactionNo;

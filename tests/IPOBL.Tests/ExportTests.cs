@@ -41,14 +41,6 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         /// <summary>Moves an offer's dates (days from today) through the IPO master's edit, as the master screen does</summary>
-        private static void MoveDates(string strCode, int nFirstDay, int nLastDay)
-        {
-            IPO objIPO = IPOData.NewIPO(strCode, nFirstDay, nLastDay);
-            objIPO.ApplnNoDetails = "R,1000,1999";
-            objIPO.Mode = "E";
-            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
-        }
-
         private static string[] Codes(GenericResponse objOffers)
         {
             return objOffers.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sIPOCode"].ToString()).ToArray();
@@ -275,12 +267,11 @@ namespace LORVETRO.IPOBL.Tests
             IPOData.AddOffer("T1PX", "R,1000,1999", 1, 1);
             string[] arrKept = Place("T1PI", "T1PC1", 7201, 1, 50, 9500);
             string[] arrModified = Place("T1PI", "T1PC2", 7202, 1, 100, 9400);
-            // no job of this layer marks a post-issue modification: the bid gets the exchange-side status the modification would leave
-            Db.Execute($"UPDATE tblIPOTransaction SET sBidStatus = 'PIMR' WHERE nTransactionNo = {arrModified[1]}");
             ImportExportTransaction objExport = new ImportExportTransaction(Db.Connection);
-            Assert.Empty(objExport.GetIPOPIExportDetailsForView("T1PI", "PIMR", "", "", "admin", "", 0, 1, "").ResponseDataset.Tables[0].Rows);
-            MoveDates("T1PI", -5, -1);
-            MoveDates("T1PX", -10, -5);
+            IPOData.MoveDates("T1PI", -5, -1);
+            IPOData.MoveDates("T1PX", -10, -5);
+            // after the issue the second client changes its demat account: a post-issue modification
+            Assert.True(IPOData.ModifyDP("T1PI", arrModified[0], "T1PC2", GROUP, "IN301010", "10109999").ResponseStatus);
 
             Assert.Contains("T1PI", Codes(objExport.BindPostIssueIPO()));
             Assert.DoesNotContain("T1PX", Codes(objExport.BindPostIssueIPO()));

@@ -53,6 +53,24 @@ namespace LORVETRO.IPOBL.Tests
                 Assert.True(NewCategory(strCode, nCategory).AddUpdateFPO(strCode).ResponseStatus);
         }
 
+        /// <summary>Moves the offer's bid window (days from today) through the IPO master's edit, e.g. into the past to close it</summary>
+        public static void MoveDates(string strCode, int nFirstDay, int nLastDay)
+        {
+            IPO objIPO = NewIPO(strCode, nFirstDay, nLastDay);
+            objIPO.ApplnNoDetails = "R,1000,1999";
+            objIPO.Mode = "E";
+            Assert.True(objIPO.AddUpdateIPO("").ResponseStatus);
+        }
+
+        /// <summary>The client changes the demat account of a bid (J32), as the DP modification screen does</summary>
+        public static GenericResponse ModifyDP(string strCode, string strApplicationNo, string strClientId, string strGroupId, string strDPId, string strBeneficiaryId)
+        {
+            Transaction objBid = new Transaction(Db.Connection) { IPOCode = strCode, ApplicationNo = Convert.ToInt64(strApplicationNo) };
+            objBid.User.DPId = strDPId;
+            objBid.User.BeneficiaryId = strBeneficiaryId;
+            return objBid.SaveDPModification(strCode, strApplicationNo, 0, "P", strClientId, strGroupId, Db.Connection, 1);
+        }
+
         /// <summary>A new bid of one line (price in paise) of a registered client, as the bid screen fills it</summary>
         public static Transaction NewBid(string strCode, string strClientId, string strGroupId, long lQuantity, double dblPrice, int nCategory = 1,
             int nPaymentMode = (int)IPOEnums.IPOPaymentMode.Online, int nExchange = 1)

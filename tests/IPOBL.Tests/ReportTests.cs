@@ -248,8 +248,9 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drFund = objReports.GetBidwiseClientFund(0, "RP72", 3, "RP72C3", GROUP, 0, "admin", "", 0).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "4750.0000", "45250.0000" }, new object[] { drFund["nBlockedAmount"].ToString(), drFund["nIPOBalance"].ToString() });
 
-            // no job of this layer marks a post-issue modification: the bid gets the exchange-side status the modification would leave
-            Db.Execute($"UPDATE tblIPOTransaction SET sBidStatus = 'PIMR' WHERE sIPOCode = 'RP72' AND nApplicationNo = {strSecond}");
+            // after the issue the second client changes its demat account: a post-issue modification
+            IPOData.MoveDates("RP72", -5, -1);
+            Assert.True(IPOData.ModifyDP("RP72", strSecond, "RP72C2", GROUP, "IN301010", "10109999").ResponseStatus);
             Assert.Equal(strSecond, objReports.GetPIModificationReport("RP72", 0, "admin", "", "").ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single()["nApplicationNo"].ToString());
             DataRow drPI = objReports.GetPIModificationReport("RP72", 0, "admin", "", "COUNT").ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal("NSE:1", drPI["sExchangeName"] + ":" + drPI["nBidCount"]);
