@@ -746,7 +746,7 @@ CREATE OR REPLACE PROCEDURE stp_GetConfirmedOrders(IN p_sBondCode VARCHAR(15), I
         IFNULL(t.sChequeAccountNo, '') AS AccountNumber, '' AS IFSC, ts.sBuyBackFacility AS SeriesWiseBuyBack, s.sSeriesName, s.nFaceValue AS IssuePriceforSeries,
         ts.nNoOfBonds AS NoofSerieswisebondsApplied, CAST(ts.nTotalAmount / 100 AS DECIMAL(20,2)) AS AmountPayableSeries,
         (SELECT SUM(x.nNoOfBonds) FROM tblBondTransactionSeries x WHERE x.nTransactionNo = t.nTransactionNo) AS TotalBonds,
-        CAST(t.nAmountToPay / 100 AS DECIMAL(20,2)) AS TotalAmountPayable, '' AS TotalPayableAmountinWords, IF(t.nPaymentMode = 2, 'CHEQUE', 'ONLINE') AS ChequeASBA,
+        CAST(t.nAmountToPay / 100 AS DECIMAL(20,2)) AS TotalAmountPayable, fnIPOAmountInWords(t.nAmountToPay) AS TotalPayableAmountinWords, IF(t.nPaymentMode = 2, 'CHEQUE', 'ONLINE') AS ChequeASBA,
         IFNULL(t.sChequeAccountNo, '') AS BankAccno, '' AS ASBAHoldersName, '' AS ASBABankName, '' AS ASBABranchName,
         IFNULL(t.sChequeNo, '') AS ChequeorDraftNo, IFNULL(DATE_FORMAT(t.dtChequeDate, '%d/%m/%Y'), '') AS ChequeDated,
         TRIM(CONCAT_WS(' - ', t.sChequeBankBranch, t.sChequeBankBranch1)) AS ChequeBankBranch, DATE_FORMAT(t.dtBidDate, '%d/%m/%Y') AS Date,

@@ -349,7 +349,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "BRK11", "", "11900001", "Meena Iyer" }, arrFields.Take(4));
             Assert.Equal("9820012345", arrFields[8]);
             Assert.Equal(new[] { "N", "1000.00", "200", "200000.00", "600", "600000.00" }, arrFields.Skip(26).Take(6));
-            Assert.Equal(new[] { "ONLINE", "N" }, new[] { arrFields[33], arrFields[42] });
+            Assert.Equal(new[] { "Six Lakh", "ONLINE", "N" }, new[] { arrFields[32], arrFields[33], arrFields[42] });
 
             string strAllotFile = Db.TempFile("BD11E_book.csv");
             BondsTransaction.ExportCSVFile(BondData.OrderBook("BD11E"), strAllotFile);
