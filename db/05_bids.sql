@@ -668,8 +668,8 @@ CREATE OR REPLACE PROCEDURE stp_FundAllocConfigGetAllowedProductsAllocation(IN p
 
 -- The name of an offer (p_nType 2: of a bond)
 CREATE OR REPLACE PROCEDURE stp_GetIPOName(IN p_sCode VARCHAR(15), IN p_nType INT)
-    SELECT IF(IFNULL(p_nType, 1) = 2, (SELECT sBondName FROM tblBondMaster WHERE sBondCode = p_sCode),
-              (SELECT sIPOName FROM tblIPOMaster WHERE sIPOCode = p_sCode)) AS sIPOName //
+    SELECT sBondName AS sIPOName FROM tblBondMaster WHERE IFNULL(p_nType, 1) = 2 AND sBondCode = p_sCode
+    UNION ALL SELECT sIPOName FROM tblIPOMaster WHERE IFNULL(p_nType, 1) <> 2 AND sIPOCode = p_sCode //
 
 -- The active client types
 CREATE OR REPLACE PROCEDURE stp_IPOGetClientTypeCode()

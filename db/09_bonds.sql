@@ -6,21 +6,20 @@
 -- (the element names are free; the fields are named below).
 
 -- The bond master. 04_lookups.sql made it with the code and name that the client types read; the rest is added here.
--- sStatus 'A' active, 'I' inactive; sClientTypeList the client types (codes comma-separated) that may bid. The added columns
--- are INVISIBLE (named in every select) because ClientTypeTests and TransactionTests insert bonds as (code, name) by position
+-- sStatus 'A' active, 'I' inactive; sClientTypeList the client types (codes comma-separated) that may bid.
 ALTER TABLE tblBondMaster
-    ADD COLUMN IF NOT EXISTS sStatus           VARCHAR(5)    NOT NULL DEFAULT 'A' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS nRegistrarID      INT           NOT NULL DEFAULT 0 INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sLeadManager      VARCHAR(500)  NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sRating           VARCHAR(20)   NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sRatingAgency     VARCHAR(100)  NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sInvesmentDetails VARCHAR(2000) NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sOtherDetails     VARCHAR(2000) NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sProspectusLink   VARCHAR(500)  NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sClientTypeList   VARCHAR(500)  NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS bGoldBond         TINYINT(1)    NULL INVISIBLE,
-    ADD COLUMN IF NOT EXISTS sModifiedBy       VARCHAR(50)   NOT NULL DEFAULT '' INVISIBLE,
-    ADD COLUMN IF NOT EXISTS dtModifiedDate    DATETIME      NOT NULL DEFAULT CURRENT_TIMESTAMP INVISIBLE;
+    ADD COLUMN IF NOT EXISTS sStatus           VARCHAR(5)    NOT NULL DEFAULT 'A',
+    ADD COLUMN IF NOT EXISTS nRegistrarID      INT           NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS sLeadManager      VARCHAR(500)  NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sRating           VARCHAR(20)   NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sRatingAgency     VARCHAR(100)  NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sInvesmentDetails VARCHAR(2000) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sOtherDetails     VARCHAR(2000) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sProspectusLink   VARCHAR(500)  NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS sClientTypeList   VARCHAR(500)  NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS bGoldBond         TINYINT(1)    NULL,
+    ADD COLUMN IF NOT EXISTS sModifiedBy       VARCHAR(50)   NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS dtModifiedDate    DATETIME      NOT NULL DEFAULT CURRENT_TIMESTAMP;
 
 -- The series of a bond (tenure, interest, buy-back) with the series codes of the exchanges.
 -- SeriesDetails rows: sSeriesName, nFaceValue, nTenure (years), sInterestPayment, sBuyBackFacility (Y/N), sNSESeriesCode, sBSESeriesCode

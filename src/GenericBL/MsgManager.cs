@@ -26,7 +26,7 @@ namespace LORVETRO.GenericBL
             { "IPO19", "PAN is not available for the client." },
             { "IPO23", "Fund allocation failed." },
             { "IPO24", "Insufficient funds." },
-            { "IPO26", "Insufficient funds: auto allocation is not enabled." },
+            { "IPO26", "Insufficient funds in the IPO product; the shortfall can be allocated from your other products." },
             { "IPO29", "Offer category could not be saved." },
             { "IPO30", "Bid prices of pending orders are updated." },
             { "IPO33", "UCC details not found for the client." },

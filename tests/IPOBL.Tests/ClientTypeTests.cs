@@ -19,7 +19,7 @@ namespace LORVETRO.IPOBL.Tests
 
         public static void AddClientType(string strCode, string strName) { Db.Execute("INSERT INTO tblIPOClientTypeMaster VALUES ('" + strCode + "', '" + strName + "', '1')"); }
 
-        public static void AddBond(string strCode) { Db.Execute("INSERT INTO tblBondMaster VALUES ('" + strCode + "', '" + strCode + " Gold Bond')"); }
+        public static void AddBond(string strCode) { Db.Execute("INSERT INTO tblBondMaster (sBondCode, sBondName) VALUES ('" + strCode + "', '" + strCode + " Gold Bond')"); }
 
         public static void AddBid(string strCode, long lApplicationNo, int nCategory, string strClientType, string strPGRefNo = "")
         {

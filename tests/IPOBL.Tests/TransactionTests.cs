@@ -240,13 +240,15 @@ namespace LORVETRO.IPOBL.Tests
             Db.Execute("INSERT INTO tblInstrClientType VALUES ('TXLOOK', 'IPO', 1, 'IND,HUF', 'IND')");
             Assert.Contains(Transaction.GetIPOClientType(Db.Connection).ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sClientTypeCode"].ToString() == "HUF");
             Assert.Contains(Transaction.GetIPOApplicationCategory(Db.Connection).ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sAppShortDesc"].ToString() == "QIB");
-            Db.Execute("INSERT INTO tblBondMaster VALUES ('TXBOND', 'TX Bond') ON DUPLICATE KEY UPDATE sBondName = sBondName;"
+            Db.Execute("INSERT INTO tblBondMaster (sBondCode, sBondName) VALUES ('TXBOND', 'TX Bond') ON DUPLICATE KEY UPDATE sBondName = sBondName;"
                 + "INSERT IGNORE INTO tblBondCategory (sBondCode, nAppCategoryCode, sAppCategoryName) VALUES ('TXBOND', 1, 'Retail')");
             Assert.Equal("Retail", Transaction.GetBondApplicationCategory(Db.Connection, "TXBOND").ResponseDataset.Tables[0].Rows[0]["sAppCategoryName"]);
             Assert.Contains(Transaction.GetClientDPId(Db.Connection, "NSDL").ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sDPId"].ToString() == "IN300100");
             Assert.DoesNotContain(Transaction.GetClientDPId(Db.Connection, "CDSL").ResponseDataset.Tables[0].Rows.Cast<DataRow>(), dr => dr["sDPId"].ToString() == "IN300100");
             Assert.Equal(new[] { "HUF", "IND" }, Transaction.GetClientTypeforIPO(Db.Connection, "TXLOOK").ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sClientTypeCode"].ToString()).OrderBy(s => s));
             Assert.Equal("TXLOOK Industries", Transaction.GetIPOName("TXLOOK", Db.Connection));
+            Assert.Null(Transaction.GetIPOName("NOSUCH", Db.Connection));
+            Assert.Null(BondsTransaction.GetBondName("NOSUCH", Db.Connection));
         }
 
         [Fact]
