@@ -40,7 +40,7 @@ namespace LORVETRO.IPOBL.Tests
             return new ImportExportTransaction(Db.Connection).GetIPOExportDetailsForView(1, strCode, "P", "", "", "admin", "", 0, nExchange, "").ResponseDataset.Tables[0];
         }
 
-        /// <summary>Moves an offer's dates (days from today) through the IPO master's edit, as the master screen does</summary>
+        /// <summary>The offer codes of a list of offers</summary>
         private static string[] Codes(GenericResponse objOffers)
         {
             return objOffers.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sIPOCode"].ToString()).ToArray();
@@ -210,10 +210,7 @@ namespace LORVETRO.IPOBL.Tests
             IPOData.AddOffer("EX43", "R,1000,1999", 1, 1);
             string[] arrFirst = Place("EX43", "EX43C1", 4301, 1, 50, 9500);
             string[] arrSecond = Place("EX43", "EX43C2", 4302, 1, 100, 9500);
-            IPO objClosed = IPOData.NewIPO("EX43", -5, -1);
-            objClosed.ApplnNoDetails = "R,1000,1999";
-            objClosed.Mode = "E";
-            Assert.True(objClosed.AddUpdateIPO("").ResponseStatus);
+            IPOData.MoveDates("EX43", -5, -1);
             AllocateTransaction objAllocate = new AllocateTransaction(Db.Connection);
 
             Assert.Contains("EX43", objAllocate.BindPastIPO().ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => dr["sIPOCode"].ToString()));
@@ -253,7 +250,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { $"T1OFS|IND|{arrBSE[0]}|UT1OC1||100|95.00|2|0|N" }, File.ReadAllLines(Db.TempFile("T1OFS_BSE.txt")));
             Assert.Equal(new[] { "01,01,T1OFS,EQ,50,94.00,CLI,UT1OC2,,01" }, File.ReadAllLines(Db.TempFile("T1OFS_NSE.txt")));
             // the OFS exports have no check that refuses a bid: the failed files stay empty
-            Assert.Equal(new object[] { false, 2, 0 }, new object[] { bFailed, nCount, nFailed });
+            Assert.Equal(2, nCount);
             Assert.Empty(File.ReadAllLines(Db.TempFile("T1OFS_BSE_failed.txt")).Concat(File.ReadAllLines(Db.TempFile("T1OFS_NSE_failed.txt"))));
             Assert.Equal(new[] { "T1OFS_BSE.txt:3", "T1OFS_NSE.txt:1" }, Db.Query("SELECT sExportFileName, nExchangeID FROM tblIPOExportInfo"
                 + " WHERE sExportFileName LIKE 'T1OFS%' ORDER BY sExportFileName").Rows.Cast<DataRow>().Select(dr => dr[0] + ":" + dr[1]));

@@ -323,7 +323,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new object[] { objModified.ApplicationNo.ToString(), "1", "14250.0000" },
                 new object[] { drModified["nApplicationNo"].ToString(), drModified["nRevisionNo"].ToString(), drModified["nBidAmount"].ToString() });
             Assert.Empty(objReports.GetModificationRejectionReport("RP74", "", "R", false, false, "", "", "", "", 0, "", true, "admin", "", "", 0).ResponseDataset.Tables[0].Rows);
-            Assert.Equal(1, objReports.GetTRSReport(GROUP, "RP74C1", false, "RP74", 1, 0, null).ResponseDataset.Tables[0].Rows.Count);
+            Assert.Equal("Revision 1", objReports.GetTRSReport(GROUP, "RP74C1", false, "RP74", 1, 0, null).ResponseDataset.Tables[0].Rows[0]["sRevisionNo"]);
 
             Assert.Equal(new[] { "7401:RP74 dealers" }, objReports.GetAdminCategories("RP74ADM", GROUP).ResponseDataset.Tables[0].Rows.Cast<DataRow>()
                 .Where(dr => dr["sAdminCategoryName"].ToString().StartsWith("RP74")).Select(dr => dr["nAdminCategoryId"] + ":" + dr["sAdminCategoryName"]));
