@@ -1,15 +1,16 @@
 using System.Data;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using LORVETRO.GenericBL;
+using LORVETRO.UserBL;
 using Xunit;
 
 namespace LORVETRO.IPOBL.Tests
 {
     /// <summary>
-    /// The exchange error-code master (J45) and the master uploads of ImportExport (J44). ImportExport keeps its error table
-    /// in a static field, so the classes that upload through it (this and OrderTests) share one collection and never run at once.
+    /// The exchange error-code master (J45) and the master uploads of ImportExport (J44)
     /// </summary>
-    [Collection("ImportExport uploads")]
     public class ExchangeErrorCodeTests
     {
         private static string[] Codes(string strExchangeId, string strErrorCode)
@@ -82,6 +83,47 @@ namespace LORVETRO.IPOBL.Tests
             string[] arrCities = dsMasters.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["sCityCode"].ToString()).ToArray();
             Assert.Contains("CHE", arrCities);
             Assert.Contains("KOL", arrCities);
+        }
+
+        /// <summary>The messages of an error-code upload</summary>
+        private static string[] Upload(DataTable dtFile, AdminUser objUser)
+        {
+            return ImportExport.SaveUploadedData(((int)UploadType.UploadErrorCode).ToString(), dtFile, objUser).ResponseDataset.Tables[0].Rows
+                .Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()).ToArray();
+        }
+
+        [Fact]
+        public async Task UsersUploadingAtTheSameTimeGetTheirOwnRefusedRows()
+        {
+            string[] arrColumns = { "Exchange", "Error Code", "Error Description" };
+            DataTable dtFirst = Db.File(arrColumns, ',', Enumerable.Repeat("NSE,X9P1,Exchange by name", 3000).ToArray());
+            DataTable dtSecond = Db.File(arrColumns, ',', Enumerable.Repeat("1,,No code", 3000).ToArray());
+            AdminUser objFirst = Db.Admin("X9ADM4"), objSecond = Db.Admin("X9ADM5");
+            Barrier objStart = new Barrier(2);
+            Task<string[]> tskFirst = Task.Run(() => { objStart.SignalAndWait(); return Upload(dtFirst, objFirst); });
+            Task<string[]> tskSecond = Task.Run(() => { objStart.SignalAndWait(); return Upload(dtSecond, objSecond); });
+
+            Assert.Equal(Enumerable.Repeat("Exchange ID invalid", 3000), await tskFirst);
+            Assert.Equal(Enumerable.Repeat("Error Code is blank", 3000), await tskSecond);
+        }
+
+        /// <summary>
+        /// An upload that the database fails to take (the master refusing code X9FAIL, or city X9FC) tells the user so
+        /// </summary>
+        [Fact]
+        public void UploadsThatFailInTheDatabaseSaySo()
+        {
+            Db.Execute("CREATE OR REPLACE TRIGGER trgX9ErrorCodeFails BEFORE INSERT ON tblIPOExchangeErrorCode FOR EACH ROW"
+                + " IF NEW.sErrorCode = 'X9FAIL' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Disk full'; END IF");
+            Db.Execute("INSERT IGNORE INTO tblWACityMaster (sCityCode, sCityDesc) VALUES ('X9FC', 'Failing city');"
+                + "CREATE OR REPLACE TRIGGER trgX9MappingFails BEFORE INSERT ON tblWALocationBankMapping FOR EACH ROW"
+                + " IF NEW.sCityCode = 'X9FC' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Disk full'; END IF");
+
+            Assert.Equal(new[] { MsgManager.GetMsgCodeValue("IPO11") },
+                Upload(Db.File(new[] { "Exchange", "Error Code", "Error Description" }, ',', "1,X9FAIL,Not taken"), Db.Admin("X9ADM6")));
+            DataTable dtLog = ImportExport.SaveUploadedData(((int)UploadType.UploadLocationBankMapping).ToString(),
+                Db.File(new[] { "City Code", "Bank Code", "Mapping Type", "Status" }, ',', "X9FC,KKBK,2,1"), Db.Admin("X9ADM6")).ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "|" + MsgManager.GetMsgCodeValue("IPO11") }, dtLog.Rows.Cast<DataRow>().Select(dr => dr["BankCode"] + "|" + dr["ErrorMessage"]));
         }
     }
 }

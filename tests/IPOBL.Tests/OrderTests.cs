@@ -121,7 +121,6 @@ namespace LORVETRO.IPOBL.Tests
         }
     }
 
-    [Collection("ImportExport uploads")]
     public class OrderTests
     {
         private static string[] Cells(string strLine) { return strLine.Split(','); }

@@ -14,15 +14,17 @@ namespace LORVETRO.IPOBL
         #region Declarations
 
         /// <summary>
-        /// Table collecting the validation messages of the uploaded records.
+        /// Table collecting the validation messages of the uploaded records (one for each thread, so that users uploading at once keep their own).
         /// </summary>
         /// <remarks></remarks>
+        [ThreadStatic]
         private static DataTable dtUploadResult;
 
         /// <summary>
-        /// This variable is used store the error/ success message for one record.
+        /// This variable is used store the error/ success message for one record (one for each thread, as the table above).
         /// </summary>
         /// <remarks></remarks>
+        [ThreadStatic]
         private static StringBuilder sbErrorReport = null;
 
         /// <summary>
@@ -166,7 +168,8 @@ namespace LORVETRO.IPOBL
             if (dtErrorData.Rows.Count > 0)
             {
 
-                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(new MySqlConnection(strNetNetAdminConn));
+                MySqlConnection connBulkCopy = new MySqlConnection(strNetNetAdminConn);
+                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objBulkCopy.DestinationTableName = "tbl_IPOBulkErrorCode";
 
                 objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(0, "sErrorCode"));   // Error Code
@@ -177,7 +180,8 @@ namespace LORVETRO.IPOBL
 
                 // Transfer a batch of rows to the destination database
                 objBulkCopy.BulkCopyTimeout = 0;
-                objBulkCopy.WriteToServer(dtErrorData);
+                using (connBulkCopy)
+                    objBulkCopy.WriteToServer(dtErrorData);
 
                 objBulkCopy = null;
 
@@ -205,6 +209,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception e)
                 {
                     LORVETRO.GenericBL.ErrorLog.WriteLog("ImportExport.cs", "UploadExchErrorCode", LORVETRO.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, e);
+                    dtUploadResult.Rows.Add(MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -269,7 +274,8 @@ namespace LORVETRO.IPOBL
 
             if (dtLocationBankDetails.Rows.Count > 0)
             {
-                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(new MySqlConnection(strWAConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strWAConnection);
+                MySqlBulkCopy objBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objBulkCopy.DestinationTableName = "tbl_WABulkLocationBankMapping";
 
                 objBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtLocationBankDetails.Columns.IndexOf(DBColTransactionId), DBColTransactionId));
@@ -281,7 +287,8 @@ namespace LORVETRO.IPOBL
 
                 // Transfer a batch of rows to the destination database
                 objBulkCopy.BulkCopyTimeout = 0;
-                objBulkCopy.WriteToServer(dtLocationBankDetails);
+                using (connBulkCopy)
+                    objBulkCopy.WriteToServer(dtLocationBankDetails);
 
                 objBulkCopy = null;
 
@@ -312,6 +319,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception e)
                 {
                     LORVETRO.GenericBL.ErrorLog.WriteLog("Upload.cs", "UploadLocationBankMapping", LORVETRO.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, e);
+                    dtUploadResult.Rows.Add(MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
