@@ -233,7 +233,8 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSqlBulkCopy.DestinationTableName = "tbl_IPOBulkPIBSEImportTranstions";
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
@@ -258,7 +259,8 @@ namespace LORVETRO.IPOBL
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.WriteToServer(dtDetInsert);
+                using (connBulkCopy)
+                    objSqlBulkCopy.WriteToServer(dtDetInsert);
                 objSqlBulkCopy = null;
 
                 MySqlConnection cnTran = null;
@@ -291,6 +293,8 @@ namespace LORVETRO.IPOBL
                 {
                     ErrorLog.WriteLog("BSE.cs", "ImportTranstaction",
                             GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    gnrResp.ResponseStatus = false;
+                    gnrResp.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
 
                 }
                 finally
@@ -423,7 +427,8 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSqlBulkCopy.DestinationTableName = "tbl_IPOBulkBSEImportTranstions";
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
@@ -448,7 +453,8 @@ namespace LORVETRO.IPOBL
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.WriteToServer(dtDetInsert);
+                using (connBulkCopy)
+                    objSqlBulkCopy.WriteToServer(dtDetInsert);
                 objSqlBulkCopy = null;
 
                 MySqlConnection cnTran = null;
@@ -481,6 +487,8 @@ namespace LORVETRO.IPOBL
                 {
                     ErrorLog.WriteLog("BSE.cs", "ImportTranstaction",
                             GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    gnrResp.ResponseStatus = false;
+                    gnrResp.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
 
                 }
                 finally
@@ -551,7 +559,7 @@ namespace LORVETRO.IPOBL
             dtDetInsert.Columns.Add(new DataColumn(DBColClientCPCode, typeof(string)));
             dtDetInsert.Columns.Add(new DataColumn(DBColUCC, typeof(string)));
             dtDetInsert.Columns.Add(new DataColumn(DBColCustodianClearingCode, typeof(string)));
-            dtDetInsert.Columns.Add(new DataColumn(DBColOFSQty, typeof(int)));
+            dtDetInsert.Columns.Add(new DataColumn(DBColOFSQty, typeof(long)));
             dtDetInsert.Columns.Add(new DataColumn(DBColOFSPrice, typeof(double)));
             dtDetInsert.Columns.Add(new DataColumn(DBColMargin, typeof(string)));
             dtDetInsert.Columns.Add(new DataColumn(DBColBidId, typeof(string)));
@@ -577,7 +585,7 @@ namespace LORVETRO.IPOBL
                     drInsert[DBColClientCPCode] = drImportDetails[idxCSVColClientCPCode];
                     drInsert[DBColUCC] = drImportDetails[idxCSVColUCC];
                     drInsert[DBColCustodianClearingCode] = drImportDetails[idxCSVColCustClearingCode];
-                    drInsert[DBColOFSQty] = Convert.ToInt32(drImportDetails[idxCSVColOFSQty].ToString());
+                    drInsert[DBColOFSQty] = Convert.ToInt64(drImportDetails[idxCSVColOFSQty].ToString());
                     drInsert[DBColOFSPrice] = Convert.ToDouble(drImportDetails[idxCSVColOFSPrice].ToString());
                     drInsert[DBColMargin] = drImportDetails[idxCSVColMargin];
                     drInsert[DBColBidId] = drImportDetails[idxCSVColOFSBidID];
@@ -593,7 +601,8 @@ namespace LORVETRO.IPOBL
 
             if (dtDetInsert.Rows.Count > 0)
             {
-                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSqlBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSqlBulkCopy.DestinationTableName = "tbl_OFSBulkBSEImportTranstions";
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColSymbol), DBColSymbol));
@@ -609,7 +618,8 @@ namespace LORVETRO.IPOBL
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColErrorText), DBColErrorText));                
                 objSqlBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtDetInsert.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSqlBulkCopy.BulkCopyTimeout = 0;
-                objSqlBulkCopy.WriteToServer(dtDetInsert);
+                using (connBulkCopy)
+                    objSqlBulkCopy.WriteToServer(dtDetInsert);
                 objSqlBulkCopy = null;
 
                 MySqlConnection cnTran = null;
@@ -639,6 +649,8 @@ namespace LORVETRO.IPOBL
                 {
                     ErrorLog.WriteLog("BSE.cs", "ImportTranstactionOFS",
                             GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    gnrResp.ResponseStatus = false;
+                    gnrResp.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
 
                 }
                 finally

@@ -135,6 +135,50 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("4||X9N01|DP id not active", Bid("X9NPI", lFirst));
             Assert.Equal("4||X9N99|unknown code", Bid("X9NPI", lSecond));
         }
+
+        [Fact]
+        public void NseOfsFileConfirmsTheBidAndReportsTheRefusedRows()
+        {
+            IPOData.AddOffer("X9NOFS", "R,1000,1999", (int)IPOEnums.enOfferType.OFS, 1);
+            long lFirst = PlaceBid("X9NOFS", "X9C11", 1, 50, 9500, (int)IPOEnums.enOfferType.OFS);
+
+            // book type, buy/sell, symbol, series, quantity, price, pro/cli, UCC, client/CP code, block collateral, order no, error code
+            GenericResponse objResponse = new NSE(Db.Connection).ImportTranstactionOFS(Db.File(NSE.TotalColumnsOFSNewBid, '|',
+                "RL|B|X9NOFS|EQ|50|95.00|CLI|NX9C11|CP9|N|1100000000000301|", "RL|B|X9NOFS|EQ|50|95.005|CLI|NX9C12|CP9|N|1100000000000302|"),
+                Db.Admin("X9ADM23"), true, (int)IPOEnums.FailSuccessBid.SUCCESS);
+
+            Assert.Equal(new[] { "X9NOFS|CP9|NX9C12|50|95.005|1100000000000302|Price should have max 2 decimals | " },
+                objResponse.ResponseDataset.Tables[0].Rows.Cast<DataRow>().Select(dr => string.Join("|", dr.ItemArray)));
+            Assert.Equal("2|1100000000000301||", Bid("X9NOFS", lFirst));
+        }
+        #endregion
+
+        #region "Failures"
+        /// <summary>
+        /// A file that the database fails to take (its rows refused by the work table for symbol X9FAIL) is reported as not imported
+        /// </summary>
+        [Fact]
+        public void ImportsThatFailInTheDatabaseAreReportedAsFailed()
+        {
+            Db.Execute("CREATE OR REPLACE TRIGGER trgX9ImportWorkFails BEFORE INSERT ON tblIPOImportWork FOR EACH ROW"
+                + " IF NEW.sSymbol = 'X9FAIL' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Disk full'; END IF");
+            int nSuccess = (int)IPOEnums.FailSuccessBid.SUCCESS;
+            GenericResponse[] arrResponses =
+            {
+                new BSE(Db.Connection).ImportTranstaction(Db.File(BSE.TotalColumnS, '|', BseRow("X9FAIL", 7001, "2025000901")), Db.Admin("X9ADM31"), true, nSuccess),
+                new BSE(Db.Connection).PIImportTranstaction(Db.File(BSE.TotalColumnPIF, '|', BseRow("X9FAIL", 7002, "2025000902")), Db.Admin("X9ADM31"), nSuccess),
+                new BSE(Db.Connection).ImportTranstactionOFS(Db.File(BSE.TotalColumnOFS_S, '|', "X9FAIL|IND|CP9|BX9C9|CC|50|95.00|1|2025000903|N"),
+                    Db.Admin("X9ADM31"), true, nSuccess),
+                new NSE(Db.Connection).ImportTranstaction(Db.File(NSE.TotalColumnS, '|', NseRow("X9FAIL", 7004, "1100000000000904")), Db.Admin("X9ADM32"), true, nSuccess),
+                new NSE(Db.Connection).PIImportTranstaction(Db.File(NSE.TotalColumnsPIModifyBid, '|',
+                    "RL|B|X9FAIL|EQ|50|95.00|4750|7005||PANX|IND|NSDL|IN300100|12345678|N|1100000000000905|X9USER||X9N01"), Db.Admin("X9ADM32"), 1),
+                new NSE(Db.Connection).ImportTranstactionOFS(Db.File(NSE.TotalColumnsOFSNewBid, '|', "RL|B|X9FAIL|EQ|50|95.00|CLI|NX9C11|CP9|N|1100000000000906|"),
+                    Db.Admin("X9ADM32"), true, nSuccess)
+            };
+
+            Assert.All(arrResponses, objResponse => Assert.Equal("False|" + MsgManager.GetMsgCodeValue("IPO11"),
+                objResponse.ResponseStatus + "|" + string.Join("|", objResponse.Messages)));
+        }
         #endregion
     }
 }

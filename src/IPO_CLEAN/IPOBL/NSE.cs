@@ -296,7 +296,8 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSQLBulkCopy.DestinationTableName = "tbl_IPOBulkPINSEImportTranstions";
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
@@ -322,7 +323,8 @@ namespace LORVETRO.IPOBL
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColRemarks), DBColRemarks));
 
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.WriteToServer(dtBulkImport);
+                using (connBulkCopy)
+                    objSQLBulkCopy.WriteToServer(dtBulkImport);
                 objSQLBulkCopy = null;
 
                 MySqlConnection connImport = null;
@@ -352,6 +354,8 @@ namespace LORVETRO.IPOBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("NSE.cs", "ImportTranstaction", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objMIMResponse.ResponseStatus = false;
+                    objMIMResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -477,7 +481,8 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSQLBulkCopy.DestinationTableName = "tbl_IPOBulkNSEImportTranstions";
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
@@ -501,7 +506,8 @@ namespace LORVETRO.IPOBL
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColActionType), DBColActionType));                
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorText), DBColErrorText));                
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.WriteToServer(dtBulkImport);
+                using (connBulkCopy)
+                    objSQLBulkCopy.WriteToServer(dtBulkImport);
                 objSQLBulkCopy = null;
 
                 MySqlConnection connImport = null;
@@ -530,6 +536,8 @@ namespace LORVETRO.IPOBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("NSE.cs", "ImportTranstaction", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objMIMResponse.ResponseStatus = false;
+                    objMIMResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -1111,6 +1119,19 @@ namespace LORVETRO.IPOBL
                 blValidRow = false;
             }
 
+            if (!blValidRow)
+            {
+                DataRow drError = dtUploadResult.NewRow();
+                drError[Exchange.ErrorColSymbol] = drImportDetails[idxCSVColOFSSymbol].ToString();
+                drError[Exchange.ErrorColCPCode] = drImportDetails[idxCSVColClientCPCode].ToString();
+                drError[Exchange.ErrorColUCCCode] = drImportDetails[idxCSVColUCC].ToString();
+                drError[Exchange.ErrorColQty] = drImportDetails[idxCSVColOFSQty].ToString();
+                drError[Exchange.ErrorColPrice] = drImportDetails[idxCSVColOFSPrice].ToString();
+                drError[Exchange.ErrorColOrderNo] = drImportDetails[idxCSVColOFSBidId].ToString();
+                drError[Exchange.ErrorColMessage] = sbErrorReport.ToString();
+                dtUploadResult.Rows.Add(drError);
+            }
+
             return blValidRow;
         }
 
@@ -1127,7 +1148,7 @@ namespace LORVETRO.IPOBL
             dtBulkImport.Columns.Add(new DataColumn(DBColBuySell, typeof(System.String)));
             dtBulkImport.Columns.Add(new DataColumn(DBColSymbol, typeof(System.String)));
             dtBulkImport.Columns.Add(new DataColumn(DBColSeries, typeof(System.String)));
-            dtBulkImport.Columns.Add(new DataColumn(DBColOFSQty, typeof(System.Int32)));
+            dtBulkImport.Columns.Add(new DataColumn(DBColOFSQty, typeof(System.Int64)));
             dtBulkImport.Columns.Add(new DataColumn(DBColOFSPrice, typeof(System.Double)));
             dtBulkImport.Columns.Add(new DataColumn(DBColProCli, typeof(System.String)));
             dtBulkImport.Columns.Add(new DataColumn(DBColUCC, typeof(System.String)));
@@ -1152,7 +1173,7 @@ namespace LORVETRO.IPOBL
                     drBulkImport[DBColBuySell] = dr[1];
                     drBulkImport[DBColSymbol] = dr[2];
                     drBulkImport[DBColSeries] = dr[3];
-                    drBulkImport[DBColOFSQty] = Convert.ToInt32(dr[4].ToString());
+                    drBulkImport[DBColOFSQty] = Convert.ToInt64(dr[4].ToString());
                     drBulkImport[DBColOFSPrice] = Convert.ToDouble(dr[5].ToString());
                     drBulkImport[DBColProCli] = dr[6];
                     drBulkImport[DBColUCC] = dr[7];
@@ -1167,7 +1188,8 @@ namespace LORVETRO.IPOBL
 
             if (dtBulkImport.Rows.Count > 0)
             {
-                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(new MySqlConnection(strConnection));
+                MySqlConnection connBulkCopy = new MySqlConnection(strConnection);
+                MySqlBulkCopy objSQLBulkCopy = new MySqlBulkCopy(connBulkCopy);
                 objSQLBulkCopy.DestinationTableName = "tbl_OFSBulkNSEImportTranstions";
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColImportTransId), DBColImportTransId));
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColBookType), DBColBookType));
@@ -1184,7 +1206,8 @@ namespace LORVETRO.IPOBL
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColErrorCode), DBColErrorCode));                
                 objSQLBulkCopy.ColumnMappings.Add(new MySqlBulkCopyColumnMapping(dtBulkImport.Columns.IndexOf(DBColEnteredBy), DBColEnteredBy));
                 objSQLBulkCopy.BulkCopyTimeout = 0;
-                objSQLBulkCopy.WriteToServer(dtBulkImport);
+                using (connBulkCopy)
+                    objSQLBulkCopy.WriteToServer(dtBulkImport);
                 objSQLBulkCopy = null;
 
 
@@ -1212,6 +1235,8 @@ namespace LORVETRO.IPOBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("NSE.cs", "ImportTranstactionOFS", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objMIMResponse.ResponseStatus = false;
+                    objMIMResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
