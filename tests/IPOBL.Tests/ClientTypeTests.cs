@@ -157,7 +157,9 @@ namespace LORVETRO.IPOBL.Tests
             DataRow drIPO = objClientType.GetClientTypeMappedList("J22IPO Limited", 1).ResponseDataset.Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal("Individual,Job22 Alpha", drIPO["ClientTypeName"]);
             Assert.Equal("IND|Individual,J22A|Job22 Alpha", drIPO["ClientTypeCodeName"]);
-            Assert.Equal("IND|Individual,J22A|Job22 Alpha", objClientType.GetClientTypeMappedList("J22IP", 0, false).ResponseDataset.Tables[0].Rows[0]["ClientTypeCodeName"]);
+            DataRow drIPOLike = objClientType.GetClientTypeMappedList("J22IP", 0, false).ResponseDataset.Tables[0].Rows[0];
+            Assert.Equal("IND|Individual,J22A|Job22 Alpha", drIPOLike["ClientTypeCodeName"]);
+            Assert.Equal("Individual,Job22 Alpha", drIPOLike["ClientTypeName"]);
             Assert.Single(objClientType.GetClientTypeMappedList("J22IPO").ResponseDataset.Tables[0].Rows);
             Assert.Single(objClientType.GetClientTypeMappedList("J22IPO", false).ResponseDataset.Tables[0].Rows);
             Assert.Single(objClientType.GetClientTypeMappedList("J22IPO", 1, "Retail").ResponseDataset.Tables[0].Rows);

@@ -456,7 +456,7 @@ namespace LORVETRO.IPOBL
                     {
                         if (strClientTypeArray[i].ToString().Trim() == dtClientTypeNames.Rows[j]["sClientTypeCode"].ToString().Trim())
                         {
-                            strClientTypeName = strClientTypeName + dtClientTypeNames.Rows[j]["sClientTypeCode"].ToString().Trim() + ",";
+                            strClientTypeName = strClientTypeName + dtClientTypeNames.Rows[j]["sClientTypeName"].ToString().Trim() + ",";
                             strClientTypeCodeName = strClientTypeCodeName + dtClientTypeNames.Rows[j]["sClientTypeCode"].ToString().Trim() + "|" + dtClientTypeNames.Rows[j]["sClientTypeName"].ToString().Trim() + ",";
                             break;
                         }
