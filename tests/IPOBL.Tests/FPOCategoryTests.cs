@@ -112,6 +112,11 @@ namespace LORVETRO.IPOBL.Tests
             objIPO.GetIPOCommonDetails("PRC5");
             Assert.Equal(90, objIPO.MinPrice);
             Assert.Equal(98, objIPO.MaxPrice);
+
+            NewCategory("PRC5", 3, 99).AddUpdateFPO("PRC5");
+            new FPOCategory(Db.Connection.Replace("Database=", "Database=other_")).UpdateIPOType(Db.Connection, "PRC5");
+            objIPO.GetIPOCommonDetails("PRC5");
+            Assert.Equal(99, objIPO.MaxPrice);
         }
 
         [Fact]
@@ -130,7 +135,9 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("C1250", FPOCategory.GetAssignedBankDetails("CHK6", "500100", "500199", "HDFC BANK", Db.Connection).ResponseDataset.Tables[0].Rows[0]["sClientId"]);
             Assert.Equal(1, Convert.ToInt32(FPOCategory.GetSelectedBankDetails("CHK6", "HDFC BANK", Db.Connection).ResponseDataset.Tables[0].Rows[0]["nIssuedCount"]));
             Assert.False(FPOCategory.EnableModifyLink("CHK6", "1", Db.Connection));
+            Assert.True(FPOCategory.EnableModifyLink("CHK6", "2", Db.Connection));
             Assert.Equal("1", FPOCategory.GetMinLot("CHK6", Db.Connection));
+            Assert.Null(FPOCategory.GetMinLot("NONE6", Db.Connection));
         }
 
         [Fact]

@@ -281,7 +281,7 @@ namespace LORVETRO.IPOBL
             GenericResponse objGenericResponse = new GenericResponse();
             string strHTML = string.Empty;
             objGenericResponse.Messages = new List<string>();
-            if (dbWebAdmin == null) dbWebAdmin = DatabaseFactory.CreateDatabase(strConnection, true);
+            Database dbWebAdmin = DatabaseFactory.CreateDatabase(strIPOConnection, true);
             var objDataSetResponse = dbWebAdmin.ExecuteScalar("stp_FPOChangeCapPrice", strOfferCode);
 
         }
@@ -388,7 +388,7 @@ namespace LORVETRO.IPOBL
             bool enableModifyLink = true;
             Database dbWebAdmin = DatabaseFactory.CreateDatabase(strIPOConnection, true);
             DataSet objSetResponse = dbWebAdmin.ExecuteDataSet("stp_GetIPOBidQtyPriceModification", strCode, strAppCategoryCode);
-            if (objSetResponse.Tables[0] != null)
+            if (objSetResponse.Tables[0] != null && objSetResponse.Tables[0].Rows.Count > 0)
             {
                 if ((Convert.ToInt32(objSetResponse.Tables[0].Rows[0][0]) == 3) && (Convert.ToInt32(objSetResponse.Tables[0].Rows[0][1]) == 3))
                     enableModifyLink = false;
@@ -402,7 +402,7 @@ namespace LORVETRO.IPOBL
             string strTargetPrice = null;
             Database dbWebAdmin = DatabaseFactory.CreateDatabase(strIPOConnection, true);
             DataSet objSetResponse = dbWebAdmin.ExecuteDataSet("stp_GetIPOMinLot", strCode);
-            if (objSetResponse.Tables[0] != null)
+            if (objSetResponse.Tables[0] != null && objSetResponse.Tables[0].Rows.Count > 0)
             {
                 strTargetPrice = objSetResponse.Tables[0].Rows[0][0].ToString();
             }
