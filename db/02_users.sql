@@ -216,7 +216,7 @@ BEGIN
         JOIN tblWAClientDPDetails d ON d.nWAUserId = c.nWAUserId
         WHERE c.bManualClient = 1 AND d.sClientBeneficiaryId = p_sBeneficiaryId;
     END IF;
-    SELECT sLoginGroupId, nWAUserId, sFName, sLName, sBrokerCode, sSubBrokerCode, sAddress1, sAddress2, sAddress3,
+    SELECT sLoginUserId, sLoginGroupId, nWAUserId, sFName, sLName, sBrokerCode, sSubBrokerCode, sAddress1, sAddress2, sAddress3,
            sCustodianCode, bODINUser, sPAN, bMFIPOOrdersValidationStatus, sClientTypeCode, nCategoryId
     FROM tblWAClientMaster WHERE nWAUserId = v_nWAUserId;
     SELECT sDPId, sClientBeneficiaryId, bDefaultDP FROM tblWAClientDPDetails

@@ -356,7 +356,7 @@ namespace LORVETRO.IPOBL
 
                     if (dtResult.Rows.Count > 0)
                     {
-                        ClientId = strClientId;
+                        ClientId = dtResult.Rows[0]["sLoginUserId"].ToString();
                         GroupId = dtResult.Rows[0]["sLoginGroupId"].ToString();
                         strWAUserId = dtResult.Rows[0]["nWAUserId"].ToString();
                         strFirstName = dtResult.Rows[0]["sFName"].ToString();
@@ -408,8 +408,8 @@ namespace LORVETRO.IPOBL
 
                     if (dtResult.Rows.Count > 0)
                     {
-                        ClientId = strClientId;
-                        GroupId = strGroupId;
+                        ClientId = dtResult.Rows[0]["sLoginUserId"].ToString();
+                        GroupId = dtResult.Rows[0]["sLoginGroupId"].ToString();
                         strWAUserId = dtResult.Rows[0]["nWAUserId"].ToString();
                         strFirstName = dtResult.Rows[0]["sFName"].ToString();
                         strLastName = dtResult.Rows[0]["sLName"].ToString();

@@ -54,9 +54,11 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(strWAUserId, objUser.WAUserId);
             Assert.Equal("Ravi K", objUser.FirstName);
             Assert.Equal("Park St", objUser.Address1);
+            Db.Execute("UPDATE tblWAClientMaster SET sLoginUserId = 'WALK1', sLoginGroupId = 'WGRP' WHERE nWAUserId = " + strWAUserId);
             UserDetails objByDP = new UserDetails(Db.Connection);
             Assert.True(objByDP.GetManualClientDetails("", "20000001", true).ResponseStatus);
             Assert.Equal("WALKN1234K", objByDP.PAN);
+            Assert.Equal(new[] { "WALK1", "WGRP", "WGRP" }, new[] { objByDP.ClientId, objByDP.GroupId, objByDP.BranchCode });
             Assert.Equal("IN300009", objByDP.BeneficiaryDetails.Rows[0]["sDPId"]);
             Assert.Equal("Client not registered.", objByDP.GetManualClientDetails("NOONE1234X", "", false).Messages[0]);
         }
