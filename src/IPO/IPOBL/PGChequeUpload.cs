@@ -151,6 +151,8 @@ namespace LORVETRO.IPOBL
                 }
                 catch (Exception objE)
                 {
+                    objGResp.ResponseStatus = false;
+                    objGResp.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
                     ErrorLog.WriteLog("PGChequeUpload.cs", "UploadDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, objE);
                 }
                 finally
