@@ -210,6 +210,7 @@ namespace LORVETRO.IPOBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("PGChequeUpdation.cs", "CreateElementXML", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             return strElement;
         }

@@ -518,7 +518,7 @@ namespace LORVETRO.IPOBL
             if (strDateFormat == "dd-MMM-yyyy")
                 pattern = @"^([012]?\d|3[01])-([Jj][Aa][Nn]|[Ff][Ee][bB]|[Mm][Aa][Rr]|[Aa][Pp][Rr]|[Mm][Aa][Yy]|[Jj][Uu][Nn]|[Jj][Uu][Ll]|[aA][Uu][gG]|[Ss][eE][pP]|[oO][Cc][Tt]|[Nn][oO][Vv]|[Dd][Ee][Cc])-(19|20)\d\d$";
             else if (strDateFormat == "MM/dd/yyyy")
-                pattern = @"^([01]?\d|1[01])/([012]?\d|3[01])/(19|20)\d\d$";
+                pattern = @"^(0?[1-9]|1[0-2])/([012]?\d|3[01])/(19|20)\d\d$";
 
             Regex rg = new Regex(pattern);
             if (rg.IsMatch(strSource))

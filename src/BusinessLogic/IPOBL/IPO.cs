@@ -676,7 +676,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtMaster = objResponse.ResponseDataset.Tables[0];
 				if(dtMaster.Rows.Count > 0)
 				{
-					strIPOCode =  dtMaster.Rows[0]["sIPOCode"].ToString();
+					this.strIPOCode =  dtMaster.Rows[0]["sIPOCode"].ToString();
 					strIPOName = dtMaster.Rows[0]["sIPOName"].ToString();
 					iIPOType = Convert.ToInt32(dtMaster.Rows[0]["nIPOType"].ToString());
 					strStatus = dtMaster.Rows[0]["sStatus"].ToString();
@@ -858,6 +858,8 @@ namespace LORVETRO.IPOBL
 			}
 			catch (Exception e)
 			{
+				objRes.ResponseStatus = false;
+				objRes.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
 				ErrorLog.WriteLog("IPO.cs", "DeleteIPO", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, e);
 			}
 			return objRes;

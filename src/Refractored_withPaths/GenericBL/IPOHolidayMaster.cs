@@ -84,6 +84,7 @@ namespace LORVETRO.IPOBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("HolidayMaster.cs", "GetIPOHoliDays()", ex.Message);
+                throw;
             }
             return dtIPOHolidays;
         }

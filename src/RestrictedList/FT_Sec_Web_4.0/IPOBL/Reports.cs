@@ -310,8 +310,8 @@ namespace LORVETRO.IPOBL
                     htAlignments.Add("CENTER",  1);
                     htAlignments.Add("CENTRE",  1);
                     htAlignments.Add("RIGHT",   2);
-                    StreamReader sr = new StreamReader(strPDFTemplateFile);
-                    sbXmltext.Append(sr.ReadToEnd());
+                    using (StreamReader sr = new StreamReader(strPDFTemplateFile))
+                        sbXmltext.Append(sr.ReadToEnd());
                     sbXmltext.Replace("%%=MEMBERNAME=%%", objMember.MemberName);
                     sbXmltext.Replace("%%=SYNDICATECODE=%%", objMember.SyndicateCode);
                     
@@ -715,8 +715,8 @@ namespace LORVETRO.IPOBL
                     }
 
                     //Content of the file is read and values are updated in the event specific template
-                    StreamReader sr = new StreamReader(strEmailTemplateFile);
-                    strEmaiBody.Append(sr.ReadToEnd());
+                    using (StreamReader sr = new StreamReader(strEmailTemplateFile))
+                        strEmaiBody.Append(sr.ReadToEnd());
                     strEmaiBody.Replace("%%=MEMBERNAME=%%", objMember.MemberName);
                     strEmaiBody.Replace("%%=SYNDICATECODE=%%", objMember.SyndicateCode);
                     
@@ -783,8 +783,6 @@ namespace LORVETRO.IPOBL
                         strEmaiBody.Replace("%%=ERROR" + (i + 1) + "=%%", string.Empty);
                     }
 
-                    sr.Close();
-                    sr.Dispose();
                 }
                 else
                 {
