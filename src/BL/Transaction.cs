@@ -1341,6 +1341,8 @@ namespace LORVETRO.IPOBL
                                             {
                                                 objResponse = AddTransaction(strPGRefNo, false, bAdminUser);
                                             }
+                                            else if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
+                                                PGDeleteTransactions(strPGRefNo, objUser, strEnteredByClientId, IPOCode, "Error in placing bid - Fund Released");
                                         }
                                         break;
                                     case (int)IPOEnums.BidAction.Update:
@@ -1866,7 +1868,7 @@ namespace LORVETRO.IPOBL
             {
                 if (nRetVal != 0)
                 {
-                    if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
+                    if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online && strPGRefNo != PreviousPGRefNo)
                     {
                         User objUser = new User(objUserDetails.ClientId, objUserDetails.GroupId);
                         GenericResponse objGenericResponse = new GenericResponse();
@@ -2322,7 +2324,13 @@ namespace LORVETRO.IPOBL
                                     objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                 }
 
-                                UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                if (objGenericResponse.ResponseStatus)
+                                    UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                else
+                                {
+                                    objResponse.ResponseStatus = false;
+                                    objResponse.AddMessages(objGenericResponse.Messages);
+                                }
                             }
                         }
                         else if (drRow["sStatus"].ToString() == "M" && drRow["bModification"].ToString().ToLower() == "false")
@@ -2349,7 +2357,13 @@ namespace LORVETRO.IPOBL
                                 objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                             }
 
-                            UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                            if (objGenericResponse.ResponseStatus)
+                                UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                            else
+                            {
+                                objResponse.ResponseStatus = false;
+                                objResponse.AddMessages(objGenericResponse.Messages);
+                            }
                         }
 
                     }
@@ -2416,11 +2430,19 @@ namespace LORVETRO.IPOBL
                                     {
                                         objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                     }
+
+                                    if (objGenericResponse.ResponseStatus)
+                                        UpdatePGReferenceOFS(strIPOCode, strUCCCode, nNoofShares, dblPrice, strnewPGReferenceNo, strIPOConnString);
+                                    else
+                                    {
+                                        objResponse.ResponseStatus = false;
+                                        objResponse.AddMessages(objGenericResponse.Messages);
+                                    }
                                 }
                             }
                             else
                             {
-                                if (nExchangeId == ((int)enExchangeID.BSE).ToString())
+                                if (nExchangeId == ((int)enExchangeID.NSE).ToString())
                                 {
                                     string strIPOCode = drRow["sIPOCode"].ToString();
                                     string strApplicationNo = drRow["nApplicationNo"].ToString();
@@ -2457,7 +2479,13 @@ namespace LORVETRO.IPOBL
                                             objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                         }
 
-                                        UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                        if (objGenericResponse.ResponseStatus)
+                                            UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                        else
+                                        {
+                                            objResponse.ResponseStatus = false;
+                                            objResponse.AddMessages(objGenericResponse.Messages);
+                                        }
                                     }
                                 }
                                 else
@@ -2484,7 +2512,13 @@ namespace LORVETRO.IPOBL
                                         objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                     }
 
-                                    UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                    if (objGenericResponse.ResponseStatus)
+                                        UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                    else
+                                    {
+                                        objResponse.ResponseStatus = false;
+                                        objResponse.AddMessages(objGenericResponse.Messages);
+                                    }
                                 }
                             }
                         }
@@ -2518,7 +2552,13 @@ namespace LORVETRO.IPOBL
                                     objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                 }
 
-                                UpdatePGReferenceOFS(strIPOCode, strUCCCode, nNoofShares, dblPrice, strnewPGReferenceNo, strIPOConnString);
+                                if (objGenericResponse.ResponseStatus)
+                                    UpdatePGReferenceOFS(strIPOCode, strUCCCode, nNoofShares, dblPrice, strnewPGReferenceNo, strIPOConnString);
+                                else
+                                {
+                                    objResponse.ResponseStatus = false;
+                                    objResponse.AddMessages(objGenericResponse.Messages);
+                                }
                             }
                             else
                             {
@@ -2544,7 +2584,13 @@ namespace LORVETRO.IPOBL
                                     objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblBidAmount, strIPOCode);
                                 }
 
-                                UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                if (objGenericResponse.ResponseStatus)
+                                    UpdatePGReference(strIPOCode, strApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                                else
+                                {
+                                    objResponse.ResponseStatus = false;
+                                    objResponse.AddMessages(objGenericResponse.Messages);
+                                }
                             }
                         }
 
@@ -2787,8 +2833,8 @@ namespace LORVETRO.IPOBL
                 dblTotalFund = dblTotalFund * 100;
             }
 
-            dblAvailableBal = dblTotalFund + PreviousMarginAmt;
-            if (dblAvailableBal < BidAmount)
+            dblAvailableBal = dblTotalFund + PrevMargin;
+            if (dblAvailableBal < BidAmt)
                 bAmtAvailble = false;
 
             return bAmtAvailble;
@@ -2919,10 +2965,19 @@ namespace LORVETRO.IPOBL
                                                 "IPO",
                                                 objUser.OdinUser,
                                                  GenericBL.ConfigManager.XPLAZA_STATUS);
+                            if (strres == "N")
+                            {
+                                objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO23"));
+                                objResponse.ResponseStatus = false;
+                            }
                         }
                     }
                 }
-
+                else
+                {
+                    objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO24"));
+                    objResponse.ResponseStatus = false;
+                }
             }
             else
             {
@@ -3146,11 +3201,11 @@ namespace LORVETRO.IPOBL
                             {
                                 if (objUser.OdinUser)
                                 {
-                                    if ("7" == dtProducts.Rows[cnt + 1]["nProductCode"].ToString())
+                                    if (cnt + 1 < dtProducts.Rows.Count && "7" == dtProducts.Rows[cnt + 1]["nProductCode"].ToString())
                                     {
                                         cnt = cnt + 1;
                                     }
-                                    for (int cnt1 = 0; cnt1 < dtAlloconfig.Rows.Count; cnt1++)
+                                    for (int cnt1 = 0; cnt + 1 < dtProducts.Rows.Count && cnt1 < dtAlloconfig.Rows.Count; cnt1++)
                                     {
                                         if (dtAlloconfig.Rows[cnt1]["nFromProductId"].ToString() == Convert.ToString(dtProducts.Rows[cnt + 1]["nProductCode"]) && dtAlloconfig.Rows[cnt1]["nToProductId"].ToString() == "3")
                                         {
@@ -3444,7 +3499,8 @@ namespace LORVETRO.IPOBL
                                                                             ApplicationNo,
                                                                             IPOCode);
 
-                if (strBidStatus == "PIR" && intPaymentMode != (int)IPOEnums.IPOPaymentMode.ASBA)
+                if (strBidStatus == "PIR" && intPaymentMode != (int)IPOEnums.IPOPaymentMode.ASBA
+                    && objResponse.ResponseDataset.Tables[0].Rows.Count > 0 && objResponse.ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString() == "0")
                 {
                     User objmainUser = new User(strClientId, strGroupId);
                     double dblAmount = dblbidAmount;
@@ -3462,26 +3518,32 @@ namespace LORVETRO.IPOBL
                         objGenericResponse = PGFundTransfer_New(strnewPGReferenceNo, objmainUser, dblAmount, sIPOCode);
                     }
 
-                    UpdatePGReference(sIPOCode, nApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                    if (objGenericResponse.ResponseStatus)
+                        UpdatePGReference(sIPOCode, nApplicationNo, strnewPGReferenceNo, strIPOConnString);
+                    else
+                    {
+                        objResponse.ResponseStatus = false;
+                        objResponse.AddMessages(objGenericResponse.Messages);
+                    }
                 }
 
                 if (objResponse.ResponseDataset.Tables[0].Rows.Count > 0)
                 {
                     nRetVal = Convert.ToInt32(objResponse.ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
 
-                    if (nRetVal == 0)
+                    if (nRetVal == 0 && objResponse.ResponseStatus)
                     {
                         objResponse.ResponseStatus = true;
                         objResponse.Messages.Add("DP Details successfully modified in the system");
                     }
                     else if (nRetVal == -1)
                     {
-                        objResponse.ResponseStatus = true;
+                        objResponse.ResponseStatus = false;
                         objResponse.Messages.Add("Error Occured while change the DP Details");
                     }
                     else if (nRetVal == -2)
                     {
-                        objResponse.ResponseStatus = true;
+                        objResponse.ResponseStatus = false;
                         objResponse.Messages.Add("DP Details are not available in the system");
                     }
                     

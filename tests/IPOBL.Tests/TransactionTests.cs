@@ -230,6 +230,60 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("BTXC9", objReversed.ResponseDataset.Tables[0].Rows[0]["sUCCCode"]);
             Assert.Equal(2000000, Balance("TXC9"));
             Assert.Equal(3, Convert.ToInt32(Bid("TXOFS", 1000)["nBidStatus"]));
+
+            NewClient("TXC19", 2000000);
+            Transaction objRevised = NewBid("TXOFS", "TXC19", 100, 9500);
+            objRevised.Exchange = 3;
+            Place(objRevised);
+            IPOData.ToModification(objRevised, 100, 9400);
+            Assert.True(objRevised.SaveTransaction(false, false, "1").ResponseStatus);
+            string strRevisedRef = Bid("TXOFS", 1001)["sPGRefNo"].ToString();
+            Assert.True(Transaction.FundReverseOFS("TXOFS|BTXC19|100|9400|RREJ", "admin", ((int)enExchangeID.BSE).ToString(), Db.Connection).ResponseStatus);
+            Assert.Equal(1050000, Balance("TXC19"));
+            Assert.NotEqual(strRevisedRef, Bid("TXOFS", 1001)["sPGRefNo"]);
+
+            NewClient("TXC20", 2000000);
+            Place(NewBid("TXOFS", "TXC20", 100, 9500));
+            Transaction.FundReverseOFS("TXOFS|1002|C", "admin", ((int)enExchangeID.NSE).ToString(), Db.Connection);
+            Assert.Equal(2000000, Balance("TXC20"));
+            Assert.Equal(3, Convert.ToInt32(Bid("TXOFS", 1002)["nBidStatus"]));
+        }
+
+        [Fact]
+        public void FundReversalThatCannotBlockAgainIsReportedAndTheOtherRowsGoOn()
+        {
+            NewOffer("TXREBLOCK");
+            NewClient("TXC21", 1000000, true);
+            Db.Deposit("TXC21", GROUP, 1, 2000000);
+            Db.Execute($"INSERT INTO tblPGPrioritySettings VALUES ('TXC21', '{GROUP}', 7, 1, 'Y'), ('TXC21', '{GROUP}', 1, 2, 'Y')");
+            NewClient("TXC22", 1000000);
+            NewClient("TXC23", 1000000);
+            Place(NewBid("TXREBLOCK", "TXC21", 100, 9500));
+            Place(NewBid("TXREBLOCK", "TXC22", 100, 9500));
+            Place(NewBid("TXREBLOCK", "TXC23", 100, 9500));
+            Db.Deposit("TXC21", GROUP, 7, -100000);
+            Db.Deposit("TXC22", GROUP, 7, -100000);
+            string strRef = Bid("TXREBLOCK", 1001)["sPGRefNo"].ToString();
+
+            GenericResponse objReversed = Transaction.FundReverse("TXREBLOCK|1000|M,TXREBLOCK|1001|M,TXREBLOCK|1002|REJ", "admin", "1", Db.Connection);
+
+            Assert.False(objReversed.ResponseStatus);
+            Assert.Equal(new[] { "Insufficient funds.", "Fund allocation failed." }, objReversed.Messages);
+            Assert.Equal(strRef, Bid("TXREBLOCK", 1001)["sPGRefNo"]);
+            Assert.Equal(1000000, Balance("TXC23"));
+        }
+
+        [Fact]
+        public void ODINBidShortOfCashWithoutOtherProductsIsRefused()
+        {
+            NewOffer("TXODIN");
+            NewClient("TXC24", 300000, true);
+            Transaction objBid = NewBid("TXODIN", "TXC24", 100, 9000);
+            RMSComp.clsFundAllocation objFund = new RMSComp.clsFundAllocation();
+            GenericResponse objRefused = objBid.PGRMSFundTransfer(objFund.UniqueRefrenceNo(Db.Connection), new User("TXC24", GROUP), "TXODIN");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("Insufficient funds.", objRefused.Messages[0]);
+            Assert.Equal(300000, Balance("TXC24"));
         }
 
         [Fact]
@@ -268,6 +322,11 @@ namespace LORVETRO.IPOBL.Tests
 
             Transaction.FundReverse("TXDP|1000|PIR", "admin", "1", Db.Connection);
             Assert.Equal(2000000, Balance("TXC11"));
+            objBid.User.BeneficiaryId = "";
+            objBid.SaveDPModification("TXDP", "1000", 950000, "PIR", "TXC11", GROUP, Db.Connection, 1);
+            Assert.Equal(2000000, Balance("TXC11"));
+            Assert.Equal(drBid["sPGRefNo"], Bid("TXDP", 1000)["sPGRefNo"]);
+            objBid.User.BeneficiaryId = "1203000000000011";
             objSaved = objBid.SaveDPModification("TXDP", "1000", 950000, "PIR", "TXC11", GROUP, Db.Connection, 1);
             Assert.True(objSaved.ResponseStatus);
             Assert.Equal(1050000, Balance("TXC11"));
@@ -290,6 +349,27 @@ namespace LORVETRO.IPOBL.Tests
                 Assert.Equal(5000000, Balance("TXC12"));
             }
             Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'TXLIMIT'")));
+        }
+
+        [Fact]
+        public void BidRefusedForItsApplicationNumberOrModificationRefusedLeavesTheFundsAsTheyWere()
+        {
+            NewOffer("TXAPPNO", 3);
+            NewClient("TXC16", 5000000);
+            Transaction objTaken = NewBid("TXAPPNO", "TXC16", 100, 9500);
+            objTaken.ApplicationNo = 1500;
+            GenericResponse objRefused = objTaken.SaveTransaction(false, false, "1");
+            Assert.False(objRefused.ResponseStatus);
+            Assert.Equal("External Application Number cannot be in the range of internally assigned application number.", objRefused.Messages[0]);
+            Assert.Equal(5000000, Balance("TXC16"));
+
+            Transaction objBid = NewBid("TXAPPNO", "TXC16", 100, 9500);
+            Place(objBid);
+            IPOData.ToModification(objBid, 100, 9400);
+            objBid.BidStatus = "M";
+            objRefused = objBid.SaveTransaction(false, false, "1");
+            Assert.Equal("Price modification is not allowed for the category", objRefused.Messages[0]);
+            Assert.Equal(4050000, Balance("TXC16"));
         }
 
         [Fact]
