@@ -1358,7 +1358,7 @@ namespace LORVETRO.IPOBL
                                     catch { }
                                 }
 
-                                if ((strQuantity2.Length > 0) && (strPrice2.Length == 0) && (Convert.ToInt64(strQuantity2) > 0))
+                                if ((strQuantity2.Length > 0) && (strPrice2.Length == 0) && bIsNumeric_Qty2 && (Convert.ToInt64(strQuantity2) > 0))
                                 {
                                     strBuilderErrorMessage.Append("Price2(Lot) for Bid2 is not provided| ");
                                     bValid = false;
@@ -1394,7 +1394,7 @@ namespace LORVETRO.IPOBL
                                     }
                                 }
 
-                                if ((strQuantity3.Length > 0) && (strPrice3.Length == 0) && (Convert.ToInt64(strQuantity3) > 0))
+                                if ((strQuantity3.Length > 0) && (strPrice3.Length == 0) && bIsNumeric_Qty3 && (Convert.ToInt64(strQuantity3) > 0))
                                 {
                                     strBuilderErrorMessage.Append("Price3(Lot) for Bid3 is not provided| ");
                                     bValid = false;
@@ -1640,7 +1640,7 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity2.Length > 0) && (strPrice2.Length > 0) && (Convert.ToDouble(strPrice2) > 0))
                                     {
-                                        if (Convert.ToDouble(strBidAmt2.Split('|')[0]) > dblRetailMaxBidAmount)
+                                        if (Convert.ToDouble(strBidAmt2.Split('|')[1]) > dblRetailMaxBidAmount)
                                         {
                                             strBuilderErrorMessage.Append("Payable Amount2 should be less than " + dblRetailMaxBidAmount + "| ");
                                             bValid = false;
@@ -1649,7 +1649,7 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity3.Length > 0) && (strPrice3.Length > 0) && (Convert.ToDouble(strPrice3) > 0))
                                     {
-                                        if (Convert.ToDouble(strBidAmt3.Split('|')[0]) > dblRetailMaxBidAmount)
+                                        if (Convert.ToDouble(strBidAmt3.Split('|')[1]) > dblRetailMaxBidAmount)
                                         {
                                             strBuilderErrorMessage.Append("Payable Amount3 should be less than " + dblRetailMaxBidAmount + "| ");
                                             bValid = false;
@@ -2058,6 +2058,12 @@ namespace LORVETRO.IPOBL
             catch (Exception exp)
             {
                 ErrorLog.WriteLog("BulkOrderEntry.cs", "ValidateBulkOrder", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exp);
+                DataRow drFailed = dtError.NewRow();
+                foreach (DataColumn dcColumn in drBulkRecord.Table.Columns)
+                    if (dtError.Columns.Contains(dcColumn.ColumnName))
+                        drFailed[dcColumn.ColumnName] = drBulkRecord[dcColumn].ToString().Trim();
+                drFailed["ErrorMessage"] = "Error occured while validating the bid | ";
+                dtError.Rows.Add(drFailed);
             }
             return true;
         }
@@ -2950,6 +2956,12 @@ namespace LORVETRO.IPOBL
             catch (Exception exp)
             {
                 ErrorLog.WriteLog("BulkOrderEntry.cs", "SubmitSingleOrder", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exp);
+                DataRow drFailed = dtSubmitError.NewRow();
+                foreach (DataColumn dcColumn in drBulkRecord.Table.Columns)
+                    if (dtSubmitError.Columns.Contains(dcColumn.ColumnName))
+                        drFailed[dcColumn.ColumnName] = drBulkRecord[dcColumn].ToString().Trim();
+                drFailed["ErrorMessage"] = "Error occured while placing new bid";
+                dtSubmitError.Rows.Add(drFailed);
             }
            
         }

@@ -148,6 +148,34 @@ namespace LORVETRO.IPOBL.Tests
         }
 
         [Fact]
+        public void BulkRowsThatCannotBeCheckedOrPlacedAreListedAsRefused()
+        {
+            OrderData.NewOffer("BK8R");
+            OrderData.NewClient("O8R1", "OBKRA1001K", 10000000);
+            OrderData.NewClient("O8R2", "OBKRB1002K", 10000000);
+            IPO[] arrOffer = OrderData.Offer("BK8R");
+            DataTable dtFile = OrderData.BulkFile("O8R1,R,M,1,95", "O8R2,R,M,1,95");
+            dtFile.Rows[0]["Bid2Lots"] = "ab";
+
+            DataSet dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(dtFile,
+                OrderData.Lookups("BK8R", arrOffer[0]), "BK8R", "1", true, arrOffer[0], arrOffer[1], true);
+            Assert.Equal("O8R1|Qty2(Lot) not in valid format.Should be numeric only with out decimal character | ",
+                dsResult.Tables[1].Rows.Cast<DataRow>().Select(dr => dr["ClientID"] + "|" + dr["ErrorMessage"]).Single());
+
+            DataSet dsLookups = OrderData.Lookups("BK8R", arrOffer[0]);
+            dsLookups.Tables.Remove("ClientType");
+            dsResult = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).ValidateBulkOrder(OrderData.BulkFile("O8R2,R,M,1,95"),
+                dsLookups, "BK8R", "1", true, arrOffer[0], arrOffer[1], true);
+            Assert.Equal("O8R2", dsResult.Tables[1].Rows.Cast<DataRow>().Single()["ClientID"]);
+
+            DataSet dsSubmitted = new IPOBulkOrderEntry(Db.Connection, Db.Connection, Db.Connection).SubmitBulkOrder(OrderData.BulkFile("O8R2,R,M,1,95,123456,,HDFC,"),
+                "BK8R", arrOffer[0], arrOffer[1], "ADO8", "ADMG", "2", true);
+            Assert.Empty(dsSubmitted.Tables[0].Rows);
+            Assert.Equal("O8R2", dsSubmitted.Tables[1].Rows.Cast<DataRow>().Single()["ClientID"]);
+            Assert.Empty(OrderData.Bids("BK8R").Rows);
+        }
+
+        [Fact]
         public void ValidatedBulkBidsArePlacedWithTheirFundsBlocked()
         {
             OrderData.NewOffer("BK8S");
