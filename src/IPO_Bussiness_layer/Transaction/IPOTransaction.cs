@@ -69,7 +69,7 @@ namespace LORVETRO.IPOBL
             Response.Messages = new List<string>();
             if (Response.ResponseDataset == null)
             {
-                ErrorLog.WriteLog("IPOTransaction.cs", "GetOrderBook", "Order Book Row Count : " + Response.ResponseDataset.Tables[0].Rows.Count);
+                ErrorLog.WriteLog("IPOTransaction.cs", "GetOrderBook", "Order Book Row Count : 0");
                 Response.ResponseStatus = false;
                 Response.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
             }
@@ -140,6 +140,7 @@ namespace LORVETRO.IPOBL
         {
 
             GenericResponse ResponseData = new GenericResponse();
+            StreamWriter fi = null;
 
             try
             {
@@ -202,7 +203,7 @@ namespace LORVETRO.IPOBL
                 string strAsbaRefNo = string.Empty;
                 string strAsbaBankAccNo = string.Empty;
 
-                StreamWriter fi = File.CreateText(strFilePath);
+                fi = File.CreateText(strFilePath);
                 string strHeader = "ApplicationNo" + strComma +
                                "ClientTypeCode" + strComma +
                                "Date" + strComma +
@@ -472,6 +473,10 @@ namespace LORVETRO.IPOBL
                 ErrorLog.WriteLog("IPOTransaction.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
             }
+            finally
+            {
+                if (fi != null) fi.Close();
+            }
 
             return ResponseData;
         }
@@ -574,6 +579,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
         public GenericResponse ExportChequeCSVFile(DataTable dtDirectExport, string strFilePath)
         {
             GenericResponse ResponseData = new GenericResponse();
+            StreamWriter fi = null;
 
             try
             {
@@ -610,7 +616,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                 string strBeneBankBranchName = string.Empty;
                 string strBeneficiaryMailId = string.Empty;
 
-                StreamWriter fi = File.CreateText(strFilePath);
+                fi = File.CreateText(strFilePath);
                 fi.WriteLine("Cheque Print" + strComma +
                              "Blank" + strComma +
                              "Beneficiary Account Number" + strComma +
@@ -752,6 +758,10 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                 ErrorLog.WriteLog("IPOTransaction.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
             }
+            finally
+            {
+                if (fi != null) fi.Close();
+            }
 
             return ResponseData;
         }
@@ -862,6 +872,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
         {
 
             GenericResponse ResponseData = new GenericResponse();
+            StreamWriter fi = null;
 
             try
             {
@@ -875,7 +886,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                 string strCurrentStatus = string.Empty;
 
 
-                StreamWriter fi = File.CreateText(strFilePath);
+                fi = File.CreateText(strFilePath);
                 fi.WriteLine("Walkin client" + strComma +
                              "Group Id" + strComma +
                              "Client Id" + strComma +
@@ -899,6 +910,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                     }
                     strApplicationNo = dtDirectExport.Rows[rowcount]["nApplicationNo"].ToString();
                     strClientName = dtDirectExport.Rows[rowcount]["sClientName"].ToString();
+                    strCurrentStatus = string.Empty;
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "P"){
                         strCurrentStatus = "Pending";
    }
@@ -972,6 +984,10 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
             {
                 ErrorLog.WriteLog("IPOTransaction.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
+            }
+            finally
+            {
+                if (fi != null) fi.Close();
             }
 
             return ResponseData;
