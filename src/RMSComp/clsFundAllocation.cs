@@ -35,6 +35,7 @@ namespace LORVETRO.RMSComp
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("clsFundAllocation.cs", "ProductBalance", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             return dblBalance;
         }
@@ -90,11 +91,12 @@ namespace LORVETRO.RMSComp
         }
 
         /// <summary>
-        /// "Y" when allocations stand under the reference number, else "N"
+        /// "Y" when allocations stand under the reference number, in the user database (ODIN) or in PowerGate (the others), else "N"
         /// </summary>
         public string CheckResponse(string strPGRefNo, string strUserConnection, string strPGConnection)
         {
-            return DatabaseFactory.CreateDatabase(strUserConnection, true).ExecuteScalar("stp_PGCheckResponse", strPGRefNo).ToString();
+            string strResult = DatabaseFactory.CreateDatabase(strUserConnection, true).ExecuteScalar("stp_PGCheckResponse", strPGRefNo).ToString();
+            return strResult == "Y" ? strResult : DatabaseFactory.CreateDatabase(strPGConnection, true).ExecuteScalar("stp_PGCheckResponse", strPGRefNo).ToString();
         }
         #endregion
     }
