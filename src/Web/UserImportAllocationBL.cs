@@ -11,7 +11,10 @@ namespace LORVETRO.IPOBL
     public class ImportExportAllocation
     {
 
+        // each thread has its own, so that two users uploading at the same time keep their own error rows and messages
+        [ThreadStatic]
         private static DataTable dtUploadResult;
+        [ThreadStatic]
         private static StringBuilder sbErrorReport = null;
 
         public static GenericResponse SaveUploadedData(DataTable dtDetails, AdminUser objUser, string strIPOCode)
@@ -201,6 +204,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception Ex)
                 {
                     ErrorLog.WriteLog("ImportTransactionAllocation.cs", "UploadAllocation", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, Ex);
+                    dtUploadResult.Rows.Add(string.Empty, string.Empty, MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -305,6 +309,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception Ex)
                 {
                     ErrorLog.WriteLog("ImportTransactionAllocation.cs", "UploadOFSAllocation", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, Ex);
+                    dtUploadResult.Rows.Add(string.Empty, string.Empty, string.Empty, MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {

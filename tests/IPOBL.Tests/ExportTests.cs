@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
@@ -183,6 +185,45 @@ namespace LORVETRO.IPOBL.Tests
                 "Alloted Qty is more than the Qty applied" }, dtErrors.Rows.Cast<DataRow>().Select(dr => dr["ErrorMessage"].ToString()));
             Assert.Equal(5000000 - 475000, new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, "EX42RC1", 7, GROUP));
             Assert.Equal(0L, Db.Query($"SELECT COUNT(*) FROM tblIPOTransaction WHERE sIPOCode = 'EX42R' AND nAllotedQty IS NOT NULL AND nApplicationNo = {arrOther[0]}").Rows[0][0]);
+        }
+
+        [Fact]
+        public void AllotmentUploadsOfTwoUsersAtTheSameTimeKeepTheirOwnRefusedRows()
+        {
+            // two users' files of refused rows, long enough for the two uploads to overlap
+            DataTable dtOtherOffer = AllotmentFile(Enumerable.Range(1, 3000).Select(i => $"EX44,OTHER,{440000 + i},50,C1,95,50,95,").ToArray());
+            DataTable dtDecimals = AllotmentFile(Enumerable.Range(1, 3000).Select(i => $"EX44,EX44,{450000 + i},50,C2,95,50,95.125,").ToArray());
+            AdminUser objFirst = new AdminUser("EX44ADM1"), objSecond = new AdminUser("EX44ADM2");
+            DataTable[] arrResults = new DataTable[2];
+            Barrier objStart = new Barrier(2);
+
+            Assert.True(Task.WaitAll(new[] {
+                Task.Factory.StartNew(() => { objStart.SignalAndWait(); arrResults[0] = ImportExportAllocation.SaveUploadedData(dtOtherOffer, objFirst, "EX44").ResponseDataset.Tables[0]; },
+                    TaskCreationOptions.LongRunning),
+                Task.Factory.StartNew(() => { objStart.SignalAndWait(); arrResults[1] = ImportExportAllocation.SaveUploadedData(dtDecimals, objSecond, "EX44").ResponseDataset.Tables[0]; },
+                    TaskCreationOptions.LongRunning) }, TimeSpan.FromMinutes(1)));
+            Assert.Equal(Enumerable.Range(1, 3000).Select(i => $"{440000 + i}|C1|System Offer Code is not equal to the selected Offer Code | "),
+                arrResults[0].Rows.Cast<DataRow>().Select(dr => string.Join("|", dr.ItemArray)));
+            Assert.Equal(Enumerable.Range(1, 3000).Select(i => $"{450000 + i}|C2|Allotment Price should have max 2 decimals | "),
+                arrResults[1].Rows.Cast<DataRow>().Select(dr => string.Join("|", dr.ItemArray)));
+        }
+
+        [Fact]
+        public void AllotmentUploadsThatTheDatabaseFailsToProcessAreReportedAsFailed()
+        {
+            // the processing procedures cannot write their error log, so they fail after the rows are staged
+            Db.Execute("RENAME TABLE tblIPOAllocationErrorLog TO tblIPOAllocationErrorLog_EX45");
+            try
+            {
+                DataTable dtIPO = ImportExportAllocation.SaveUploadedData(AllotmentFile("EX45,EX45,4601,50,C1,95,50,95,"), new AdminUser("EX45ADM"), "EX45").ResponseDataset.Tables[0];
+                Assert.Equal("||The transaction could not be completed. Please try again.", string.Join("|", dtIPO.Rows.Cast<DataRow>().Single().ItemArray));
+                DataTable dtOFS = ImportExportAllocation.SaveOFSUploadedData(AllotmentFile("BSE,EX45,UEX45C1,2024000000000001,,30,95"), new AdminUser("EX45ADM"), "EX45").ResponseDataset.Tables[0];
+                Assert.Equal("|||The transaction could not be completed. Please try again.", string.Join("|", dtOFS.Rows.Cast<DataRow>().Single().ItemArray));
+            }
+            finally
+            {
+                Db.Execute("RENAME TABLE tblIPOAllocationErrorLog_EX45 TO tblIPOAllocationErrorLog");
+            }
         }
 
         [Fact]
