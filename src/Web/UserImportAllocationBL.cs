@@ -449,7 +449,7 @@ namespace LORVETRO.IPOBL
                         if (AllottedPrice.IndexOf(".") != -1)
                         {
                             int iBeforeDecimal = AllottedPrice.IndexOf(".");
-                            if (iBeforeDecimal == 6)
+                            if (iBeforeDecimal > 6)
                             {
                                 sbErrorReport.Append("Allotment Price should have max 6 digit before decimal | ");
                                 bReturn = false;
@@ -497,6 +497,11 @@ namespace LORVETRO.IPOBL
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        sbErrorReport.Append("Price per share can not be less than or equal zero | ");
+                        bReturn = false;
                     }
                 }
                 else
@@ -656,7 +661,7 @@ namespace LORVETRO.IPOBL
                         if (aprice.IndexOf(".") != -1)
                         {
                             int iBeforeDecimal = aprice.IndexOf(".");
-                            if (iBeforeDecimal == 12)
+                            if (iBeforeDecimal > 12)
                             {
                                 sbErrorReport.Append("Allotment Price should have max 12 digit before decimal | ");
                                 bReturn = false;
