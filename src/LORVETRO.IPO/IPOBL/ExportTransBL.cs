@@ -142,6 +142,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
+			StreamWriter highSecurityFileNSEDirect = null, failedFileNSEDirect = null;
 			try
 			{
 				string strExchangeCode;
@@ -183,8 +184,9 @@ namespace LORVETRO.IPOBL
 
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
-				StreamWriter highSecurityFileNSEDirect = File.CreateText(strFilePath);
-				StreamWriter failedFileNSEDirect = File.CreateText(strFailedFilePath);
+				GenericResponse responseExportInfo = new GenericResponse();
+				highSecurityFileNSEDirect = File.CreateText(strFilePath);
+				failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
 
 				for (int iCnt = 0; iCnt < dtDirectExport.Rows.Count; iCnt++)
@@ -223,6 +225,7 @@ namespace LORVETRO.IPOBL
 					strNSEBidType = strBidType == "2" ? "1" : "0";
 
 					strClientType = dtDirectExport.Rows[iCnt]["sClientTypeCode"].ToString();
+					strNSEClientType = string.Empty;
 					
 					responseExchange = GetExchangeCode(strClientType, (int)ExchangeDataSheet.NSE);
 
@@ -368,26 +371,29 @@ namespace LORVETRO.IPOBL
 
 
                         iCount = iCount + 1;
-                        GenericResponse setexrportinfo = null;
                         if (strExportFlag != "R")
-                            setexrportinfo = SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
-                                (int)ExchangeDataSheet.NSE, Convert.ToInt32(strExchangeQty), dblIPOPrice, strGroupId, iRevisionNo, strBankName, strLocation, strAccountNo,string.Empty);
+                            responseExportInfo.ResponseStatus &= SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
+                                (int)ExchangeDataSheet.NSE, Convert.ToInt32(strExchangeQty), dblIPOPrice, strGroupId, iRevisionNo, strBankName, strLocation, strAccountNo,string.Empty).ResponseStatus;
                         response.ResponseStatus = true;
                     }
 				}
 
-                if (response.ResponseStatus == false)
+                if ((response.ResponseStatus == false) || (responseExportInfo.ResponseStatus == false))
                 {
                     response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
 				}
-
-				highSecurityFileNSEDirect.Close();
-				failedFileNSEDirect.Close();
 			}
 			catch (Exception ex)
 			{
 				ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportNSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
 				throw;
+			}
+			finally
+			{
+				if (highSecurityFileNSEDirect != null)
+					highSecurityFileNSEDirect.Close();
+				if (failedFileNSEDirect != null)
+					failedFileNSEDirect.Close();
 			}
 
 			return response;
@@ -397,6 +403,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
+			StreamWriter highSecurityFileBSEDirect = null, failedFileBSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.IPO_BSE_FILESEPERATOR;
@@ -439,8 +446,8 @@ namespace LORVETRO.IPOBL
 
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
-				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
+				highSecurityFileBSEDirect = File.CreateText(strFilePath);
+				failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
 				for (int iCnt = 0; iCnt < dtDirectExport.Rows.Count; iCnt++)
 				{
@@ -478,6 +485,7 @@ namespace LORVETRO.IPOBL
 						strUserId = strUserId.Substring(0, 50);
 					}
 					strClientType = dtDirectExport.Rows[iCnt]["sClientTypeCode"].ToString();
+					strBSEClientType = string.Empty;
 
 					responseExchange = GetExchangeCode(strClientType, (int)ExchangeDataSheet.BSE);
 					if ((responseExchange.ResponseDataset != null) && (responseExchange.ResponseStatus))
@@ -628,9 +636,9 @@ namespace LORVETRO.IPOBL
                         response.ResponseStatus = true;
                         iCount = iCount + 1;
                         if (strExportFlag != "R")
-                            responseExportInfo = SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
+                            responseExportInfo.ResponseStatus &= SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
                                 (int)ExchangeDataSheet.BSE, Convert.ToInt32(strQty), dblIPOPrice, strGroupId, iRevisionNo,
-                                strBSEQRBankCode, strBSEBranchCode, strBSEAccountNo, string.Empty);
+                                strBSEQRBankCode, strBSEBranchCode, strBSEAccountNo, string.Empty).ResponseStatus;
                     }
 				}
 
@@ -638,14 +646,18 @@ namespace LORVETRO.IPOBL
 				{
                     response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
 				}
-
-				highSecurityFileBSEDirect.Close();
-				failedFileBSEDirect.Close();
 			}
 			catch (Exception ex)
 			{
 				ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportBSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
 				throw;
+			}
+			finally
+			{
+				if (highSecurityFileBSEDirect != null)
+					highSecurityFileBSEDirect.Close();
+				if (failedFileBSEDirect != null)
+					failedFileBSEDirect.Close();
 			}
 			return response;
 		}
@@ -654,6 +666,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
+			StreamWriter highSecurityFileBSEDirect = null, failedFileBSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.OFS_BSE_EXPORTSEPERATOR;
@@ -676,8 +689,8 @@ namespace LORVETRO.IPOBL
 
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				StreamWriter highSecurityFileBSEDirect = File.CreateText(strFilePath);
-				StreamWriter failedFileBSEDirect = File.CreateText(strFailedFilePath);
+				highSecurityFileBSEDirect = File.CreateText(strFilePath);
+				failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
 				int iMaxBSELimit = dtDirectExport.Rows.Count;
 				if (iMaxBSELimit > Convert.ToInt32(strBSEMaxExportAllowed))
@@ -714,6 +727,7 @@ namespace LORVETRO.IPOBL
 					}
 
 					strClientType = dtDirectExport.Rows[iCnt]["sClientTypeCode"].ToString();
+					strBSEClientType = string.Empty;
 
 					responseExchange = GetExchangeCode(strClientType, (int)ExchangeDataSheet.OFSBSE);
 
@@ -746,8 +760,8 @@ namespace LORVETRO.IPOBL
 
 					iCount = iCount + 1;
 					if (strExportFlag != "R")
-						responseExportInfo = SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy, (int)ExchangeDataSheet.BSE,
-						    Convert.ToInt32(strQty), dblIPOPrice, strGroupId, iRevisionNo, string.Empty, string.Empty, string.Empty,strUCCCode);
+						responseExportInfo.ResponseStatus &= SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy, (int)ExchangeDataSheet.BSE,
+						    Convert.ToInt32(strQty), dblIPOPrice, strGroupId, iRevisionNo, string.Empty, string.Empty, string.Empty,strUCCCode).ResponseStatus;
 					response.ResponseStatus = true;
 				}
 
@@ -755,13 +769,18 @@ namespace LORVETRO.IPOBL
 				{
 					response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
 				}
-				highSecurityFileBSEDirect.Close();
-				failedFileBSEDirect.Close();
 			}
 			catch (Exception ex)
 			{
 				ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportOFSBSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
 				throw;
+			}
+			finally
+			{
+				if (highSecurityFileBSEDirect != null)
+					highSecurityFileBSEDirect.Close();
+				if (failedFileBSEDirect != null)
+					failedFileBSEDirect.Close();
 			}
 			return response;
 		}
@@ -771,6 +790,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
+			StreamWriter highSecurityFileNSEDirect = null, failedFileNSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.OFS_NSE_EXPORTSEPERATOR;
@@ -792,8 +812,8 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				StreamWriter highSecurityFileNSEDirect = File.CreateText(strFilePath);
-				StreamWriter failedFileNSEDirect = File.CreateText(strFailedFilePath);
+				highSecurityFileNSEDirect = File.CreateText(strFilePath);
+				failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
 
 				for (int iCnt = 0; iCnt < dtDirectExport.Rows.Count; iCnt++)
@@ -866,8 +886,8 @@ namespace LORVETRO.IPOBL
                     
 					iCount = iCount + 1;
 					if (strExportFlag != "R")
-                        responseExportInfo = SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
-                            (int)ExchangeDataSheet.NSE, Convert.ToInt32(strExchangeQty), dblIPOPrice, strGroupId, iRevisionNo, string.Empty, string.Empty, string.Empty,strUCC);
+                        responseExportInfo.ResponseStatus &= SetExportInfo(nTransactionNo, strBidStatus, strFileName, strExportedBy,
+                            (int)ExchangeDataSheet.NSE, Convert.ToInt32(strExchangeQty), dblIPOPrice, strGroupId, iRevisionNo, string.Empty, string.Empty, string.Empty,strUCC).ResponseStatus;
                     response.ResponseStatus = true;
 				}
 
@@ -875,14 +895,18 @@ namespace LORVETRO.IPOBL
                 {
                     response.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 }
-
-				highSecurityFileNSEDirect.Close();
-				failedFileNSEDirect.Close();
 			}
 			catch (Exception ex)
 			{
 				ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportOFSNSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
 				throw;
+			}
+			finally
+			{
+				if (highSecurityFileNSEDirect != null)
+					highSecurityFileNSEDirect.Close();
+				if (failedFileNSEDirect != null)
+					failedFileNSEDirect.Close();
 			}
 
 			return response;
