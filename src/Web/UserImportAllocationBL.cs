@@ -11,7 +11,10 @@ namespace LORVETRO.IPOBL
     public class ImportExportAllocation
     {
 
+        // each thread has its own, so that two users uploading at the same time keep their own error rows and messages
+        [ThreadStatic]
         private static DataTable dtUploadResult;
+        [ThreadStatic]
         private static StringBuilder sbErrorReport = null;
 
         public static GenericResponse SaveUploadedData(DataTable dtDetails, AdminUser objUser, string strIPOCode)
@@ -201,6 +204,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception Ex)
                 {
                     ErrorLog.WriteLog("ImportTransactionAllocation.cs", "UploadAllocation", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, Ex);
+                    dtUploadResult.Rows.Add(string.Empty, string.Empty, MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -305,6 +309,7 @@ namespace LORVETRO.IPOBL
                 catch (Exception Ex)
                 {
                     ErrorLog.WriteLog("ImportTransactionAllocation.cs", "UploadOFSAllocation", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, Ex);
+                    dtUploadResult.Rows.Add(string.Empty, string.Empty, string.Empty, MsgManager.GetMsgCodeValue("IPO11"));
                 }
                 finally
                 {
@@ -444,7 +449,7 @@ namespace LORVETRO.IPOBL
                         if (AllottedPrice.IndexOf(".") != -1)
                         {
                             int iBeforeDecimal = AllottedPrice.IndexOf(".");
-                            if (iBeforeDecimal == 6)
+                            if (iBeforeDecimal > 6)
                             {
                                 sbErrorReport.Append("Allotment Price should have max 6 digit before decimal | ");
                                 bReturn = false;
@@ -492,6 +497,11 @@ namespace LORVETRO.IPOBL
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        sbErrorReport.Append("Price per share can not be less than or equal zero | ");
+                        bReturn = false;
                     }
                 }
                 else
@@ -651,7 +661,7 @@ namespace LORVETRO.IPOBL
                         if (aprice.IndexOf(".") != -1)
                         {
                             int iBeforeDecimal = aprice.IndexOf(".");
-                            if (iBeforeDecimal == 12)
+                            if (iBeforeDecimal > 12)
                             {
                                 sbErrorReport.Append("Allotment Price should have max 12 digit before decimal | ");
                                 bReturn = false;
