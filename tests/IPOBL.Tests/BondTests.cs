@@ -51,16 +51,41 @@ namespace LORVETRO.IPOBL.Tests
                 .ToDictionary(dr => dr["sSeriesName"].ToString(), dr => Convert.ToInt32(dr["nSeriesID"]));
         }
 
-        /// <summary>A registered client with a DP account and nPaise in its IPO product; its mobile number kept compressed</summary>
-        public static void AddClient(string strClientId, string strPAN, long nPaise)
+        /// <summary>A registered client (an ODIN client if bOdin) with a DP account and nPaise in its IPO product; its mobile number kept compressed</summary>
+        public static void AddClient(string strClientId, string strPAN, long nPaise, bool bOdin = false)
         {
-            Db.AddClient(strClientId, "BDG", "Meena", strPAN, "IN301111", "11110000", nPaise, "sLName='Iyer'", "sBrokerCode='BRK11'", "bMobileNo=" + Db.Packed("9820012345"));
+            Db.AddClient(strClientId, "BDG", "Meena", strPAN, "IN301111", "11110000", nPaise, "sLName='Iyer'", "sBrokerCode='BRK11'", "bMobileNo=" + Db.Packed("9820012345"),
+                "bODINUser=" + (bOdin ? 1 : 0));
         }
 
-        /// <summary>The client's IPO balance in rupees</summary>
-        public static double Balance(string strClientId)
+        /// <summary>The client's IPO balance in rupees, or another product's in paise</summary>
+        public static double Balance(string strClientId, int nProduct = 7)
         {
+            if (nProduct != 7)
+                return new RMSComp.clsFundAllocation().ProductBalance(Db.Connection, strClientId, nProduct, "BDG");
             return UserDetails.GetFundDetails(strClientId, "BDG", false, Db.Connection, Db.Connection);
+        }
+
+        /// <summary>
+        /// Runs the call in an application domain whose settings add strKey = strValue; objData goes in and comes back as its data "Data"
+        /// </summary>
+        public static object WithSetting(string strKey, string strValue, CrossAppDomainDelegate actCall, object objData)
+        {
+            AppDomainSetup objSetup = AppDomain.CurrentDomain.SetupInformation;
+            string strConfig = Db.TempFile(strKey + ".config");
+            File.WriteAllText(strConfig, File.ReadAllText(objSetup.ConfigurationFile).Replace("<appSettings>", "<appSettings><add key=\"" + strKey + "\" value=\"" + strValue + "\" />"));
+            objSetup.ConfigurationFile = strConfig;
+            AppDomain objDomain = AppDomain.CreateDomain(strKey, null, objSetup);
+            try
+            {
+                objDomain.SetData("Data", objData);
+                objDomain.DoCallBack(actCall);
+                return objDomain.GetData("Data");
+            }
+            finally
+            {
+                AppDomain.Unload(objDomain);
+            }
         }
 
         /// <summary>A new online bid of the client in category 1: bonds of the series given (id, count), 1000 rupees a bond</summary>
@@ -276,6 +301,52 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal("C", BondData.OrderBook("BD11B").Rows[0]["sBidStatus"]);
             Assert.Equal("0", BondsTransaction.CancelTransaction(false, "BD11B|11600001", Db.Connection, "BD11CB", "BDG").ResponseDataset.Tables[0].Rows[0]["nSuccess"].ToString());
             Assert.Equal(100000, BondData.Balance("BD11CB"));
+        }
+
+        [Fact]
+        public void OdinBidTakesTheShortfallFromItsPriorityProductsLessTheirReserve()
+        {
+            Dictionary<string, int> dictSeries = BondData.AddOpenBond("BD11O", 12100001);
+            BondData.AddClient("BD11CO", "BDOPA1111O", 100000, true);
+            GenericResponse objResponse = BondData.NewBid("BD11O", "BD11CO", dictSeries["S1"], 3).SaveTransaction(false, false, true);
+            Assert.False(objResponse.ResponseStatus);
+            Assert.Equal("Insufficient funds.", objResponse.Messages[0]);
+            Assert.Empty(BondData.OrderBook("BD11O").Rows);
+
+            // 3000 rupees in product 1, 1500 of them kept back: short of the 2000 needed, and nothing moves
+            Db.Deposit("BD11CO", "BDG", 1, 300000);
+            Db.Execute("INSERT INTO tblPGPrioritySettings VALUES ('BD11CO', 'BDG', 7, 1, 'Y'), ('BD11CO', 'BDG', 1, 2, 'Y')");
+            Assert.Equal(new[] { "Insufficient funds." }, BondData.WithSetting("RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE", "1500", PlaceValidatedBid,
+                new[] { "BD11O", "BD11CO", dictSeries["S1"].ToString(), "3" }));
+            Assert.Equal(new double[] { 1000, 300000 }, new[] { BondData.Balance("BD11CO"), BondData.Balance("BD11CO", 1) });
+            Assert.Empty(BondData.OrderBook("BD11O").Rows);
+
+            objResponse = BondData.NewBid("BD11O", "BD11CO", dictSeries["S1"], 2).SaveTransaction(false, false, true);
+            Assert.True(objResponse.ResponseStatus, string.Join(" ", objResponse.Messages));
+            Assert.Equal(new double[] { 0, 200000 }, new[] { BondData.Balance("BD11CO"), BondData.Balance("BD11CO", 1) });
+
+            // raised beyond the IPO balance and the old block: the old block is released and the bid funded again from product 1
+            BondsTransaction objLoaded = new BondsTransaction(Db.Connection);
+            Assert.True(objLoaded.GetTransactionDetails(BondData.ApplicationNo(objResponse).ToString(), "BD11O", Db.Connection, Db.Connection).ResponseStatus);
+            objLoaded.BidMode = 2;
+            objLoaded.PreviousPaymentMode = objLoaded.PaymentMode;
+            objLoaded.PreviousPGRefNo = objLoaded.PGReferenceNo;
+            objLoaded.PreviousMarginAmt = objLoaded.TotalAmount * 100;
+            objLoaded.BidEnteredByClientId = "BD11CO";
+            objLoaded.BidEnteredByGroupId = "BDG";
+            BondData.SetSeries(objLoaded, dictSeries["S1"], 3);
+            objResponse = objLoaded.SaveTransaction(false, false);
+            Assert.True(objResponse.ResponseStatus, string.Join(" ", objResponse.Messages));
+            Assert.Equal(new double[] { 0, 100000 }, new[] { BondData.Balance("BD11CO"), BondData.Balance("BD11CO", 1) });
+            Assert.Equal("3000.00", BondData.OrderBook("BD11O").Rows[0]["nAmountToPay"].ToString());
+        }
+
+        /// <summary>Places the validated bid of the AppDomain data (bond, client, series, bonds); its messages as the data</summary>
+        private static void PlaceValidatedBid()
+        {
+            string[] arrBid = (string[])AppDomain.CurrentDomain.GetData("Data");
+            GenericResponse objResponse = BondData.NewBid(arrBid[0], arrBid[1], Convert.ToInt32(arrBid[2]), Convert.ToInt32(arrBid[3])).SaveTransaction(false, false, true);
+            AppDomain.CurrentDomain.SetData("Data", objResponse.Messages.ToArray());
         }
 
         [Fact]

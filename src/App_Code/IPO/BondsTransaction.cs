@@ -710,6 +710,8 @@ namespace LORVETRO.IPOBL
                                         objResponse.ResponseStatus = false;
                                         objResponse.AddMessages(objops.Messages);
                                     }
+                                    else
+                                        objResponse = objops;
                                 }
                                 else
                                 {
@@ -987,11 +989,11 @@ namespace LORVETRO.IPOBL
                         if (nProdCode != 7)
                         {
                             dProdBalance = objFund.ProductBalance(strOMConnection, strUserId, nProdCode, strGroupId, strPGConnection, objUser.ManagerVersion);
-                            TotalAvailableBalance = TotalAvailableBalance + dProdBalance;
                             if (nProdCode != 7 && nProdCode != 8)
                             {
                                 dProdBalance = Convert.ToDouble((TradingReserveBlockBalance(dProdBalance)).ResponseObject);
                             }
+                            TotalAvailableBalance = TotalAvailableBalance + dProdBalance;
 
                             ProdArr = new ArrayList(4);
                             ProdArr.Add(nProdCode);
@@ -1060,8 +1062,18 @@ namespace LORVETRO.IPOBL
                         {
                             ops = objFund.FundAllocation(strPGReferenceNo, objUser.ManagerIP, strOMConnection
                              , strPGConnection, strWAConnection, strUserId, strGroupId, "7", "7", (TotalAmount / 100.0) * (-1), "IPO", objUser.OdinUser, ConfigManager.XPLAZA_STATUS);
+                            if (ops == "N")
+                            {
+                                objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO23"));
+                                objResponse.ResponseStatus = false;
+                            }
                         }
                     }
+                }
+                else
+                {
+                    objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO24"));
+                    objResponse.ResponseStatus = false;
                 }
             }
             else
