@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
@@ -177,6 +179,33 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "2", "6", "" }, LookupData.Column(dtAllotted, "nAllotedQty"));
             Assert.Equal(new[] { "2000.00", "0.00", "" }, LookupData.Column(dtAllotted, "nRefundAmount"));
             Assert.Equal("ADM12U", dtAllotted.Rows[0]["sAllotedBy"]);
+        }
+
+        [Fact]
+        public void AllotmentPriceHasAtMostSixDigitsBeforeItsPoint()
+        {
+            DataTable dtFile = Db.File(9, '|', "BD12UN|BD12V|71200701|S1|1|BD12CV||123456.50|", "BD12UN|BD12V|71200702|S1|1|BD12CV||1234567.5|",
+                "BD12UN|BD12V|71200703|S1|1|BD12CV||1234567|");
+            DataTable dtLog = ImportBondTransactionAllocation.SaveUploadedData(dtFile, Db.Admin("ADM12V"), "BD12V").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "Alloted Qty is blank | ", "Alloted Qty is blank | Allotment Price should have max 6 digit before decimal | ",
+                "Alloted Qty is blank | Allotment Price should have max 6 digit before decimal | " }, LookupData.Column(dtLog, "ErrorMessage"));
+        }
+
+        [Fact]
+        public void AllotmentFilesUploadedAtOnceKeepTheirOwnErrorLogs()
+        {
+            AdminUser objAdmin = Db.Admin("ADM12W");
+            using (Barrier objStart = new Barrier(2))
+            {
+                Task<DataTable>[] arrUploads = new[] { "71200801", "71200802" }.Select(strNo => Task.Run(() =>
+                {
+                    DataTable dtFile = Db.File(9, '|', Enumerable.Repeat("BD12UN|BD12W|" + strNo + "|S1|1|BD12CW|||", 3000).ToArray());
+                    objStart.SignalAndWait();
+                    return ImportBondTransactionAllocation.SaveUploadedData(dtFile, objAdmin, "BD12W").ResponseDataset.Tables[0];
+                })).ToArray();
+                Assert.Equal(new[] { "71200801", "71200802" }, arrUploads.Select(t => string.Join(",", LookupData.Column(t.Result, "ApplicationNo").Distinct())));
+                Assert.All(arrUploads, t => Assert.Equal(3000, t.Result.Rows.Count));
+            }
         }
         #endregion
 

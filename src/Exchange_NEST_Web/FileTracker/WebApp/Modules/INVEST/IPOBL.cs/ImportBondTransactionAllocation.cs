@@ -11,7 +11,9 @@ namespace LORVETRO.IPOBL
     public class ImportBondTransactionAllocation
     {
         #region data members
+        [ThreadStatic]
         static StringBuilder sbErrorReport = null;
+        [ThreadStatic]
         static DataTable dtUploadResult;
         #endregion
         public static GenericResponse SaveUploadedData(DataTable dtDetails, AdminUser objUser, string strIPOCode)
@@ -38,6 +40,11 @@ namespace LORVETRO.IPOBL
                 {
                     dtUploadResult.Merge(dsResultSet.Tables[1]);
                 }
+            }
+            else if (dsResultSet == null)
+            {
+                objResponse.ResponseStatus = false;
+                objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
             }
 
             dsResultSet = new DataSet();
@@ -153,6 +160,7 @@ namespace LORVETRO.IPOBL
                 }
                 catch (Exception objException)
                 {
+                    dsResult = null;
                     ErrorLog.WriteLog("ImportTransactionAllocation.cs", "UploadAllocation", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, objException);
                 }
                 finally
@@ -275,10 +283,10 @@ namespace LORVETRO.IPOBL
                             sbErrorReport.Append("Allotment Price should have max 2 decimals | ");
                             returnValue = false;
                         }
-                        else if (!(strAllotedPrice.IndexOf(".") == -1))
+                        else
                         {
-                            int iDecimalPoint = strAllotedPrice.IndexOf(".");
-                            if (iDecimalPoint == 6)
+                            int iDecimalPoint = (strAllotedPrice.IndexOf(".") == -1) ? strAllotedPrice.Length : strAllotedPrice.IndexOf(".");
+                            if (iDecimalPoint > 6)
                             {
                                 sbErrorReport.Append("Allotment Price should have max 6 digit before decimal | ");
                                 returnValue = false;
