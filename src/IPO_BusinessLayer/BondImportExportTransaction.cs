@@ -123,6 +123,8 @@ namespace LORVETRO.IPOBL
         {
 
             GenericResponse objResponse = new GenericResponse();
+            StreamWriter swSuccess = null;
+            StreamWriter swFail = null;
 
             try
             {
@@ -151,8 +153,8 @@ namespace LORVETRO.IPOBL
                 string _NSEPrice = string.Empty;
                 string _NSEClientType = string.Empty;
 
-                StreamWriter swSuccess = File.CreateText(strFilePath);
-                StreamWriter swFail = File.CreateText(strFailedFilePath);
+                swSuccess = File.CreateText(strFilePath);
+                swFail = File.CreateText(strFailedFilePath);
 
                 swSuccess.WriteLine("BondCode" + _seperator + "BondName" + _seperator + "ApplicationNo" + _seperator + "UserGroupId" + _seperator + "ClientId" + _seperator + "ClientName" + _seperator + "ClientType" + _seperator + "PANNo" + _seperator + "DPId" + _seperator + "DPName" + _seperator + "BeneficiaryId" + _seperator + "BankName" + _seperator + "ChequeNo" + _seperator + "ChequeDate" + _seperator + "Series" + _seperator + "Qty" + _seperator + "Price");
 
@@ -216,6 +218,13 @@ namespace LORVETRO.IPOBL
                 ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportNSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
             }
+            finally
+            {
+                if (swSuccess != null)
+                    swSuccess.Close();
+                if (swFail != null)
+                    swFail.Close();
+            }
             return objResponse;
         }
 
@@ -238,6 +247,8 @@ namespace LORVETRO.IPOBL
         public GenericResponse ExportNSEFile(DataTable dtDirectExport, string strBidStatus, string strFilePath, string strFileName, string strExportedBy, string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount, string strExchangeCode, string strIPOConString)
         {
             GenericResponse objResponse = new GenericResponse();
+            StreamWriter swSuccess = null;
+            StreamWriter swFail = null;
 
             try
             {
@@ -277,8 +288,8 @@ namespace LORVETRO.IPOBL
 
                 int _iRevisionNo = 0;
 
-                StreamWriter swSuccess = File.CreateText(strFilePath);
-                StreamWriter swFail = File.CreateText(strFailedFilePath);
+                swSuccess = File.CreateText(strFilePath);
+                swFail = File.CreateText(strFailedFilePath);
 
                 for (int i = 0; i < dtDirectExport.Rows.Count; i++)
                 {
@@ -361,6 +372,13 @@ namespace LORVETRO.IPOBL
                 ErrorLog.WriteLog("ImportExportTransaction.cs", "ExportNSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
             }
+            finally
+            {
+                if (swSuccess != null)
+                    swSuccess.Close();
+                if (swFail != null)
+                    swFail.Close();
+            }
             return objResponse;
         }
 
@@ -383,6 +401,8 @@ namespace LORVETRO.IPOBL
         public GenericResponse ExportBSEFile(DataTable dtDirectExport, string strBidStatus, string strFilePath, string strFileName, string strExportedBy, string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount, string strExchangeCode, string strIPOConString)
         {
             GenericResponse objResponse = new GenericResponse();
+            StreamWriter swSuccess = null;
+            StreamWriter swFail = null;
 
             try
             {
@@ -433,8 +453,8 @@ namespace LORVETRO.IPOBL
                 var _BSEGoldBankAccountNo = string.Empty;
                 var _BSEGoldBankAccountType = string.Empty;
 
-                StreamWriter swSuccess = File.CreateText(strFilePath);
-                StreamWriter swFail = File.CreateText(strFailedFilePath);
+                swSuccess = File.CreateText(strFilePath);
+                swFail = File.CreateText(strFailedFilePath);
 
                 for (int i = 0; i < dtDirectExport.Rows.Count; i++)
                 {
@@ -519,9 +539,10 @@ namespace LORVETRO.IPOBL
                         objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_BSEQty), strPrice1, strGroupId, _iRevisionNo);
                         objResponse.ResponseStatus = true;
                     }
-                    if (!objResponse.ResponseStatus)
-                        objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
                 }
+                if (!objResponse.ResponseStatus)
+                    objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
+
                 swSuccess.Close();
                 swFail.Close();
             }
@@ -529,6 +550,13 @@ namespace LORVETRO.IPOBL
             {
                 ErrorLog.WriteLog("BondImportExportTransaction.cs.cs", "ExportBSEFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
+            }
+            finally
+            {
+                if (swSuccess != null)
+                    swSuccess.Close();
+                if (swFail != null)
+                    swFail.Close();
             }
             return objResponse;
         }
@@ -636,8 +664,8 @@ namespace LORVETRO.IPOBL
                     idxCSVColApplicationNo = 8;
                     idxCSVColStatus = 18;
                     idxCSVColConfirmationNo = 9;
-                    idxCSVColRejectionRemark = 13;
-                    idxCSVColErrorText = 13;
+                    idxCSVColRejectionRemark = dtDetails.Columns.Count - 1;
+                    idxCSVColErrorText = dtDetails.Columns.Count - 1;
                     idxCSVColSeriesId = 1;
                 }
             }
@@ -661,8 +689,8 @@ namespace LORVETRO.IPOBL
                     idxCSVColApplicationNo = 0;
                     idxCSVColStatus = 20;
                     idxCSVColConfirmationNo = 17;
-                    idxCSVColRejectionRemark = 19;
-                    idxCSVColErrorText = 19;
+                    idxCSVColRejectionRemark = dtDetails.Columns.Count - 1;
+                    idxCSVColErrorText = dtDetails.Columns.Count - 1;
                     idxCSVColSeriesId = 0;
                 }
             }
@@ -827,6 +855,8 @@ namespace LORVETRO.IPOBL
                 }
                 catch (Exception ex)
                 {
+                    objResponse.ResponseStatus = false;
+                    objResponse.Messages.Add(MsgManager.GetMsgCodeValue("IPO11"));
                     ErrorLog.WriteLog("BSE.cs", "ImportTranstaction", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
                 finally

@@ -129,6 +129,24 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "NSEB000001", "" }, LookupData.Column(dtBids, "sConfirmationNo"));
             Assert.Equal(new[] { "", "Invalid DP" }, LookupData.Column(dtBids, "sRemarks"));
         }
+
+        [Fact]
+        public void GoldBondResponseFilesWithoutTheirLastColumnAreImported()
+        {
+            Dictionary<string, int> dictSeries = BondFileData.AddListedBond("BD12J", 71200901);
+            long nNse = BondFileData.AddBid("BD12J", "BD12CJ1", "BDJPA1212J", dictSeries["S1"], 2);
+            BondFileData.AddBid("BD12J", "BD12CJ2", "BDJPA2212J", dictSeries["S2"], 1);
+            BondImportExportTransaction objImport = new BondImportExportTransaction(Db.Connection);
+            GenericResponse objResponse = objImport.ImportTranstaction(Db.File(13, '|', "BD12JN|N1|NSDL|IN301111|11110000|2|1000|BDJPA1212J|" + nNse + "|NSEG000001|N||"),
+                Db.Admin("ADM12J"), (int)IPOEnums.FailSuccessBid.SUCCESS, 1);
+            Assert.True(objResponse.ResponseStatus);
+            Assert.Empty(objResponse.ResponseDataset.Tables[0].Rows);
+            objResponse = objImport.ImportTranstaction(Db.File(19, '|', "BD12JB|BD12CJ2" + new string('|', 16) + "BSEG000002|"), Db.Admin("ADM12J"),
+                (int)IPOEnums.FailSuccessBid.SUCCESS, 3);
+            Assert.Empty(objResponse.ResponseDataset.Tables[0].Rows);
+            Assert.Equal(new[] { "NSEG000001", "BSEG000002" }, LookupData.Column(Db.Query("SELECT sConfirmationNo FROM tblBondTransaction WHERE sBondCode = 'BD12J'"
+                + " AND nBidStatus = 2 ORDER BY nApplicationNo"), "sConfirmationNo"));
+        }
         #endregion
 
         #region J57, J58: bond allotment
