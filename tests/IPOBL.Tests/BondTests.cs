@@ -436,6 +436,22 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "BD11CE2" }, LookupData.Column(BondsTransaction.GetOrderBook(Db.Connection, "BD11E", "", "", "", true, "BD11CE2", "BDG", 0, 0, "", "", "", "", "", false)
                 .ResponseDataset.Tables[0], "ClientId"));
         }
+
+        [Fact]
+        public void ExportedNameAndAddressWithACommaAreQuoted()
+        {
+            Dictionary<string, int> dictSeries = BondData.AddOpenBond("BD11Q", 12200001);
+            BondData.AddClient("BD11CQ", "BDQPA1111Q", 10000000);
+            Db.Execute("UPDATE tblWAClientMaster SET sLName = 'Iyer, Jr', sAddress1 = '12, Marine Drive' WHERE sLoginUserId = 'BD11CQ'");
+            Assert.True(BondData.NewBid("BD11Q", "BD11CQ", dictSeries["S1"], 2).SaveTransaction(false, false).ResponseStatus);
+
+            string strFile = Db.TempFile("BD11Q_confirmed.csv");
+            new BondsTransaction(Db.Connection).ExportConfirmedBidsCSVFile(BondsTransaction.GetConfirmedOrders(Db.Connection, "BD11Q", "", "", false, "admin", "BDG", false,
+                "", "", "", false).ResponseDataset.Tables[0], strFile);
+            Assert.StartsWith("BRK11,,12200001,\"Meena Iyer, Jr\",,,\"12, Marine Drive\",", File.ReadAllLines(strFile)[1]);
+            BondsTransaction.ExportCSVFile(BondData.OrderBook("BD11Q"), strFile);
+            Assert.StartsWith("BD11Q,S1,BD11Q Tax Free Bonds,12200001,BDG,BD11CQ,\"Meena Iyer, Jr\",41,", File.ReadAllLines(strFile)[1]);
+        }
         #endregion
 
         #region J54: bond PG bids' cheque details

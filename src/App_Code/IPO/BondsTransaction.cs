@@ -1765,6 +1765,7 @@ namespace LORVETRO.IPOBL
         public static GenericResponse ExportCSVFile(DataTable dtDirectExport, string strFilePath)
         {
             GenericResponse objResponse = new GenericResponse();
+            System.IO.StreamWriter objExpFile = null;
             try
             {
                 string strDelimit = ",";
@@ -1792,7 +1793,7 @@ namespace LORVETRO.IPOBL
                 string BidStatus = string.Empty;
                 string ManualClient = string.Empty;
 
-                System.IO.StreamWriter objExpFile = System.IO.File.CreateText(strFilePath);
+                objExpFile = System.IO.File.CreateText(strFilePath);
 
                 objExpFile.WriteLine("BondCode" + strDelimit + "Series" + strDelimit + "BondName" + strDelimit + "ApplicationNo"
                     + strDelimit + "UserGroupId" + strDelimit + "ClientId" + strDelimit + "ClientName" + strDelimit + "ClientType"
@@ -1843,11 +1844,11 @@ namespace LORVETRO.IPOBL
                     ManualClient = dtDirectExport.Rows[cnt]["bManualClient"].ToString();
 
 
-                    objExpFile.WriteLine(BondCode + strDelimit + SeriesName + strDelimit + BondName + strDelimit + ApplicationNo
-                        + strDelimit + GroupId + strDelimit + ClientId + strDelimit + ClientName + strDelimit + MappedClientType
-                        + strDelimit + PanNo + strDelimit + DPName + strDelimit + DPID + strDelimit + BeneficiaryId + strDelimit
-                        + ChequeBankBranch1 + strDelimit + ChequeNo + strDelimit + ChequeDate + strDelimit + NoOfBonds
-                        + strDelimit + strPrice + strDelimit + BidStatus + strDelimit + SubBroker + strDelimit + ManualClient);
+                    objExpFile.WriteLine(CSVField(BondCode) + strDelimit + CSVField(SeriesName) + strDelimit + CSVField(BondName) + strDelimit + CSVField(ApplicationNo)
+                        + strDelimit + CSVField(GroupId) + strDelimit + CSVField(ClientId) + strDelimit + CSVField(ClientName) + strDelimit + CSVField(MappedClientType)
+                        + strDelimit + CSVField(PanNo) + strDelimit + CSVField(DPName) + strDelimit + CSVField(DPID) + strDelimit + CSVField(BeneficiaryId) + strDelimit
+                        + CSVField(ChequeBankBranch1) + strDelimit + CSVField(ChequeNo) + strDelimit + CSVField(ChequeDate) + strDelimit + CSVField(NoOfBonds)
+                        + strDelimit + CSVField(strPrice) + strDelimit + CSVField(BidStatus) + strDelimit + CSVField(SubBroker) + strDelimit + CSVField(ManualClient));
                 }
 
                 if (!objResponse.ResponseStatus)
@@ -1859,6 +1860,11 @@ namespace LORVETRO.IPOBL
             {
                 ErrorLog.WriteLog("IPOTransaction.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
+            }
+            finally
+            {
+                if (objExpFile != null)
+                    objExpFile.Close();
             }
             return objResponse;
         }
@@ -1905,6 +1911,18 @@ namespace LORVETRO.IPOBL
         }
 
         /// <summary>
+        /// A field of a CSV line: quoted, its quotes doubled, when it holds the delimiter, a quote or a line break
+        /// </summary>
+        /// <param name="strField">Field value</param>
+        /// <returns>Field as written to the file</returns>
+        private static string CSVField(string strField)
+        {
+            if (strField.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) == -1)
+                return strField;
+            return "\"" + strField.Replace("\"", "\"\"") + "\"";
+        }
+
+        /// <summary>
         /// Export Bids with all details
         /// </summary>
         /// <param name="dtDirectExport">Dataset to be exported(Bids with all details)</param>
@@ -1913,6 +1931,7 @@ namespace LORVETRO.IPOBL
         public GenericResponse ExportConfirmedBidsCSVFile(DataTable dtDirectExport, string strFilePath)
         {
             GenericResponse objResponse = new GenericResponse();
+            System.IO.StreamWriter objExpFile = null;
             try
             {
                 string strDelimit = ",";
@@ -1960,7 +1979,7 @@ namespace LORVETRO.IPOBL
                 string Date = string.Empty;
                 string ExportStatus = string.Empty;
 
-                System.IO.StreamWriter objExpFile = System.IO.File.CreateText(strFilePath);
+                objExpFile = System.IO.File.CreateText(strFilePath);
 
                 objExpFile.WriteLine("Broker Code" + strDelimit + "Sub Broker Code" + strDelimit
                                                 + "Application No" + strDelimit + "First Applicant Name" + strDelimit + "Date of Birth" + strDelimit + "Guardian Name" + strDelimit
@@ -2020,16 +2039,16 @@ namespace LORVETRO.IPOBL
                     ExportStatus = dtDirectExport.Rows[cnt]["ExportStatus"].ToString();
 
 
-                    objExpFile.WriteLine(BrokerCode + strDelimit + SubBrokerCode + strDelimit
-                                                    + ApplicationNo + strDelimit + FirstApplicantName + strDelimit + DateofBirth + strDelimit + GuardianName + strDelimit
-                                                    + ApplicantAddress + strDelimit + ApplicantPincode + strDelimit + ApplicantMobileNo + strDelimit + Email + strDelimit
-                                                    + SecondApplicantName + strDelimit + ThirdApplicantName + strDelimit + PANofFirstApplicant + strDelimit + PANofSecondApplicant + strDelimit + PANofThirdApplicant + strDelimit
-                                                    + Category + strDelimit + SubCategory + strDelimit + DematPhysical + strDelimit + NSDLCDSL + strDelimit + BeneficiaryAccountNo + strDelimit
-                                                    + NameoftheNominee + strDelimit + GurdianNameifNomineeisMinor + strDelimit + BankName + strDelimit + MICR + strDelimit + AccountNumber + strDelimit
-                                                    + IFSC + strDelimit + SeriesWiseBuyBack + strDelimit + IssuePriceforSeries + strDelimit + NoofSerieswisebondsApplied + strDelimit + AmountPayableSeries + strDelimit
-                                                    + TotalBonds + strDelimit + TotalAmountPayable + strDelimit + TotalPayableAmountinWords + strDelimit + ChequeASBA + strDelimit + BankAccno + strDelimit
-                                                    + ASBAHoldersName + strDelimit + ASBABankName + strDelimit + ASBABranchName + strDelimit + ChequeorDraftNo + strDelimit + ChequeDated + strDelimit
-                                                    + ChequeBankBranch + strDelimit + Date + strDelimit + ExportStatus);
+                    objExpFile.WriteLine(CSVField(BrokerCode) + strDelimit + CSVField(SubBrokerCode) + strDelimit
+                                                    + CSVField(ApplicationNo) + strDelimit + CSVField(FirstApplicantName) + strDelimit + CSVField(DateofBirth) + strDelimit + CSVField(GuardianName) + strDelimit
+                                                    + CSVField(ApplicantAddress) + strDelimit + CSVField(ApplicantPincode) + strDelimit + CSVField(ApplicantMobileNo) + strDelimit + CSVField(Email) + strDelimit
+                                                    + CSVField(SecondApplicantName) + strDelimit + CSVField(ThirdApplicantName) + strDelimit + CSVField(PANofFirstApplicant) + strDelimit + CSVField(PANofSecondApplicant) + strDelimit + CSVField(PANofThirdApplicant) + strDelimit
+                                                    + CSVField(Category) + strDelimit + CSVField(SubCategory) + strDelimit + CSVField(DematPhysical) + strDelimit + CSVField(NSDLCDSL) + strDelimit + CSVField(BeneficiaryAccountNo) + strDelimit
+                                                    + CSVField(NameoftheNominee) + strDelimit + CSVField(GurdianNameifNomineeisMinor) + strDelimit + CSVField(BankName) + strDelimit + CSVField(MICR) + strDelimit + CSVField(AccountNumber) + strDelimit
+                                                    + CSVField(IFSC) + strDelimit + CSVField(SeriesWiseBuyBack) + strDelimit + CSVField(IssuePriceforSeries) + strDelimit + CSVField(NoofSerieswisebondsApplied) + strDelimit + CSVField(AmountPayableSeries) + strDelimit
+                                                    + CSVField(TotalBonds) + strDelimit + CSVField(TotalAmountPayable) + strDelimit + CSVField(TotalPayableAmountinWords) + strDelimit + CSVField(ChequeASBA) + strDelimit + CSVField(BankAccno) + strDelimit
+                                                    + CSVField(ASBAHoldersName) + strDelimit + CSVField(ASBABankName) + strDelimit + CSVField(ASBABranchName) + strDelimit + CSVField(ChequeorDraftNo) + strDelimit + CSVField(ChequeDated) + strDelimit
+                                                    + CSVField(ChequeBankBranch) + strDelimit + CSVField(Date) + strDelimit + CSVField(ExportStatus));
                 }
 
                 if (!objResponse.ResponseStatus)
@@ -2041,6 +2060,11 @@ namespace LORVETRO.IPOBL
             {
                 ErrorLog.WriteLog("IPOTransaction.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 throw;
+            }
+            finally
+            {
+                if (objExpFile != null)
+                    objExpFile.Close();
             }
             return objResponse;
         }

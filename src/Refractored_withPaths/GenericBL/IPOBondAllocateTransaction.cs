@@ -10,7 +10,7 @@ namespace LORVETRO.IPOBL
     {
         string strConnection = string.Empty;
         Database dbWebAdmin = null;
-        int NoOfDays = 30;
+        int NoOfDays = Convert.ToInt32(IPOConfigManager.BOND_PAST_BONDS_NOOFDAYS);
 
         #region "Constructor"
         /// <summary>
