@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
@@ -127,6 +129,24 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "NSEB000001", "" }, LookupData.Column(dtBids, "sConfirmationNo"));
             Assert.Equal(new[] { "", "Invalid DP" }, LookupData.Column(dtBids, "sRemarks"));
         }
+
+        [Fact]
+        public void GoldBondResponseFilesWithoutTheirLastColumnAreImported()
+        {
+            Dictionary<string, int> dictSeries = BondFileData.AddListedBond("BD12J", 71200901);
+            long nNse = BondFileData.AddBid("BD12J", "BD12CJ1", "BDJPA1212J", dictSeries["S1"], 2);
+            BondFileData.AddBid("BD12J", "BD12CJ2", "BDJPA2212J", dictSeries["S2"], 1);
+            BondImportExportTransaction objImport = new BondImportExportTransaction(Db.Connection);
+            GenericResponse objResponse = objImport.ImportTranstaction(Db.File(13, '|', "BD12JN|N1|NSDL|IN301111|11110000|2|1000|BDJPA1212J|" + nNse + "|NSEG000001|N||"),
+                Db.Admin("ADM12J"), (int)IPOEnums.FailSuccessBid.SUCCESS, 1);
+            Assert.True(objResponse.ResponseStatus);
+            Assert.Empty(objResponse.ResponseDataset.Tables[0].Rows);
+            objResponse = objImport.ImportTranstaction(Db.File(19, '|', "BD12JB|BD12CJ2" + new string('|', 16) + "BSEG000002|"), Db.Admin("ADM12J"),
+                (int)IPOEnums.FailSuccessBid.SUCCESS, 3);
+            Assert.Empty(objResponse.ResponseDataset.Tables[0].Rows);
+            Assert.Equal(new[] { "NSEG000001", "BSEG000002" }, LookupData.Column(Db.Query("SELECT sConfirmationNo FROM tblBondTransaction WHERE sBondCode = 'BD12J'"
+                + " AND nBidStatus = 2 ORDER BY nApplicationNo"), "sConfirmationNo"));
+        }
         #endregion
 
         #region J57, J58: bond allotment
@@ -177,6 +197,33 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "2", "6", "" }, LookupData.Column(dtAllotted, "nAllotedQty"));
             Assert.Equal(new[] { "2000.00", "0.00", "" }, LookupData.Column(dtAllotted, "nRefundAmount"));
             Assert.Equal("ADM12U", dtAllotted.Rows[0]["sAllotedBy"]);
+        }
+
+        [Fact]
+        public void AllotmentPriceHasAtMostSixDigitsBeforeItsPoint()
+        {
+            DataTable dtFile = Db.File(9, '|', "BD12UN|BD12V|71200701|S1|1|BD12CV||123456.50|", "BD12UN|BD12V|71200702|S1|1|BD12CV||1234567.5|",
+                "BD12UN|BD12V|71200703|S1|1|BD12CV||1234567|");
+            DataTable dtLog = ImportBondTransactionAllocation.SaveUploadedData(dtFile, Db.Admin("ADM12V"), "BD12V").ResponseDataset.Tables[0];
+            Assert.Equal(new[] { "Alloted Qty is blank | ", "Alloted Qty is blank | Allotment Price should have max 6 digit before decimal | ",
+                "Alloted Qty is blank | Allotment Price should have max 6 digit before decimal | " }, LookupData.Column(dtLog, "ErrorMessage"));
+        }
+
+        [Fact]
+        public void AllotmentFilesUploadedAtOnceKeepTheirOwnErrorLogs()
+        {
+            AdminUser objAdmin = Db.Admin("ADM12W");
+            using (Barrier objStart = new Barrier(2))
+            {
+                Task<DataTable>[] arrUploads = new[] { "71200801", "71200802" }.Select(strNo => Task.Run(() =>
+                {
+                    DataTable dtFile = Db.File(9, '|', Enumerable.Repeat("BD12UN|BD12W|" + strNo + "|S1|1|BD12CW|||", 3000).ToArray());
+                    objStart.SignalAndWait();
+                    return ImportBondTransactionAllocation.SaveUploadedData(dtFile, objAdmin, "BD12W").ResponseDataset.Tables[0];
+                })).ToArray();
+                Assert.Equal(new[] { "71200801", "71200802" }, arrUploads.Select(t => string.Join(",", LookupData.Column(t.Result, "ApplicationNo").Distinct())));
+                Assert.All(arrUploads, t => Assert.Equal(3000, t.Result.Rows.Count));
+            }
         }
         #endregion
 
