@@ -113,6 +113,8 @@ namespace LORVETRO.IPOBL
             }
             catch (Exception ex)
             {
+                isValid = false;
+                validation.Add("Error occured. Kindly contact administrator");
                 ErrorLog.WriteLog("IPORestAPIValidation.cs", "IPOBidEntryValidation", ex.ToString());
             }
 

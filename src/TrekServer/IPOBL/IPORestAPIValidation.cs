@@ -204,7 +204,7 @@ namespace LORVETRO.IPOBL
                         lstResult.Add("Payment mode should be either UPI or ASBA.");
                     }
                 }
-                if (strPaymentMode.ToUpper() == "UPI")
+                if (strPaymentMode?.ToUpper() == "UPI")
                 {
                     if (string.IsNullOrEmpty(strUpiId))
                     {
@@ -225,7 +225,7 @@ namespace LORVETRO.IPOBL
                         }
                     }
                 }
-                if (strPaymentMode.ToUpper() == "ASBA")
+                if (strPaymentMode?.ToUpper() == "ASBA")
                 {
                     if (string.IsNullOrEmpty(strBankId))
                     {
@@ -264,7 +264,7 @@ namespace LORVETRO.IPOBL
                         }
                     }
                 }
-                if (strBidMode == "M")
+                if (strBidMode?.ToUpper() == "M")
                 {
                     if (string.IsNullOrEmpty(strTransactionNo))
                     {
@@ -278,7 +278,7 @@ namespace LORVETRO.IPOBL
                             isValid = false;
                             lstResult.Add("Transaction number should be numeric.");
                         }
-                        else if (!(Convert.ToInt32(strTransactionNo) > 0))
+                        else if (!(Convert.ToInt64(strTransactionNo) > 0))
                         {
                             isValid = false;
                             lstResult.Add("Transaction number should be greater than 0");
@@ -311,7 +311,7 @@ namespace LORVETRO.IPOBL
                                 isValid = false;
                                 lstResult.Add("Reference No should be numeric");
                             }
-                            else if (!(Convert.ToInt32(strReferenceNo) > 0))
+                            else if (!(Convert.ToInt64(strReferenceNo) > 0))
                             {
                                 isValid = false;
                                 lstResult.Add("Reference No should be greater than 0.");
