@@ -131,14 +131,17 @@ END //
 -- ---------------------------------------------------------------- order books and bid history (J35)
 
 -- The order book: the bids of an offer ('' = all offers), exchange (-1 = all), status, bid dates, application number, client
--- and group, offer type (0 = all), offer status ('0' = all, else the offer's sStatus) and part of the offer name; newest first
+-- and group, offer type (0 = all), offer status ('0' = all, else the offer's sStatus) and part of the offer name; newest first.
+-- nRefundAmount: rupees refunded on allotment (NULL before it)
 CREATE OR REPLACE PROCEDURE stp_IPOGetTransactionBook(IN p_sIPOCode VARCHAR(15), IN p_nExchange INT, IN p_sStatus VARCHAR(10),
     IN p_sFromDate VARCHAR(30), IN p_sToDate VARCHAR(30), IN p_sApplnNo VARCHAR(20), IN p_sClientId VARCHAR(20), IN p_sGroupId VARCHAR(20),
     IN p_nOfferType INT, IN p_sOfferStatus VARCHAR(5), IN p_sIPOName VARCHAR(100))
 BEGIN
     CALL stp_IPOOrderBookFilter(p_sIPOCode, CAST(p_nExchange AS CHAR), p_sStatus, p_sFromDate, p_sToDate, 0, NULL, NULL, NULL, 0, NULL, NULL,
                                 p_sApplnNo, p_sClientId, p_sGroupId, 0, p_nOfferType, NULL);
-    SELECT v.* FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
+    SELECT v.*, CAST(t.nRefundAmount / 100 AS DECIMAL(20,2)) AS nRefundAmount
+    FROM vwIPOOrderBook v JOIN tmpIPOOrderBookFilter f ON f.nTransactionNo = v.nTransactionNo
+    JOIN tblIPOTransaction t ON t.nTransactionNo = v.nTransactionNo
     WHERE (IFNULL(p_sOfferStatus, '') IN ('', '0') OR v.sOfferStatus = p_sOfferStatus)
       AND (IFNULL(p_sIPOName, '') = '' OR v.sIPOName LIKE CONCAT('%', p_sIPOName, '%'))
     ORDER BY v.dtBidDateTime DESC, v.nTransactionNo DESC;

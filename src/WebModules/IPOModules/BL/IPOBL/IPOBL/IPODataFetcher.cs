@@ -84,14 +84,14 @@ namespace LORVETRO.IPOBL
                             {
                                 var sLastModified = row["LastModifiedDate"].ToString() + (row.Table.Columns.Contains("LastModifiedTime") ? " " + row["LastModifiedTime"].ToString() : "");
                                 DateTime sLastModifiedDate;
-                                DateTime.TryParse(sLastModified, out sLastModifiedDate);
-                                IPOOrderBookobj.LastModifiedDateTime = sLastModifiedDate.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                                if (DateTime.TryParse(sLastModified, out sLastModifiedDate))
+                                    IPOOrderBookobj.LastModifiedDateTime = sLastModifiedDate.ToString("yyyy/MM/dd HH:mm:ss"); ;
                             }
                             if (row.Table.Columns.Contains("sErrorText1")) IPOOrderBookobj.RejectionReason = row["sErrorText1"].ToString();
                             if (row.Table.Columns.Contains("nAllocatedQty")) { int sAllocatedQty=0; if(int.TryParse(row["nAllocatedQty"].ToString(),out sAllocatedQty)) IPOOrderBookobj.AllocatedQty = sAllocatedQty; }
-                            if (row.Table.Columns.Contains("nBestBidAmount")) IPOOrderBookobj.BestBidAmount =decimal.Parse(row["nBestBidAmount"].ToString());
-                            if (row.Table.Columns.Contains("nAmountToPay")) IPOOrderBookobj.AmountPayble =decimal.Parse(row["nAmountToPay"].ToString());
-                            if (row.Table.Columns.Contains("nRefundAmount")) IPOOrderBookobj.RefundAmount =decimal.Parse(row["nRefundAmount"].ToString());
+                            if (row.Table.Columns.Contains("nBestBidAmount") && row["nBestBidAmount"] != DBNull.Value) IPOOrderBookobj.BestBidAmount =decimal.Parse(row["nBestBidAmount"].ToString());
+                            if (row.Table.Columns.Contains("nAmountToPay") && row["nAmountToPay"] != DBNull.Value) IPOOrderBookobj.AmountPayble =decimal.Parse(row["nAmountToPay"].ToString());
+                            if (row.Table.Columns.Contains("nRefundAmount") && row["nRefundAmount"] != DBNull.Value) IPOOrderBookobj.RefundAmount =decimal.Parse(row["nRefundAmount"].ToString());
                             if (row.Table.Columns.Contains("sPaymentStatus")) IPOOrderBookobj.PaymentStatus = row["sPaymentStatus"].ToString();
                             if (row.Table.Columns.Contains("nMarketLotBIDQty")) IPOOrderBookobj.LotSize = int.Parse(row["nMarketLotBIDQty"].ToString());
                             if (row.Table.Columns.Contains("sReferenceNo")) IPOOrderBookobj.ReferenceNO = Convert.ToString(row["sReferenceNo"]);
