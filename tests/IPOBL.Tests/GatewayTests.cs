@@ -129,8 +129,9 @@ namespace LORVETRO.IPOBL.Tests
         {
             GatewayData.Start();
             GatewayData.WriteOffers(95, 100);
-            IPOManager.GetIPOMaster("NSE");
-            IPOManager.GetIPOMaster("BSE");
+            Assert.True(IPOManager.GetIPOMaster("NSE").ResponseStatus);
+            Assert.True(IPOManager.GetIPOMaster("BSE").ResponseStatus);
+            Assert.False(IPOManager.GetIPOMaster("MCX").ResponseStatus);
 
             IPO objAlpha = new IPO(Db.Connection);
             objAlpha.GetIPOCommonDetails("GW13A");

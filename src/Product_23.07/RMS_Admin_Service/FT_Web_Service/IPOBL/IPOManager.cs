@@ -129,6 +129,7 @@ namespace LORVETRO.IPOBL
         public static GenericResponse GetIPOMaster(string exchName)
         {
             GenericResponse objGenericResponse = new GenericResponse();
+            objGenericResponse.ResponseStatus = false;
             try
             {
                 string strResponse = string.Empty;
@@ -181,12 +182,15 @@ namespace LORVETRO.IPOBL
                                     cmdinsert = "CALL stp_IPOMasterBSE()";
                                 }
                             }
+                            if (string.IsNullOrEmpty(cmdinsert))
+                                return objGenericResponse;
 
                             sqlCon = new MySqlConnection(GenericConfigManager.IPO_CONN_STRING);
                             sqlCon.Open();
                             sqlcmd = new MySqlCommand(cmdinsert, sqlCon);
                             sqlcmd.CommandTimeout = 0;
                             sqlcmd.ExecuteNonQuery();
+                            objGenericResponse.ResponseStatus = true;
                             ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Successfully excute Command of sql  " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                             ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Step 5 : Execute final stp  " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                             ErrorLog.WriteLog("IPOManager", "GetIPOMaster", "Successfully excute Command of sql  " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
@@ -1103,7 +1107,7 @@ namespace LORVETRO.IPOBL
                                     if (Convert.ToInt32(dt.Rows[0]["nBidPrefExchange"]) == Convert.ToInt32(dt.Rows[0]["nExchangeID"]))
                                         exchangeExeOrderRequest.symbol = Convert.ToString(dt.Rows[0]["sExchangeCode"]);
 
-                                    string clientName = dt.Rows[0]["sFName"] + " " + dt.Rows[0]["sLName"];
+                                    string clientName = (dt.Rows[0]["sFName"] + " " + dt.Rows[0]["sLName"]).Trim();
 
                                     exchangeExeOrderRequest.clientName = clientName.Length > 0 ? clientName : dt.Rows[0]["sLoginUserId"].ToString();
 
@@ -1136,7 +1140,7 @@ namespace LORVETRO.IPOBL
                                         {
                                             bidId = dt.Rows[bidCount]["Action"].ToString().ToUpper() == "M" ? dt.Rows[bidCount]["sBidId"].ToString() : bidReferenceNo,
                                             quantity = Convert.ToInt32(dt.Rows[bidCount]["nQuantity"]),
-                                            rate = Convert.ToInt32(dt.Rows[bidCount]["nPrice"]) / 100,
+                                            rate = Convert.ToDecimal(dt.Rows[bidCount]["nPrice"]) / 100,
                                             cuttoffFlag = (dt.Rows[bidCount]["sBidCutOffFlag"].ToString() == "N" ? 0 : 1) != 0,
                                             orderNo = exchangeExeOrderRequest.exchange == "NSE" ? "" : Convert.ToString(bidCount + 1),
                                             actionCode = Convert.ToString(dt.Rows[bidCount]["Action"]).ToUpper(),
