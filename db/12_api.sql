@@ -47,9 +47,9 @@ BEGIN
 END //
 
 -- The DP verification that the exchange (p_nExchange) pushes for an application: the status (PENDING/SUCCESS/FAILED kept as
--- P/S/F, as the bid entry keeps it), the failure code and the reason. Error: '1' when the application's bid was updated, else '0'
+-- P/S/F, as the bid entry keeps it), the reason and the failure code. Error: '1' when the application's bid was updated, else '0'
 CREATE OR REPLACE PROCEDURE stp_IPOUpdateDPStatus(IN p_nExchange INT, IN p_nApplicationNo BIGINT, IN p_sDPVerStatus VARCHAR(10),
-    IN p_sDPVerFailCode VARCHAR(20), IN p_sDPVerReason VARCHAR(500))
+    IN p_sDPVerReason VARCHAR(500), IN p_sDPVerFailCode VARCHAR(20))
 BEGIN
     UPDATE tblIPOTransaction t
     SET t.sDPVerStatus = CASE UPPER(IFNULL(p_sDPVerStatus, '')) WHEN 'PENDING' THEN 'P' WHEN 'SUCCESS' THEN 'S' WHEN 'FAILED' THEN 'F'

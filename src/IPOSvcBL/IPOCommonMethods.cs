@@ -1017,6 +1017,7 @@ namespace LORVETRO.IPOBL
                         jsonResponse = sr.ReadToEnd();
                     }
                 }
+                response.Close();
                 if (!string.IsNullOrEmpty(jsonResponse))
                 {
                     ErrorLog.WriteLog("IPODaatfetcher.cs", "SendRequestToNodeRestAPI", "Response Json: " + (strMethod == "authenticate" ? "[masked]" : jsonResponse) + "\n");

@@ -27,18 +27,17 @@ namespace LORVETRO.IPOBL
             var dpReason = string.Empty;
             var dpFailureCode = string.Empty;
 
-            applicationNumber = string.IsNullOrEmpty(queryParameters.applicationNumber) ? 0 : Convert.ToInt32(queryParameters.applicationNumber);
-
             dpFlag = Convert.ToString(queryParameters.dpVerStatusFlag);
 
-            dpReason = Convert.ToString(queryParameters.dpVerFailCode);
+            dpReason = Convert.ToString(queryParameters.dpVerReason);
 
-            dpFailureCode = Convert.ToString(queryParameters.dpVerReason);
+            dpFailureCode = Convert.ToString(queryParameters.dpVerFailCode);
 
             IPOPushStatusResponse updateDpStatusResponse = new IPOPushStatusResponse();
 
             try
             {
+                applicationNumber = string.IsNullOrEmpty(queryParameters.applicationNumber) ? 0 : Convert.ToInt32(queryParameters.applicationNumber);
                 updateDpStatusResponse = IPOCommonMethods.CheckIsValidApplicationNO(applicationNumber);
 
                 if (updateDpStatusResponse.status == "success")

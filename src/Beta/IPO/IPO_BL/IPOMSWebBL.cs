@@ -62,7 +62,7 @@ namespace LORVETRO.IPOBL
                             dataResponse.FaceValue = dtIPOData.Rows[i]["nFaceValueRs"].ToString();
                             dataResponse.LotSize = dtIPOData.Rows[i]["nMarketLotBIDQty"].ToString();
                             dataResponse.IssueType = dtIPOData.Rows[i]["nIPOType"].ToString() == "1" ? "Book Building" : "Fixed";
-                            dataResponse.MinOrderQty = (Convert.ToInt32(dtIPOData.Rows[i]["nMinimumLotBIDQty"]) * Convert.ToInt32(dtIPOData.Rows[i]["nMarketLotBIDQty"]));
+                            dataResponse.MinOrderQty = dtIPOData.Rows[i]["nMinimumLotBIDQty"] == DBNull.Value || dtIPOData.Rows[i]["nMarketLotBIDQty"] == DBNull.Value ? 0 : (Convert.ToInt32(dtIPOData.Rows[i]["nMinimumLotBIDQty"]) * Convert.ToInt32(dtIPOData.Rows[i]["nMarketLotBIDQty"]));
                             dataResponse.PreApplyAllow = dtIPOData.Columns.Contains("bPreApplyAllow") ? dtIPOData.Rows[i]["bPreApplyAllow"] != DBNull.Value && Convert.ToBoolean(dtIPOData.Rows[i]["bPreApplyAllow"]) : false;
                             dataResponse.Type = dtIPOData.Columns.Contains("nType") && Convert.ToString(dtIPOData.Rows[i]["nType"]) == "2" ? "SME" : "Mainboard";
                             dataResponse.Exchange = dtIPOData.Rows[i]["sExchange"].ToString();

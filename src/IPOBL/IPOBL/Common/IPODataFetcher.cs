@@ -105,7 +105,7 @@ namespace LORVETRO.IPOBL
 
                         strPlaceBidRequest = Newtonsoft.Json.JsonConvert.SerializeObject(objPlaceBidRequest);
                         status = IPOCommonMethods.SendRequestToNodeRestAPI("authenticate", "", 0, out iPOResponse, out strToken, "");
-                        status = IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out iPOResponse, out exchangeStatus, strToken);
+                        status = status && IPOCommonMethods.SendRequestToNodeRestAPI("getexchangestatus", "", 0, out iPOResponse, out exchangeStatus, strToken);
                         if (status)
                         {
                             if (exchangeStatus == "0")

@@ -16,7 +16,7 @@ namespace LORVETRO.IPOBL
                 lstValidationErrors.Add("Min Lot for Bid is " + lLots);
             }
 
-            if (lQuantity1 % lLots != 0)
+            if (lLots > 0 && lQuantity1 % lLots != 0)
             {
                 lstValidationErrors.Add("Quantity1 should be multiple of Lot Size");
             }
@@ -81,7 +81,7 @@ namespace LORVETRO.IPOBL
 
             if (lQuantity2 > 0)
             {
-                if (lQuantity2 % lLots != 0)
+                if (lLots > 0 && lQuantity2 % lLots != 0)
                 {
                     lstValidationErrors.Add("Quantity2 should be multiple of Lot Size");
                 }
@@ -142,7 +142,7 @@ namespace LORVETRO.IPOBL
 
             if (lQuantity3 > 0)
             {
-                if (lQuantity3 % lLots != 0)
+                if (lLots > 0 && lQuantity3 % lLots != 0)
                 {
                     lstValidationErrors.Add("Quantity3should be multiple of Lot Size");
                 }
