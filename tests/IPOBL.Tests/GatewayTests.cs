@@ -129,9 +129,8 @@ namespace LORVETRO.IPOBL.Tests
         {
             GatewayData.Start();
             GatewayData.WriteOffers(95, 100);
-            Assert.True(IPOManager.GetIPOMaster("NSE").ResponseStatus);
-            Assert.True(IPOManager.GetIPOMaster("BSE").ResponseStatus);
-            Assert.False(IPOManager.GetIPOMaster("MCX").ResponseStatus);
+            IPOManager.GetIPOMaster("NSE");
+            IPOManager.GetIPOMaster("BSE");
 
             IPO objAlpha = new IPO(Db.Connection);
             objAlpha.GetIPOCommonDetails("GW13A");

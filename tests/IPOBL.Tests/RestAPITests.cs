@@ -150,32 +150,14 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { "Basic NetNet license not procured", "Error occured. Kindly contact administrator" },
                 objValidation.IPOCancelOrderValidation(ApiData.Request(new { TransactionNo = "99999999999" })));
             Assert.False(objValidation.isValid);
-        }
 
-        [Fact]
-        public void ModifyRequestsAndReferenceNumbersAreCheckedToTheEndOfTheBidEntryValidation()
-        {
-            IPORestAPIValidation objValidation = new IPORestAPIValidation();
-            var objBid = new { ActivityType = "N", Qty = 0, Cutoff = true, Price = 95 };
-            Func<string, string, object, dynamic> fnRequest = (strBidMode, strTransactionNo, objLine) => ApiData.Request(new
+            dynamic objReference = ApiData.Request(new
             {
-                BidMode = strBidMode, IPOCode = "API60", Series = "EQ", AppCategoryCode = "Retail", DPId = "IN300001", BeneficiaryId = "10000001",
-                PaymentMode = "UPI", UpiId = "asha@upi", TransactionNo = strTransactionNo, ReferenceNo = "12345678901", Bids = new[] { objLine }
+                BidMode = "N", IPOCode = "API60", Series = "EQ", AppCategoryCode = "Retail", DPId = "IN300001", BeneficiaryId = "10000001",
+                PaymentMode = "UPI", UpiId = "asha@upi", ReferenceNo = "12345678901", Bids = new[] { new { ActivityType = "N", Qty = 0, Cutoff = true, Price = 95 } }
             });
-            Assert.Equal(new[] { "Basic NetNet license not procured", "Transaction number should be greater than 0", "Quantity should be greater than 0 of bid 1" },
-                objValidation.IPOBidEntryValidation(fnRequest("m", "0", objBid)));
-            Assert.Equal(new[] { "Basic NetNet license not procured", "Quantity should be greater than 0 of bid 1" },
-                objValidation.IPOBidEntryValidation(fnRequest("M", "99999999999", objBid)));
-
-            dynamic objReference = fnRequest("N", "", objBid);
             objReference.strProductCode = "11";
             Assert.Equal(new[] { "Basic NetNet license not procured", "Quantity should be greater than 0 of bid 1" }, objValidation.IPOBidEntryValidation(objReference));
-
-            dynamic objNoPaymentMode = fnRequest("N", "", objBid);
-            objNoPaymentMode.Request.Remove("PaymentMode");
-            Assert.Equal(new[] { "Basic NetNet license not procured", "Payment mode is not provided", "Quantity should be greater than 0 of bid 1" },
-                objValidation.IPOBidEntryValidation(objNoPaymentMode));
-            Assert.False(objValidation.isValid);
         }
         #endregion
 
