@@ -147,7 +147,17 @@ namespace LORVETRO.IPOBL.Tests
                 objValidation.IPOCancelOrderValidation(ApiData.Request(new { TransactionNo = "0" })));
             Assert.Equal(new[] { "Basic NetNet license not procured", "Transaction number should be numeric" },
                 objValidation.IPOCancelOrderValidation(ApiData.Request(new { TransactionNo = "-5" })));
+            Assert.Equal(new[] { "Basic NetNet license not procured", "Error occured. Kindly contact administrator" },
+                objValidation.IPOCancelOrderValidation(ApiData.Request(new { TransactionNo = "99999999999" })));
             Assert.False(objValidation.isValid);
+
+            dynamic objReference = ApiData.Request(new
+            {
+                BidMode = "N", IPOCode = "API60", Series = "EQ", AppCategoryCode = "Retail", DPId = "IN300001", BeneficiaryId = "10000001",
+                PaymentMode = "UPI", UpiId = "asha@upi", ReferenceNo = "12345678901", Bids = new[] { new { ActivityType = "N", Qty = 0, Cutoff = true, Price = 95 } }
+            });
+            objReference.strProductCode = "11";
+            Assert.Equal(new[] { "Basic NetNet license not procured", "Quantity should be greater than 0 of bid 1" }, objValidation.IPOBidEntryValidation(objReference));
         }
         #endregion
 
