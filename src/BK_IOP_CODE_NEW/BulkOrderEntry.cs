@@ -2058,12 +2058,7 @@ namespace LORVETRO.IPOBL
             catch (Exception exp)
             {
                 ErrorLog.WriteLog("BulkOrderEntry.cs", "ValidateBulkOrder", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exp);
-                DataRow drFailed = dtError.NewRow();
-                foreach (DataColumn dcColumn in drBulkRecord.Table.Columns)
-                    if (dtError.Columns.Contains(dcColumn.ColumnName))
-                        drFailed[dcColumn.ColumnName] = drBulkRecord[dcColumn].ToString().Trim();
-                drFailed["ErrorMessage"] = "Error occured while validating the bid | ";
-                dtError.Rows.Add(drFailed);
+                AddFailedRecord(dtError, drBulkRecord, "Error occured while validating the bid | ");
             }
             return true;
         }
@@ -2956,14 +2951,25 @@ namespace LORVETRO.IPOBL
             catch (Exception exp)
             {
                 ErrorLog.WriteLog("BulkOrderEntry.cs", "SubmitSingleOrder", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exp);
-                DataRow drFailed = dtSubmitError.NewRow();
-                foreach (DataColumn dcColumn in drBulkRecord.Table.Columns)
-                    if (dtSubmitError.Columns.Contains(dcColumn.ColumnName))
-                        drFailed[dcColumn.ColumnName] = drBulkRecord[dcColumn].ToString().Trim();
-                drFailed["ErrorMessage"] = "Error occured while placing new bid";
-                dtSubmitError.Rows.Add(drFailed);
+                AddFailedRecord(dtSubmitError, drBulkRecord, "Error occured while placing new bid");
             }
            
+        }
+
+        /// <summary>
+        /// Adds the uploaded record, as it was read, to the error table with the message given
+        /// </summary>
+        /// <param name="dtTarget">Error table of the validation or of the submission</param>
+        /// <param name="drBulkRecord">Record of the uploaded file</param>
+        /// <param name="strMessage">Error message</param>
+        private static void AddFailedRecord(DataTable dtTarget, DataRow drBulkRecord, string strMessage)
+        {
+            DataRow drFailed = dtTarget.NewRow();
+            foreach (DataColumn dcColumn in drBulkRecord.Table.Columns)
+                if (dtTarget.Columns.Contains(dcColumn.ColumnName))
+                    drFailed[dcColumn.ColumnName] = drBulkRecord[dcColumn].ToString().Trim();
+            drFailed["ErrorMessage"] = strMessage;
+            dtTarget.Rows.Add(drFailed);
         }
         #endregion
     }

@@ -88,6 +88,17 @@ namespace LORVETRO.IPOBL.Tests
             }
         }
 
+        /// <summary>The loaded bid made a modification by the client, its amount and PowerGate block as the previous ones</summary>
+        public static void ToModification(BondsTransaction objBid, string strClientId)
+        {
+            objBid.BidMode = 2;
+            objBid.PreviousPaymentMode = objBid.PaymentMode;
+            objBid.PreviousPGRefNo = objBid.PGReferenceNo;
+            objBid.PreviousMarginAmt = objBid.TotalAmount * 100;
+            objBid.BidEnteredByClientId = strClientId;
+            objBid.BidEnteredByGroupId = "BDG";
+        }
+
         /// <summary>A new online bid of the client in category 1: bonds of the series given (id, count), 1000 rupees a bond</summary>
         public static BondsTransaction NewBid(string strCode, string strClientId, params int[] arrSeries)
         {
@@ -280,12 +291,7 @@ namespace LORVETRO.IPOBL.Tests
             Assert.Equal(new[] { 10, 20 }, objLoaded.BidSeries.Select(s => s.NoOfBonds));
             Assert.Equal(70000, objLoaded.User.IPOBalance);
 
-            objLoaded.BidMode = 2;
-            objLoaded.PreviousPaymentMode = objLoaded.PaymentMode;
-            objLoaded.PreviousPGRefNo = objLoaded.PGReferenceNo;
-            objLoaded.PreviousMarginAmt = objLoaded.TotalAmount * 100;
-            objLoaded.BidEnteredByClientId = "BD11CB";
-            objLoaded.BidEnteredByGroupId = "BDG";
+            BondData.ToModification(objLoaded, "BD11CB");
             BondData.SetSeries(objLoaded, dictSeries["S2"], 50);
             objResponse = objLoaded.SaveTransaction(false, false);
             Assert.True(objResponse.ResponseStatus, string.Join(" ", objResponse.Messages));
@@ -328,12 +334,7 @@ namespace LORVETRO.IPOBL.Tests
             // raised beyond the IPO balance and the old block: the old block is released and the bid funded again from product 1
             BondsTransaction objLoaded = new BondsTransaction(Db.Connection);
             Assert.True(objLoaded.GetTransactionDetails(BondData.ApplicationNo(objResponse).ToString(), "BD11O", Db.Connection, Db.Connection).ResponseStatus);
-            objLoaded.BidMode = 2;
-            objLoaded.PreviousPaymentMode = objLoaded.PaymentMode;
-            objLoaded.PreviousPGRefNo = objLoaded.PGReferenceNo;
-            objLoaded.PreviousMarginAmt = objLoaded.TotalAmount * 100;
-            objLoaded.BidEnteredByClientId = "BD11CO";
-            objLoaded.BidEnteredByGroupId = "BDG";
+            BondData.ToModification(objLoaded, "BD11CO");
             BondData.SetSeries(objLoaded, dictSeries["S1"], 3);
             objResponse = objLoaded.SaveTransaction(false, false);
             Assert.True(objResponse.ResponseStatus, string.Join(" ", objResponse.Messages));
