@@ -264,11 +264,11 @@ namespace LORVETRO.IPOBL
                             }
                         }
 
-                        iBold   = (strBold.ToUpper().Equals("TRUE"))   ? (int)Font.BOLD      : 0;
-                        iItalic = (strItalic.ToUpper().Equals("TRUE")) ? (int)Font.ITALIC    : 0;
+                        iBold   = (strBold.ToUpper().Equals("TRUE"))   ? Font.BOLD      : 0;
+                        iItalic = (strItalic.ToUpper().Equals("TRUE")) ? Font.ITALIC    : 0;
 
-                        iUnderline = (strUnderline.ToUpper().Equals("TRUE"))   ? (int)Font.UNDERLINE     : 0;
-                        iStrikeThrough = (strStrikeThrough.ToUpper().Equals("TRUE"))   ? (int)Font.STRIKETHRU     : 0;
+                        iUnderline = (strUnderline.ToUpper().Equals("TRUE"))   ? Font.UNDERLINE     : 0;
+                        iStrikeThrough = (strStrikeThrough.ToUpper().Equals("TRUE"))   ? Font.STRIKETHRU     : 0;
 
                         iStyle = iBold | iItalic | iUnderline | iStrikeThrough;
 
