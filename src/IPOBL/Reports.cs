@@ -306,10 +306,10 @@ namespace LORVETRO.IPOBL
                     string            strFontStyle      = string.Empty;
                     StringBuilder     sbXmltext = new StringBuilder();
                     Hashtable htAlignments  = new Hashtable();
-                    htAlignments.Add("LEFT",    0);
-                    htAlignments.Add("CENTER",  1);
-                    htAlignments.Add("CENTRE",  1);
-                    htAlignments.Add("RIGHT",   2);
+                    htAlignments.Add("LEFT",    Element.ALIGN_LEFT);
+                    htAlignments.Add("CENTER",  Element.ALIGN_CENTER);
+                    htAlignments.Add("CENTRE",  Element.ALIGN_CENTER);
+                    htAlignments.Add("RIGHT",   Element.ALIGN_RIGHT);
                     using (StreamReader sr = new StreamReader(strPDFTemplateFile))
                         sbXmltext.Append(sr.ReadToEnd());
                     sbXmltext.Replace("%%=MEMBERNAME=%%", objMember.MemberName);
