@@ -264,11 +264,11 @@ namespace LORVETRO.IPOBL
                             }
                         }
 
-                        iBold   = (strBold.ToUpper().Equals("TRUE"))   ? (int)Font.BOLD      : 0;
-                        iItalic = (strItalic.ToUpper().Equals("TRUE")) ? (int)Font.ITALIC    : 0;
+                        iBold   = (strBold.ToUpper().Equals("TRUE"))   ? Font.BOLD      : 0;
+                        iItalic = (strItalic.ToUpper().Equals("TRUE")) ? Font.ITALIC    : 0;
 
-                        iUnderline = (strUnderline.ToUpper().Equals("TRUE"))   ? (int)Font.UNDERLINE     : 0;
-                        iStrikeThrough = (strStrikeThrough.ToUpper().Equals("TRUE"))   ? (int)Font.STRIKETHRU     : 0;
+                        iUnderline = (strUnderline.ToUpper().Equals("TRUE"))   ? Font.UNDERLINE     : 0;
+                        iStrikeThrough = (strStrikeThrough.ToUpper().Equals("TRUE"))   ? Font.STRIKETHRU     : 0;
 
                         iStyle = iBold | iItalic | iUnderline | iStrikeThrough;
 
@@ -306,10 +306,10 @@ namespace LORVETRO.IPOBL
                     string            strFontStyle      = string.Empty;
                     StringBuilder     sbXmltext = new StringBuilder();
                     Hashtable htAlignments  = new Hashtable();
-                    htAlignments.Add("LEFT",    0);
-                    htAlignments.Add("CENTER",  1);
-                    htAlignments.Add("CENTRE",  1);
-                    htAlignments.Add("RIGHT",   2);
+                    htAlignments.Add("LEFT",    Element.ALIGN_LEFT);
+                    htAlignments.Add("CENTER",  Element.ALIGN_CENTER);
+                    htAlignments.Add("CENTRE",  Element.ALIGN_CENTER);
+                    htAlignments.Add("RIGHT",   Element.ALIGN_RIGHT);
                     using (StreamReader sr = new StreamReader(strPDFTemplateFile))
                         sbXmltext.Append(sr.ReadToEnd());
                     sbXmltext.Replace("%%=MEMBERNAME=%%", objMember.MemberName);
