@@ -1001,19 +1001,19 @@ namespace LORVETRO.IPOBL
             sbErrorReport = new StringBuilder(string.Empty);
             bool blValidRow = true;
 
-            if (drImportDetails[0].ToString().Length > iDBColOFSBookType)
+            if (drImportDetails[idxCSVColBookType].ToString().Length > iDBColOFSBookType)
             {
                 sbErrorReport.Append("BookType should not be more than " + iDBColOFSBookType + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[1].ToString().Length > iDBColSeries)
+            if (drImportDetails[idxCSVColOFSBuySell].ToString().Length > iDBColSeries)
             {
                 sbErrorReport.Append("Buy/Sell should not be more than " + iDBColSeries + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[2].ToString().Length > iDBColOFSSymbol)
+            if (drImportDetails[idxCSVColOFSSymbol].ToString().Length > iDBColOFSSymbol)
             {
                 sbErrorReport.Append("Symbol should not be more than " + iDBColOFSSymbol + " characters  | ");
                 blValidRow = false;
@@ -1025,49 +1025,49 @@ namespace LORVETRO.IPOBL
                 blValidRow = false;
             }
 
-            if (drImportDetails[4].ToString().Length > iDBColOFSQty)
+            if (drImportDetails[idxCSVColOFSQty].ToString().Length > iDBColOFSQty)
             {
                 sbErrorReport.Append("Quantity should not be more than " + iDBColOFSQty + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[5].ToString().Length > iDBColOFSPrice)
+            if (drImportDetails[idxCSVColOFSPrice].ToString().Length > iDBColOFSPrice)
             {
                 sbErrorReport.Append("Price should not be more than " + iDBColOFSPrice + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[6].ToString().Length > iDBColOFSProCli)
+            if (drImportDetails[idxCSVColOFSProCli].ToString().Length > iDBColOFSProCli)
             {
                 sbErrorReport.Append("Pro/Cli should not be more than " + iDBColOFSProCli + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[7].ToString().Length > iDBColUCC)
+            if (drImportDetails[idxCSVColUCC].ToString().Length > iDBColUCC)
             {
                 sbErrorReport.Append("Account Number should not be more than " + iDBColUCC + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[8].ToString().Length > iDBColClientCPCode)
+            if (drImportDetails[idxCSVColClientCPCode].ToString().Length > iDBColClientCPCode)
             {
                 sbErrorReport.Append("CP Code  should not be more than " + iDBColClientCPCode + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[9].ToString().Length > iDBColBlockCollat)
+            if (drImportDetails[idxCSVColOFSBlockCollat].ToString().Length > iDBColBlockCollat)
             {
                 sbErrorReport.Append("Action Code  should not be more than " + iDBColBlockCollat + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[10].ToString().Length > iDBColOrderNo)
+            if (drImportDetails[idxCSVColOFSBidId].ToString().Length > iDBColOrderNo)
             {
                 sbErrorReport.Append("OrderNo should not be more than " + iDBColOrderNo + " characters  | ");
                 blValidRow = false;
             }
 
-            if (drImportDetails[2].ToString().Length == 0)
+            if (drImportDetails[idxCSVColOFSSymbol].ToString().Length == 0)
             {
                 sbErrorReport.Append("Symbol not provided | ");
                 blValidRow = false;
@@ -1075,16 +1075,16 @@ namespace LORVETRO.IPOBL
 
             double dPrice = 0;
 
-            if (drImportDetails[5].ToString().Length == 0)
+            if (drImportDetails[idxCSVColOFSPrice].ToString().Length == 0)
             {
                 sbErrorReport.Append("Price not provided | ");
                 blValidRow = false;
             }
             else 
             {
-                if (Double.TryParse(drImportDetails[5].ToString(), out dPrice))
+                if (Double.TryParse(drImportDetails[idxCSVColOFSPrice].ToString(), out dPrice))
                 {
-                    if (drImportDetails[5].ToString().Length > 9)
+                    if (drImportDetails[idxCSVColOFSPrice].ToString().Length > 9)
                     {
                         sbErrorReport.Append("Price should be in 6,2 decimal format | ");
                         blValidRow = false;
@@ -1102,18 +1102,18 @@ namespace LORVETRO.IPOBL
                 }
             }
 
-            if (drImportDetails[4].ToString().Length == 0)
+            if (drImportDetails[idxCSVColOFSQty].ToString().Length == 0)
             {
                 sbErrorReport.Append("Quantity not provided | ");
                 blValidRow = false;
             }
-            else if (!GenericMethods.IsNumeric(drImportDetails[4].ToString()))
+            else if (!GenericMethods.IsNumeric(drImportDetails[idxCSVColOFSQty].ToString()))
             {
                 sbErrorReport.Append("Quantity contains invalid character | ");
                 blValidRow = false;
             }
             
-            if (drImportDetails[10].ToString().Length == 0 && drImportDetails[idxCSVColOFSErrorCode].ToString().Length == 0)
+            if (drImportDetails[idxCSVColOFSBidId].ToString().Length == 0 && drImportDetails[idxCSVColOFSErrorCode].ToString().Length == 0)
             {
                 sbErrorReport.Append("OrderNo or ErrorCode not provided | ");
                 blValidRow = false;
@@ -1169,17 +1169,17 @@ namespace LORVETRO.IPOBL
                 {
                     drBulkImport = dtBulkImport.NewRow();
                     drBulkImport[DBColImportTransId] = strImportTransID;
-                    drBulkImport[DBColBookType] = dr[0];
-                    drBulkImport[DBColBuySell] = dr[1];
-                    drBulkImport[DBColSymbol] = dr[2];
-                    drBulkImport[DBColSeries] = dr[3];
-                    drBulkImport[DBColOFSQty] = Convert.ToInt64(dr[4].ToString());
-                    drBulkImport[DBColOFSPrice] = Convert.ToDouble(dr[5].ToString());
-                    drBulkImport[DBColProCli] = dr[6];
-                    drBulkImport[DBColUCC] = dr[7];
-                    drBulkImport[DBColClientCPCode] = dr[8];
-                    drBulkImport[DBColBlockCollat] = dr[9];
-                    drBulkImport[DBColOrderNo] = dr[10];
+                    drBulkImport[DBColBookType] = dr[idxCSVColBookType];
+                    drBulkImport[DBColBuySell] = dr[idxCSVColOFSBuySell];
+                    drBulkImport[DBColSymbol] = dr[idxCSVColOFSSymbol];
+                    drBulkImport[DBColSeries] = dr[idxCSVColOFSSeries];
+                    drBulkImport[DBColOFSQty] = Convert.ToInt64(dr[idxCSVColOFSQty].ToString());
+                    drBulkImport[DBColOFSPrice] = Convert.ToDouble(dr[idxCSVColOFSPrice].ToString());
+                    drBulkImport[DBColProCli] = dr[idxCSVColOFSProCli];
+                    drBulkImport[DBColUCC] = dr[idxCSVColUCC];
+                    drBulkImport[DBColClientCPCode] = dr[idxCSVColClientCPCode];
+                    drBulkImport[DBColBlockCollat] = dr[idxCSVColOFSBlockCollat];
+                    drBulkImport[DBColOrderNo] = dr[idxCSVColOFSBidId];
                     drBulkImport[DBColErrorCode] = dr[idxCSVColOFSErrorCode];
                     drBulkImport[DBColEnteredBy] = objUser.UserUniqueId;
                     dtBulkImport.Rows.Add(drBulkImport);
