@@ -142,7 +142,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
-			StreamWriter highSecurityFileNSEDirect = null, failedFileNSEDirect = null;
+			StreamWriter exportFileNSEDirect = null, failedFileNSEDirect = null;
 			try
 			{
 				string strExchangeCode;
@@ -185,7 +185,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				highSecurityFileNSEDirect = File.CreateText(strFilePath);
+				exportFileNSEDirect = File.CreateText(strFilePath);
 				failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
 
@@ -349,7 +349,7 @@ namespace LORVETRO.IPOBL
                     }
                     else
                     {
-                        highSecurityFileNSEDirect.WriteLine(strExchangeCode + /* Exchange code */
+                        exportFileNSEDirect.WriteLine(strExchangeCode + /* Exchange code */
                                    strSeperator + strAppNoQSN + /* Borrwer Id */
                                    strSeperator + strNSEClientType + /* Client Type */
                                    strSeperator + strUserId +  /* Name */
@@ -390,8 +390,8 @@ namespace LORVETRO.IPOBL
 			}
 			finally
 			{
-				if (highSecurityFileNSEDirect != null)
-					highSecurityFileNSEDirect.Close();
+				if (exportFileNSEDirect != null)
+					exportFileNSEDirect.Close();
 				if (failedFileNSEDirect != null)
 					failedFileNSEDirect.Close();
 			}
@@ -403,7 +403,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
-			StreamWriter highSecurityFileBSEDirect = null, failedFileBSEDirect = null;
+			StreamWriter exportFileBSEDirect = null, failedFileBSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.IPO_BSE_FILESEPERATOR;
@@ -446,7 +446,7 @@ namespace LORVETRO.IPOBL
 
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				highSecurityFileBSEDirect = File.CreateText(strFilePath);
+				exportFileBSEDirect = File.CreateText(strFilePath);
 				failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
 				for (int iCnt = 0; iCnt < dtDirectExport.Rows.Count; iCnt++)
@@ -613,7 +613,7 @@ namespace LORVETRO.IPOBL
                     {
 
 
-                        highSecurityFileBSEDirect.WriteLine(strExchangeCode + /* Exchange code */
+                        exportFileBSEDirect.WriteLine(strExchangeCode + /* Exchange code */
                                         strSeperator + strApplicationNo + /* Borrwer Id */
                                         strSeperator + strBSEClientType + /* Client Cat */
                                         strSeperator + strUserId.Trim() +  /* Name */
@@ -654,8 +654,8 @@ namespace LORVETRO.IPOBL
 			}
 			finally
 			{
-				if (highSecurityFileBSEDirect != null)
-					highSecurityFileBSEDirect.Close();
+				if (exportFileBSEDirect != null)
+					exportFileBSEDirect.Close();
 				if (failedFileBSEDirect != null)
 					failedFileBSEDirect.Close();
 			}
@@ -666,7 +666,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
-			StreamWriter highSecurityFileBSEDirect = null, failedFileBSEDirect = null;
+			StreamWriter exportFileBSEDirect = null, failedFileBSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.OFS_BSE_EXPORTSEPERATOR;
@@ -689,7 +689,7 @@ namespace LORVETRO.IPOBL
 
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				highSecurityFileBSEDirect = File.CreateText(strFilePath);
+				exportFileBSEDirect = File.CreateText(strFilePath);
 				failedFileBSEDirect = File.CreateText(strFailedFilePath);
 
 				int iMaxBSELimit = dtDirectExport.Rows.Count;
@@ -747,7 +747,7 @@ namespace LORVETRO.IPOBL
 					strUCCCode = dtDirectExport.Rows[iCnt]["sUCCCode"].ToString();
 
 
-					highSecurityFileBSEDirect.WriteLine(strExchangeCode + /* Exchange code 1*/
+					exportFileBSEDirect.WriteLine(strExchangeCode + /* Exchange code 1*/
 											strSeperator + strBSEClientType + /* Client Cat 2*/
 											strSeperator + strApplicationNo + /* Borrwer Id 3*/
 											strSeperator + strUCCCode.Trim() + /* UCC Code 4*/
@@ -777,8 +777,8 @@ namespace LORVETRO.IPOBL
 			}
 			finally
 			{
-				if (highSecurityFileBSEDirect != null)
-					highSecurityFileBSEDirect.Close();
+				if (exportFileBSEDirect != null)
+					exportFileBSEDirect.Close();
 				if (failedFileBSEDirect != null)
 					failedFileBSEDirect.Close();
 			}
@@ -790,7 +790,7 @@ namespace LORVETRO.IPOBL
 			string strGroupId, string strExportFlag, string strFailedFilePath, ref bool bFailedRecordExists, ref int iCount, ref int iFailedCount)
 		{
 			GenericResponse response = new GenericResponse();
-			StreamWriter highSecurityFileNSEDirect = null, failedFileNSEDirect = null;
+			StreamWriter exportFileNSEDirect = null, failedFileNSEDirect = null;
 			try
 			{
 				string strSeperator = IPOConfigManager.OFS_NSE_EXPORTSEPERATOR;
@@ -812,7 +812,7 @@ namespace LORVETRO.IPOBL
 				DataTable dtExchangeCode = null;
 				GenericResponse responseExchange = null;
 				GenericResponse responseExportInfo = new GenericResponse();
-				highSecurityFileNSEDirect = File.CreateText(strFilePath);
+				exportFileNSEDirect = File.CreateText(strFilePath);
 				failedFileNSEDirect = File.CreateText(strFailedFilePath);
 
 
@@ -873,7 +873,7 @@ namespace LORVETRO.IPOBL
                     strClientType = "CLI";
                     strCPCode = IPOConfigManager.OFS_CP_CODE;
 
-                    highSecurityFileNSEDirect.WriteLine("01" +			/* Detail code */
+                    exportFileNSEDirect.WriteLine("01" +			/* Detail code */
                               strSeperator + "01" + //settlement type
                               strSeperator + strExchangeCode + /* Exchange code */
                               strSeperator + strClientCode.Trim() +       /* Client Code */
@@ -903,8 +903,8 @@ namespace LORVETRO.IPOBL
 			}
 			finally
 			{
-				if (highSecurityFileNSEDirect != null)
-					highSecurityFileNSEDirect.Close();
+				if (exportFileNSEDirect != null)
+					exportFileNSEDirect.Close();
 				if (failedFileNSEDirect != null)
 					failedFileNSEDirect.Close();
 			}
