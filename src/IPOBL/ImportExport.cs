@@ -241,7 +241,7 @@ namespace LORVETRO.IPOBL
         {
             DataSet ds = new DataSet();
             DataTable dtLocationBankDetails = new DataTable();
-            DataRow drSellerDetails = null;
+            DataRow drLocationBankDetails = null;
             DataRow drUploadDetails = null;
             Int32 iCounter = 0;
             Int32 iRowCount = 0;
@@ -261,14 +261,14 @@ namespace LORVETRO.IPOBL
 
                 if (ValidateDetails(drUploadDetails, strUploadIdentifier))
                 {
-                    drSellerDetails = dtLocationBankDetails.NewRow();
-                    drSellerDetails[DBColTransactionId] = strTransactionId;
-                    drSellerDetails[DBColsLocationBankCode] = drUploadDetails[CSVColsLocationBankCode];
-                    drSellerDetails[DBColsLocationCode] = drUploadDetails[CSVColsLocationCode];
-                    drSellerDetails[DBColsLocationBankMapping] = drUploadDetails[CSVColsLocationBankMapping];
-                    drSellerDetails[DBColsLocationBankStatus] = drUploadDetails[CSVColsLocationBankStatus];
-                    drSellerDetails[DBColEnteredBy] = strEnteredBy;
-                    dtLocationBankDetails.Rows.Add(drSellerDetails);
+                    drLocationBankDetails = dtLocationBankDetails.NewRow();
+                    drLocationBankDetails[DBColTransactionId] = strTransactionId;
+                    drLocationBankDetails[DBColsLocationBankCode] = drUploadDetails[CSVColsLocationBankCode];
+                    drLocationBankDetails[DBColsLocationCode] = drUploadDetails[CSVColsLocationCode];
+                    drLocationBankDetails[DBColsLocationBankMapping] = drUploadDetails[CSVColsLocationBankMapping];
+                    drLocationBankDetails[DBColsLocationBankStatus] = drUploadDetails[CSVColsLocationBankStatus];
+                    drLocationBankDetails[DBColEnteredBy] = strEnteredBy;
+                    dtLocationBankDetails.Rows.Add(drLocationBankDetails);
                 }
             }
 
