@@ -90,14 +90,14 @@ namespace LORVETRO.IPOBL
             if (strUploadIdentifier.Equals(((Convert.ToInt32(UploadType.UploadErrorCode)).ToString())))
             {
                 string strNetNetAdminConn = objUser.UserInfo.WEBADMINConString;
-                string strEnteredBy = (objUser as BaseUser).UserId;
+                string strEnteredBy = objUser.UserId;
                 string strTransactionID = strEnteredBy + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss");
                 dsResult = UploadExchErrorCode(strNetNetAdminConn, dtDetails, strUploadIdentifier, strTransactionID, strEnteredBy);
             }
             else if (strUploadIdentifier.Equals(((Convert.ToInt32(UploadType.UploadLocationBankMapping)).ToString())))
             {
                 string strWAConnString = objUser.UserInfo.WEBADMINConString;
-                string strEnteredBy = (objUser as BaseUser).UserId;
+                string strEnteredBy = objUser.UserId;
                 string strTransactionID = strEnteredBy + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss");
                 dtUploadResult.Columns.Add(new DataColumn("BankCode", typeof(string)));
                 dsResult = UploadLocationBankMapping(objUser, strWAConnString, dtDetails, strUploadIdentifier, strTransactionID, strEnteredBy);
@@ -303,7 +303,7 @@ namespace LORVETRO.IPOBL
                     getConnection.Open();
                     getCommand = new MySqlCommand(sql_cmd, getConnection);
                     getCommand.Parameters.AddWithValue("@TransactionId", strTransactionId ?? string.Empty);
-                    getCommand.Parameters.AddWithValue("@UserId", ((BaseUser)objUser).UserId ?? string.Empty);
+                    getCommand.Parameters.AddWithValue("@UserId", objUser.UserId ?? string.Empty);
                     getCommand.CommandTimeout = 0;
                     getCommand.ExecuteNonQuery();
 
