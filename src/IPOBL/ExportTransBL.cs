@@ -259,7 +259,7 @@ namespace LORVETRO.IPOBL
 
 					dblSpend = Convert.ToDouble(dtDirectExport.Rows[iCnt]["nAmtPayable"].ToString());
 
-					dblNetAmt = Convert.ToDouble((Convert.ToDouble(dtDirectExport.Rows[iCnt]["nQuantity"]) * Convert.ToDouble(dtDirectExport.Rows[iCnt]["nPrice"]) / 100.0));
+					dblNetAmt = Convert.ToDouble(dtDirectExport.Rows[iCnt]["nQuantity"]) * Convert.ToDouble(dtDirectExport.Rows[iCnt]["nPrice"]) / 100.0;
 
 					if (strDisountFlag == "1")
 					{
@@ -270,7 +270,7 @@ namespace LORVETRO.IPOBL
 						dblSpend = dblSpend * Convert.ToDouble(strExchangeQty);
 						strAmtPayable = Convert.ToString(dblNetAmt - dblSpend);
 					}
-					strPriceNotEntered = Convert.ToString(dtDirectExport.Rows[iCnt]["sPyableAmtFlag"].ToString());
+					strPriceNotEntered = dtDirectExport.Rows[iCnt]["sPyableAmtFlag"].ToString();
 					if (strPriceNotEntered == "M")
 						strAmtPayable = strCompanyMarginAmount;
 
@@ -558,7 +558,7 @@ namespace LORVETRO.IPOBL
 					strCompanyMarginAmount = Convert.ToString(Convert.ToDouble(dtDirectExport.Rows[iCnt]["nMarginAmount"].ToString()) / 100.0);
 					strDisountFlag = Convert.ToInt32(dtDirectExport.Rows[iCnt]["sDiscountFlag"].ToString()).ToString();
 					dblSpend = Convert.ToDouble(dtDirectExport.Rows[iCnt]["nAmtPayable"].ToString());
-					dblNetAmt = Convert.ToDouble((Convert.ToDouble(dtDirectExport.Rows[iCnt]["nQuantity"]) * Convert.ToDouble(dtDirectExport.Rows[iCnt]["nPrice"]) / 100.0));
+					dblNetAmt = Convert.ToDouble(dtDirectExport.Rows[iCnt]["nQuantity"]) * Convert.ToDouble(dtDirectExport.Rows[iCnt]["nPrice"]) / 100.0;
 					if (strDisountFlag == "1")
 					{
 						strAmtPayable = Convert.ToString(dblNetAmt * (1 - dblSpend / 100));
@@ -569,7 +569,7 @@ namespace LORVETRO.IPOBL
 						strAmtPayable = Convert.ToString(dblNetAmt - dblSpend);
 					}
 
-					strPriceNotEntered = Convert.ToString(dtDirectExport.Rows[iCnt]["sPyableAmtFlag"].ToString());
+					strPriceNotEntered = dtDirectExport.Rows[iCnt]["sPyableAmtFlag"].ToString();
 					if (strPriceNotEntered == "M")
 						strAmtPayable = strCompanyMarginAmount;
 
