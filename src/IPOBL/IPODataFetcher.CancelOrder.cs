@@ -60,8 +60,8 @@ namespace LORVETRO.IPOBL
                     DataTable objIPODetails = objIPOApplyTransaction.ResponseDataset.Tables[1];
                     if (objIPODetails.Rows.Count > 0)
                         bidId = Convert.ToString(objIPODetails.Rows[0]["sBidId"]);
-                    Transaction bidFactory = new Transaction(LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING);
-                    bidFactory.User.GetRegisteredClientDetails(userId, groupId, LORVETRO.GenericBL.GenericConfigManager.ODIN_CONN_STRING, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, Convert.ToString(objIPODetails.Rows[0]["sClientTypeCode"]));
+                    Transaction objIPOTran = new Transaction(LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING);
+                    objIPOTran.User.GetRegisteredClientDetails(userId, groupId, LORVETRO.GenericBL.GenericConfigManager.ODIN_CONN_STRING, LORVETRO.GenericBL.GenericConfigManager.IPO_CONN_STRING, Convert.ToString(objIPODetails.Rows[0]["sClientTypeCode"]));
                     if (string.IsNullOrEmpty(bidId))
                     {
                         revisionNo = Convert.ToInt32(objIPODetails.Rows[0]["nRevisionNo"]);
@@ -74,16 +74,16 @@ namespace LORVETRO.IPOBL
                     {
                         #region"Place Bid with IPO-RestAPI"
                         IPOExchangeRequestParametersJSON objPlaceBidRequest = new IPOExchangeRequestParametersJSON();
-                        objPlaceBidRequest.exchange = (Convert.ToInt32(objIPODetails.Rows[0]["nExchange"]) == 1) ? "NSE" : "BSE";
+                        objPlaceBidRequest.exchange = (Convert.ToInt32(objIPODetails.Rows[0]["nExchange"]) == (int)LORVETRO.GenericBL.enExchangeID.NSE) ? "NSE" : "BSE";
                         objPlaceBidRequest.symbol = Convert.ToString(objIPOApplyTransaction.ResponseDataset.Tables[2].Rows[0]["sExchangeCode"]);
                         objPlaceBidRequest.clientName = userId;
-                        objPlaceBidRequest.category = (Convert.ToInt32(objIPODetails.Rows[0]["nExchange"]) == 1) ? bidFactory.User.NSECode : bidFactory.User.BSECode;
+                        objPlaceBidRequest.category = (Convert.ToInt32(objIPODetails.Rows[0]["nExchange"]) == (int)LORVETRO.GenericBL.enExchangeID.NSE) ? objIPOTran.User.NSECode : objIPOTran.User.BSECode;
                         objPlaceBidRequest.action = objPlaceBidRequest.exchange == "BSE" ? "D" : "C";
                         objPlaceBidRequest.applicationno = Convert.ToString(objIPODetails.Rows[0]["nApplicationNo"]);
                         objPlaceBidRequest.depository = Convert.ToString(objIPODetails.Rows[0]["sDPId"]).Contains("IN") ? FT.Constant.Constants.C_S_NSDL : FT.Constant.Constants.C_S_CDSL;
                         objPlaceBidRequest.dpId = Convert.ToString(objIPODetails.Rows[0]["sDPId"]);
                         objPlaceBidRequest.clientBenId = Convert.ToString(objIPODetails.Rows[0]["sBeneficiaryId"]);
-                        objPlaceBidRequest.pan = bidFactory.User.PAN;
+                        objPlaceBidRequest.pan = objIPOTran.User.PAN;
                         objPlaceBidRequest.paymentmode = Convert.ToString(objIPODetails.Rows[0]["nPaymentMode"]) == "4" ? "UPI" : "ASBA";
                         objPlaceBidRequest.upi = Convert.ToString(objIPODetails.Rows[0]["nPaymentMode"]) == "4" ? Convert.ToString(objIPODetails.Rows[0]["sUPIId"]) : "";
                         objPlaceBidRequest.bankcode = Convert.ToString(objIPODetails.Rows[0]["nPaymentMode"]) == "1" ? "": "";
@@ -99,8 +99,8 @@ namespace LORVETRO.IPOBL
                         objPlaceBidRequest.bids = new System.Collections.ArrayList();
                         for (int intBid = 0; intBid < objIPODetails.Rows.Count; intBid++)
                         {
-                            Bids rr = new Bids(objIPODetails.Rows[intBid]["sBidId"], Convert.ToInt32(objIPODetails.Rows[intBid]["nQuantity"]), objIPODetails.Rows[intBid]["nPrice"], Convert.ToString(objIPODetails.Rows[intBid]["sBidCutOffFlag"]) == "Y" ? true : false, (objPlaceBidRequest.exchange == "BSE") ? Convert.ToString(intBid + 1) : "", (objPlaceBidRequest.exchange == "BSE") ? "D" : "C", "EQ");
-                            objPlaceBidRequest.bids.Add(rr);
+                            Bids objBid = new Bids(objIPODetails.Rows[intBid]["sBidId"], Convert.ToInt32(objIPODetails.Rows[intBid]["nQuantity"]), objIPODetails.Rows[intBid]["nPrice"], Convert.ToString(objIPODetails.Rows[intBid]["sBidCutOffFlag"]) == "Y", (objPlaceBidRequest.exchange == "BSE") ? Convert.ToString(intBid + 1) : "", (objPlaceBidRequest.exchange == "BSE") ? "D" : "C", "EQ");
+                            objPlaceBidRequest.bids.Add(objBid);
                         }
 
                         strPlaceBidRequest = Newtonsoft.Json.JsonConvert.SerializeObject(objPlaceBidRequest);
