@@ -13,8 +13,8 @@ namespace LORVETRO.IPOBL
     {
         public static RestGenericResponse FetchIPODetails(dynamic RequestData)
         {
-            RestGenericResponse GenericResponse = new RestGenericResponse();
-            GenericResponse.ResponseStatus = false;
+            RestGenericResponse objGenericResponse = new RestGenericResponse();
+            objGenericResponse.ResponseStatus = false;
          
             try
             {
@@ -79,9 +79,9 @@ namespace LORVETRO.IPOBL
                     {
                         if (!string.IsNullOrWhiteSpace(dtFetchIPO.Rows[0]["nListing"].ToString()))
                         {
-                            if (dtFetchIPO.Rows[0]["nListing"].ToString() == 1.ToString()) ipo.ExgListing = "NSE";
-                            else if (dtFetchIPO.Rows[0]["nListing"].ToString() == 3.ToString()) ipo.ExgListing = "BSE";
-                            else if (dtFetchIPO.Rows[0]["nListing"].ToString() == 4.ToString()) ipo.ExgListing = "NSE,BSE";
+                            if (dtFetchIPO.Rows[0]["nListing"].ToString() == "1") ipo.ExgListing = "NSE";
+                            else if (dtFetchIPO.Rows[0]["nListing"].ToString() == "3") ipo.ExgListing = "BSE";
+                            else if (dtFetchIPO.Rows[0]["nListing"].ToString() == "4") ipo.ExgListing = "NSE,BSE";
                             else ipo.ExgListing = dtFetchIPO.Rows[0]["nExchangeName"].ToString();
                         }
                         else ipo.ExgListing = dtFetchIPO.Rows[0]["nExchangeName"].ToString();
@@ -109,23 +109,23 @@ namespace LORVETRO.IPOBL
                         ipo.CategoryWise.Add(category);
                     }
                     ipo.ConsentRequired = ConfigManager.IPO_CONSENT_REQUIRED;
-                    GenericResponse.ResponseObject = ipo;
-                    GenericResponse.ResponseStatus = true;
+                    objGenericResponse.ResponseObject = ipo;
+                    objGenericResponse.ResponseStatus = true;
                 }
                 else
                 {
-                    GenericResponse.ResponseStatus = false;
+                    objGenericResponse.ResponseStatus = false;
                     dicResponse.Add("errMsg", "No record found");
-                    GenericResponse.ResponseObject = dicResponse;
+                    objGenericResponse.ResponseObject = dicResponse;
                 }
             }
             catch (Exception ex)
             {
-                GenericResponse.ResponseStatus = false;
-                GenericResponse.Messages.Add("Error occurred, kindly contact administrator");
+                objGenericResponse.ResponseStatus = false;
+                objGenericResponse.Messages.Add("Error occurred, kindly contact administrator");
                 ErrorLog.WriteLog("IPODataFetcher.cs", "FetchIPODetails", ex.ToString());
             }
-            return GenericResponse;
+            return objGenericResponse;
         }
 
     }
