@@ -15,13 +15,13 @@ namespace LORVETRO.IPOBL
 
         public static IPOPushStatusResponse UpdatePayStatus(dynamic queryParameters)
         {
-            int applicationNumberCDSL = 0;
+            int applicationNumber = 0;
             string upiPaymentStatusFlag = string.Empty;
             decimal upiAmtBlocked = 0;
             string upiPayReason = string.Empty;
             string Symbol = string.Empty;
 
-            applicationNumberCDSL = String.IsNullOrEmpty(queryParameters.applicationNumber) ? 0 : Convert.ToInt32(queryParameters.applicationNumber);
+            applicationNumber = String.IsNullOrEmpty(queryParameters.applicationNumber) ? 0 : Convert.ToInt32(queryParameters.applicationNumber);
 
             upiPaymentStatusFlag = Convert.ToString(queryParameters.upiPaymentStatusFlag);
 
@@ -37,13 +37,13 @@ namespace LORVETRO.IPOBL
             IPOPushStatusResponse response = new IPOPushStatusResponse();
             try
             {
-                response = IPOCommonMethods.CheckIsValidApplicationNO(applicationNumberCDSL);
+                response = IPOCommonMethods.CheckIsValidApplicationNO(applicationNumber);
 
                 if (response.status == "success")
                 {
                     Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.IPO_CONN_STRING, true);
 
-                    DataSet ds = db.ExecuteDataSet("stp_IPOUpdatePayStatus", 1, applicationNumberCDSL, upiPaymentStatusFlag, upiAmtBlocked, upiPayReason, Symbol);
+                    DataSet ds = db.ExecuteDataSet("stp_IPOUpdatePayStatus", 1, applicationNumber, upiPaymentStatusFlag, upiAmtBlocked, upiPayReason, Symbol);
 
                     if (ds.Tables.Count > 0)
                     {
