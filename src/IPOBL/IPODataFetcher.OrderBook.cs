@@ -26,7 +26,7 @@ namespace LORVETRO.IPOBL
 
                 if (RequestData.objUserInfo == null)
                 {
-                    if (strProductCode == 24.ToString())
+                    if (strProductCode == "24")
                      {
                         UCC_DetailId = RequestData.UCCClientID;
                         UCC_GroupId = RequestData.UCCGroupID;
