@@ -6,12 +6,8 @@ using System.Xml;
 using System.Xml.XPath;//For XML
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 using LORVETRO.GenericBL;
-using NetNetSL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Newtonsoft.Json.Linq;
-using LORVETRO.IPOBL;
 
 
 
