@@ -27,7 +27,7 @@ namespace LORVETRO.IPOBL
             string OfferStartDate = string.Empty;
             string OfferEndDate = string.Empty;
             string OfferType = string.Empty;
-            string OfferCategory = string.Empty;
+            string OfferName = string.Empty;
             string OrderStatus = string.Empty;
 
             #endregion
@@ -39,7 +39,7 @@ namespace LORVETRO.IPOBL
             OfferStartDate = queryParameters.Request.StartDate;
             OfferEndDate = queryParameters.Request.EndDate;
             OfferType = queryParameters.Request.OfferType;
-            OfferCategory = queryParameters.Request.OfferName;
+            OfferName = queryParameters.Request.OfferName;
             OrderStatus = queryParameters.Request.Status;
             strProductCode= queryParameters.strProductCode;
             try
@@ -112,9 +112,9 @@ namespace LORVETRO.IPOBL
 
                 if(!string.IsNullOrEmpty(OfferType))
                 {
-                    List<string> OfferCategories = new List<string> { "IPO", "FPO" };
+                    List<string> OfferTypes = new List<string> { "IPO", "FPO" };
 
-                    if(!OfferCategories.Contains(OfferType))
+                    if(!OfferTypes.Contains(OfferType))
                     {
                         isValid=false;
                         lstValidation.Add("Offer Type should be IPO or FPO");
@@ -122,9 +122,9 @@ namespace LORVETRO.IPOBL
 
                 }
 
-                if(!string.IsNullOrEmpty(OfferCategory))
+                if(!string.IsNullOrEmpty(OfferName))
                 {
-                    if (OfferCategory.Length > 50)
+                    if (OfferName.Length > 50)
                     {
                         isValid = false;
                         lstValidation.Add("Offer Name contains more than " + 50 + " characters. ");
