@@ -70,7 +70,7 @@ namespace LORVETRO.IPOBL
                     lstResult.Add("Basic NetNet license not procured");
                 }
 
-                #region Block B
+                #region Bid mode, offer and category
                 if (string.IsNullOrEmpty(strBidMode))
                 {
                     isValid = false;
@@ -97,7 +97,7 @@ namespace LORVETRO.IPOBL
                         isValid = false;
                         lstResult.Add("Offer code contains of more than " + 20 + " characters");
                     }
-                    else if (!IPOCommonMethods.ContainSpecialCharacters(strOfferCode.Replace("N_", "").ToString().Replace("B_", ""), "N"))
+                    else if (!IPOCommonMethods.ContainSpecialCharacters(strOfferCode.Replace("N_", "").Replace("B_", ""), "N"))
                     {
                         isValid = false;
                         lstResult.Add("Offer Code contains invalid characters.");
@@ -143,7 +143,7 @@ namespace LORVETRO.IPOBL
                     }
                 }
                 #endregion
-                #region Block C
+                #region Demat account, payment and references
 
                 if (string.IsNullOrEmpty(strDPID))
                 {
@@ -424,7 +424,7 @@ namespace LORVETRO.IPOBL
                                 strCutOffFlag = strCutOff;
                         }
 
-                        if (string.IsNullOrEmpty(Convert.ToString(strPrice)))
+                        if (string.IsNullOrEmpty(strPrice))
                         {
                             isValid = false;
                             lstResult.Add("Price is not provided of bid " + (i + 1));
