@@ -1141,7 +1141,7 @@ namespace LORVETRO.IPOBL
                                             bidId = dt.Rows[bidCount]["Action"].ToString().ToUpper() == "M" ? dt.Rows[bidCount]["sBidId"].ToString() : bidReferenceNo,
                                             quantity = Convert.ToInt32(dt.Rows[bidCount]["nQuantity"]),
                                             rate = Convert.ToDecimal(dt.Rows[bidCount]["nPrice"]) / 100,
-                                            cuttoffFlag = (dt.Rows[bidCount]["sBidCutOffFlag"].ToString() == "N" ? 0 : 1) != 0,
+                                            cuttoffFlag = dt.Rows[bidCount]["sBidCutOffFlag"].ToString() != "N",
                                             orderNo = exchangeExeOrderRequest.exchange == "NSE" ? "" : Convert.ToString(bidCount + 1),
                                             actionCode = Convert.ToString(dt.Rows[bidCount]["Action"]).ToUpper(),
                                             series = dt.Rows[bidCount]["sSeries"].ToString()
