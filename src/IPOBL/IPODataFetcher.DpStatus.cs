@@ -18,7 +18,7 @@ namespace LORVETRO.IPOBL
         #region Update Dp Status
         public static IPOPushStatusResponse UpdateDpStatus(dynamic queryParameters)
         {
-            var applicationNumber = default(int);
+            int applicationNumber = 0;
             var dpFlag = string.Empty;
             var dpReason = string.Empty;
             var dpFailureCode = string.Empty;
