@@ -6,12 +6,8 @@ using System.Xml;
 using System.Xml.XPath;//For XML
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 using LORVETRO.GenericBL;
-using NetNetSL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Newtonsoft.Json.Linq;
-using LORVETRO.IPOBL;
 
 
 
@@ -22,7 +18,7 @@ namespace LORVETRO.IPOBL
         #region Update Dp Status
         public static IPOPushStatusResponse UpdateDpStatus(dynamic queryParameters)
         {
-            var applicationNumber = default(int);
+            int applicationNumber = 0;
             var dpFlag = string.Empty;
             var dpReason = string.Empty;
             var dpFailureCode = string.Empty;
