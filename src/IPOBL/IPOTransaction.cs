@@ -1,19 +1,17 @@
 using System;
-using global::System.Data;
-using global::System.Collections.Generic;
-using global::System.IO;
-using global::System.Data.Common;
+using System.Data;
+using System.Collections.Generic;
+using System.IO;
+using System.Data.Common;
 
-using global::Microsoft.Practices.EnterpriseLibrary.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using global::LORVETRO.GenericBL;
+using LORVETRO.GenericBL;
+
 namespace LORVETRO.IPOBL
 {
     public class IPOTransaction
     {
-
-
-            
         string strConnection = string.Empty;
         Database dbWebAdmin = null;
         #region Member variables
@@ -35,10 +33,6 @@ namespace LORVETRO.IPOBL
             set { strIPOStatus = value; }
         }
 
-      
-
-      
-      
         public string Exchange
         {
             get { return strExchange; }
@@ -84,7 +78,7 @@ namespace LORVETRO.IPOBL
 
 
         public static GenericResponse GetOrderBook_AckRpt(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-             bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
 
             GenericResponse Response = new GenericResponse();
@@ -482,7 +476,7 @@ namespace LORVETRO.IPOBL
         }
 
         public static GenericResponse GetDataForPrintUtilityCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
             GenericResponse ResponseData = new GenericResponse();
             try
@@ -515,7 +509,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
 
 
         public static GenericResponse GetDataForChequeExportCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
 
             GenericResponse Response = new GenericResponse();
@@ -547,7 +541,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
         }
 
         public static GenericResponse GetDataForBidDetailsExportCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
             GenericResponse Response = new GenericResponse();
 
@@ -913,66 +907,70 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                     strCurrentStatus = string.Empty;
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "P"){
                         strCurrentStatus = "Pending";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "M"){
                         strCurrentStatus = "Modified";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CF"){
                         strCurrentStatus = "Confirmed";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "C"){
                         strCurrentStatus = "Cancelled";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "REJ"){
                         strCurrentStatus = "Rejected";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIR"){
                         strCurrentStatus = "Post Issues Rejection";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIM"){
                         strCurrentStatus = "PI Modified";
-   }
-						
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIMR"){
                         strCurrentStatus = "PI Modification Request";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "RR"){
                         strCurrentStatus = "Revision Request";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CR"){
                         strCurrentStatus = "Cancellation Request";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "UC"){
                         strCurrentStatus = "User Cancelled";
-   }					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "AC"){
                         strCurrentStatus = "Admin Cancelled";
-   }				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "EC"){
                         strCurrentStatus = "Exchange Cancelled";
-   }					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "RREJ"){
                         strCurrentStatus = "Revision Rejected";
-   }				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CREJ"){
                         strCurrentStatus = "Cancellation Rejected";
-   }				
-					
+                    }
+
                     fi.WriteLine(strWalkinClient + strComma +
-                         BranchName + strComma +
-                         strLoginUserId + strComma +
-                     strApplicationNo + strComma +
-                     strClientName + strComma +
-                     strCurrentStatus);
+                                 BranchName + strComma +
+                                 strLoginUserId + strComma +
+                                 strApplicationNo + strComma +
+                                 strClientName + strComma +
+                                 strCurrentStatus);
 
                 }
                 if (!ResponseData.ResponseStatus)
