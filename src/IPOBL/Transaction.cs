@@ -18,7 +18,7 @@ namespace LORVETRO.IPOBL
 
         private string strIPOCode = string.Empty;
         private long lApplicationNo;
-        private string lTransactionNo;
+        private string strTransactionNo;
         private int intModificationNo = 0;
         private int intRevisionNo = 0;
         private int intBidType;
@@ -26,7 +26,7 @@ namespace LORVETRO.IPOBL
         private string strBidExportStatus = string.Empty;
         private string strBidImportStatus = string.Empty;
         private string strEnteredByClientId;
-		private string strEnteredByGroupId;
+        private string strEnteredByGroupId;
         private DateTime dtEnteredDate;
         private string strBidId1 = string.Empty;
         private string strBidId2 = string.Empty;
@@ -121,11 +121,11 @@ namespace LORVETRO.IPOBL
         {
             get
             {
-                return lTransactionNo;
+                return strTransactionNo;
             }
             set
             {
-                lTransactionNo = value;
+                strTransactionNo = value;
             }
         }
 
@@ -164,8 +164,8 @@ namespace LORVETRO.IPOBL
                 strEnteredByClientId = value;
             }
         }
-		
-		 public string BidEnteredByGroupId
+
+        public string BidEnteredByGroupId
         {
             get
             {
@@ -1659,7 +1659,7 @@ namespace LORVETRO.IPOBL
             return objResponse;
         }
 
-        public GenericResponse UpdatePendingOrdersPrice(string strTransactionNo, string strPGReferenceNo, string strnewPrice, double strPayableAmount, double strBestBidAmount, double MarginAmount,string strModifiedby,string strGroupId)
+        public GenericResponse UpdatePendingOrdersPrice(string strTransactionNo, string strPGReferenceNo, string strnewPrice, double dblPayableAmt, double dblBestBidAmt, double dblMarginAmt,string strModifiedby,string strGroupId)
         {
             GenericResponse hdResponse = new GenericResponse();
             try
@@ -1670,7 +1670,7 @@ namespace LORVETRO.IPOBL
                 if (dbIPOConnect == null)
                     dbIPOConnect = DatabaseFactory.CreateDatabase(strIPOConnection);
                 hdResponse.ResponseDataset = dbIPOConnect.ExecuteDataSet("stp_IPOUpdatePriceDetails",
-                    strTransactionNo, strPGReferenceNo, strnewPrice, strPayableAmount, strBestBidAmount, MarginAmount);
+                    strTransactionNo, strPGReferenceNo, strnewPrice, dblPayableAmt, dblBestBidAmt, dblMarginAmt);
 
             }
             catch (Exception ex)
