@@ -1010,7 +1010,6 @@ namespace LORVETRO.IPOBL
                 PGDeleteTransactions(strPrevPGRefNo, objmainUser, strEnteredByClientId, strIPOCode, "Fund Released for price modification");
 
                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                string strnewPGReferenceNo = String.Empty;
                 strPGReferenceNo = objFO.UniqueRefrenceNo(objmainUser.UserInfo.PGWDBConString);
                 GenericResponse objGenericResponse = new GenericResponse();
                
@@ -1144,7 +1143,6 @@ namespace LORVETRO.IPOBL
                             if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                                string strnewPGReferenceNo = string.Empty;
                                 strPGRefNo = objFO.UniqueRefrenceNo(objUser.UserInfo.PGWDBConString);
                                 if (!bValidated)
                                     objResponse = ValidateFund(objUser);
@@ -1230,7 +1228,6 @@ namespace LORVETRO.IPOBL
                     else
                     {
                         string strPGRefNo = string.Empty;
-                        string strNewPGRefNo = string.Empty;
                         User objUser = new User(User.ClientId, User.GroupId);
 
                         if (intBidMode == (int)IPOEnums.BidAction.Update && PreviousPaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
@@ -1301,7 +1298,6 @@ namespace LORVETRO.IPOBL
                             if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                                string strnewPGReferenceNo = string.Empty;
                                 if (blFundTransfer)
                                 {
                                     strPGRefNo = objFO.UniqueRefrenceNo(objUser.UserInfo.PGWDBConString);
@@ -1379,7 +1375,7 @@ namespace LORVETRO.IPOBL
                 if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Cheque)
                     dtChequeDate = ChequeDate;
 
-                if (Convert.ToInt32(User.ClientType.Length) == 0)
+                if (User.ClientType.Length == 0)
                 {
 
                     if (User.IPOCategoryCode == (int)IPOEnums.enCategory.Corporate)
@@ -1947,7 +1943,6 @@ namespace LORVETRO.IPOBL
 
         public GenericResponse CheckWalkinModifyRevisionFlag(string strIPOCode, string strAppCategorycode)
         {
-            string strOfferType = string.Empty;
             GenericResponse objResponse = new GenericResponse();
             if (dbIPOConnect == null)
                 dbIPOConnect = DatabaseFactory.CreateDatabase(strIPOConnection);
@@ -3429,7 +3424,6 @@ namespace LORVETRO.IPOBL
             if (objResponse.ResponseDataset.Tables[0] != null)
             {
                 objResponse.ResponseStatus = true;
-                objResponse.ResponseDataset = objResponse.ResponseDataset;
             }
             else
                 objResponse.ResponseStatus = false;
