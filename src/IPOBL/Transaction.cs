@@ -1269,15 +1269,15 @@ namespace LORVETRO.IPOBL
                         else if (intBidMode == (int)IPOEnums.BidAction.Add)
                         {
                             int iNoOfTransaction = GetNoOfTransaction();
-                            if (strOfferType != "3")
+                            if (strOfferType != ((int)IPOEnums.enOfferType.OFS).ToString())
                             {
                                 if (iNoOfTransaction >= ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED)
                                 {
                                     objResponse.ResponseStatus = false;
 
-                                    if (strOfferType == "1")
+                                    if (strOfferType == ((int)IPOEnums.enOfferType.IPO).ToString())
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed for an IPO");
-                                    else if (strOfferType == "2")
+                                    else if (strOfferType == ((int)IPOEnums.enOfferType.FPO).ToString())
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed for an FPO");
                                     else
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed");
