@@ -1578,12 +1578,12 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity2.Length > 0) && (strPrice2.Length > 0))
                                     {
-                                        if ((Convert.ToDouble(strPrice2) < Convert.ToDouble(dblFloorPrice)) && ((Convert.ToDouble(strPrice2) != dblFloorPrice) && (strBidType != "P")))
+                                        if ((Convert.ToDouble(strPrice2) < dblFloorPrice) && ((Convert.ToDouble(strPrice2) != dblFloorPrice) && (strBidType != "P")))
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) Per share should be greater than " + dblFloorPrice + "| ");
                                             bValid = false;
                                         }
-                                        else if (Convert.ToDouble(strPrice2) > Convert.ToDouble(dblCapPrice))
+                                        else if (Convert.ToDouble(strPrice2) > dblCapPrice)
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) Per share should be less than " + dblCapPrice + "| ");
                                             bValid = false;
@@ -1598,12 +1598,12 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity3.Length > 0) && (strPrice3.Length > 0))
                                     {
-                                        if ((Convert.ToDouble(strPrice3) < Convert.ToDouble(dblFloorPrice)) && ((Convert.ToDouble(strPrice3) != dblFloorPrice) && (strBidType != "P")))
+                                        if ((Convert.ToDouble(strPrice3) < dblFloorPrice) && ((Convert.ToDouble(strPrice3) != dblFloorPrice) && (strBidType != "P")))
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) Per share should be greater than " + dblFloorPrice + "| ");
                                             bValid = false;
                                         }
-                                        else if (Convert.ToDouble(strPrice3) > Convert.ToDouble(dblCapPrice))
+                                        else if (Convert.ToDouble(strPrice3) > dblCapPrice)
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) Per share should be less than " + dblCapPrice + "| ");
                                             bValid = false;
@@ -1749,7 +1749,7 @@ namespace LORVETRO.IPOBL
 
                         if (strPaymentMode == Convert.ToInt32(GenericConfigManager.PAYMENTMODE.CHEQUE).ToString())
                         {
-                            if (strChequeNo.ToString().Length == 0)
+                            if (strChequeNo.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Cheque No is not provided| ");
                                 bValid = false;
@@ -1769,7 +1769,7 @@ namespace LORVETRO.IPOBL
                                 }
                             }
 
-                            if (strChequeDate.ToString().Length == 0)
+                            if (strChequeDate.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Cheque Date is not provided| ");
                                 bValid = false;
@@ -1789,7 +1789,7 @@ namespace LORVETRO.IPOBL
                                 }
                             }
 
-                            if (strChequeDrawnBranch.ToString().Length == 0)
+                            if (strChequeDrawnBranch.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Bank Id is not provided| ");
                                 bValid = false;
@@ -2086,7 +2086,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.RetailDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.RetailDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "H")
@@ -2100,7 +2100,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.NIBDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.NIBDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "Q")
@@ -2114,7 +2114,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.QIBDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.QIBDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "E")
@@ -2128,7 +2128,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.EMPDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.EMPDiscount)));
                         }
                     }
                 }
@@ -2144,10 +2144,7 @@ namespace LORVETRO.IPOBL
         public bool ValidateClientId(string strClientId, string strGroupId)
         {
             bool bClientId = false;
-            string strNCDPQtyFlag = string.Empty;
-            DataTable dtClientDetails = null;
-            if (dtClientDetails == null)
-                dtClientDetails = UserBL.AdminUser.GetAllMappedRetailUsers(strClientId, strGroupId);
+            DataTable dtClientDetails = UserBL.AdminUser.GetAllMappedRetailUsers(strClientId, strGroupId);
 
             if (dtClientDetails != null)
             {
@@ -2169,15 +2166,8 @@ namespace LORVETRO.IPOBL
         private double CalculatePayableAmount(double dblPayableAmt1, double dblPayableAmt2, double dblPayableAmt3)
         {
             double dblBestPayable = 0;
-            double dblTempPayable1 = 0;
-            double dblTempPayable2 = 0;
-            double dblTempPayable3 = 0;
 
-            dblTempPayable1 = Convert.ToDouble(dblPayableAmt1);
-            dblTempPayable2 = Convert.ToDouble(dblPayableAmt2);
-            dblTempPayable3 = Convert.ToDouble(dblPayableAmt3);
-
-            dblBestPayable = dblTempPayable1 > dblTempPayable2 ? dblTempPayable1 > dblTempPayable3 ? dblTempPayable1 : dblTempPayable3 : dblTempPayable2 > dblTempPayable3 ? dblTempPayable2 : dblTempPayable3;
+            dblBestPayable = dblPayableAmt1 > dblPayableAmt2 ? dblPayableAmt1 > dblPayableAmt3 ? dblPayableAmt1 : dblPayableAmt3 : dblPayableAmt2 > dblPayableAmt3 ? dblPayableAmt2 : dblPayableAmt3;
 
             return dblBestPayable;
         }
@@ -2347,7 +2337,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountRetFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.RetailDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.RetailDiscount) / 100)));
                     }
                     else
                     {
@@ -2358,7 +2348,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountQIBFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.QIBDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.QIBDiscount) / 100)));
                     }
                     else
                     {
@@ -2369,7 +2359,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountNIBFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.NIBDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.NIBDiscount) / 100)));
                     }
                     else
                     {
@@ -2380,7 +2370,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountEMPFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.EMPDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.EMPDiscount) / 100)));
                     }
                     else
                     {
@@ -2562,7 +2552,7 @@ namespace LORVETRO.IPOBL
                 bool bMarginFlag = false;
                 bool bDiscountFlag = false;
 
-                double dblBestBidAmount = Convert.ToDouble(CalculatePayableAmount(dblPayableAmt1, dblPayableAmt2, dblPayableAmt3));
+                double dblBestBidAmount = CalculatePayableAmount(dblPayableAmt1, dblPayableAmt2, dblPayableAmt3);
 
                 if (strIPOCategoryCode == "R")
                 {
@@ -2802,7 +2792,6 @@ namespace LORVETRO.IPOBL
         {
             try
             {
-                string errorstr = string.Empty;
                 DataRow dtSuccess = null;
                 DataRow dtError = null;
 
