@@ -2792,8 +2792,8 @@ namespace LORVETRO.IPOBL
         {
             try
             {
-                DataRow dtSuccess = null;
-                DataRow dtError = null;
+                DataRow drSuccess = null;
+                DataRow drError = null;
 
                 if (bRegisterUser)
                 {
@@ -2850,42 +2850,42 @@ namespace LORVETRO.IPOBL
 
                 if (objRes.ResponseStatus)
                 {
-                    dtSuccess = dtSubmitSuccess.NewRow();
+                    drSuccess = dtSubmitSuccess.NewRow();
 
                     if (bRegisterUser)
                     {
-                        dtSuccess["GroupID"] = strGroupId;
-                        dtSuccess["ClientID"] = strClientId;
+                        drSuccess["GroupID"] = strGroupId;
+                        drSuccess["ClientID"] = strClientId;
                     }
                     else
                     {
-                        dtSuccess["DPID"] = strDPId;
-                        dtSuccess["BeneficiaryId"] = strBeneficiaryId;
-                        dtSuccess["ClientType"] = strClientType;
-                        dtSuccess["ClientName"] = strClientName;
-                        dtSuccess["PAN"] = strPAN;
-                        dtSuccess["Broker"] = strBroker;
-                        dtSuccess["SubBroker"] = strSubBroker;
+                        drSuccess["DPID"] = strDPId;
+                        drSuccess["BeneficiaryId"] = strBeneficiaryId;
+                        drSuccess["ClientType"] = strClientType;
+                        drSuccess["ClientName"] = strClientName;
+                        drSuccess["PAN"] = strPAN;
+                        drSuccess["Broker"] = strBroker;
+                        drSuccess["SubBroker"] = strSubBroker;
                     }
-                    dtSuccess["ExApplnNo"] = strApplicationNo;
-                    dtSuccess["IPOCategory"] = strIPOCategoryCode;
-                    dtSuccess["ApplnType"] = strBidType;
-                    dtSuccess["Bid1Lots"] = strQuantity1;
-                    dtSuccess["Bid2Lots"] = strQuantity2;
-                    dtSuccess["Bid3Lots"] = strQuantity3;
-                    dtSuccess["Bid1Price"] = strPrice1;
-                    dtSuccess["Bid2Price"] = strPrice2;
-                    dtSuccess["Bid3Price"] = strPrice3;
-                    dtSuccess["ChequeNo"] = strChequeNo;
-                    dtSuccess["ChequeDate"] = strChequeDate;
-                    dtSuccess["BankId"] = strChequeDrawnBranch;
-                    dtSuccess["MICRNo"] = strChequeMICRNo;
-                    dtSuccess["MappingType"] = strMappingType;
-                    dtSuccess["ASBALocationCode"] = strASBALocationCode;
-                    dtSuccess["ASBABANKCode"] = strASBABankCode;
-                    dtSuccess["ASBABANKBranch"] = strASBABankBranch;
-                    dtSuccess["AccountNumber"] = strAccountNumber;
-                    dtSubmitSuccess.Rows.Add(dtSuccess);
+                    drSuccess["ExApplnNo"] = strApplicationNo;
+                    drSuccess["IPOCategory"] = strIPOCategoryCode;
+                    drSuccess["ApplnType"] = strBidType;
+                    drSuccess["Bid1Lots"] = strQuantity1;
+                    drSuccess["Bid2Lots"] = strQuantity2;
+                    drSuccess["Bid3Lots"] = strQuantity3;
+                    drSuccess["Bid1Price"] = strPrice1;
+                    drSuccess["Bid2Price"] = strPrice2;
+                    drSuccess["Bid3Price"] = strPrice3;
+                    drSuccess["ChequeNo"] = strChequeNo;
+                    drSuccess["ChequeDate"] = strChequeDate;
+                    drSuccess["BankId"] = strChequeDrawnBranch;
+                    drSuccess["MICRNo"] = strChequeMICRNo;
+                    drSuccess["MappingType"] = strMappingType;
+                    drSuccess["ASBALocationCode"] = strASBALocationCode;
+                    drSuccess["ASBABANKCode"] = strASBABankCode;
+                    drSuccess["ASBABANKBranch"] = strASBABankBranch;
+                    drSuccess["AccountNumber"] = strAccountNumber;
+                    dtSubmitSuccess.Rows.Add(drSuccess);
                 }
                 else
                 {
@@ -2896,45 +2896,45 @@ namespace LORVETRO.IPOBL
                     else if (strBidType == "3")
                         strBidType = "P";
 
-                    dtError = dtSubmitError.NewRow();
+                    drError = dtSubmitError.NewRow();
 
                     if (bRegisterUser)
                     {
-                        dtError["GroupID"] = strGroupId;
-                        dtError["ClientID"] = strClientId;
+                        drError["GroupID"] = strGroupId;
+                        drError["ClientID"] = strClientId;
                     }
                     else
                     {
-                        dtError["DPID"] = strDPId;
-                        dtError["BeneficiaryId"] = strBeneficiaryId;
-                        dtError["ClientType"] = strClientType;
-                        dtError["ClientName"] = strClientName;
-                        dtError["PAN"] = strPAN;
-                        dtError["Broker"] = strBroker;
-                        dtError["SubBroker"] = strSubBroker;
+                        drError["DPID"] = strDPId;
+                        drError["BeneficiaryId"] = strBeneficiaryId;
+                        drError["ClientType"] = strClientType;
+                        drError["ClientName"] = strClientName;
+                        drError["PAN"] = strPAN;
+                        drError["Broker"] = strBroker;
+                        drError["SubBroker"] = strSubBroker;
                     }
-                    dtError["ExApplnNo"] = strApplicationNo;
-                    dtError["IPOCategory"] = strIPOCategoryCode;
-                    dtError["ApplnType"] = strBidType;
-                    dtError["Bid1Lots"] = strQuantity1;
-                    dtError["Bid2Lots"] = strQuantity2;
-                    dtError["Bid3Lots"] = strQuantity3;
-                    dtError["Bid1Price"] = strPrice1;
-                    dtError["Bid2Price"] = strPrice2;
-                    dtError["Bid3Price"] = strPrice3;
-                    dtError["ChequeNo"] = strChequeNo;
-                    dtError["ChequeDate"] = strChequeDate1;
-                    dtError["BankId"] = strChequeDrawnBranch;
-                    dtError["MICRNo"] = strChequeMICRNo;
-                    dtError["MappingType"] = strMappingType;
-                    dtError["ASBALocationCode"] = strASBALocationCode;
-                    dtError["ASBABANKCode"] = strASBABankCode;
-                    dtError["ASBABANKBranch"] = strASBABankBranch;
-                    dtError["AccountNumber"] = strAccountNumber;
+                    drError["ExApplnNo"] = strApplicationNo;
+                    drError["IPOCategory"] = strIPOCategoryCode;
+                    drError["ApplnType"] = strBidType;
+                    drError["Bid1Lots"] = strQuantity1;
+                    drError["Bid2Lots"] = strQuantity2;
+                    drError["Bid3Lots"] = strQuantity3;
+                    drError["Bid1Price"] = strPrice1;
+                    drError["Bid2Price"] = strPrice2;
+                    drError["Bid3Price"] = strPrice3;
+                    drError["ChequeNo"] = strChequeNo;
+                    drError["ChequeDate"] = strChequeDate1;
+                    drError["BankId"] = strChequeDrawnBranch;
+                    drError["MICRNo"] = strChequeMICRNo;
+                    drError["MappingType"] = strMappingType;
+                    drError["ASBALocationCode"] = strASBALocationCode;
+                    drError["ASBABANKCode"] = strASBABankCode;
+                    drError["ASBABANKBranch"] = strASBABankBranch;
+                    drError["AccountNumber"] = strAccountNumber;
                     if (objRes.Messages[0] == MsgManager.GetMsgCodeValue("IPO26"))
                         objRes.Messages[0] = "Insufficient Funds in IPO/FPO";
-                    dtError["ErrorMessage"] = objRes.Messages[0];
-                    dtSubmitError.Rows.Add(dtError);
+                    drError["ErrorMessage"] = objRes.Messages[0];
+                    dtSubmitError.Rows.Add(drError);
                 }
             }
             catch (Exception exp)
