@@ -769,15 +769,15 @@ namespace LORVETRO.IPOBL
                 string strComma = ",";
                 string ExportStatus = string.Empty;
                 string TransactionType = "P";
-                string CurrencyMarketCode = string.Empty;
-                string DefaultCheque = string.Empty;
-                string strExportedBy = string.Empty;
-                string strExportedOn = string.Empty;
-                string ChequeNo = "0";
-                string DebitCredit = "0";
-                string Description2 = string.Empty;
-                string RefNo2 = "0";
-                string ExportStatusByApi = string.Empty;
+                string BankCode = string.Empty;
+                string ApplicationDate = string.Empty;
+                string Amount = string.Empty;
+                string AccountCode = string.Empty;
+                string ManualVoucherNo = "0";
+                string MicrOfBank = "0";
+                string ChequeNo = string.Empty;
+                string BankAcCodeOfClient = "0";
+                string ExportNarration = string.Empty;
 
                 fi = File.CreateText(strFilePath);
                 fi.WriteLine("Type(P)" + strComma +
@@ -794,32 +794,32 @@ namespace LORVETRO.IPOBL
 
                 foreach (DataRow drCurr in dtDirectExport.Rows)
                 {
-                    CurrencyMarketCode = Convert.ToString(drCurr["sBankCode"]);
-                    DefaultCheque = Convert.ToString(drCurr["sApplicationDate"]);
-                    if (DefaultCheque.Contains("-")) DefaultCheque = DefaultCheque.Replace("-", "");
+                    BankCode = Convert.ToString(drCurr["sBankCode"]);
+                    ApplicationDate = Convert.ToString(drCurr["sApplicationDate"]);
+                    if (ApplicationDate.Contains("-")) ApplicationDate = ApplicationDate.Replace("-", "");
 
-                    strExportedOn = Convert.ToString(drCurr["sClientId"]);
+                    AccountCode = Convert.ToString(drCurr["sClientId"]);
 
-                    strExportedBy = Convert.ToString((Convert.ToDouble(drCurr["nMarginAmount"]) / 100).ToString("0.00"));
-                    Description2 = Convert.ToString(drCurr["sChequeNumber"]);
+                    Amount = (Convert.ToDouble(drCurr["nMarginAmount"]) / 100).ToString("0.00");
+                    ChequeNo = Convert.ToString(drCurr["sChequeNumber"]);
                     string strNarration = Convert.ToString(drCurr["sNarration"]);
                     string strOrderNo = strNarration.Substring(strNarration.LastIndexOf('|') + 1);
-                    double strtempOrderNo = Convert.ToDouble(strOrderNo) / 100;
-                    ExportStatusByApi = strNarration.Substring(0, strNarration.LastIndexOf('|') + 1) + strtempOrderNo.ToString("0.00");
+                    double dblOrderNo = Convert.ToDouble(strOrderNo) / 100;
+                    ExportNarration = strNarration.Substring(0, strNarration.LastIndexOf('|') + 1) + dblOrderNo.ToString("0.00");
 
                     ExportStatus = Convert.ToString(drCurr["cBidDetailsExportStatus"]);
 
                     fi.WriteLine(TransactionType + strComma +
-                     CurrencyMarketCode + strComma +
-                     DefaultCheque + strComma +
-                     ChequeNo + strComma +
-                     strExportedOn + strComma +
-                     strExportedBy + strComma +
-                     Description2 + strComma +
-                     ExportStatusByApi + strComma +
-                     DebitCredit + strComma +
-                     RefNo2 + strComma +
-                     ExportStatus);
+                                 BankCode + strComma +
+                                 ApplicationDate + strComma +
+                                 ManualVoucherNo + strComma +
+                                 AccountCode + strComma +
+                                 Amount + strComma +
+                                 ChequeNo + strComma +
+                                 ExportNarration + strComma +
+                                 MicrOfBank + strComma +
+                                 BankAcCodeOfClient + strComma +
+                                 ExportStatus);
                 }
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
