@@ -139,53 +139,53 @@ namespace LORVETRO.IPOBL
             try
             {
                 string strComma = ",";
-                string Customerid = string.Empty;
-                string CustNo = string.Empty;
-                string POI2Serviceorderid = string.Empty;
-                string ASSETAmt1 = string.Empty;
-                string CHQNO1 = string.Empty;
-                string BankBranch = string.Empty;
-                string tobankac = string.Empty;
-                string ToDPID = string.Empty;
+                string ApplicationNo = string.Empty;
+                string ClientTypeCode = string.Empty;
+                string Date = string.Empty;
+                string Address1 = string.Empty;
+                string Address2 = string.Empty;
+                string Address3 = string.Empty;
+                string Address4 = string.Empty;
+                string SubBrokerCode = string.Empty;
                 string ExportStatus = string.Empty;
                 string Name1 = string.Empty;
                 string Name2 = string.Empty; string Name3 = string.Empty;
                 string PanNo1 = string.Empty; string PanNo2 = string.Empty;
-                string EntityCode = string.Empty; string Age1 = string.Empty;
-                string Age2 = string.Empty; string BankCode = string.Empty;
-                string BankAccountNumber = string.Empty; string AccountType = string.Empty;
-                string BankName = string.Empty; string BankBranchName = string.Empty;
-                string BranchAddress = string.Empty; string City = string.Empty;
-                string PinCode = string.Empty; string City1 = string.Empty;
-                string DepositoryParticipant = string.Empty; string FatherorHusbandName = string.Empty;
-                string Status = string.Empty;
-                string Address2 = string.Empty; string Address3 = string.Empty;
+                string PanNo3 = string.Empty; string Age1 = string.Empty;
+                string Age2 = string.Empty; string Age3 = string.Empty;
+                string DPType = string.Empty; string DPCode = string.Empty;
+                string DPName = string.Empty; string BeneficiaryAccNo = string.Empty;
+                string IPOCode = string.Empty; string IPOName = string.Empty;
+                string QuantityOpp1 = string.Empty; string QuantityOpp2 = string.Empty;
+                string QuantityOpp3 = string.Empty; string QuantityInWord1 = string.Empty;
+                string QuantityInWord2 = string.Empty;
+                string City = string.Empty; string PinCode = string.Empty;
                 string ContactNo = string.Empty;
-                string EmailAddress = string.Empty; string BidQuantity = string.Empty;
-                string BidRate = string.Empty; string BidType = string.Empty;
-                string BrokerCode = string.Empty; string SubBrokerCode = string.Empty;
-                string SubBrokerName = string.Empty; string BranchCode = string.Empty;
-                string Enhtype = string.Empty; int rowcount;
+                string EmailAddress = string.Empty; string QuantityInWord3 = string.Empty;
+                string PriceInWord1 = string.Empty; string PriceInWord2 = string.Empty;
+                string PriceInWord3 = string.Empty; string TotalAmount = string.Empty;
+                string TotalAmountInFigure = string.Empty; string IsPaidByCheque = string.Empty;
+                string ChequeNo = string.Empty; int rowcount;
 
                 string PriceOpp1 = string.Empty;
                 string PriceOpp2 = string.Empty;
                 string PriceOpp3 = string.Empty;
 
-                string IPOName = string.Empty;
+                string IsPaidByDD = string.Empty;
                 string OtherClientType = string.Empty;
                 string ClientIPOCategory = string.Empty;
 
-                string strIFSCCode = string.Empty;
-                string strMicrNumber = string.Empty;
-                string strNRI = string.Empty;
-                string strASBANarration = string.Empty;
+                string BankAndBranch = string.Empty;
+                string NameOfFatherOrHusband = string.Empty;
+                string BrokerCode = string.Empty;
+                string TransactionNo = string.Empty;
 
-                string SecuritiesTransferType = string.Empty;
-                string ToDematClientId = string.Empty;
-                string SecurityName = string.Empty;
-                string SecurityISIN = string.Empty;
-                string Lotsize = string.Empty;
-                string FolioNo = string.Empty;
+                string BidType = string.Empty;
+                string SubBrokerName = string.Empty;
+                string BranchCode = string.Empty;
+                string BranchName = string.Empty;
+                string ChequeDate = string.Empty;
+                string ClientCode = string.Empty;
                 string MobileNo = string.Empty;
                 string OtherClientTypeCode = string.Empty;
                 string TelNo = string.Empty;
@@ -269,58 +269,58 @@ namespace LORVETRO.IPOBL
 
                 for (rowcount = 0; rowcount < dtDirectExport.Rows.Count; rowcount++)
                 {
-                    Customerid = dtDirectExport.Rows[rowcount]["ApplicationNo"].ToString();
-                    CustNo = dtDirectExport.Rows[rowcount]["ClientTypeCode"].ToString();
-                    POI2Serviceorderid = dtDirectExport.Rows[rowcount]["Date"].ToString();
+                    ApplicationNo = dtDirectExport.Rows[rowcount]["ApplicationNo"].ToString();
+                    ClientTypeCode = dtDirectExport.Rows[rowcount]["ClientTypeCode"].ToString();
+                    Date = dtDirectExport.Rows[rowcount]["Date"].ToString();
                     Name1 = dtDirectExport.Rows[rowcount]["FirstName"].ToString();
                     Name2 = dtDirectExport.Rows[rowcount]["SecondName"].ToString();
                     Name3 = dtDirectExport.Rows[rowcount]["ThirdName"].ToString();
                     PanNo1 = dtDirectExport.Rows[rowcount]["PanNo1"].ToString();
                     PanNo2 = dtDirectExport.Rows[rowcount]["PanNo2"].ToString();
-                    EntityCode = dtDirectExport.Rows[rowcount]["PanNo3"].ToString();
+                    PanNo3 = dtDirectExport.Rows[rowcount]["PanNo3"].ToString();
                     Age1 = dtDirectExport.Rows[rowcount]["FirstAppAge"].ToString();
                     Age2 = dtDirectExport.Rows[rowcount]["SecondAppAge"].ToString();
-                    BankCode = dtDirectExport.Rows[rowcount]["ThirdAppAge"].ToString();
-                    BankAccountNumber = dtDirectExport.Rows[rowcount]["DPType"].ToString();
-                    AccountType = dtDirectExport.Rows[rowcount]["DPCode"].ToString();
-                    BankName = dtDirectExport.Rows[rowcount]["DPName"].ToString();
-                    BankBranchName = dtDirectExport.Rows[rowcount]["BeneficiaryAccNo"].ToString();
-                    BranchAddress = dtDirectExport.Rows[rowcount]["IPOCode"].ToString();
-                    City = dtDirectExport.Rows[rowcount]["IPOName"].ToString();
-                    PinCode = dtDirectExport.Rows[rowcount]["QuantityOpp1"].ToString();
-                    City1 = dtDirectExport.Rows[rowcount]["QuantityOpp2"].ToString();
-                    DepositoryParticipant = dtDirectExport.Rows[rowcount]["QuantityOpp3"].ToString();
-                    FatherorHusbandName = dtDirectExport.Rows[rowcount]["QuantityInWord1"].ToString();
-                    Status = dtDirectExport.Rows[rowcount]["QuantityInWord2"].ToString();
-                    BidQuantity = dtDirectExport.Rows[rowcount]["QuantityInWord3"].ToString();
+                    Age3 = dtDirectExport.Rows[rowcount]["ThirdAppAge"].ToString();
+                    DPType = dtDirectExport.Rows[rowcount]["DPType"].ToString();
+                    DPCode = dtDirectExport.Rows[rowcount]["DPCode"].ToString();
+                    DPName = dtDirectExport.Rows[rowcount]["DPName"].ToString();
+                    BeneficiaryAccNo = dtDirectExport.Rows[rowcount]["BeneficiaryAccNo"].ToString();
+                    IPOCode = dtDirectExport.Rows[rowcount]["IPOCode"].ToString();
+                    IPOName = dtDirectExport.Rows[rowcount]["IPOName"].ToString();
+                    QuantityOpp1 = dtDirectExport.Rows[rowcount]["QuantityOpp1"].ToString();
+                    QuantityOpp2 = dtDirectExport.Rows[rowcount]["QuantityOpp2"].ToString();
+                    QuantityOpp3 = dtDirectExport.Rows[rowcount]["QuantityOpp3"].ToString();
+                    QuantityInWord1 = dtDirectExport.Rows[rowcount]["QuantityInWord1"].ToString();
+                    QuantityInWord2 = dtDirectExport.Rows[rowcount]["QuantityInWord2"].ToString();
+                    QuantityInWord3 = dtDirectExport.Rows[rowcount]["QuantityInWord3"].ToString();
                     PriceOpp1 = dtDirectExport.Rows[rowcount]["PriceOpp1"].ToString();
                     PriceOpp2 = dtDirectExport.Rows[rowcount]["PriceOpp2"].ToString();
                     PriceOpp3 = dtDirectExport.Rows[rowcount]["PriceOpp3"].ToString();
-                    BidRate = dtDirectExport.Rows[rowcount]["PriceInWord1"].ToString();
-                    BidType = dtDirectExport.Rows[rowcount]["PriceInWord2"].ToString();
-                    BrokerCode = dtDirectExport.Rows[rowcount]["PriceInWord3"].ToString();
-                    SubBrokerCode = dtDirectExport.Rows[rowcount]["TotalAmount"].ToString();
+                    PriceInWord1 = dtDirectExport.Rows[rowcount]["PriceInWord1"].ToString();
+                    PriceInWord2 = dtDirectExport.Rows[rowcount]["PriceInWord2"].ToString();
+                    PriceInWord3 = dtDirectExport.Rows[rowcount]["PriceInWord3"].ToString();
+                    TotalAmount = dtDirectExport.Rows[rowcount]["TotalAmount"].ToString();
 
-                    SubBrokerName = dtDirectExport.Rows[rowcount]["TotalAmountInFigure"].ToString();
-                    BranchCode = dtDirectExport.Rows[rowcount]["IsPaidByCheque"].ToString();
+                    TotalAmountInFigure = dtDirectExport.Rows[rowcount]["TotalAmountInFigure"].ToString();
+                    IsPaidByCheque = dtDirectExport.Rows[rowcount]["IsPaidByCheque"].ToString();
 
-                    IPOName = dtDirectExport.Rows[rowcount]["IsPaidByDD"].ToString();
-                    strIFSCCode = dtDirectExport.Rows[rowcount]["BankAndBranch"].ToString();
-                    if (strIFSCCode.Contains(",")) strIFSCCode = strIFSCCode.Replace(',', ' ');
+                    IsPaidByDD = dtDirectExport.Rows[rowcount]["IsPaidByDD"].ToString();
+                    BankAndBranch = dtDirectExport.Rows[rowcount]["BankAndBranch"].ToString();
+                    if (BankAndBranch.Contains(",")) BankAndBranch = BankAndBranch.Replace(',', ' ');
 
-                    strMicrNumber = dtDirectExport.Rows[rowcount]["NameOfFatherOrHusband"].ToString();
+                    NameOfFatherOrHusband = dtDirectExport.Rows[rowcount]["NameOfFatherOrHusband"].ToString();
 
-                    ASSETAmt1 = dtDirectExport.Rows[rowcount]["Address1"].ToString();
-                    if (ASSETAmt1.Contains(",")) ASSETAmt1 = ASSETAmt1.Replace(',', ' ');
+                    Address1 = dtDirectExport.Rows[rowcount]["Address1"].ToString();
+                    if (Address1.Contains(",")) Address1 = Address1.Replace(',', ' ');
 
-                    CHQNO1 = dtDirectExport.Rows[rowcount]["Address2"].ToString();
-                    if (CHQNO1.Contains(",")) CHQNO1 = CHQNO1.Replace(',', ' ');
+                    Address2 = dtDirectExport.Rows[rowcount]["Address2"].ToString();
+                    if (Address2.Contains(",")) Address2 = Address2.Replace(',', ' ');
 
-                    BankBranch = dtDirectExport.Rows[rowcount]["Address3"].ToString();
-                    if (BankBranch.Contains(",")) BankBranch = BankBranch.Replace(',', ' ');
+                    Address3 = dtDirectExport.Rows[rowcount]["Address3"].ToString();
+                    if (Address3.Contains(",")) Address3 = Address3.Replace(',', ' ');
 
-                    tobankac = dtDirectExport.Rows[rowcount]["Address4"].ToString();
-                    if (tobankac.Contains(",")) tobankac = tobankac.Replace(',', ' ');
+                    Address4 = dtDirectExport.Rows[rowcount]["Address4"].ToString();
+                    if (Address4.Contains(",")) Address4 = Address4.Replace(',', ' ');
 
                     if (dtDirectExport.Rows[rowcount]["ContactNo"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["ContactNo"]) != "")
@@ -328,8 +328,8 @@ namespace LORVETRO.IPOBL
                     else
                         ContactNo = string.Empty;
 
-                    Address2 = dtDirectExport.Rows[rowcount]["City"].ToString();
-                    Address3 = dtDirectExport.Rows[rowcount]["PinCode"].ToString();
+                    City = dtDirectExport.Rows[rowcount]["City"].ToString();
+                    PinCode = dtDirectExport.Rows[rowcount]["PinCode"].ToString();
 
                     if (dtDirectExport.Rows[rowcount]["EMailAddress"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["EMailAddress"].ToString()) != "")
@@ -337,19 +337,19 @@ namespace LORVETRO.IPOBL
                     else
                         EmailAddress = string.Empty;
 
-                    strASBANarration = dtDirectExport.Rows[rowcount]["TransactionNo"].ToString();
+                    TransactionNo = dtDirectExport.Rows[rowcount]["TransactionNo"].ToString();
 
-                    SecuritiesTransferType = dtDirectExport.Rows[rowcount]["BidType"].ToString();
-                    strNRI = dtDirectExport.Rows[rowcount]["BrokerCode"].ToString();
-                    ToDPID = dtDirectExport.Rows[rowcount]["SubBrokerCode"].ToString();
-                    ToDematClientId = dtDirectExport.Rows[rowcount]["SubBrokerName"].ToString();
-                    SecurityName = dtDirectExport.Rows[rowcount]["BranchCode"].ToString();
-                    SecurityISIN = dtDirectExport.Rows[rowcount]["BranchName"].ToString();
-                    Enhtype = dtDirectExport.Rows[rowcount]["ChequeNo"].ToString();
+                    BidType = dtDirectExport.Rows[rowcount]["BidType"].ToString();
+                    BrokerCode = dtDirectExport.Rows[rowcount]["BrokerCode"].ToString();
+                    SubBrokerCode = dtDirectExport.Rows[rowcount]["SubBrokerCode"].ToString();
+                    SubBrokerName = dtDirectExport.Rows[rowcount]["SubBrokerName"].ToString();
+                    BranchCode = dtDirectExport.Rows[rowcount]["BranchCode"].ToString();
+                    BranchName = dtDirectExport.Rows[rowcount]["BranchName"].ToString();
+                    ChequeNo = dtDirectExport.Rows[rowcount]["ChequeNo"].ToString();
 
-                    Lotsize = dtDirectExport.Rows[rowcount]["ChequeDate"].ToString();
+                    ChequeDate = dtDirectExport.Rows[rowcount]["ChequeDate"].ToString();
 
-                    FolioNo = dtDirectExport.Rows[rowcount]["ClientCode"].ToString();
+                    ClientCode = dtDirectExport.Rows[rowcount]["ClientCode"].ToString();
                     if (dtDirectExport.Rows[rowcount]["MobileNo"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["MobileNo"]) != "")
                         MobileNo = GenericMethods.UnCompress((byte[])dtDirectExport.Rows[rowcount]["MobileNo"]);
@@ -386,60 +386,60 @@ namespace LORVETRO.IPOBL
 
                     string strSaveLine;
 
-                    strSaveLine = (Customerid + strComma +
-                                   CustNo + strComma +
-                                   POI2Serviceorderid + strComma +
+                    strSaveLine = (ApplicationNo + strComma +
+                                   ClientTypeCode + strComma +
+                                   Date + strComma +
                                    Name1 + strComma +
                                    Name2 + strComma +
                                    Name3 + strComma +
                                    PanNo1 + strComma +
                                    PanNo2 + strComma +
-                                   EntityCode + strComma +
+                                   PanNo3 + strComma +
                                    Age1 + strComma +
                                    Age2 + strComma +
-                                   BankCode + strComma +
-                                   BankAccountNumber + strComma +
-                                   AccountType + strComma +
-                                   BankName + strComma +
-                                   BankBranchName + strComma +
-                                   BranchAddress + strComma +
-                                   City + strComma +
-                                   PinCode + strComma +
-                                   City1 + strComma +
-                                   DepositoryParticipant + strComma +
-                                   FatherorHusbandName + strComma +
-                                   Status + strComma +
-                                   BidQuantity + strComma +
+                                   Age3 + strComma +
+                                   DPType + strComma +
+                                   DPCode + strComma +
+                                   DPName + strComma +
+                                   BeneficiaryAccNo + strComma +
+                                   IPOCode + strComma +
+                                   IPOName + strComma +
+                                   QuantityOpp1 + strComma +
+                                   QuantityOpp2 + strComma +
+                                   QuantityOpp3 + strComma +
+                                   QuantityInWord1 + strComma +
+                                   QuantityInWord2 + strComma +
+                                   QuantityInWord3 + strComma +
                                    PriceOpp1 + strComma +
                                    PriceOpp2 + strComma +
                                    PriceOpp3 + strComma +
-                                   BidRate + strComma +
+                                   PriceInWord1 + strComma +
+                                   PriceInWord2 + strComma +
+                                   PriceInWord3 + strComma +
+                                   TotalAmount + strComma +
+                                   TotalAmountInFigure + strComma +
+                                   IsPaidByCheque + strComma +
+                                   IsPaidByDD + strComma +
+                                   BankAndBranch + strComma +
+                                   NameOfFatherOrHusband + strComma +
+                                   Address1 + strComma +
+                                   Address2 + strComma +
+                                   Address3 + strComma +
+                                   Address4 + strComma +
+                                   ContactNo + strComma +
+                                   City + strComma +
+                                   PinCode + strComma +
+                                   EmailAddress + strComma +
+                                   TransactionNo + strComma +
                                    BidType + strComma +
                                    BrokerCode + strComma +
                                    SubBrokerCode + strComma +
                                    SubBrokerName + strComma +
                                    BranchCode + strComma +
-                                   IPOName + strComma +
-                                   strIFSCCode + strComma +
-                                   strMicrNumber + strComma +
-                                   ASSETAmt1 + strComma +
-                                   CHQNO1 + strComma +
-                                   BankBranch + strComma +
-                                   tobankac + strComma +
-                                   ContactNo + strComma +
-                                   Address2 + strComma +
-                                   Address3 + strComma +
-                                   EmailAddress + strComma +
-                                   strASBANarration + strComma +
-                                   SecuritiesTransferType + strComma +
-                                   strNRI + strComma +
-                                   ToDPID + strComma +
-                                   ToDematClientId + strComma +
-                                   SecurityName + strComma +
-                                   SecurityISIN + strComma +
-                                   Enhtype + strComma +
-                                   Lotsize + strComma +
-                                   FolioNo + strComma +
+                                   BranchName + strComma +
+                                   ChequeNo + strComma +
+                                   ChequeDate + strComma +
+                                   ClientCode + strComma +
                                    MobileNo + strComma +
                                    OtherClientTypeCode + strComma +
                                    OtherClientType + strComma +
