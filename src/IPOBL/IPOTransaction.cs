@@ -873,7 +873,7 @@ namespace LORVETRO.IPOBL
                 string strComma = ",";
 
                 string strWalkinClient = string.Empty;
-                string BranchName = string.Empty;
+                string strLoginGroupId = string.Empty;
                 string strLoginUserId = string.Empty;
                 string strApplicationNo = string.Empty;
                 string strClientName = string.Empty;
@@ -894,13 +894,13 @@ namespace LORVETRO.IPOBL
                     {
                         strWalkinClient = "Y";
                         strLoginUserId = string.Empty;
-                        BranchName = string.Empty;
+                        strLoginGroupId = string.Empty;
                     }
                     else
                     {
                         strWalkinClient = "N";
                         strLoginUserId = dtDirectExport.Rows[rowcount]["sLoginUserId"].ToString();
-                        BranchName = dtDirectExport.Rows[rowcount]["sLoginGroupId"].ToString();
+                        strLoginGroupId = dtDirectExport.Rows[rowcount]["sLoginGroupId"].ToString();
                     }
                     strApplicationNo = dtDirectExport.Rows[rowcount]["nApplicationNo"].ToString();
                     strClientName = dtDirectExport.Rows[rowcount]["sClientName"].ToString();
@@ -966,7 +966,7 @@ namespace LORVETRO.IPOBL
                     }
 
                     fi.WriteLine(strWalkinClient + strComma +
-                                 BranchName + strComma +
+                                 strLoginGroupId + strComma +
                                  strLoginUserId + strComma +
                                  strApplicationNo + strComma +
                                  strClientName + strComma +
