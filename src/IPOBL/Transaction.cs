@@ -3019,15 +3019,15 @@ namespace LORVETRO.IPOBL
             string TDPercentage = GenericBL.ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE.ToString().Trim();
             string TDAbsolute = GenericBL.ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE.ToString().Trim();
 
-            double iReserveBlockPercentage = 0;
+            double dblReserveBlockPercentage = 0;
             int iReserveBlockAbsolute = 0;
-            double ireservebalance = 0;
+            double dblReserveBalance = 0;
             double ReminingAmount = TradingAvaliableFund;
 
             if (TDPercentage.Length != 0)
             {
-                iReserveBlockPercentage = Convert.ToDouble(TDPercentage);
-                ireservebalance = (iReserveBlockPercentage * ReminingAmount) / 100;
+                dblReserveBlockPercentage = Convert.ToDouble(TDPercentage);
+                dblReserveBalance = (dblReserveBlockPercentage * ReminingAmount) / 100;
             }
 
             if (TDAbsolute.Length != 0)
@@ -3036,9 +3036,9 @@ namespace LORVETRO.IPOBL
             }
 
 
-            if (ireservebalance > iReserveBlockAbsolute)
+            if (dblReserveBalance > iReserveBlockAbsolute)
             {
-                ReminingAmount = ReminingAmount - ireservebalance;
+                ReminingAmount = ReminingAmount - dblReserveBalance;
             }
             else
             {
@@ -3135,8 +3135,8 @@ namespace LORVETRO.IPOBL
                                 {
                                     if (nProductID == 1)
                                     {
-                                        String Str = objFundAllocation.CheckResponse(strtmp, strUserConnection, strUserDBConnection);
-                                        if (Str == "Y")
+                                        String strResponse = objFundAllocation.CheckResponse(strtmp, strUserConnection, strUserDBConnection);
+                                        if (strResponse == "Y")
                                         {
                                             dblAvailableCashBal = -1 * dblAvailableCashBal;
                                             string res2 = objFundAllocation.FundAllocation(strtmp, objUser.ManagerIP, strUserConnection,
@@ -3460,18 +3460,18 @@ namespace LORVETRO.IPOBL
 
         public static System.Data.DataTable GetProducts(string strMFConnection, string strUser)
         {
-            System.Data.DataTable objDS = null;
+            DataTable dtProducts = null;
             try
             {
                 Database objDatabase = DatabaseFactory.CreateDatabase(strMFConnection);
-                objDS = objDatabase.ExecuteDataSet("stp_FundAllocConfigGetAllowedProductsAllocation", strUser).Tables[0];
+                dtProducts = objDatabase.ExecuteDataSet("stp_FundAllocConfigGetAllowedProductsAllocation", strUser).Tables[0];
             }
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("Transaction.cs", "GetProducts", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 return null;
             }
-            return objDS;
+            return dtProducts;
         }
         #endregion
 
