@@ -1,19 +1,17 @@
 using System;
-using global::System.Data;
-using global::System.Collections.Generic;
-using global::System.IO;
-using global::System.Data.Common;
+using System.Data;
+using System.Collections.Generic;
+using System.IO;
+using System.Data.Common;
 
-using global::Microsoft.Practices.EnterpriseLibrary.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using global::LORVETRO.GenericBL;
+using LORVETRO.GenericBL;
+
 namespace LORVETRO.IPOBL
 {
     public class IPOTransaction
     {
-
-
-            
         string strConnection = string.Empty;
         Database dbWebAdmin = null;
         #region Member variables
@@ -35,10 +33,6 @@ namespace LORVETRO.IPOBL
             set { strIPOStatus = value; }
         }
 
-      
-
-      
-      
         public string Exchange
         {
             get { return strExchange; }
@@ -84,7 +78,7 @@ namespace LORVETRO.IPOBL
 
 
         public static GenericResponse GetOrderBook_AckRpt(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-             bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
 
             GenericResponse Response = new GenericResponse();
@@ -145,53 +139,53 @@ namespace LORVETRO.IPOBL
             try
             {
                 string strComma = ",";
-                string Customerid = string.Empty;
-                string CustNo = string.Empty;
-                string POI2Serviceorderid = string.Empty;
-                string ASSETAmt1 = string.Empty;
-                string CHQNO1 = string.Empty;
-                string BankBranch = string.Empty;
-                string tobankac = string.Empty;
-                string ToDPID = string.Empty;
+                string ApplicationNo = string.Empty;
+                string ClientTypeCode = string.Empty;
+                string Date = string.Empty;
+                string Address1 = string.Empty;
+                string Address2 = string.Empty;
+                string Address3 = string.Empty;
+                string Address4 = string.Empty;
+                string SubBrokerCode = string.Empty;
                 string ExportStatus = string.Empty;
                 string Name1 = string.Empty;
                 string Name2 = string.Empty; string Name3 = string.Empty;
                 string PanNo1 = string.Empty; string PanNo2 = string.Empty;
-                string EntityCode = string.Empty; string Age1 = string.Empty;
-                string Age2 = string.Empty; string BankCode = string.Empty;
-                string BankAccountNumber = string.Empty; string AccountType = string.Empty;
-                string BankName = string.Empty; string BankBranchName = string.Empty;
-                string BranchAddress = string.Empty; string City = string.Empty;
-                string PinCode = string.Empty; string City1 = string.Empty;
-                string DepositoryParticipant = string.Empty; string FatherorHusbandName = string.Empty;
-                string Status = string.Empty;
-                string Address2 = string.Empty; string Address3 = string.Empty;
+                string PanNo3 = string.Empty; string Age1 = string.Empty;
+                string Age2 = string.Empty; string Age3 = string.Empty;
+                string DPType = string.Empty; string DPCode = string.Empty;
+                string DPName = string.Empty; string BeneficiaryAccNo = string.Empty;
+                string IPOCode = string.Empty; string IPOName = string.Empty;
+                string QuantityOpp1 = string.Empty; string QuantityOpp2 = string.Empty;
+                string QuantityOpp3 = string.Empty; string QuantityInWord1 = string.Empty;
+                string QuantityInWord2 = string.Empty;
+                string City = string.Empty; string PinCode = string.Empty;
                 string ContactNo = string.Empty;
-                string EmailAddress = string.Empty; string BidQuantity = string.Empty;
-                string BidRate = string.Empty; string BidType = string.Empty;
-                string BrokerCode = string.Empty; string SubBrokerCode = string.Empty;
-                string SubBrokerName = string.Empty; string BranchCode = string.Empty;
-                string Enhtype = string.Empty; int rowcount;
+                string EmailAddress = string.Empty; string QuantityInWord3 = string.Empty;
+                string PriceInWord1 = string.Empty; string PriceInWord2 = string.Empty;
+                string PriceInWord3 = string.Empty; string TotalAmount = string.Empty;
+                string TotalAmountInFigure = string.Empty; string IsPaidByCheque = string.Empty;
+                string ChequeNo = string.Empty; int rowcount;
 
                 string PriceOpp1 = string.Empty;
                 string PriceOpp2 = string.Empty;
                 string PriceOpp3 = string.Empty;
 
-                string IPOName = string.Empty;
+                string IsPaidByDD = string.Empty;
                 string OtherClientType = string.Empty;
                 string ClientIPOCategory = string.Empty;
 
-                string strIFSCCode = string.Empty;
-                string strMicrNumber = string.Empty;
-                string strNRI = string.Empty;
-                string strASBANarration = string.Empty;
+                string BankAndBranch = string.Empty;
+                string NameOfFatherOrHusband = string.Empty;
+                string BrokerCode = string.Empty;
+                string TransactionNo = string.Empty;
 
-                string SecuritiesTransferType = string.Empty;
-                string ToDematClientId = string.Empty;
-                string SecurityName = string.Empty;
-                string SecurityISIN = string.Empty;
-                string Lotsize = string.Empty;
-                string FolioNo = string.Empty;
+                string BidType = string.Empty;
+                string SubBrokerName = string.Empty;
+                string BranchCode = string.Empty;
+                string BranchName = string.Empty;
+                string ChequeDate = string.Empty;
+                string ClientCode = string.Empty;
                 string MobileNo = string.Empty;
                 string OtherClientTypeCode = string.Empty;
                 string TelNo = string.Empty;
@@ -275,58 +269,58 @@ namespace LORVETRO.IPOBL
 
                 for (rowcount = 0; rowcount < dtDirectExport.Rows.Count; rowcount++)
                 {
-                    Customerid = dtDirectExport.Rows[rowcount]["ApplicationNo"].ToString();
-                    CustNo = dtDirectExport.Rows[rowcount]["ClientTypeCode"].ToString();
-                    POI2Serviceorderid = dtDirectExport.Rows[rowcount]["Date"].ToString();
+                    ApplicationNo = dtDirectExport.Rows[rowcount]["ApplicationNo"].ToString();
+                    ClientTypeCode = dtDirectExport.Rows[rowcount]["ClientTypeCode"].ToString();
+                    Date = dtDirectExport.Rows[rowcount]["Date"].ToString();
                     Name1 = dtDirectExport.Rows[rowcount]["FirstName"].ToString();
                     Name2 = dtDirectExport.Rows[rowcount]["SecondName"].ToString();
                     Name3 = dtDirectExport.Rows[rowcount]["ThirdName"].ToString();
                     PanNo1 = dtDirectExport.Rows[rowcount]["PanNo1"].ToString();
                     PanNo2 = dtDirectExport.Rows[rowcount]["PanNo2"].ToString();
-                    EntityCode = dtDirectExport.Rows[rowcount]["PanNo3"].ToString();
+                    PanNo3 = dtDirectExport.Rows[rowcount]["PanNo3"].ToString();
                     Age1 = dtDirectExport.Rows[rowcount]["FirstAppAge"].ToString();
                     Age2 = dtDirectExport.Rows[rowcount]["SecondAppAge"].ToString();
-                    BankCode = dtDirectExport.Rows[rowcount]["ThirdAppAge"].ToString();
-                    BankAccountNumber = dtDirectExport.Rows[rowcount]["DPType"].ToString();
-                    AccountType = dtDirectExport.Rows[rowcount]["DPCode"].ToString();
-                    BankName = dtDirectExport.Rows[rowcount]["DPName"].ToString();
-                    BankBranchName = dtDirectExport.Rows[rowcount]["BeneficiaryAccNo"].ToString();
-                    BranchAddress = dtDirectExport.Rows[rowcount]["IPOCode"].ToString();
-                    City = dtDirectExport.Rows[rowcount]["IPOName"].ToString();
-                    PinCode = dtDirectExport.Rows[rowcount]["QuantityOpp1"].ToString();
-                    City1 = dtDirectExport.Rows[rowcount]["QuantityOpp2"].ToString();
-                    DepositoryParticipant = dtDirectExport.Rows[rowcount]["QuantityOpp3"].ToString();
-                    FatherorHusbandName = dtDirectExport.Rows[rowcount]["QuantityInWord1"].ToString();
-                    Status = dtDirectExport.Rows[rowcount]["QuantityInWord2"].ToString();
-                    BidQuantity = dtDirectExport.Rows[rowcount]["QuantityInWord3"].ToString();
+                    Age3 = dtDirectExport.Rows[rowcount]["ThirdAppAge"].ToString();
+                    DPType = dtDirectExport.Rows[rowcount]["DPType"].ToString();
+                    DPCode = dtDirectExport.Rows[rowcount]["DPCode"].ToString();
+                    DPName = dtDirectExport.Rows[rowcount]["DPName"].ToString();
+                    BeneficiaryAccNo = dtDirectExport.Rows[rowcount]["BeneficiaryAccNo"].ToString();
+                    IPOCode = dtDirectExport.Rows[rowcount]["IPOCode"].ToString();
+                    IPOName = dtDirectExport.Rows[rowcount]["IPOName"].ToString();
+                    QuantityOpp1 = dtDirectExport.Rows[rowcount]["QuantityOpp1"].ToString();
+                    QuantityOpp2 = dtDirectExport.Rows[rowcount]["QuantityOpp2"].ToString();
+                    QuantityOpp3 = dtDirectExport.Rows[rowcount]["QuantityOpp3"].ToString();
+                    QuantityInWord1 = dtDirectExport.Rows[rowcount]["QuantityInWord1"].ToString();
+                    QuantityInWord2 = dtDirectExport.Rows[rowcount]["QuantityInWord2"].ToString();
+                    QuantityInWord3 = dtDirectExport.Rows[rowcount]["QuantityInWord3"].ToString();
                     PriceOpp1 = dtDirectExport.Rows[rowcount]["PriceOpp1"].ToString();
                     PriceOpp2 = dtDirectExport.Rows[rowcount]["PriceOpp2"].ToString();
                     PriceOpp3 = dtDirectExport.Rows[rowcount]["PriceOpp3"].ToString();
-                    BidRate = dtDirectExport.Rows[rowcount]["PriceInWord1"].ToString();
-                    BidType = dtDirectExport.Rows[rowcount]["PriceInWord2"].ToString();
-                    BrokerCode = dtDirectExport.Rows[rowcount]["PriceInWord3"].ToString();
-                    SubBrokerCode = dtDirectExport.Rows[rowcount]["TotalAmount"].ToString();
+                    PriceInWord1 = dtDirectExport.Rows[rowcount]["PriceInWord1"].ToString();
+                    PriceInWord2 = dtDirectExport.Rows[rowcount]["PriceInWord2"].ToString();
+                    PriceInWord3 = dtDirectExport.Rows[rowcount]["PriceInWord3"].ToString();
+                    TotalAmount = dtDirectExport.Rows[rowcount]["TotalAmount"].ToString();
 
-                    SubBrokerName = dtDirectExport.Rows[rowcount]["TotalAmountInFigure"].ToString();
-                    BranchCode = dtDirectExport.Rows[rowcount]["IsPaidByCheque"].ToString();
+                    TotalAmountInFigure = dtDirectExport.Rows[rowcount]["TotalAmountInFigure"].ToString();
+                    IsPaidByCheque = dtDirectExport.Rows[rowcount]["IsPaidByCheque"].ToString();
 
-                    IPOName = dtDirectExport.Rows[rowcount]["IsPaidByDD"].ToString();
-                    strIFSCCode = dtDirectExport.Rows[rowcount]["BankAndBranch"].ToString();
-                    if (strIFSCCode.Contains(",")) strIFSCCode = strIFSCCode.Replace(',', ' ');
+                    IsPaidByDD = dtDirectExport.Rows[rowcount]["IsPaidByDD"].ToString();
+                    BankAndBranch = dtDirectExport.Rows[rowcount]["BankAndBranch"].ToString();
+                    if (BankAndBranch.Contains(",")) BankAndBranch = BankAndBranch.Replace(',', ' ');
 
-                    strMicrNumber = dtDirectExport.Rows[rowcount]["NameOfFatherOrHusband"].ToString();
+                    NameOfFatherOrHusband = dtDirectExport.Rows[rowcount]["NameOfFatherOrHusband"].ToString();
 
-                    ASSETAmt1 = dtDirectExport.Rows[rowcount]["Address1"].ToString();
-                    if (ASSETAmt1.Contains(",")) ASSETAmt1 = ASSETAmt1.Replace(',', ' ');
+                    Address1 = dtDirectExport.Rows[rowcount]["Address1"].ToString();
+                    if (Address1.Contains(",")) Address1 = Address1.Replace(',', ' ');
 
-                    CHQNO1 = dtDirectExport.Rows[rowcount]["Address2"].ToString();
-                    if (CHQNO1.Contains(",")) CHQNO1 = CHQNO1.Replace(',', ' ');
+                    Address2 = dtDirectExport.Rows[rowcount]["Address2"].ToString();
+                    if (Address2.Contains(",")) Address2 = Address2.Replace(',', ' ');
 
-                    BankBranch = dtDirectExport.Rows[rowcount]["Address3"].ToString();
-                    if (BankBranch.Contains(",")) BankBranch = BankBranch.Replace(',', ' ');
+                    Address3 = dtDirectExport.Rows[rowcount]["Address3"].ToString();
+                    if (Address3.Contains(",")) Address3 = Address3.Replace(',', ' ');
 
-                    tobankac = dtDirectExport.Rows[rowcount]["Address4"].ToString();
-                    if (tobankac.Contains(",")) tobankac = tobankac.Replace(',', ' ');
+                    Address4 = dtDirectExport.Rows[rowcount]["Address4"].ToString();
+                    if (Address4.Contains(",")) Address4 = Address4.Replace(',', ' ');
 
                     if (dtDirectExport.Rows[rowcount]["ContactNo"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["ContactNo"]) != "")
@@ -334,8 +328,8 @@ namespace LORVETRO.IPOBL
                     else
                         ContactNo = string.Empty;
 
-                    Address2 = dtDirectExport.Rows[rowcount]["City"].ToString();
-                    Address3 = dtDirectExport.Rows[rowcount]["PinCode"].ToString();
+                    City = dtDirectExport.Rows[rowcount]["City"].ToString();
+                    PinCode = dtDirectExport.Rows[rowcount]["PinCode"].ToString();
 
                     if (dtDirectExport.Rows[rowcount]["EMailAddress"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["EMailAddress"].ToString()) != "")
@@ -343,19 +337,19 @@ namespace LORVETRO.IPOBL
                     else
                         EmailAddress = string.Empty;
 
-                    strASBANarration = dtDirectExport.Rows[rowcount]["TransactionNo"].ToString();
+                    TransactionNo = dtDirectExport.Rows[rowcount]["TransactionNo"].ToString();
 
-                    SecuritiesTransferType = dtDirectExport.Rows[rowcount]["BidType"].ToString();
-                    strNRI = dtDirectExport.Rows[rowcount]["BrokerCode"].ToString();
-                    ToDPID = dtDirectExport.Rows[rowcount]["SubBrokerCode"].ToString();
-                    ToDematClientId = dtDirectExport.Rows[rowcount]["SubBrokerName"].ToString();
-                    SecurityName = dtDirectExport.Rows[rowcount]["BranchCode"].ToString();
-                    SecurityISIN = dtDirectExport.Rows[rowcount]["BranchName"].ToString();
-                    Enhtype = dtDirectExport.Rows[rowcount]["ChequeNo"].ToString();
+                    BidType = dtDirectExport.Rows[rowcount]["BidType"].ToString();
+                    BrokerCode = dtDirectExport.Rows[rowcount]["BrokerCode"].ToString();
+                    SubBrokerCode = dtDirectExport.Rows[rowcount]["SubBrokerCode"].ToString();
+                    SubBrokerName = dtDirectExport.Rows[rowcount]["SubBrokerName"].ToString();
+                    BranchCode = dtDirectExport.Rows[rowcount]["BranchCode"].ToString();
+                    BranchName = dtDirectExport.Rows[rowcount]["BranchName"].ToString();
+                    ChequeNo = dtDirectExport.Rows[rowcount]["ChequeNo"].ToString();
 
-                    Lotsize = dtDirectExport.Rows[rowcount]["ChequeDate"].ToString();
+                    ChequeDate = dtDirectExport.Rows[rowcount]["ChequeDate"].ToString();
 
-                    FolioNo = dtDirectExport.Rows[rowcount]["ClientCode"].ToString();
+                    ClientCode = dtDirectExport.Rows[rowcount]["ClientCode"].ToString();
                     if (dtDirectExport.Rows[rowcount]["MobileNo"] != null
                         && Convert.ToString(dtDirectExport.Rows[rowcount]["MobileNo"]) != "")
                         MobileNo = GenericMethods.UnCompress((byte[])dtDirectExport.Rows[rowcount]["MobileNo"]);
@@ -392,60 +386,60 @@ namespace LORVETRO.IPOBL
 
                     string strSaveLine;
 
-                    strSaveLine = (Customerid + strComma +
-                                   CustNo + strComma +
-                                   POI2Serviceorderid + strComma +
+                    strSaveLine = (ApplicationNo + strComma +
+                                   ClientTypeCode + strComma +
+                                   Date + strComma +
                                    Name1 + strComma +
                                    Name2 + strComma +
                                    Name3 + strComma +
                                    PanNo1 + strComma +
                                    PanNo2 + strComma +
-                                   EntityCode + strComma +
+                                   PanNo3 + strComma +
                                    Age1 + strComma +
                                    Age2 + strComma +
-                                   BankCode + strComma +
-                                   BankAccountNumber + strComma +
-                                   AccountType + strComma +
-                                   BankName + strComma +
-                                   BankBranchName + strComma +
-                                   BranchAddress + strComma +
-                                   City + strComma +
-                                   PinCode + strComma +
-                                   City1 + strComma +
-                                   DepositoryParticipant + strComma +
-                                   FatherorHusbandName + strComma +
-                                   Status + strComma +
-                                   BidQuantity + strComma +
+                                   Age3 + strComma +
+                                   DPType + strComma +
+                                   DPCode + strComma +
+                                   DPName + strComma +
+                                   BeneficiaryAccNo + strComma +
+                                   IPOCode + strComma +
+                                   IPOName + strComma +
+                                   QuantityOpp1 + strComma +
+                                   QuantityOpp2 + strComma +
+                                   QuantityOpp3 + strComma +
+                                   QuantityInWord1 + strComma +
+                                   QuantityInWord2 + strComma +
+                                   QuantityInWord3 + strComma +
                                    PriceOpp1 + strComma +
                                    PriceOpp2 + strComma +
                                    PriceOpp3 + strComma +
-                                   BidRate + strComma +
+                                   PriceInWord1 + strComma +
+                                   PriceInWord2 + strComma +
+                                   PriceInWord3 + strComma +
+                                   TotalAmount + strComma +
+                                   TotalAmountInFigure + strComma +
+                                   IsPaidByCheque + strComma +
+                                   IsPaidByDD + strComma +
+                                   BankAndBranch + strComma +
+                                   NameOfFatherOrHusband + strComma +
+                                   Address1 + strComma +
+                                   Address2 + strComma +
+                                   Address3 + strComma +
+                                   Address4 + strComma +
+                                   ContactNo + strComma +
+                                   City + strComma +
+                                   PinCode + strComma +
+                                   EmailAddress + strComma +
+                                   TransactionNo + strComma +
                                    BidType + strComma +
                                    BrokerCode + strComma +
                                    SubBrokerCode + strComma +
                                    SubBrokerName + strComma +
                                    BranchCode + strComma +
-                                   IPOName + strComma +
-                                   strIFSCCode + strComma +
-                                   strMicrNumber + strComma +
-                                   ASSETAmt1 + strComma +
-                                   CHQNO1 + strComma +
-                                   BankBranch + strComma +
-                                   tobankac + strComma +
-                                   ContactNo + strComma +
-                                   Address2 + strComma +
-                                   Address3 + strComma +
-                                   EmailAddress + strComma +
-                                   strASBANarration + strComma +
-                                   SecuritiesTransferType + strComma +
-                                   strNRI + strComma +
-                                   ToDPID + strComma +
-                                   ToDematClientId + strComma +
-                                   SecurityName + strComma +
-                                   SecurityISIN + strComma +
-                                   Enhtype + strComma +
-                                   Lotsize + strComma +
-                                   FolioNo + strComma +
+                                   BranchName + strComma +
+                                   ChequeNo + strComma +
+                                   ChequeDate + strComma +
+                                   ClientCode + strComma +
                                    MobileNo + strComma +
                                    OtherClientTypeCode + strComma +
                                    OtherClientType + strComma +
@@ -482,7 +476,7 @@ namespace LORVETRO.IPOBL
         }
 
         public static GenericResponse GetDataForPrintUtilityCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
             GenericResponse ResponseData = new GenericResponse();
             try
@@ -515,7 +509,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
 
 
         public static GenericResponse GetDataForChequeExportCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
 
             GenericResponse Response = new GenericResponse();
@@ -547,7 +541,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
         }
 
         public static GenericResponse GetDataForBidDetailsExportCSV(string strIPOConnection, string strIPOCode, string strExchange, string strStatus, string strFromDate, string strToDate,
-bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
+            bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, int iSubBrokFlag, string strSubBrokerId, string strSubBrokerCode, string strApplnNo, string strClientId, string strGroupId, bool bClient, int iOfferType, string strExportStatus)
         {
             GenericResponse Response = new GenericResponse();
 
@@ -775,15 +769,15 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                 string strComma = ",";
                 string ExportStatus = string.Empty;
                 string TransactionType = "P";
-                string CurrencyMarketCode = string.Empty;
-                string DefaultCheque = string.Empty;
-                string strExportedBy = string.Empty;
-                string strExportedOn = string.Empty;
-                string ChequeNo = "0";
-                string DebitCredit = "0";
-                string Description2 = string.Empty;
-                string RefNo2 = "0";
-                string ExportStatusByApi = string.Empty;
+                string BankCode = string.Empty;
+                string ApplicationDate = string.Empty;
+                string Amount = string.Empty;
+                string AccountCode = string.Empty;
+                string ManualVoucherNo = "0";
+                string MicrOfBank = "0";
+                string ChequeNo = string.Empty;
+                string BankAcCodeOfClient = "0";
+                string ExportNarration = string.Empty;
 
                 fi = File.CreateText(strFilePath);
                 fi.WriteLine("Type(P)" + strComma +
@@ -800,32 +794,32 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
 
                 foreach (DataRow drCurr in dtDirectExport.Rows)
                 {
-                    CurrencyMarketCode = Convert.ToString(drCurr["sBankCode"]);
-                    DefaultCheque = Convert.ToString(drCurr["sApplicationDate"]);
-                    if (DefaultCheque.Contains("-")) DefaultCheque = DefaultCheque.Replace("-", "");
+                    BankCode = Convert.ToString(drCurr["sBankCode"]);
+                    ApplicationDate = Convert.ToString(drCurr["sApplicationDate"]);
+                    if (ApplicationDate.Contains("-")) ApplicationDate = ApplicationDate.Replace("-", "");
 
-                    strExportedOn = Convert.ToString(drCurr["sClientId"]);
+                    AccountCode = Convert.ToString(drCurr["sClientId"]);
 
-                    strExportedBy = Convert.ToString((Convert.ToDouble(drCurr["nMarginAmount"]) / 100).ToString("0.00"));
-                    Description2 = Convert.ToString(drCurr["sChequeNumber"]);
+                    Amount = (Convert.ToDouble(drCurr["nMarginAmount"]) / 100).ToString("0.00");
+                    ChequeNo = Convert.ToString(drCurr["sChequeNumber"]);
                     string strNarration = Convert.ToString(drCurr["sNarration"]);
                     string strOrderNo = strNarration.Substring(strNarration.LastIndexOf('|') + 1);
-                    double strtempOrderNo = Convert.ToDouble(strOrderNo) / 100;
-                    ExportStatusByApi = strNarration.Substring(0, strNarration.LastIndexOf('|') + 1) + strtempOrderNo.ToString("0.00");
+                    double dblOrderNo = Convert.ToDouble(strOrderNo) / 100;
+                    ExportNarration = strNarration.Substring(0, strNarration.LastIndexOf('|') + 1) + dblOrderNo.ToString("0.00");
 
                     ExportStatus = Convert.ToString(drCurr["cBidDetailsExportStatus"]);
 
                     fi.WriteLine(TransactionType + strComma +
-                     CurrencyMarketCode + strComma +
-                     DefaultCheque + strComma +
-                     ChequeNo + strComma +
-                     strExportedOn + strComma +
-                     strExportedBy + strComma +
-                     Description2 + strComma +
-                     ExportStatusByApi + strComma +
-                     DebitCredit + strComma +
-                     RefNo2 + strComma +
-                     ExportStatus);
+                                 BankCode + strComma +
+                                 ApplicationDate + strComma +
+                                 ManualVoucherNo + strComma +
+                                 AccountCode + strComma +
+                                 Amount + strComma +
+                                 ChequeNo + strComma +
+                                 ExportNarration + strComma +
+                                 MicrOfBank + strComma +
+                                 BankAcCodeOfClient + strComma +
+                                 ExportStatus);
                 }
                 if (!ResponseData.ResponseStatus)
                     ResponseData.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
@@ -879,7 +873,7 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                 string strComma = ",";
 
                 string strWalkinClient = string.Empty;
-                string BranchName = string.Empty;
+                string strLoginGroupId = string.Empty;
                 string strLoginUserId = string.Empty;
                 string strApplicationNo = string.Empty;
                 string strClientName = string.Empty;
@@ -900,79 +894,83 @@ bool bClientCategory, string strUserID, string strGroupID, int intRetailClient, 
                     {
                         strWalkinClient = "Y";
                         strLoginUserId = string.Empty;
-                        BranchName = string.Empty;
+                        strLoginGroupId = string.Empty;
                     }
                     else
                     {
                         strWalkinClient = "N";
                         strLoginUserId = dtDirectExport.Rows[rowcount]["sLoginUserId"].ToString();
-                        BranchName = dtDirectExport.Rows[rowcount]["sLoginGroupId"].ToString();
+                        strLoginGroupId = dtDirectExport.Rows[rowcount]["sLoginGroupId"].ToString();
                     }
                     strApplicationNo = dtDirectExport.Rows[rowcount]["nApplicationNo"].ToString();
                     strClientName = dtDirectExport.Rows[rowcount]["sClientName"].ToString();
                     strCurrentStatus = string.Empty;
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "P"){
                         strCurrentStatus = "Pending";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "M"){
                         strCurrentStatus = "Modified";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CF"){
                         strCurrentStatus = "Confirmed";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "C"){
                         strCurrentStatus = "Cancelled";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "REJ"){
                         strCurrentStatus = "Rejected";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIR"){
                         strCurrentStatus = "Post Issues Rejection";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIM"){
                         strCurrentStatus = "PI Modified";
-   }
-						
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "PIMR"){
                         strCurrentStatus = "PI Modification Request";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "RR"){
                         strCurrentStatus = "Revision Request";
-   }
-				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CR"){
                         strCurrentStatus = "Cancellation Request";
-   }
-					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "UC"){
                         strCurrentStatus = "User Cancelled";
-   }					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "AC"){
                         strCurrentStatus = "Admin Cancelled";
-   }				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "EC"){
                         strCurrentStatus = "Exchange Cancelled";
-   }					
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "RREJ"){
                         strCurrentStatus = "Revision Rejected";
-   }				
+                    }
+
                     if (dtDirectExport.Rows[rowcount]["sBidStatus"].ToString() == "CREJ"){
                         strCurrentStatus = "Cancellation Rejected";
-   }				
-					
+                    }
+
                     fi.WriteLine(strWalkinClient + strComma +
-                         BranchName + strComma +
-                         strLoginUserId + strComma +
-                     strApplicationNo + strComma +
-                     strClientName + strComma +
-                     strCurrentStatus);
+                                 strLoginGroupId + strComma +
+                                 strLoginUserId + strComma +
+                                 strApplicationNo + strComma +
+                                 strClientName + strComma +
+                                 strCurrentStatus);
 
                 }
                 if (!ResponseData.ResponseStatus)

@@ -18,7 +18,7 @@ namespace LORVETRO.IPOBL
 
         private string strIPOCode = string.Empty;
         private long lApplicationNo;
-        private string lTransactionNo;
+        private string strTransactionNo;
         private int intModificationNo = 0;
         private int intRevisionNo = 0;
         private int intBidType;
@@ -26,7 +26,7 @@ namespace LORVETRO.IPOBL
         private string strBidExportStatus = string.Empty;
         private string strBidImportStatus = string.Empty;
         private string strEnteredByClientId;
-		private string strEnteredByGroupId;
+        private string strEnteredByGroupId;
         private DateTime dtEnteredDate;
         private string strBidId1 = string.Empty;
         private string strBidId2 = string.Empty;
@@ -121,11 +121,11 @@ namespace LORVETRO.IPOBL
         {
             get
             {
-                return lTransactionNo;
+                return strTransactionNo;
             }
             set
             {
-                lTransactionNo = value;
+                strTransactionNo = value;
             }
         }
 
@@ -164,8 +164,8 @@ namespace LORVETRO.IPOBL
                 strEnteredByClientId = value;
             }
         }
-		
-		 public string BidEnteredByGroupId
+
+        public string BidEnteredByGroupId
         {
             get
             {
@@ -1010,7 +1010,6 @@ namespace LORVETRO.IPOBL
                 PGDeleteTransactions(strPrevPGRefNo, objmainUser, strEnteredByClientId, strIPOCode, "Fund Released for price modification");
 
                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                string strnewPGReferenceNo = String.Empty;
                 strPGReferenceNo = objFO.UniqueRefrenceNo(objmainUser.UserInfo.PGWDBConString);
                 GenericResponse objGenericResponse = new GenericResponse();
                
@@ -1144,7 +1143,6 @@ namespace LORVETRO.IPOBL
                             if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                                string strnewPGReferenceNo = string.Empty;
                                 strPGRefNo = objFO.UniqueRefrenceNo(objUser.UserInfo.PGWDBConString);
                                 if (!bValidated)
                                     objResponse = ValidateFund(objUser);
@@ -1230,7 +1228,6 @@ namespace LORVETRO.IPOBL
                     else
                     {
                         string strPGRefNo = string.Empty;
-                        string strNewPGRefNo = string.Empty;
                         User objUser = new User(User.ClientId, User.GroupId);
 
                         if (intBidMode == (int)IPOEnums.BidAction.Update && PreviousPaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
@@ -1272,15 +1269,15 @@ namespace LORVETRO.IPOBL
                         else if (intBidMode == (int)IPOEnums.BidAction.Add)
                         {
                             int iNoOfTransaction = GetNoOfTransaction();
-                            if (strOfferType != "3")
+                            if (strOfferType != ((int)IPOEnums.enOfferType.OFS).ToString())
                             {
                                 if (iNoOfTransaction >= ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED)
                                 {
                                     objResponse.ResponseStatus = false;
 
-                                    if (strOfferType == "1")
+                                    if (strOfferType == ((int)IPOEnums.enOfferType.IPO).ToString())
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed for an IPO");
-                                    else if (strOfferType == "2")
+                                    else if (strOfferType == ((int)IPOEnums.enOfferType.FPO).ToString())
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed for an FPO");
                                     else
                                         objResponse.Messages.Add("Only " + ConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED + " Transaction allowed");
@@ -1301,7 +1298,6 @@ namespace LORVETRO.IPOBL
                             if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFO = new RMSComp.clsFundAllocation();
-                                string strnewPGReferenceNo = string.Empty;
                                 if (blFundTransfer)
                                 {
                                     strPGRefNo = objFO.UniqueRefrenceNo(objUser.UserInfo.PGWDBConString);
@@ -1379,7 +1375,7 @@ namespace LORVETRO.IPOBL
                 if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Cheque)
                     dtChequeDate = ChequeDate;
 
-                if (Convert.ToInt32(User.ClientType.Length) == 0)
+                if (User.ClientType.Length == 0)
                 {
 
                     if (User.IPOCategoryCode == (int)IPOEnums.enCategory.Corporate)
@@ -1659,7 +1655,7 @@ namespace LORVETRO.IPOBL
             return objResponse;
         }
 
-        public GenericResponse UpdatePendingOrdersPrice(string strTransactionNo, string strPGReferenceNo, string strnewPrice, double strPayableAmount, double strBestBidAmount, double MarginAmount,string strModifiedby,string strGroupId)
+        public GenericResponse UpdatePendingOrdersPrice(string strTransactionNo, string strPGReferenceNo, string strnewPrice, double dblPayableAmt, double dblBestBidAmt, double dblMarginAmt,string strModifiedby,string strGroupId)
         {
             GenericResponse hdResponse = new GenericResponse();
             try
@@ -1670,7 +1666,7 @@ namespace LORVETRO.IPOBL
                 if (dbIPOConnect == null)
                     dbIPOConnect = DatabaseFactory.CreateDatabase(strIPOConnection);
                 hdResponse.ResponseDataset = dbIPOConnect.ExecuteDataSet("stp_IPOUpdatePriceDetails",
-                    strTransactionNo, strPGReferenceNo, strnewPrice, strPayableAmount, strBestBidAmount, MarginAmount);
+                    strTransactionNo, strPGReferenceNo, strnewPrice, dblPayableAmt, dblBestBidAmt, dblMarginAmt);
 
             }
             catch (Exception ex)
@@ -1947,7 +1943,6 @@ namespace LORVETRO.IPOBL
 
         public GenericResponse CheckWalkinModifyRevisionFlag(string strIPOCode, string strAppCategorycode)
         {
-            string strOfferType = string.Empty;
             GenericResponse objResponse = new GenericResponse();
             if (dbIPOConnect == null)
                 dbIPOConnect = DatabaseFactory.CreateDatabase(strIPOConnection);
@@ -3024,15 +3019,15 @@ namespace LORVETRO.IPOBL
             string TDPercentage = GenericBL.ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE.ToString().Trim();
             string TDAbsolute = GenericBL.ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE.ToString().Trim();
 
-            double iReserveBlockPercentage = 0;
+            double dblReserveBlockPercentage = 0;
             int iReserveBlockAbsolute = 0;
-            double ireservebalance = 0;
+            double dblReserveBalance = 0;
             double ReminingAmount = TradingAvaliableFund;
 
             if (TDPercentage.Length != 0)
             {
-                iReserveBlockPercentage = Convert.ToDouble(TDPercentage);
-                ireservebalance = (iReserveBlockPercentage * ReminingAmount) / 100;
+                dblReserveBlockPercentage = Convert.ToDouble(TDPercentage);
+                dblReserveBalance = (dblReserveBlockPercentage * ReminingAmount) / 100;
             }
 
             if (TDAbsolute.Length != 0)
@@ -3041,9 +3036,9 @@ namespace LORVETRO.IPOBL
             }
 
 
-            if (ireservebalance > iReserveBlockAbsolute)
+            if (dblReserveBalance > iReserveBlockAbsolute)
             {
-                ReminingAmount = ReminingAmount - ireservebalance;
+                ReminingAmount = ReminingAmount - dblReserveBalance;
             }
             else
             {
@@ -3140,8 +3135,8 @@ namespace LORVETRO.IPOBL
                                 {
                                     if (nProductID == 1)
                                     {
-                                        String Str = objFundAllocation.CheckResponse(strtmp, strUserConnection, strUserDBConnection);
-                                        if (Str == "Y")
+                                        String strResponse = objFundAllocation.CheckResponse(strtmp, strUserConnection, strUserDBConnection);
+                                        if (strResponse == "Y")
                                         {
                                             dblAvailableCashBal = -1 * dblAvailableCashBal;
                                             string res2 = objFundAllocation.FundAllocation(strtmp, objUser.ManagerIP, strUserConnection,
@@ -3429,7 +3424,6 @@ namespace LORVETRO.IPOBL
             if (objResponse.ResponseDataset.Tables[0] != null)
             {
                 objResponse.ResponseStatus = true;
-                objResponse.ResponseDataset = objResponse.ResponseDataset;
             }
             else
                 objResponse.ResponseStatus = false;
@@ -3466,18 +3460,18 @@ namespace LORVETRO.IPOBL
 
         public static System.Data.DataTable GetProducts(string strMFConnection, string strUser)
         {
-            System.Data.DataTable objDS = null;
+            DataTable dtProducts = null;
             try
             {
                 Database objDatabase = DatabaseFactory.CreateDatabase(strMFConnection);
-                objDS = objDatabase.ExecuteDataSet("stp_FundAllocConfigGetAllowedProductsAllocation", strUser).Tables[0];
+                dtProducts = objDatabase.ExecuteDataSet("stp_FundAllocConfigGetAllowedProductsAllocation", strUser).Tables[0];
             }
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("Transaction.cs", "GetProducts", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 return null;
             }
-            return objDS;
+            return dtProducts;
         }
         #endregion
 

@@ -1578,12 +1578,12 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity2.Length > 0) && (strPrice2.Length > 0))
                                     {
-                                        if ((Convert.ToDouble(strPrice2) < Convert.ToDouble(dblFloorPrice)) && ((Convert.ToDouble(strPrice2) != dblFloorPrice) && (strBidType != "P")))
+                                        if ((Convert.ToDouble(strPrice2) < dblFloorPrice) && ((Convert.ToDouble(strPrice2) != dblFloorPrice) && (strBidType != "P")))
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) Per share should be greater than " + dblFloorPrice + "| ");
                                             bValid = false;
                                         }
-                                        else if (Convert.ToDouble(strPrice2) > Convert.ToDouble(dblCapPrice))
+                                        else if (Convert.ToDouble(strPrice2) > dblCapPrice)
                                         {
                                             strBuilderErrorMessage.Append("Price 2(Rs.) Per share should be less than " + dblCapPrice + "| ");
                                             bValid = false;
@@ -1598,12 +1598,12 @@ namespace LORVETRO.IPOBL
 
                                     if ((strQuantity3.Length > 0) && (strPrice3.Length > 0))
                                     {
-                                        if ((Convert.ToDouble(strPrice3) < Convert.ToDouble(dblFloorPrice)) && ((Convert.ToDouble(strPrice3) != dblFloorPrice) && (strBidType != "P")))
+                                        if ((Convert.ToDouble(strPrice3) < dblFloorPrice) && ((Convert.ToDouble(strPrice3) != dblFloorPrice) && (strBidType != "P")))
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) Per share should be greater than " + dblFloorPrice + "| ");
                                             bValid = false;
                                         }
-                                        else if (Convert.ToDouble(strPrice3) > Convert.ToDouble(dblCapPrice))
+                                        else if (Convert.ToDouble(strPrice3) > dblCapPrice)
                                         {
                                             strBuilderErrorMessage.Append("Price 3(Rs.) Per share should be less than " + dblCapPrice + "| ");
                                             bValid = false;
@@ -1749,7 +1749,7 @@ namespace LORVETRO.IPOBL
 
                         if (strPaymentMode == Convert.ToInt32(GenericConfigManager.PAYMENTMODE.CHEQUE).ToString())
                         {
-                            if (strChequeNo.ToString().Length == 0)
+                            if (strChequeNo.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Cheque No is not provided| ");
                                 bValid = false;
@@ -1769,7 +1769,7 @@ namespace LORVETRO.IPOBL
                                 }
                             }
 
-                            if (strChequeDate.ToString().Length == 0)
+                            if (strChequeDate.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Cheque Date is not provided| ");
                                 bValid = false;
@@ -1789,7 +1789,7 @@ namespace LORVETRO.IPOBL
                                 }
                             }
 
-                            if (strChequeDrawnBranch.ToString().Length == 0)
+                            if (strChequeDrawnBranch.Length == 0)
                             {
                                 strBuilderErrorMessage.Append("Bank Id is not provided| ");
                                 bValid = false;
@@ -2086,7 +2086,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.RetailDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.RetailDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "H")
@@ -2100,7 +2100,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.NIBDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.NIBDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "Q")
@@ -2114,7 +2114,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.QIBDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.QIBDiscount)));
                         }
                     }
                     else if (strIPOCategoryCode == "E")
@@ -2128,7 +2128,7 @@ namespace LORVETRO.IPOBL
                         }
                         else
                         {
-                            dblPayableAmount = Convert.ToDouble(dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.EMPDiscount)));
+                            dblPayableAmount = (dblBidAmount / 100) - (Convert.ToInt64(dblQtyMarketLot) * Math.Floor(Convert.ToDouble(objSpIPO.IPODetails.EMPDiscount)));
                         }
                     }
                 }
@@ -2144,10 +2144,7 @@ namespace LORVETRO.IPOBL
         public bool ValidateClientId(string strClientId, string strGroupId)
         {
             bool bClientId = false;
-            string strNCDPQtyFlag = string.Empty;
-            DataTable dtClientDetails = null;
-            if (dtClientDetails == null)
-                dtClientDetails = UserBL.AdminUser.GetAllMappedRetailUsers(strClientId, strGroupId);
+            DataTable dtClientDetails = UserBL.AdminUser.GetAllMappedRetailUsers(strClientId, strGroupId);
 
             if (dtClientDetails != null)
             {
@@ -2169,15 +2166,8 @@ namespace LORVETRO.IPOBL
         private double CalculatePayableAmount(double dblPayableAmt1, double dblPayableAmt2, double dblPayableAmt3)
         {
             double dblBestPayable = 0;
-            double dblTempPayable1 = 0;
-            double dblTempPayable2 = 0;
-            double dblTempPayable3 = 0;
 
-            dblTempPayable1 = Convert.ToDouble(dblPayableAmt1);
-            dblTempPayable2 = Convert.ToDouble(dblPayableAmt2);
-            dblTempPayable3 = Convert.ToDouble(dblPayableAmt3);
-
-            dblBestPayable = dblTempPayable1 > dblTempPayable2 ? dblTempPayable1 > dblTempPayable3 ? dblTempPayable1 : dblTempPayable3 : dblTempPayable2 > dblTempPayable3 ? dblTempPayable2 : dblTempPayable3;
+            dblBestPayable = dblPayableAmt1 > dblPayableAmt2 ? dblPayableAmt1 > dblPayableAmt3 ? dblPayableAmt1 : dblPayableAmt3 : dblPayableAmt2 > dblPayableAmt3 ? dblPayableAmt2 : dblPayableAmt3;
 
             return dblBestPayable;
         }
@@ -2347,7 +2337,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountRetFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.RetailDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.RetailDiscount) / 100)));
                     }
                     else
                     {
@@ -2358,7 +2348,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountQIBFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.QIBDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.QIBDiscount) / 100)));
                     }
                     else
                     {
@@ -2369,7 +2359,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountNIBFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.NIBDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.NIBDiscount) / 100)));
                     }
                     else
                     {
@@ -2380,7 +2370,7 @@ namespace LORVETRO.IPOBL
                 {
                     if (objSpIPO.IPODetails.DiscountEMPFlag == "1")
                     {
-                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(Convert.ToSingle(objSpIPO.IPODetails.EMPDiscount)) / 100)));
+                        dblDiscount2 = Math.Floor((Convert.ToDouble(strPrice2) * (Convert.ToSingle(objSpIPO.IPODetails.EMPDiscount) / 100)));
                     }
                     else
                     {
@@ -2562,7 +2552,7 @@ namespace LORVETRO.IPOBL
                 bool bMarginFlag = false;
                 bool bDiscountFlag = false;
 
-                double dblBestBidAmount = Convert.ToDouble(CalculatePayableAmount(dblPayableAmt1, dblPayableAmt2, dblPayableAmt3));
+                double dblBestBidAmount = CalculatePayableAmount(dblPayableAmt1, dblPayableAmt2, dblPayableAmt3);
 
                 if (strIPOCategoryCode == "R")
                 {
@@ -2802,9 +2792,8 @@ namespace LORVETRO.IPOBL
         {
             try
             {
-                string errorstr = string.Empty;
-                DataRow dtSuccess = null;
-                DataRow dtError = null;
+                DataRow drSuccess = null;
+                DataRow drError = null;
 
                 if (bRegisterUser)
                 {
@@ -2861,42 +2850,42 @@ namespace LORVETRO.IPOBL
 
                 if (objRes.ResponseStatus)
                 {
-                    dtSuccess = dtSubmitSuccess.NewRow();
+                    drSuccess = dtSubmitSuccess.NewRow();
 
                     if (bRegisterUser)
                     {
-                        dtSuccess["GroupID"] = strGroupId;
-                        dtSuccess["ClientID"] = strClientId;
+                        drSuccess["GroupID"] = strGroupId;
+                        drSuccess["ClientID"] = strClientId;
                     }
                     else
                     {
-                        dtSuccess["DPID"] = strDPId;
-                        dtSuccess["BeneficiaryId"] = strBeneficiaryId;
-                        dtSuccess["ClientType"] = strClientType;
-                        dtSuccess["ClientName"] = strClientName;
-                        dtSuccess["PAN"] = strPAN;
-                        dtSuccess["Broker"] = strBroker;
-                        dtSuccess["SubBroker"] = strSubBroker;
+                        drSuccess["DPID"] = strDPId;
+                        drSuccess["BeneficiaryId"] = strBeneficiaryId;
+                        drSuccess["ClientType"] = strClientType;
+                        drSuccess["ClientName"] = strClientName;
+                        drSuccess["PAN"] = strPAN;
+                        drSuccess["Broker"] = strBroker;
+                        drSuccess["SubBroker"] = strSubBroker;
                     }
-                    dtSuccess["ExApplnNo"] = strApplicationNo;
-                    dtSuccess["IPOCategory"] = strIPOCategoryCode;
-                    dtSuccess["ApplnType"] = strBidType;
-                    dtSuccess["Bid1Lots"] = strQuantity1;
-                    dtSuccess["Bid2Lots"] = strQuantity2;
-                    dtSuccess["Bid3Lots"] = strQuantity3;
-                    dtSuccess["Bid1Price"] = strPrice1;
-                    dtSuccess["Bid2Price"] = strPrice2;
-                    dtSuccess["Bid3Price"] = strPrice3;
-                    dtSuccess["ChequeNo"] = strChequeNo;
-                    dtSuccess["ChequeDate"] = strChequeDate;
-                    dtSuccess["BankId"] = strChequeDrawnBranch;
-                    dtSuccess["MICRNo"] = strChequeMICRNo;
-                    dtSuccess["MappingType"] = strMappingType;
-                    dtSuccess["ASBALocationCode"] = strASBALocationCode;
-                    dtSuccess["ASBABANKCode"] = strASBABankCode;
-                    dtSuccess["ASBABANKBranch"] = strASBABankBranch;
-                    dtSuccess["AccountNumber"] = strAccountNumber;
-                    dtSubmitSuccess.Rows.Add(dtSuccess);
+                    drSuccess["ExApplnNo"] = strApplicationNo;
+                    drSuccess["IPOCategory"] = strIPOCategoryCode;
+                    drSuccess["ApplnType"] = strBidType;
+                    drSuccess["Bid1Lots"] = strQuantity1;
+                    drSuccess["Bid2Lots"] = strQuantity2;
+                    drSuccess["Bid3Lots"] = strQuantity3;
+                    drSuccess["Bid1Price"] = strPrice1;
+                    drSuccess["Bid2Price"] = strPrice2;
+                    drSuccess["Bid3Price"] = strPrice3;
+                    drSuccess["ChequeNo"] = strChequeNo;
+                    drSuccess["ChequeDate"] = strChequeDate;
+                    drSuccess["BankId"] = strChequeDrawnBranch;
+                    drSuccess["MICRNo"] = strChequeMICRNo;
+                    drSuccess["MappingType"] = strMappingType;
+                    drSuccess["ASBALocationCode"] = strASBALocationCode;
+                    drSuccess["ASBABANKCode"] = strASBABankCode;
+                    drSuccess["ASBABANKBranch"] = strASBABankBranch;
+                    drSuccess["AccountNumber"] = strAccountNumber;
+                    dtSubmitSuccess.Rows.Add(drSuccess);
                 }
                 else
                 {
@@ -2907,45 +2896,45 @@ namespace LORVETRO.IPOBL
                     else if (strBidType == "3")
                         strBidType = "P";
 
-                    dtError = dtSubmitError.NewRow();
+                    drError = dtSubmitError.NewRow();
 
                     if (bRegisterUser)
                     {
-                        dtError["GroupID"] = strGroupId;
-                        dtError["ClientID"] = strClientId;
+                        drError["GroupID"] = strGroupId;
+                        drError["ClientID"] = strClientId;
                     }
                     else
                     {
-                        dtError["DPID"] = strDPId;
-                        dtError["BeneficiaryId"] = strBeneficiaryId;
-                        dtError["ClientType"] = strClientType;
-                        dtError["ClientName"] = strClientName;
-                        dtError["PAN"] = strPAN;
-                        dtError["Broker"] = strBroker;
-                        dtError["SubBroker"] = strSubBroker;
+                        drError["DPID"] = strDPId;
+                        drError["BeneficiaryId"] = strBeneficiaryId;
+                        drError["ClientType"] = strClientType;
+                        drError["ClientName"] = strClientName;
+                        drError["PAN"] = strPAN;
+                        drError["Broker"] = strBroker;
+                        drError["SubBroker"] = strSubBroker;
                     }
-                    dtError["ExApplnNo"] = strApplicationNo;
-                    dtError["IPOCategory"] = strIPOCategoryCode;
-                    dtError["ApplnType"] = strBidType;
-                    dtError["Bid1Lots"] = strQuantity1;
-                    dtError["Bid2Lots"] = strQuantity2;
-                    dtError["Bid3Lots"] = strQuantity3;
-                    dtError["Bid1Price"] = strPrice1;
-                    dtError["Bid2Price"] = strPrice2;
-                    dtError["Bid3Price"] = strPrice3;
-                    dtError["ChequeNo"] = strChequeNo;
-                    dtError["ChequeDate"] = strChequeDate1;
-                    dtError["BankId"] = strChequeDrawnBranch;
-                    dtError["MICRNo"] = strChequeMICRNo;
-                    dtError["MappingType"] = strMappingType;
-                    dtError["ASBALocationCode"] = strASBALocationCode;
-                    dtError["ASBABANKCode"] = strASBABankCode;
-                    dtError["ASBABANKBranch"] = strASBABankBranch;
-                    dtError["AccountNumber"] = strAccountNumber;
+                    drError["ExApplnNo"] = strApplicationNo;
+                    drError["IPOCategory"] = strIPOCategoryCode;
+                    drError["ApplnType"] = strBidType;
+                    drError["Bid1Lots"] = strQuantity1;
+                    drError["Bid2Lots"] = strQuantity2;
+                    drError["Bid3Lots"] = strQuantity3;
+                    drError["Bid1Price"] = strPrice1;
+                    drError["Bid2Price"] = strPrice2;
+                    drError["Bid3Price"] = strPrice3;
+                    drError["ChequeNo"] = strChequeNo;
+                    drError["ChequeDate"] = strChequeDate1;
+                    drError["BankId"] = strChequeDrawnBranch;
+                    drError["MICRNo"] = strChequeMICRNo;
+                    drError["MappingType"] = strMappingType;
+                    drError["ASBALocationCode"] = strASBALocationCode;
+                    drError["ASBABANKCode"] = strASBABankCode;
+                    drError["ASBABANKBranch"] = strASBABankBranch;
+                    drError["AccountNumber"] = strAccountNumber;
                     if (objRes.Messages[0] == MsgManager.GetMsgCodeValue("IPO26"))
                         objRes.Messages[0] = "Insufficient Funds in IPO/FPO";
-                    dtError["ErrorMessage"] = objRes.Messages[0];
-                    dtSubmitError.Rows.Add(dtError);
+                    drError["ErrorMessage"] = objRes.Messages[0];
+                    dtSubmitError.Rows.Add(drError);
                 }
             }
             catch (Exception exp)
