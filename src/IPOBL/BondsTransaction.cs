@@ -667,13 +667,13 @@ namespace LORVETRO.IPOBL
             objResponse.ResponseStatus = true;
             try
             {
-                if ((intBidMode == 1) || (intBidMode == 2))
+                if ((intBidMode == (int)IPOEnums.BidAction.Add) || (intBidMode == (int)IPOEnums.BidAction.Update))
                 {
                     if (bWalkinClient)
                     {
                         switch (BidMode)
                         {
-                            case 1:
+                            case (int)IPOEnums.BidAction.Add:
                                 objResponse = this.CheckManualClientApplicationNo();
                                 if (objResponse.ResponseStatus)
                                 {
@@ -681,7 +681,7 @@ namespace LORVETRO.IPOBL
                                 }
                                 break;
 
-                            case 2:
+                            case (int)IPOEnums.BidAction.Update:
                                 objResponse = this.UpdateTransaction(string.Empty, bAdminUser);
                                 break;
                         }
@@ -693,7 +693,7 @@ namespace LORVETRO.IPOBL
 
                         string strRelease = "Fund Released for Modification";
 
-                        if ((intBidMode == 2) && (this.PreviousPaymentMode == 1))
+                        if ((intBidMode == (int)IPOEnums.BidAction.Update) && (this.PreviousPaymentMode == (int)IPOEnums.IPOPaymentMode.Online))
                         {
                             objResponse = ValidateFund(objUser);
                             if (objResponse.ResponseStatus)
@@ -720,7 +720,7 @@ namespace LORVETRO.IPOBL
                                 }
                             }
                         }
-                        else if (intBidMode == 1)
+                        else if (intBidMode == (int)IPOEnums.BidAction.Add)
                         {
                             int TransCount = this.GetNoOfTransaction();
                             if (TransCount >= Convert.ToInt32(IPOConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED))
@@ -732,7 +732,7 @@ namespace LORVETRO.IPOBL
 
                         if (objResponse.ResponseStatus)
                         {
-                            if (PaymentMode == 1)
+                            if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFund = new RMSComp.clsFundAllocation();
                                 string sErr = string.Empty;
@@ -764,7 +764,7 @@ namespace LORVETRO.IPOBL
                             {
                                 switch (BidMode)
                                 {
-                                    case 1:     // Add Transaction
+                                    case (int)IPOEnums.BidAction.Add:
                                         if (objResponse.ResponseStatus)
                                         {
                                             objResponse = CheckManualClientApplicationNo();
@@ -776,7 +776,7 @@ namespace LORVETRO.IPOBL
 
                                         break;
 
-                                    case 2:     // Update Transaction
+                                    case (int)IPOEnums.BidAction.Update:
                                         objResponse = this.UpdateTransaction(strPGRefrenceNo, bAdminUser);
                                         break;
                                 }
@@ -808,13 +808,13 @@ namespace LORVETRO.IPOBL
             objResponse.ResponseStatus = true;
             try
             {
-                if ((intBidMode == 1) || (intBidMode == 2))
+                if ((intBidMode == (int)IPOEnums.BidAction.Add) || (intBidMode == (int)IPOEnums.BidAction.Update))
                 {
                     if (bWalkinClient)
                     {
                         switch (BidMode)
                         {
-                            case 1:
+                            case (int)IPOEnums.BidAction.Add:
                                 objResponse = this.CheckManualClientApplicationNo();
                                 if (objResponse.ResponseStatus)
                                 {
@@ -822,7 +822,7 @@ namespace LORVETRO.IPOBL
                                 }
                                 break;
 
-                            case 2:
+                            case (int)IPOEnums.BidAction.Update:
                                 objResponse = this.UpdateTransaction(string.Empty, bAdminUser);
                                 break;
                         }
@@ -832,7 +832,7 @@ namespace LORVETRO.IPOBL
                         string strPGRefrenceNo = string.Empty;
                         User objUser = new User(User.ClientId, User.GroupId);
 
-                        if ((intBidMode == 2) && (this.PreviousPaymentMode == 1))
+                        if ((intBidMode == (int)IPOEnums.BidAction.Update) && (this.PreviousPaymentMode == (int)IPOEnums.IPOPaymentMode.Online))
                         {
                             if (!bValidated)
                             {
@@ -848,7 +848,7 @@ namespace LORVETRO.IPOBL
                                     objResponse = BondsTransaction.PGDeleteTransactions(this.PreviousPGRefNo, objUser, this.strEnteredByClientId, this.BondCode, "Fund Released for Modification");
                             }
                         }
-                        else if (intBidMode == 1)
+                        else if (intBidMode == (int)IPOEnums.BidAction.Add)
                         {
                             int TransCount = this.GetNoOfTransaction();
                             if (TransCount >= Convert.ToInt32(IPOConfigManager.IPO_NO_OF_TRANSACTIONS_ALLOWED))
@@ -860,7 +860,7 @@ namespace LORVETRO.IPOBL
 
                         if (objResponse.ResponseStatus)
                         {
-                            if (PaymentMode == 1)
+                            if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                             {
                                 RMSComp.clsFundAllocation objFund = new RMSComp.clsFundAllocation();
                                 string sErr = string.Empty;
@@ -893,11 +893,11 @@ namespace LORVETRO.IPOBL
                             {
                                 switch (BidMode)
                                 {
-                                    case 1:     // Add Transaction
+                                    case (int)IPOEnums.BidAction.Add:
                                         if (objResponse.ResponseStatus)
                                             objResponse = this.AddTransaction(strPGRefrenceNo, false, bAdminUser);
                                         break;
-                                    case 2:     // Update Transaction
+                                    case (int)IPOEnums.BidAction.Update:
                                         objResponse = this.UpdateTransaction(strPGRefrenceNo, bAdminUser);
                                         break;
                                 }
@@ -1179,7 +1179,7 @@ namespace LORVETRO.IPOBL
                 sOMPGConnection = objUser.UserInfo.PGWDBConString;
 
             dBalance = objFund.ProductBalance(sOMPGConnection, objUser.UserId, 7, objUser.GroupId, strPGConnection, objUser.ManagerVersion);
-            if(BidMode == 2)
+            if(BidMode == (int)IPOEnums.BidAction.Update)
             {
                 dBalance = (dBalance * 100) + dblPreviousMrgnAmt;
                 dBalance = dBalance / 100;
@@ -1369,7 +1369,7 @@ namespace LORVETRO.IPOBL
 
                 if (!bManualClient)
                 {
-                    if (PaymentMode == 1)
+                    if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                     {
                         objResponse.ResponseDataset = dbIPOConnect.ExecuteDataSet("stp_BondAddTransaction"
                             , Convert.ToInt64(User.WAUserId), null, User.IPOCategoryCode, User.DPId, User.BeneficiaryId
@@ -1447,7 +1447,7 @@ namespace LORVETRO.IPOBL
             {
                 if (intSuccess != 0)
                 {
-                    if (PaymentMode == 1)
+                    if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                     {
                         User objTempUser = new User(objUserDetails.ClientId, objUserDetails.GroupId);
                         GenericResponse objRes = new GenericResponse();
@@ -1512,7 +1512,7 @@ namespace LORVETRO.IPOBL
                 if (dbIPOConnect == null)
                     dbIPOConnect = DatabaseFactory.CreateDatabase(strConnection, true);
 
-                if (PaymentMode == 2)
+                if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Cheque)
                 {
                     objResponse.ResponseDataset = dbIPOConnect.ExecuteDataSet("stp_BondUpdateTransaction", ApplicationNo, BondCode, PaymentMode, null, ChequeNo, MICRCode, ChequeBranch, TotalAmount, ChequeDate, BidEnteredByClientId, BidEnteredByGroupId, bAdminUser, strSeriesXML);
                 }
@@ -1571,7 +1571,7 @@ namespace LORVETRO.IPOBL
             {
                 if (intSuccess != 0)
                 {
-                    if (PaymentMode == 1)
+                    if (PaymentMode == (int)IPOEnums.IPOPaymentMode.Online)
                     {
                         User objTempUser = new User(objUserDetails.ClientId, objUserDetails.GroupId);
                         GenericResponse objRes = new GenericResponse();
