@@ -183,8 +183,8 @@ namespace LORVETRO.IPOBL
                     _NSESeries = dtDirectExport.Rows[i][DBColSeriesId].ToString();
                     _NSEQty = dtDirectExport.Rows[i]["nNoOfBonds"].ToString();
 
-                    double strPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
-                    _NSEPrice = strPrice1.ToString("0.00");
+                    double dblPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
+                    _NSEPrice = dblPrice1.ToString("0.00");
 
                     _NSEClientType = dtDirectExport.Rows[i]["sClientTypeCode"].ToString();
 
@@ -202,7 +202,7 @@ namespace LORVETRO.IPOBL
                         iCount = iCount + 1;
 
                         GenericResponse objResponse1 = null;
-                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_NSEQty), strPrice1, strGroupId, 0);
+                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_NSEQty), dblPrice1, strGroupId, 0);
 
                         objResponse.ResponseStatus = true;
                     }
@@ -322,15 +322,15 @@ namespace LORVETRO.IPOBL
                     _NSEQty = dtDirectExport.Rows[i]["nNoOfBonds"].ToString();
                     _NSEClientCategory = dtDirectExport.Rows[i]["nClientCategory"].ToString();
 
-                    double strPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
-                    _NSEPrice = strPrice1.ToString("0.00");
+                    double dblPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
+                    _NSEPrice = dblPrice1.ToString("0.00");
 
                     _NSEClientType = dtDirectExport.Rows[i]["sClientTypeCode"].ToString();
 
-                    double strPrice = Convert.ToDouble(dtDirectExport.Rows[i]["nAmountToPay"]) / 100;
-                    _NSEMappedClientCategory = GetMappedClientType(strIPOConString, dtDirectExport.Rows[i]["sClientTypeCode"].ToString(), strPrice, _NSEBondCode, strExchangeCode, _NSEClientCategory);
+                    double dblPrice = Convert.ToDouble(dtDirectExport.Rows[i]["nAmountToPay"]) / 100;
+                    _NSEMappedClientCategory = GetMappedClientType(strIPOConString, dtDirectExport.Rows[i]["sClientTypeCode"].ToString(), dblPrice, _NSEBondCode, strExchangeCode, _NSEClientCategory);
 
-                    double strAmtToPay = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
+                    double dblAmtToPay = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
 
                     string strFaceValue = dtDirectExport.Rows[i]["nFaceValue"].ToString();
                     bool bGoldBond = Convert.ToBoolean(dtDirectExport.Rows[i]["GoldBond"].ToString());
@@ -347,7 +347,7 @@ namespace LORVETRO.IPOBL
                     {
                         if (!bGoldBond)
                         {
-                            swSuccess.WriteLine(_NSEExchangeCode + "-" + (_NSEMappedSeries != string.Empty ? _NSEMappedSeries : _NSESeries) + strSeperator + _NSEAppNo + strSeperator + _NSEMappedClientCategory + strSeperator + _NSEClientName + strSeperator + _NSEDPType + strSeperator + _NSEDPId + strSeperator + _NSEBeneficiaryId + strSeperator + _NSEQty + strSeperator + "1" + strSeperator + strFaceValue + strSeperator + "Y" + strSeperator + strAmtToPay + strSeperator + _NSEChequeNo + strSeperator + _NSEPAN + strSeperator + _NSEMemberID + strSeperator + _NSEBankNBFC + strSeperator + string.Empty + strSeperator + strSeperator + "N");
+                            swSuccess.WriteLine(_NSEExchangeCode + "-" + (_NSEMappedSeries != string.Empty ? _NSEMappedSeries : _NSESeries) + strSeperator + _NSEAppNo + strSeperator + _NSEMappedClientCategory + strSeperator + _NSEClientName + strSeperator + _NSEDPType + strSeperator + _NSEDPId + strSeperator + _NSEBeneficiaryId + strSeperator + _NSEQty + strSeperator + "1" + strSeperator + strFaceValue + strSeperator + "Y" + strSeperator + dblAmtToPay + strSeperator + _NSEChequeNo + strSeperator + _NSEPAN + strSeperator + _NSEMemberID + strSeperator + _NSEBankNBFC + strSeperator + string.Empty + strSeperator + strSeperator + "N");
                         }
                         else
                         {
@@ -356,7 +356,7 @@ namespace LORVETRO.IPOBL
                         iCount = iCount + 1;
 
                         GenericResponse objResponse1 = null;
-                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_NSEQty), strAmtToPay, strGroupId, _iRevisionNo);
+                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_NSEQty), dblAmtToPay, strGroupId, _iRevisionNo);
 
                         objResponse.ResponseStatus = true;
                     }
@@ -468,8 +468,8 @@ namespace LORVETRO.IPOBL
                     _BSEBondName = dtDirectExport.Rows[i][DBColBondName].ToString();
                     _BSEOrderType = dtDirectExport.Rows[i]["nApplicationNo"].ToString();
                     _BSECategory = dtDirectExport.Rows[i]["nClientCategory"].ToString();
-                    double strPrice = Convert.ToDouble(dtDirectExport.Rows[i]["nAmountToPay"]) / 100;
-                    _BSEClientCode = GetMappedClientType(strIPOConString, dtDirectExport.Rows[i]["sClientTypeCode"].ToString(), strPrice, _BSEBondCode, strExchangeCode, _BSECategory);
+                    double dblPrice = Convert.ToDouble(dtDirectExport.Rows[i]["nAmountToPay"]) / 100;
+                    _BSEClientCode = GetMappedClientType(strIPOConString, dtDirectExport.Rows[i]["sClientTypeCode"].ToString(), dblPrice, _BSEBondCode, strExchangeCode, _BSECategory);
 
                     _BSEUserId = dtDirectExport.Rows[i]["sUserId"].ToString();
                     _BSEUserName = dtDirectExport.Rows[i]["sUserName"].ToString();
@@ -496,8 +496,8 @@ namespace LORVETRO.IPOBL
 
                     _BSEQty = dtDirectExport.Rows[i]["nNoOfBonds"].ToString();
 
-                    double strPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
-                    _BSEBondPrice = strPrice1.ToString("0.00");
+                    double dblPrice1 = Convert.ToDouble(dtDirectExport.Rows[i]["nTotalAmount"]);
+                    _BSEBondPrice = dblPrice1.ToString("0.00");
 
                     _BSEBuySell = "1";
                     _BSEDPType = dtDirectExport.Rows[i]["sDPType"].ToString();
@@ -536,7 +536,7 @@ namespace LORVETRO.IPOBL
                         iCount = iCount + 1;
 
                         GenericResponse objResponse1 = null;
-                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_BSEQty), strPrice1, strGroupId, _iRevisionNo);
+                        objResponse1 = SetExportInfo(_intTransNo, strBidStatus, strFileName, strExportedBy, Convert.ToInt32(_BSEQty), dblPrice1, strGroupId, _iRevisionNo);
                         objResponse.ResponseStatus = true;
                     }
                 }
@@ -892,12 +892,12 @@ namespace LORVETRO.IPOBL
             return objResponse;
         }
 
-        public string GetMappedClientType(string strIPOConString, string strClientType, double strPrice, string strBondCode, string strExchangeCode, string strAppCategoryCode)
+        public string GetMappedClientType(string strIPOConString, string strClientType, double dblPrice, string strBondCode, string strExchangeCode, string strAppCategoryCode)
         {
             GenericResponse objResponse = new GenericResponse();
             Database dbWebAdmin = DatabaseFactory.CreateDatabase(strIPOConString);
 
-            objResponse.ResponseString = Convert.ToString(dbWebAdmin.ExecuteScalar("stp_BondsGetMappedClientType", strBondCode, strClientType, Convert.ToString(strPrice), strExchangeCode, Convert.ToInt32(strAppCategoryCode)));
+            objResponse.ResponseString = Convert.ToString(dbWebAdmin.ExecuteScalar("stp_BondsGetMappedClientType", strBondCode, strClientType, Convert.ToString(dblPrice), strExchangeCode, Convert.ToInt32(strAppCategoryCode)));
             if (objResponse.ResponseString != null)
                 objResponse.ResponseStatus = true;
             else
