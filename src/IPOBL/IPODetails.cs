@@ -121,7 +121,7 @@ namespace LORVETRO.IPOBL
                 {
                     for (int icount = 0; icount < dtIPOMasterDetails.Rows.Count; icount++)
                     {
-                        if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 1.ToString())
+                        if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.RetailMember).ToString())
                         {
 
                             strMinRetailMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
@@ -154,7 +154,7 @@ namespace LORVETRO.IPOBL
 
 
                         }
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 2.ToString()) //NIB
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.Others).ToString()) //NIB
                         {
                             strMinNIBMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
                             strNIBDiscountFlag = dtIPOMasterDetails.Rows[icount]["sDiscountFlag"].ToString();
@@ -183,7 +183,7 @@ namespace LORVETRO.IPOBL
                             iNIBQtyModifyFlagW = Convert.ToInt32(dtIPOMasterDetails.Rows[icount]["nBidQtyModifyFlagWalkin"].ToString());
                             iNIBPriceModifyFlagW = Convert.ToInt32(dtIPOMasterDetails.Rows[icount]["nPriceModifyFlagWalkin"].ToString());
                         }
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 3.ToString().ToString())  //QIB
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 3.ToString())  //QIB
                         {
                             strMinQIBMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
                             strQIBDiscountFlag = dtIPOMasterDetails.Rows[icount]["sDiscountFlag"].ToString();
@@ -214,7 +214,7 @@ namespace LORVETRO.IPOBL
 
 
                         }
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 4.ToString()) //EMP
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.Employee).ToString()) //EMP
                         {
                             strMinEMPMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
                             strEMPDiscountFlag = dtIPOMasterDetails.Rows[icount]["sDiscountFlag"].ToString();
@@ -244,7 +244,7 @@ namespace LORVETRO.IPOBL
                             iEMPPriceModifyFlagW = Convert.ToInt32(dtIPOMasterDetails.Rows[icount]["nPriceModifyFlagWalkin"].ToString());
 
                         }
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 6.ToString()) //POL
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.Corporate).ToString()) //POL
                         {
                             strMinPOLMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
                             strPOLDiscountFlag = dtIPOMasterDetails.Rows[icount]["sDiscountFlag"].ToString();
@@ -275,7 +275,7 @@ namespace LORVETRO.IPOBL
 
                         }
 
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 99.ToString()) //NonCustomer
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.RetailNonmember).ToString()) //NonCustomer
                         {
                             strMinNonCustMarginFlag = dtIPOMasterDetails.Rows[icount]["sMinMarginFlag"].ToString();
                             strNonCustDiscountFlag = dtIPOMasterDetails.Rows[icount]["sDiscountFlag"].ToString();
@@ -311,7 +311,7 @@ namespace LORVETRO.IPOBL
 
                             iNonCustBidCancelFlag = Convert.ToInt32(dtIPOMasterDetails.Rows[icount]["nBidCancellation"].ToString());
                         }
-                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == 5.ToString()) //SHA
+                        else if (dtIPOMasterDetails.Rows[icount]["nAppCategoryCode"].ToString() == ((int)GenericBL.IPOEnums.enCategory.Shareholder).ToString()) //SHA
                         {
 
 
