@@ -77,21 +77,21 @@ namespace LORVETRO.IPOBL
         {
             bool isValid = true;
 
-            int b = Convert.ToInt32(strInputTime.Substring(0, 2));      // orderEndtimehrs
-            int c = Convert.ToInt32(strInputTime.Substring(3, 2));      // orderEndtimemins
-            int d = Convert.ToInt32(DBStartTime.Substring(0, 2));       //Endtimehrs
-            int i = Convert.ToInt32(DBStartTime.Substring(3, 2));       //Endtimemins
+            int nInputHrs = Convert.ToInt32(strInputTime.Substring(0, 2));  // orderEndtimehrs
+            int nInputMins = Convert.ToInt32(strInputTime.Substring(3, 2)); // orderEndtimemins
+            int nDBHrs = Convert.ToInt32(DBStartTime.Substring(0, 2));      //Endtimehrs
+            int nDBMins = Convert.ToInt32(DBStartTime.Substring(3, 2));     //Endtimemins
 
             if (!time)
             {
-                if (d > b && 24 > b) { isValid = false; }              // Hours comparision
-                else if (d == b && i > c && 60 > c) { isValid = false; }         // minits comparison
+                if (nDBHrs > nInputHrs && 24 > nInputHrs) { isValid = false; }              // Hours comparision
+                else if (nDBHrs == nInputHrs && nDBMins > nInputMins && 60 > nInputMins) { isValid = false; }         // minits comparison
             }
 
             if (time)                                                   // to check the configured time
             {
-                TimeSpan tsDb = new TimeSpan(d, i, 0);                          //Configurable time
-                TimeSpan ts = new TimeSpan(b, c, 0);                            //Evaluted time
+                TimeSpan tsDb = new TimeSpan(nDBHrs, nDBMins, 0);                          //Configurable time
+                TimeSpan ts = new TimeSpan(nInputHrs, nInputMins, 0);                            //Evaluted time
                 if (TimeSpan.Compare(ts, tsDb) == 1) { isValid = false; }       // Evaluated time is greater than configs time
             }
 
@@ -897,15 +897,15 @@ namespace LORVETRO.IPOBL
             string day1 = dateComapare.Substring(0, dateComapare.IndexOf("-"));
             string month1 = dateComapare.Substring(dateComapare.IndexOf("-") + 1, 2);
             string year1 = dateComapare.Substring(dateComapare.LastIndexOf("-") + 1);
-            int strComapire = Convert.ToInt32(year1 + month1 + day1);
+            int nCompare = Convert.ToInt32(year1 + month1 + day1);
 
 
             string day2 = dateWithCompare.Substring(0, dateWithCompare.IndexOf("-"));
             string month2 = dateWithCompare.Substring(dateWithCompare.IndexOf("-") + 1, 2);
             string year2 = dateWithCompare.Substring(dateWithCompare.LastIndexOf("-") + 1);
-            int strWithCompare = Convert.ToInt32(year2 + month2 + day2);
+            int nWithCompare = Convert.ToInt32(year2 + month2 + day2);
 
-            if (strComapire > strWithCompare)
+            if (nCompare > nWithCompare)
                 blnValid = true;
 
             return blnValid;
@@ -924,15 +924,15 @@ namespace LORVETRO.IPOBL
             string day1 = dateComapare.Substring(0, dateComapare.IndexOf("-"));
             string month1 = dateComapare.Substring(dateComapare.IndexOf("-") + 1, 2);
             string year1 = dateComapare.Substring(dateComapare.LastIndexOf("-") + 1);
-            int strComapire = Convert.ToInt32(day1 + month1 + year1);
+            int nCompare = Convert.ToInt32(day1 + month1 + year1);
 
 
             string day2 = dateWithCompare.Substring(0, dateWithCompare.IndexOf("-"));
             string month2 = dateWithCompare.Substring(dateWithCompare.IndexOf("-") + 1, 2);
             string year2 = dateWithCompare.Substring(dateWithCompare.LastIndexOf("-") + 1);
-            int strWithCompare = Convert.ToInt32(day2 + month2 + year2);
+            int nWithCompare = Convert.ToInt32(day2 + month2 + year2);
 
-            if (strComapire > strWithCompare)
+            if (nCompare > nWithCompare)
                 blnValid = true;
 
             return blnValid;
