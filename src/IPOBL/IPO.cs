@@ -330,16 +330,16 @@ namespace LORVETRO.IPOBL
 				return iRegistrarId;
 			}
 		}
-		private string iRegistrarName;
+		private string strRegistrarName;
 		public string RegistrarName
 		{
 			set
 			{
-				iRegistrarName=value;
+				strRegistrarName=value;
 			}
 			get
 			{
-				return iRegistrarName;
+				return strRegistrarName;
 			}
 		}
 		private string strIPORating;
@@ -695,7 +695,7 @@ namespace LORVETRO.IPOBL
 					dtDailyStartTime = dtMaster.Rows[0]["dtDailyStartTime"].ToString();
 					dtDailyEndTime = dtMaster.Rows[0]["dtDailyEndTime"].ToString();
 					iRegistrarId = Convert.ToInt32(dtMaster.Rows[0]["nRegistrarID"].ToString());
-					iRegistrarName = dtMaster.Rows[0]["sRegistrarName"].ToString();
+					strRegistrarName = dtMaster.Rows[0]["sRegistrarName"].ToString();
 					strIPORating = dtMaster.Rows[0]["nIPORating"].ToString();
 					strRatingAgency = dtMaster.Rows[0]["sRatingAgency"].ToString();	
 					strLeadManager = dtMaster.Rows[0]["sLeadManager"].ToString();
