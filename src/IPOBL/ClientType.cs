@@ -7,7 +7,7 @@ using System.Data;
 using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 //SQL Server
-using MySqlConnector;
+using System.Data.SqlClient;
 using System.Xml;
 #endregion
 
